@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+namespace ElleLix.QuickScript
+{
+    /// <summary>
+    /// Help data for the method call under the caret; ParameterIndex marks which argument is being
+    /// typed.
+    /// </summary>
+    [Serializable]
+    class MethodHelpInfo
+    {        
+        public readonly string MethodName;
+        public readonly IList<string> Overloads;
+        public readonly int ParameterIndex;
+        public readonly string HelpFilePath;
+        public readonly IList<string> XpathNames;
+
+        public MethodHelpInfo(string methodName, IList<string> overloads, int parameterIndex, string helpFilePath, IList<string> xpathNames)
+        {
+            MethodName = methodName;
+            Overloads = overloads;
+            ParameterIndex = parameterIndex;
+            HelpFilePath = helpFilePath;
+            XpathNames = xpathNames;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+namespace ElleLix.Visualization.GraphicLibrary
+{
+    using System;
+    using System.IO;
+
+    public sealed class aaGraphicVersion
+    {
+        private aaGraphicVersion() { }
+
+        //Increment this value every time the graphic file format changes!
+        public static readonly uint LatestVersion = 203;
+
+        internal static void Save(BinaryWriter bw)
+        {
+            // The marker byte is above 30, which is how Load tells a versioned file from a version
+            // 1 file.
+            byte presignKeyMarker = 0x32;
+            bw.Write(presignKeyMarker);
+            bw.Write(LatestVersion);
+        }
+
+        internal static uint Load(BinaryReader br)
+        {
+            //Seek to a legal version number.
+            byte keyMarker = br.ReadByte();
+            //If we see a version number here, then this is the old
+            //format (i.e. Version 1).
+            if (keyMarker <= 30)
+            {
+                return 1;
+            }
+            else
+            {
+                uint graphicVersion = br.ReadUInt32();
+                return graphicVersion;
+            }
+        }
+    }
+}
