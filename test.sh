@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Builds every project of the solution and runs the tests under Mono and Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build ElleLix.sln -c Release -nologo -v q
+runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+status=0
+xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/Release/results.xml || status=$?
+python3 - <<'PY'
+import xml.etree.ElementTree as ET
+a = ET.parse("tests/bin/Release/results.xml").getroot().find("assembly")
+print(f"{int(a.get('passed'))} passed, {int(a.get('failed')) + int(a.get('errors', 0))} failed, {int(a.get('skipped'))} skipped")
+PY
+exit $status
