@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 
-using ElleLix.Visualization.GraphicLibrary.ClientControlInterOP;
 
 
 namespace ElleLix.Visualization.GraphicLibrary

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using ElleLix.Diagnostics;
 using ElleLix.Scripting;
-using ElleLix.Visualization.Resources;
 using System.Xml;
 using System.Collections;
 

@@ -11,7 +11,6 @@ using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Visualization.GraphicLibraryInternal;
-using ElleLix.Visualization.GraphicLibrary.ExpressionBuilder;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

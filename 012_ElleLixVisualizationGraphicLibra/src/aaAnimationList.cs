@@ -10,7 +10,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Security.Permissions;
 using ElleLix;
-using ElleLix.Visualization.GraphicLibraryCommon;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
 using ElleLix.QuickScript.QuickScriptCompiler;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using System.Collections.Generic;
-using ElleLix.Visualization.GraphicLibrary.ExternalCanvas;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

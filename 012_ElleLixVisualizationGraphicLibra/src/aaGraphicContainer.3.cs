@@ -8,13 +8,9 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using System.ComponentModel;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
-using ElleLix.Visualization.GraphicLibrary.Design;
 using System.Security.Permissions;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.QuickScript;
-using ElleLix.CommonUI.ThemeColor;
-using ElleLix.Visualization.Common;
-using ElleLix.Visualization.Interop;
 using ElleLix.Diagnostics;
 
 namespace ElleLix.Visualization.GraphicLibrary
@@ -185,24 +181,24 @@ namespace ElleLix.Visualization.GraphicLibrary
             // container's own handler is used only at the root.
             if (ge.ParentContainer != null)
             {
-                if (ge.ParentContainer.u != null)
-                    ge.ParentContainer.u(ge);
+                if (ge.ParentContainer.OnGraphicElementPreDelete != null)
+                    ge.ParentContainer.OnGraphicElementPreDelete(ge);
             }
             else
-                if (u != null)
-                    u(ge);
+                if (OnGraphicElementPreDelete != null)
+                    OnGraphicElementPreDelete(ge);
         }
 
         void OnPostDeleteEvent(aaGraphicElement ge)
         {
             if (ge.ParentContainer != null)
             {
-                if (ge.ParentContainer.v != null)
-                    ge.ParentContainer.v(ge);
+                if (ge.ParentContainer.OnGraphicElementPostDelete != null)
+                    ge.ParentContainer.OnGraphicElementPostDelete(ge);
             }
             else
-                if (v != null)
-                    v(ge);
+                if (OnGraphicElementPostDelete != null)
+                    OnGraphicElementPostDelete(ge);
         }
 
         internal void ZorderElements(ICollection graphicElementCollection)
@@ -212,12 +208,12 @@ namespace ElleLix.Visualization.GraphicLibrary
             // order.
             if (ParentContainer != null)
             {
-                if (ParentContainer.aa != null)
-                    ParentContainer.aa(graphicElementCollection);
+                if (ParentContainer.ZOrderGraphicElementsEvent != null)
+                    ParentContainer.ZOrderGraphicElementsEvent(graphicElementCollection);
             }
             else
-                if (aa != null)
-                    aa(graphicElementCollection);
+                if (ZOrderGraphicElementsEvent != null)
+                    ZOrderGraphicElementsEvent(graphicElementCollection);
 
             m_orderedEmbeddedSymbolsAndGroups = null;
             aaLayoutEngine.LayoutDockedControls(this);
@@ -225,20 +221,20 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         internal void OnRenameElement(aaGraphicElement ge)
         {
-            if (z != null)
-                z(ge);
+            if (RenameGraphicElementsEvent != null)
+                RenameGraphicElementsEvent(ge);
         }
 
         internal void OnGroupUndo(aaGroup group)
         {
-            if (ad != null)
-                ad(group);
+            if (GroupUndoEvent != null)
+                GroupUndoEvent(group);
         }
 
         internal void OnLocaleUndo()
         {
-            if (ae != null)
-                ae();
+            if (LocaleUndoEvent != null)
+                LocaleUndoEvent();
         }
 
         /// <summary>
@@ -1264,17 +1260,17 @@ namespace ElleLix.Visualization.GraphicLibrary
                         // the topmost position.
                         if (zorderIndex < 0) ZorderIndexCalc = 0;
 
-                        if (graphicElement.ParentContainer.s != null)
+                        if (graphicElement.ParentContainer.OnGraphicElementAdd != null)
                         {
-                            graphicElement.ParentContainer.s(graphicElement, ZorderIndexCalc);
+                            graphicElement.ParentContainer.OnGraphicElementAdd(graphicElement, ZorderIndexCalc);
                         }
 
                         // Note: do not reset the buffer bitmap property
                     }
                     else
-                        if (s != null)
+                        if (OnGraphicElementAdd != null)
                         {
-                            s(graphicElement, zorderIndex);
+                            OnGraphicElementAdd(graphicElement, zorderIndex);
                         }
 
                     graphicElement.ResetTransparencyForBrushes();

@@ -5,9 +5,7 @@ using System.IO;
 using System.Resources;
 using System.Xml.Serialization;
 using System.Windows.Forms;
-using ElleLix.Visualization.GraphicLibrary.Animations;
 using ElleLix.Visualization.GraphicLibraryPublicClient;
-using Ellelix.Visualization.ClientControlInterop;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

@@ -12,14 +12,10 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Schema;
 
-using ElleLix.ApplicationValidation;
-using ElleLix.CloudEdition.VisualizationTypeInformation;
-using ElleLix.Configuration.GraphicHelper;
 using ElleLix.Diagnostics;
 using ElleLix.Visualization.GraphicLibraryPublic;
 
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
-using ElleLix.Visualization.GraphicLibrary.MapProvider;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

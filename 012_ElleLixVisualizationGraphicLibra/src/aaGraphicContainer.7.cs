@@ -5,12 +5,9 @@ namespace ElleLix.Visualization.GraphicLibrary {
     using System.IO;
     using System.Windows.Forms;
 
-    using ElleLix.Core.Behavior;
-    using ElleLix.Core.Graphics;
 
     using ElleLix.Diagnostics;
     using ElleLix.QuickScript.Interpreter;
-    using ElleLix.Security;
     using ElleLix.Visualization.GraphicLibrary.CommonControls;
     using System.Runtime.InteropServices;
     using ElleLix.MessageExchange;
@@ -192,8 +189,8 @@ namespace ElleLix.Visualization.GraphicLibrary {
         }
 
         internal void OnExecuteUserInputLink(aaUserInputLink userinputdata) {
-            if (this.af != null) {
-                this.af(userinputdata, EventArgs.Empty);
+            if (this.ExecuteUserInputLink != null) {
+                this.ExecuteUserInputLink(userinputdata, EventArgs.Empty);
             }
         }
         internal Point GetFirstTouchLinkPoint() {

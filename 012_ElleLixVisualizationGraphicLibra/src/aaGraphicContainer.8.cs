@@ -2,32 +2,21 @@ using System;
 using System.IO;
 using ElleLix.MessageExchange;
 using ElleLix.Core;
-using ElleLix.Scripting.QSMessage.Public;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {
     abstract public partial class aaGraphicContainer : aaGraphicElement, IGraphicContainerClient, IPopupStatusCallback
     {
-        protected const string ReadTooFewOrTooManyBytesErrorMsg = "The graphic element, '{0}', did not read the same amount of data that was saved for it.  Continuing load operation.";
-        protected const string GeneralReadErrorMsg = "Failed to load element: '{0}' with bounds {1} Reason: {2}";
-        protected const string InvalidGraphicFormatErrorMsg = "The expected graphic format was: {0} but the following format was found: {1}";
-        protected aaFont m_font;  // text font of the container. default font is the font of parent container.
-		protected bool m_useParentFont;
-		protected uint m_lastUsedId;
-		protected System.Collections.ArrayList m_relativeReferences;
         /// <summary>
         /// In Tag Binding project, when changing the Galaxy name in Application Objects, the relative references in PopUp
         /// elements MUST also be updated, but the Graphic Editor don't do this.
         /// As an alternative, the Configuration App will be responsible for this.
         /// OCP19409: #427312 Popup windows doesn't work if its graphic has Graph Tag Binding configured
         /// </summary>
-        protected System.Collections.ArrayList m_relativeReferencesUsedInCPOnly;
 		// This list is the visual elemenet (VE) in this symbol container - this field has no effect on a
 		// non-symbol container like a screen (screens can't be templated by another screen).
 		// when this symbol is loaded as a template to another container (let's call it the master VE), 
 		// templated targets are bound to the master VE.
-		protected System.Collections.ArrayList m_relativeVisualElementReferences;
-		protected bool m_multiplePopupsAllowed;
 
         #region Graphic Version in 119
         /// <summary>

@@ -9,9 +9,7 @@ using ElleLix.MessageExchange;
 using ComTypes = System.Runtime.InteropServices.ComTypes;
 using IConnectionPoint = System.Runtime.InteropServices.ComTypes.IConnectionPoint;
 using ElleLix.Core;
-using ElleLix.Configuration.GalaxyGraphics;
 using ElleLix.Visualization.GraphicLibraryInternal;
-using ElleLix.GraphicEditor.Geometry;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.QuickScript;
 using ElleLix.Diagnostics;
@@ -22,7 +20,6 @@ namespace ElleLix.Visualization.GraphicLibrary
     {
         #region Private and protected data members
 
-        protected bool m_listDirty = false;
 
         #endregion
 
@@ -542,8 +539,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             
             // Raise event
-            if (n != null) {
-                n(graphicElement, propertyName, propertyNameString, newValue, oldValue);
+            if (GraphicElementPropertyValueChanging != null) {
+                GraphicElementPropertyValueChanging(graphicElement, propertyName, propertyNameString, newValue, oldValue);
             }
 
 
@@ -586,8 +583,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             m_listDirty = false;
 
-            if (q != null) {
-                q();
+            if (GraphicElementListChanging != null) {
+                GraphicElementListChanging();
             }
         }
         /// <summary>
@@ -597,9 +594,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <param name="newState">New animation state</param>
         public void OnGraphicElementAnimationStateChanged(aaGraphicElement element, aaAnimationsState newState)
         {
-            if (ab != null)
+            if (GraphicElementAnimationStateChanged != null)
             {
-                ab(element, newState);
+                GraphicElementAnimationStateChanged(element, newState);
             }
             // A text box with a Name-type value display animation reformats its text to follow the
             // animation's active state. Otherwise, a previously active name display is reset to
@@ -625,8 +622,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <param name="detailerrmsg">Text of the detailed error message.</param>
         public void notifyTagSubstError(int expressionerrcount, int scripterrcount, string detailerrmsg)
         {
-            if (ac != null)
-                ac(expressionerrcount, scripterrcount, detailerrmsg);
+            if (TagSubstErrorEvent != null)
+                TagSubstErrorEvent(expressionerrcount, scripterrcount, detailerrmsg);
         }
 
         #endregion

@@ -24,8 +24,6 @@ using System.Xml.XPath;
 using System.Xml.Serialization;
 using ElleLix.Core;
 using ElleLix.MessageExchange;
-using ElleLix.Configuration.GalaxyGraphics;
-using ElleLix.Configuration.GraphicHelper;
 using ElleLix.Visualization.GraphicLibraryInternal;
 using ElleLix.Visualization.GraphicLibraryPublic;
 

@@ -10,9 +10,7 @@ using ElleLix.Scripting;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.Visualization.GraphicLibraryInternal;
 using ElleLix.Visualization.GraphicLibrary.Common;
-using ElleLix.Visualization.GraphicLibrary.Helpers;
 using ElleLix.Diagnostics;
-using ElleLix.Scripting.ExpressionCompiler;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

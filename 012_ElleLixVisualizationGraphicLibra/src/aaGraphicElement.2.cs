@@ -577,9 +577,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                    // The hook gets the old name first, then the new one, and runs in any mode as
                    // long as there is a container.
-                   if (i != null)
+                   if (GraphicElementNameChangedEvent != null)
                    {
-                       i(m_name, value);
+                       GraphicElementNameChangedEvent(m_name, value);
                    }
                 }
 

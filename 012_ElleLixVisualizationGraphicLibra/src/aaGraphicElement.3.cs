@@ -7,7 +7,6 @@ using System.Resources;
 
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.Visualization.GraphicLibrary.Common;
-using ElleLix.Visualization.GraphicLibrary.Interfaces;
 
 using ElleLix.Visualization.GraphicLibraryPublic;
 

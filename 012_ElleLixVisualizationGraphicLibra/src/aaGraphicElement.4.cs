@@ -24,14 +24,6 @@ namespace ElleLix.Visualization.GraphicLibrary
     /// -------------------------------------------------------------------------
     public abstract partial class aaGraphicElement : ICloneable, IDisposable, ICustomTypeDescriptor, ElleLix.Scripting.IScriptable2, IArrangedElement
     {
-        /// ---------------------------------------------------------------------
-        /// <summary>
-        /// Draws the element.
-        /// </summary>
-        /// <param name="g"></param>
-        /// ---------------------------------------------------------------------
-        public abstract void Draw(Graphics g);
-
         /// <summary>
         /// Rebuilds the cached geometry after the base rectangle or the rotate/flip matrix changes.
         /// The transformed, outline and visual paths are disposed and set to null here so that they

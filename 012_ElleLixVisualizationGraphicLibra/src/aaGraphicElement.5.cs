@@ -13,8 +13,6 @@ using System.Security.Cryptography;
 
 using ElleLix.QuickScript;
 
-using ElleLix.Client.UI.Themes;
-using ElleLix.Client.UI.Themes.ColorTheme;
 
 #endregion
 

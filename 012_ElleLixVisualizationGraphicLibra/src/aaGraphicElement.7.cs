@@ -11,7 +11,6 @@ namespace ElleLix.Visualization.GraphicLibrary
 	using ElleLix.MessageExchange;
 	using ElleLix.QuickScript.QuickScriptCompiler;
 	using ElleLix.Scripting;
-	using ElleLix.Visualization.ClientControlInterop;
 	using ElleLix.Visualization.GraphicLibrary.Common;
 	using ElleLix.Visualization.GraphicLibraryInternal;
 	using ElleLix.Visualization.GraphicLibraryPublic;

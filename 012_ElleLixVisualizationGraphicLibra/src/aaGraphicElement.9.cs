@@ -7,11 +7,8 @@ namespace ElleLix.Visualization.GraphicLibrary
    using System.Windows.Forms;
 
    using ElleLix;
-   using ElleLix.ASB;
    using ElleLix.Diagnostics;
-   using ElleLix.LocalizationUtility;
    using ElleLix.MessageExchange;
-   using ElleLix.RemoteControl;
    using ElleLix.Scripting;
    using ElleLix.Visualization.GraphicLibraryInternal;
    using ElleLix.Visualization.GraphicLibraryPublic;

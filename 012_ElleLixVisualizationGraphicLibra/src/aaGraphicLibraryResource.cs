@@ -11,10 +11,8 @@ using System.IO;
 
 using System.Windows.Forms;
 
-using ElleLix.Visualization.GraphicLibraryGlobal;
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.MessageExchange;
-using ElleLix.Visualization.GraphicSymbolInfo;
 
 
 namespace ElleLix.Visualization.GraphicLibrary

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ElleLix.Visualization.GraphicElementInterfaces;
-using ElleLix.Visualization.GraphicLibrary.TextTransformation;
 using ElleLix.Visualization.GraphicLibraryInternal;
 using ElleLix.Visualization.GraphicLibraryPublic;
-using ElleLix.Configuration.GraphicCompiler;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

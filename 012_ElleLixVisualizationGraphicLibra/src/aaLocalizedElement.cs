@@ -8,7 +8,6 @@ using System.Xml;
 using System.Resources;
 
 
-using ElleLix.Visualization.GraphicLibraryGlobal;
 using ElleLix.MessageExchange;
 using ElleLix.Diagnostics;
 

@@ -5,9 +5,7 @@ using System.IO;
 using System.Xml;
 using System.Diagnostics;
 using ElleLix.Diagnostics;
-using ElleLix.Configuration.GraphicHelper;
 using ElleLix.Visualization.GraphicLibraryPublic;
-using ElleLix.Visualization.GraphicElement;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

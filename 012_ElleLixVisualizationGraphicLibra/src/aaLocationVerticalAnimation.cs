@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Xml;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Visualization.GraphicLibraryPublic;
-using Ellelix.Visualization.Common;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

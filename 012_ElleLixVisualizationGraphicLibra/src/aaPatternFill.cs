@@ -6,9 +6,6 @@ using System.Drawing.Design;
 using System.Reflection;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using System.Xml;
-using ElleLix.GraphicConfig;
-using ElleLix.Visualization.ClientControlInterop;
-using ElleLix.CommonUI.ThemeColor;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

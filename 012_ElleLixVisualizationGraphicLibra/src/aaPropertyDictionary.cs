@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.Visualization.GraphicLibraryInternal;
-using ElleLix.CommonUI.ThemeColor;
 using System.Runtime.CompilerServices;
 
 #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using ElleLix.Visualization.GraphicElementInterfaces;
 using System.ComponentModel.Design;
 
 namespace ElleLix.Visualization.GraphicLibrary

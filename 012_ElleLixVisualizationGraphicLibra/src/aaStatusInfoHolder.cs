@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using ElleLix.Visualization.GraphicLibraryClientInterop;
-using ElleLix.CommonUI.ThemeColor;
 using ElleLix.Diagnostics;
 
 

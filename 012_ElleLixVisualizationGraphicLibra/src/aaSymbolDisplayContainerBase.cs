@@ -8,7 +8,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 
-using ElleLix.CommonUI.ToolboxCategory;
 using ElleLix.QuickScript;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Visualization.GraphicLibraryPublic;

@@ -6,8 +6,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
 using ElleLix.Diagnostics;
-using ElleLix.Visualization.GraphicLibrary.GraphicVersionInfo;
-using ElleLix.Visualization.GraphicLibrary.Interop;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Visualization;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using ElleLix.Visualization.GraphicLibraryPublic;
-using ElleLix.Visualization.ClientControlInterop;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

@@ -9,13 +9,9 @@ using System.Xml;
 
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Visualization.GraphicLibraryInternal;
-using ElleLix.Visualization.GraphicLibrary.ExpressionBuilder;
-using ElleLix.Visualization.GraphicLibrary.Shapes;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.QuickScript.QuickScriptCompiler;
 using ElleLix.QuickScript.QuickScriptCompiler.Tokens;
-using ElleLix.FormScriptPublic;
-using ElleLix.Visualization.GraphicLibrary.Common.aaUtility;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

@@ -4,10 +4,7 @@ using System.Drawing.Design;
 using System.Text;
 using System.Windows.Forms;
 using ElleLix.Visualization.GraphicLibraryPublic;
-using ElleLix.Visualization.ClientControlInterop;
 using ElleLix.MessageExchangeModel;
-using ElleLix.CommonUI.ThemeColor;
-using ElleLix.GraphicConfig;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

@@ -6,7 +6,6 @@ using System.Xml;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.Diagnostics;
-using ElleLix.Configuration.GraphicHelper;
 
 namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 {

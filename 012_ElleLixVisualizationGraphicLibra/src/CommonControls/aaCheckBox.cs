@@ -1,5 +1,3 @@
-using ElleLix.Visualization.GraphicElementInterfaces;
-using ElleLix.Visualization.GraphicLibrary.TextTransformation;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

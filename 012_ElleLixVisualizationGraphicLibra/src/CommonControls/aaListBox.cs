@@ -6,12 +6,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using ElleLix.CommonUI.ThemeColor;
-using ElleLix.VisualizationHelper;
 using Microsoft.Win32;
-using ElleLix.VisualizationCommonHelper;
-using ElleLix.GraphicConfig;
-using ElleLix.Visualization.ClientControlInterop;
 
 
 namespace ElleLix.Visualization.GraphicLibrary.CommonControls

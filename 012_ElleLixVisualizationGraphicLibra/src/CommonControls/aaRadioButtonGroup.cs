@@ -6,9 +6,6 @@ using System.Drawing.Design;
 using System.IO;
 
 using ElleLix.Visualization.GraphicLibraryInternal;
-using ElleLix.Visualization.GraphicLibrary.TypeConverters;
-using ElleLix.Visualization.GraphicLibrary.Editors;
-using ElleLix.Visualization.GraphicLibrary.ClientControlInterOP;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
 
 namespace ElleLix.Visualization.GraphicLibrary.CommonControls

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms ;
 using System .Drawing;
-using ElleLix.Visualization.GraphicLibraryCommon ;
 using System.Collections;
 
 namespace ElleLix.Visualization.GraphicLibrary.CommonControls
