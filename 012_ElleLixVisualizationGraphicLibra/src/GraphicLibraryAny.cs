@@ -998,6 +998,16 @@ namespace ElleLix.Visualization.GraphicLibrary
         DesignTime = 0,
         Runtime = 1,
         Test = 2,
+        // Other names the files use for the same states: the editor's design mode (drawn by the
+        // design branch, changes reported to the editor) and the run-time modes.
+        Design = DesignTime,
+        EditMode = DesignTime,
+        On = DesignTime,
+        Configured = DesignTime,
+        Off = Runtime,
+        RunTimeDesignMode = Runtime,
+        // Hosted on an external canvas; no container of this library sets it.
+        aaCanvas = 3,
     }
 
     internal enum aaEditBoxAnimationLocalizedTypes : byte

@@ -1144,7 +1144,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 							// check whether we should resize the text
 							if (!autoFontSizeNotActive)
 							{
-								if (m_textStyleData.m_StringType == StringType.NotSet)
+								if (m_textStyleData.m_StringType == aaFontStringType.UNKNOWN)
 									m_textStyleData.m_StringType = aaFont.GetStringType(m_textStyleData.m_formattedText);
 
 								// With auto sizing, the point size is chosen so the text fits the
@@ -1200,7 +1200,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 								// check whether we should resize the text
 								if (!autoFontSizeNotActive)
 								{
-									if (m_textStyleData.m_StringType == StringType.NotSet)
+									if (m_textStyleData.m_StringType == aaFontStringType.UNKNOWN)
 										m_textStyleData.m_StringType = aaFont.GetStringType(m_textStyleData.m_formattedText);
 
 									float fMaxSize = newRuntimeFont.PixelsToPointSize(
