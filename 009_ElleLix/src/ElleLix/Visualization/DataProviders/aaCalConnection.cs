@@ -1549,6 +1549,13 @@ namespace ElleLix.Visualization.DataProviders
         #region Delegate definitions
         internal delegate void CallBackProc(int hConn, int lEvent, IntPtr pEvtData, IntPtr pAppData);
 
+        /// <summary>The connect and disconnect codes of CALLBACKEVENT under the failover monitor's names.</summary>
+        internal enum CallBackReasons
+        {
+            advConnEstablish = CALLBACKEVENT.CAL_CONNECT,
+            advConnTerminate = CALLBACKEVENT.CAL_DISCONNECT
+        }
+
 
         private delegate void CallBackHandlerProc(int hConn, int lEvent, object data, string strValue, IntPtr pAppData);
         #endregion

@@ -1,0 +1,7 @@
+namespace ElleLix.MessageExchange
+{
+    /// <summary>A user's connection to the MX runtime.</summary>
+    public interface IMxUserConnection
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ElleLix.Visualization.GraphicLibraryPublic
+{
+    public enum aaDataStatusSource
+    {
+        Unknown = 0
+    }
+}
