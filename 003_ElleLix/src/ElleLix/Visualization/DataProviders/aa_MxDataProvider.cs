@@ -56,12 +56,12 @@ namespace ElleLix.Visualization.DataProviders {
             {
                 if (null != m_accessManagerHost)
                 {
-                    while (System.Runtime.InteropServices.Marshal.ReleaseComObject(m_accessManagerHost) > 0)
+                    while (System.Runtime.InteropServices.Marshal.IsComObject(m_accessManagerHost) && System.Runtime.InteropServices.Marshal.ReleaseComObject(m_accessManagerHost) > 0)
                         ;
                 }
                 if (null != m_mxUserConnection4)
                 {
-                    while (System.Runtime.InteropServices.Marshal.ReleaseComObject(m_mxUserConnection4) > 0)
+                    while (System.Runtime.InteropServices.Marshal.IsComObject(m_mxUserConnection4) && System.Runtime.InteropServices.Marshal.ReleaseComObject(m_mxUserConnection4) > 0)
                         ;
                 }
             }
@@ -234,7 +234,7 @@ namespace ElleLix.Visualization.DataProviders {
                             }
                             // This releases one reference of the interface view. The loop below
                             // then drops the wrapper completely.
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(pMxRef);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(pMxRef)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pMxRef);
                         }
                         catch (System.Exception ex)
                         {
@@ -245,7 +245,7 @@ namespace ElleLix.Visualization.DataProviders {
 
                     try
                     {
-                        while (System.Runtime.InteropServices.Marshal.ReleaseComObject(mxRef) > 0)
+                        while (System.Runtime.InteropServices.Marshal.IsComObject(mxRef) && System.Runtime.InteropServices.Marshal.ReleaseComObject(mxRef) > 0)
                         {
                             // Do nothing
                         }
@@ -499,7 +499,7 @@ namespace ElleLix.Visualization.DataProviders {
                     // The locale object is freed before the wrapper is released. This cleanup is
                     // skipped when a setter throws.
                     mxValue.FreeLocaleObject();
-                    while(System.Runtime.InteropServices.Marshal.ReleaseComObject(mxValue) > 0)
+                    while (System.Runtime.InteropServices.Marshal.IsComObject(mxValue) && System.Runtime.InteropServices.Marshal.ReleaseComObject(mxValue) > 0)
                           ; //do nothing;
                     mxValue = null;
                 }
@@ -687,7 +687,7 @@ namespace ElleLix.Visualization.DataProviders {
 
                                     m_mxBindingService2.PrebindReferenceEx(pMxRef, out subscriptionInfo.RefHandle);
 
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pMxRef);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(pMxRef)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pMxRef);
                                 }
                                 catch (System.Exception ex)
                                 {
@@ -698,7 +698,7 @@ namespace ElleLix.Visualization.DataProviders {
 
                             try
                             {
-                                while (System.Runtime.InteropServices.Marshal.ReleaseComObject(mxRef) > 0)
+                                while (System.Runtime.InteropServices.Marshal.IsComObject(mxRef) && System.Runtime.InteropServices.Marshal.ReleaseComObject(mxRef) > 0)
                                 {
                                     // Do nothing
                                 }
