@@ -95,6 +95,10 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// Custom Property
         /// </summary>
         CustomProperty,
+        /// <summary>
+        /// No valid type; never exported
+        /// </summary>
+        NotValid = 255,
     }
 
     /// <summary>

@@ -4182,13 +4182,13 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                 if (element.Type == aaGraphicElementType.Editbox)
                 {
-                    identifier.LocalizedElementID = (int)aaLocalizedElementTypes.EditboxAnimation;
-                    identifier.LocaleItemID = ((int)aaEditboxAnimationLocalizedTypes.AsText).ToString();
+                    identifier.LocalizedElementID = (int)aaLocalizedElementTypes.EditBoxAnimation;
+                    identifier.LocaleItemID = ((int)aaEditBoxAnimationLocalizedTypes.EditBoxString).ToString();
                 }
                 else if (element.Type == aaGraphicElementType.CheckBox)
                 {
-                    identifier.LocalizedElementID = (int)aaLocalizedElementTypes.CheckboxAnimation;
-                    identifier.LocaleItemID = ((int)aaCheckboxAnimationLocalizedTypes.AsText).ToString();
+                    identifier.LocalizedElementID = (int)aaLocalizedElementTypes.CheckBoxAnimation;
+                    identifier.LocaleItemID = ((int)aaCheckBoxAnimationLocalizedTypes.CheckBoxString).ToString();
                 }
                 else
                 {

@@ -13,7 +13,12 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>
         /// Translate text for a string animation.
         /// </summary>
-        Animation
+        Animation,
+
+        /// <summary>
+        /// Static text, the element's own: the same as Element.
+        /// </summary>
+        Static = Element
     }
 
     /// <summary>
