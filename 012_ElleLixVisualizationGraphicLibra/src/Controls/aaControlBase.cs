@@ -1,0 +1,316 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using ElleLix.Diagnostics;
+
+namespace ElleLix.Visualization.GraphicLibrary
+{
+    /// <summary>
+    /// Base of the elements that wrap a WinForms control (the common controls). The element keeps
+    /// the control: at run time the control sits in the host window at the element's place and
+    /// takes the input; in the editor it stays off screen and the element paints its image. Text
+    /// colour, fill colour and font are the element's own style data, so the base save and load
+    /// keep them; they are handed on to the control whenever they change.
+    /// </summary>
+    public abstract class aaControlBase : aaGraphicElement
+    {
+        /// <summary>
+        /// The wrapped control; created by InitializeControl through CreateControl.
+        /// </summary>
+        protected internal Control m_control;
+
+        /// <summary>
+        /// The control's image as painted in the editor; dropped whenever a property changes.
+        /// </summary>
+        private Bitmap m_controlImage;
+
+        protected aaControlBase()
+        {
+            m_fillStyleData = new aaFillStyleData(this);
+            m_fillStyleData.FillStyle = new aaFillStyle(new aaColor(SystemColors.Window));
+            m_textStyleData = new aaTextStyleData(this);
+            m_textStyleData.TextStyle = new aaFillStyle(new aaColor(SystemColors.ControlText));
+        }
+
+        /// <summary>
+        /// Creates the control this element wraps.
+        /// </summary>
+        protected abstract Control CreateControl();
+
+        protected virtual bool SupportsTextColor
+        {
+            get { return true; }
+        }
+
+        protected virtual bool SupportsFillColor
+        {
+            get { return true; }
+        }
+
+        [aaLocalizedCategory("Category.Appearance")]
+        [aaLocalizedDescription("Text.TextStyleDescription")]
+        public virtual aaFillStyle TextColor
+        {
+            get { return m_textStyleData == null ? null : m_textStyleData.TextStyle; }
+            set
+            {
+                if (m_textStyleData != null && value != null)
+                {
+                    m_textStyleData.TextStyle = value;
+                    ApplyStyles();
+                    OnPropsChanged();
+                }
+            }
+        }
+
+        [aaLocalizedCategory("Category.Appearance")]
+        public virtual aaFillStyle FillColor
+        {
+            get { return m_fillStyleData == null ? null : m_fillStyleData.FillStyle; }
+            set
+            {
+                if (m_fillStyleData != null && value != null)
+                {
+                    m_fillStyleData.FillStyle = value;
+                    ApplyStyles();
+                    OnPropsChanged();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates the control (again, when recreate is set), gives it the element's bounds and
+        /// styles, and at run time puts it into the host window.
+        /// </summary>
+        internal bool InitializeControl(bool recreate)
+        {
+            if (m_control != null)
+            {
+                if (!recreate)
+                {
+                    return true;
+                }
+                RemoveControlFromHost();
+                m_control.Dispose();
+                m_control = null;
+            }
+
+            try
+            {
+                m_control = CreateControl();
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError("Unable to create the control of " + this.Name + "-" + ex.ToString());
+                m_control = null;
+            }
+            if (m_control == null)
+            {
+                return false;
+            }
+
+            UpdateControlBounds();
+            ApplyStyles();
+            ApplyFont();
+
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Runtime && m_container.Host != null)
+            {
+                m_control.Visible = m_visible;
+                m_container.Host.Controls.Add(m_control);
+            }
+            OnPropsChanged();
+            return true;
+        }
+
+        public override void Uninitialize()
+        {
+            RemoveControlFromHost();
+            base.Uninitialize();
+        }
+
+        public override void Dispose()
+        {
+            if (m_control != null)
+            {
+                RemoveControlFromHost();
+                m_control.Dispose();
+                m_control = null;
+            }
+            DropImage();
+            base.Dispose();
+        }
+
+        private void RemoveControlFromHost()
+        {
+            if (m_control != null && m_control.Parent != null)
+            {
+                m_control.Parent.Controls.Remove(m_control);
+            }
+        }
+
+        /// <summary>
+        /// A property of the control changed: its image in the editor is painted again.
+        /// </summary>
+        protected void OnPropsChanged()
+        {
+            DropImage();
+            if (m_container != null)
+            {
+                Invalidate();
+            }
+        }
+
+        private void DropImage()
+        {
+            if (m_controlImage != null)
+            {
+                m_controlImage.Dispose();
+                m_controlImage = null;
+            }
+        }
+
+        /// <summary>
+        /// The element's font changed (aaTextStyleData.Font): hands it to the control.
+        /// </summary>
+        internal void SetFontEx()
+        {
+            ApplyFont();
+            PostFontChange();
+            OnPropsChanged();
+        }
+
+        /// <summary>
+        /// Lets a control adjust itself once it has a new font.
+        /// </summary>
+        protected virtual void PostFontChange()
+        {
+        }
+
+        private void ApplyFont()
+        {
+            aaFont font = Font;
+            if (m_control != null && font != null && font.Font != null)
+            {
+                m_control.Font = font.Font;
+            }
+        }
+
+        private void ApplyStyles()
+        {
+            if (m_control == null)
+            {
+                return;
+            }
+            aaFillStyle text = TextColor;
+            if (SupportsTextColor && text != null && !text.Color1.IsEmpty)
+            {
+                m_control.ForeColor = Color.FromArgb(255, text.Color1);
+            }
+            aaFillStyle fill = FillColor;
+            if (SupportsFillColor && fill != null && !fill.Color1.IsEmpty)
+            {
+                m_control.BackColor = Color.FromArgb(255, fill.Color1);
+            }
+        }
+
+        private void UpdateControlBounds()
+        {
+            if (m_control != null)
+            {
+                m_control.Bounds = new Rectangle((int)Math.Round(m_boundingRect.X), (int)Math.Round(m_boundingRect.Y),
+                    Math.Max(1, (int)Math.Round(m_boundingRect.Width)), Math.Max(1, (int)Math.Round(m_boundingRect.Height)));
+            }
+        }
+
+        protected override void RecalculateBounds_Internal(bool recalculateBaseBounds)
+        {
+            base.RecalculateBounds_Internal(recalculateBaseBounds);
+            if (m_control != null && m_control.Bounds.Size != Size.Round(new SizeF(m_boundingRect.Width, m_boundingRect.Height)))
+            {
+                DropImage();
+            }
+            UpdateControlBounds();
+        }
+
+        public override bool Visible
+        {
+            get { return base.Visible; }
+            set
+            {
+                base.Visible = value;
+                if (m_control != null && m_control.Parent != null)
+                {
+                    m_control.Visible = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads what this class keeps after the element data: the styles are the element's own,
+        /// so nothing more is read; they are handed to the control.
+        /// </summary>
+        protected virtual void LoadControl(BinaryReader binReader, uint graphicVersion)
+        {
+            ApplyStyles();
+            ApplyFont();
+            OnPropsChanged();
+        }
+
+        internal override void Load(BinaryReader r, uint graphicVersion)
+        {
+            base.Load(r, graphicVersion);
+            LoadControl(r, graphicVersion);
+        }
+
+        /// <summary>
+        /// Paints the control's image; at run time the control paints itself in the host.
+        /// </summary>
+        public override void Draw(Graphics g)
+        {
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Runtime && m_control != null && m_control.Parent != null)
+            {
+                return;
+            }
+            if (!m_visible && m_container != null && m_container.DesignMode == aaDesignMode.Runtime)
+            {
+                return;
+            }
+
+            Rectangle bounds = new Rectangle((int)Math.Round(m_boundingRect.X), (int)Math.Round(m_boundingRect.Y),
+                Math.Max(1, (int)Math.Round(m_boundingRect.Width)), Math.Max(1, (int)Math.Round(m_boundingRect.Height)));
+            if (m_control != null)
+            {
+                if (m_controlImage == null || m_controlImage.Size != bounds.Size)
+                {
+                    DropImage();
+                    try
+                    {
+                        m_control.Size = bounds.Size;
+                        m_controlImage = new Bitmap(bounds.Width, bounds.Height);
+                        m_control.DrawToBitmap(m_controlImage, new Rectangle(Point.Empty, bounds.Size));
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogTrace("Unable to paint the control of " + this.Name + "-" + ex.Message);
+                        DropImage();
+                    }
+                }
+                if (m_controlImage != null)
+                {
+                    g.DrawImage(m_controlImage, bounds.Location);
+                    return;
+                }
+            }
+
+            // Without a control image the element shows its box in its fill colour.
+            aaFillStyle fill = FillColor;
+            using (Brush brush = new SolidBrush(fill != null && !fill.Color1.IsEmpty ? fill.Color1 : SystemColors.Window))
+            {
+                g.FillRectangle(brush, bounds);
+            }
+            g.DrawRectangle(SystemPens.ControlDark, bounds);
+        }
+    }
+}
