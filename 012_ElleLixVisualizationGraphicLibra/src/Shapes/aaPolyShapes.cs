@@ -1,0 +1,211 @@
+namespace ElleLix.Visualization.GraphicLibrary
+{
+    using System;
+    using System.Drawing;
+    using System.Drawing.Drawing2D;
+    using System.Xml;
+
+    /// <summary>
+    /// The control-point shapes. Each creates its own XML node (named after its type) before the
+    /// common properties and points go into it, and draws itself from its control points, which
+    /// are held in the graphic's coordinates.
+    /// </summary>
+    public abstract class aaControlPointShape : aaPolyShape
+    {
+        protected aaControlPointShape() { }
+
+        protected aaControlPointShape(PointF[] points) : base(points) { }
+
+        /// <summary>Whether the outline is closed and filled.</summary>
+        protected abstract bool IsClosed { get; }
+
+        protected override void InitializeStyles()
+        {
+            m_lineStyleData = new aaLineStyleData(this, !IsClosed);
+            if (IsClosed)
+                m_fillStyleData = new aaFillStyleData(this);
+        }
+
+        /// <summary>Adds the outline through the points to the path.</summary>
+        protected abstract void AddFigure(GraphicsPath path, PointF[] points);
+
+        protected override GraphicsPath GetPath()
+        {
+            GraphicsPath path = new GraphicsPath();
+            if (m_controlPoints != null && m_controlPoints.Length >= 2)
+                AddFigure(path, m_controlPoints);
+            return path;
+        }
+
+        internal override void DrawPrimitive(Graphics g, Pen pen, Brush fillBrush, Brush textBrush, Font font, aaDrawOptions drawoptions)
+        {
+            if (m_controlPoints == null || m_controlPoints.Length < 2)
+                return;
+            using (GraphicsPath path = GetPath())
+            {
+                if (IsClosed && fillBrush != null)
+                    g.FillPath(fillBrush, path);
+                if (pen != null)
+                {
+                    LineJoin join = pen.LineJoin;
+                    pen.LineJoin = m_lineJoinStyle;
+                    g.DrawPath(pen, path);
+                    pen.LineJoin = join;
+                }
+            }
+        }
+
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            if (doc == null || nodeIn == null)
+                return;
+            XmlNode node = nodeIn.Name == RealNodeName ? nodeIn : nodeIn.AppendChild(doc.CreateElement(RealNodeName));
+            base.Save(doc, node, eFormat);
+        }
+
+        public override void Load(XmlNode node, uint graphicVersion)
+        {
+            if (node == null || node.Name != RealNodeName)
+                return;
+            base.Load(node, graphicVersion);
+        }
+    }
+
+    /// <summary>A straight line between two points.</summary>
+    public class aaLine : aaControlPointShape, ILineShape
+    {
+        private bool m_hvLine;
+
+        public aaLine() { m_type = aaGraphicElementType.Line; }
+
+        public aaLine(PointF start, PointF end) : base(new PointF[] { start, end })
+        {
+            m_type = aaGraphicElementType.Line;
+        }
+
+        public override aaGraphicElementType Type { get { return aaGraphicElementType.Line; } }
+
+        protected override aaGraphicElement CreateElement() { return new aaLine(); }
+
+        protected override bool IsClosed { get { return false; } }
+
+        public override int MinimumControlPoints { get { return 2; } }
+
+        /// <summary>A line drawn by the horizontal/vertical line tool: it keeps to one axis when its end points move.</summary>
+        public bool HVLine
+        {
+            get { return m_hvLine; }
+            set { m_hvLine = value; }
+        }
+
+        protected override void AddFigure(GraphicsPath path, PointF[] points)
+        {
+            path.AddLine(points[0], points[points.Length - 1]);
+        }
+
+        public PointF Start
+        {
+            get { return m_controlPoints != null && m_controlPoints.Length > 0 ? m_controlPoints[0] : PointF.Empty; }
+            set { SetStartPoint(value); }
+        }
+
+        public PointF End
+        {
+            get { return m_controlPoints != null && m_controlPoints.Length > 1 ? m_controlPoints[m_controlPoints.Length - 1] : PointF.Empty; }
+            set { SetEndPoint(value); }
+        }
+
+        public void SetStartPoint(PointF startPoint)
+        {
+            SetStartEndPoints(startPoint, End);
+        }
+
+        public void SetEndPoint(PointF endPoint)
+        {
+            SetStartEndPoints(Start, endPoint);
+        }
+
+        /// <summary>An axis line keeps the moved end on the start point's row (horizontal) or column (vertical).</summary>
+        public void SetStartEndPoints(PointF startPoint, PointF endPoint)
+        {
+            if (m_hvLine)
+            {
+                if (Math.Abs(endPoint.X - startPoint.X) >= Math.Abs(endPoint.Y - startPoint.Y))
+                    endPoint.Y = startPoint.Y;
+                else
+                    endPoint.X = startPoint.X;
+            }
+            ControlPoints = new PointF[] { startPoint, endPoint };
+        }
+
+        /// <summary>Square bounds for a line: the changed side sets the other so the line runs at 45 degrees.</summary>
+        public void UpdateSquareBounds(bool heightChange)
+        {
+            PointF s = Start, e = End;
+            float dx = e.X - s.X, dy = e.Y - s.Y;
+            if (heightChange)
+                dx = Math.Sign(dx == 0 ? 1 : dx) * Math.Abs(dy);
+            else
+                dy = Math.Sign(dy == 0 ? 1 : dy) * Math.Abs(dx);
+            SetStartEndPoints(s, new PointF(s.X + dx, s.Y + dy));
+        }
+    }
+
+    public class aaPolyLine : aaControlPointShape
+    {
+        public aaPolyLine() { m_type = aaGraphicElementType.PolyLine; }
+
+        public override aaGraphicElementType Type { get { return aaGraphicElementType.PolyLine; } }
+
+        protected override aaGraphicElement CreateElement() { return new aaPolyLine(); }
+
+        protected override bool IsClosed { get { return false; } }
+
+        protected override void AddFigure(GraphicsPath path, PointF[] points) { path.AddLines(points); }
+    }
+
+    public class aaPolygon : aaControlPointShape
+    {
+        public aaPolygon() { m_type = aaGraphicElementType.Polygon; }
+
+        public override aaGraphicElementType Type { get { return aaGraphicElementType.Polygon; } }
+
+        protected override aaGraphicElement CreateElement() { return new aaPolygon(); }
+
+        protected override bool IsClosed { get { return true; } }
+
+        protected override void AddFigure(GraphicsPath path, PointF[] points) { path.AddPolygon(points); }
+    }
+
+    public class aaCurve : aaControlPointShape
+    {
+        public aaCurve() { m_type = aaGraphicElementType.Curve; }
+
+        public override aaGraphicElementType Type { get { return aaGraphicElementType.Curve; } }
+
+        protected override aaGraphicElement CreateElement() { return new aaCurve(); }
+
+        protected override bool IsClosed { get { return false; } }
+
+        protected override void AddFigure(GraphicsPath path, PointF[] points) { path.AddCurve(points); }
+    }
+
+    public class aaClosedCurve : aaControlPointShape
+    {
+        public aaClosedCurve() { m_type = aaGraphicElementType.ClosedCurve; }
+
+        public override aaGraphicElementType Type { get { return aaGraphicElementType.ClosedCurve; } }
+
+        protected override aaGraphicElement CreateElement() { return new aaClosedCurve(); }
+
+        protected override bool IsClosed { get { return true; } }
+
+        protected override void AddFigure(GraphicsPath path, PointF[] points)
+        {
+            if (points.Length >= 3)
+                path.AddClosedCurve(points);
+            else
+                path.AddLines(points);
+        }
+    }
+}

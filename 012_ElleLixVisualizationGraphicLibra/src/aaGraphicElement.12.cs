@@ -1,0 +1,285 @@
+using System;
+using System.Globalization;
+using System.Windows.Forms;
+using System.Xml;
+using ElleLix.Visualization.GraphicLibraryPublic;
+
+namespace ElleLix.Visualization.GraphicLibrary
+{
+    /// <summary>
+    /// The base members that the subclasses override: XML persistence of the common properties,
+    /// the run-time life cycle (startup, show, hide, shutdown), status, font and compiled data.
+    /// </summary>
+    public abstract partial class aaGraphicElement
+    {
+        private const string m_xmlAttr_Name = "Name";
+        private const string m_xmlAttr_ElementID = "ElementID";
+        private const string m_xmlAttr_BaseRect = "BaseRect";
+        private const string m_xmlAttr_BaseRectLocal = "BaseRectLocal";
+        private const string m_xmlAttr_Transform = "Transform";
+        private const string m_xmlAttr_Enabled = "Enabled";
+        private const string m_xmlAttr_Locked = "Locked";
+        private const string m_xmlAttr_Visible = "Visible";
+        private const string m_xmlAttr_TabStop = "TabStop";
+        private const string m_xmlAttr_TabOrder = "TabOrder";
+        private const string m_xmlAttr_Square = "Square";
+        private const string m_xmlAttr_Transparency = "Transparency";
+        private const string m_xmlAttr_Dock = "Dock";
+        private const string m_xmlAttr_Anchor = "Anchor";
+        private const string m_xmlAttr_AutoSize = "AutoSize";
+        private const string m_xmlAttr_OriginOffset = "OriginOffsetRatio";
+        private const string m_xmlAttr_EndPointsSwapped = "EndPointsSwapped";
+        private const string m_xmlElement_Animations = "Animations";
+
+        /// <summary>
+        /// The XML element name of this element: its aaGraphicElementType name, which the
+        /// container's loader parses back into the type.
+        /// </summary>
+        public virtual string RealNodeName
+        {
+            get { return Type.ToString(); }
+        }
+
+        /// <summary>
+        /// Writes the common properties into the node it is given. The most-derived class creates
+        /// the element node (named RealNodeName) and passes it down, so this never appends a node
+        /// of its own for the element. Numbers are written with the invariant culture.
+        /// </summary>
+        public virtual void Save(XmlDocument doc, XmlNode node, aaXMLFormat eFormat)
+        {
+            if (doc == null || node == null)
+                return;
+
+            SetXmlAttribute(doc, node, m_xmlAttr_Name, m_name);
+            if ((eFormat & aaXMLFormat.NonLocalizable) != 0)
+            {
+                SetXmlAttribute(doc, node, m_xmlAttr_ElementID, m_elementId.ToString(CultureInfo.InvariantCulture));
+                SetXmlAttribute(doc, node, m_xmlAttr_BaseRect, RectToString(m_baseRect));
+                SetXmlAttribute(doc, node, m_xmlAttr_BaseRectLocal, RectToString(m_baseRectLocal));
+                if (m_rft != null)
+                    SetXmlAttribute(doc, node, m_xmlAttr_Transform, FloatsToString(m_rft.Elements));
+                SetXmlAttribute(doc, node, m_xmlAttr_Enabled, m_enabled.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_Locked, m_locked.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_Visible, m_visible.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_TabStop, m_tabStop.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_TabOrder, m_tabOrder.ToString(CultureInfo.InvariantCulture));
+                SetXmlAttribute(doc, node, m_xmlAttr_Square, m_square.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_Transparency, m_transparency.ToString(CultureInfo.InvariantCulture));
+                SetXmlAttribute(doc, node, m_xmlAttr_Dock, m_dock.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_Anchor, ((int)m_anchor).ToString(CultureInfo.InvariantCulture));
+                SetXmlAttribute(doc, node, m_xmlAttr_AutoSize, m_autoSize.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_OriginOffset, FloatsToString(new float[] { m_originOffsetRatio.X, m_originOffsetRatio.Y }));
+                SetXmlAttribute(doc, node, m_xmlAttr_EndPointsSwapped, m_endPointsSwapped.ToString());
+            }
+
+            if ((eFormat & (aaXMLFormat.NonLocalizable | aaXMLFormat.LocalizableProperties)) != 0)
+            {
+                if (m_fillStyleData != null)
+                    m_fillStyleData.Save(doc, node, eFormat);
+                if (m_lineStyleData != null)
+                    m_lineStyleData.Save(doc, node, eFormat);
+                if (m_textStyleData != null)
+                    m_textStyleData.Save(doc, node, eFormat);
+            }
+
+            if (HasAnimations)
+            {
+                XmlNode animNode = doc.CreateElement(m_xmlElement_Animations);
+                m_animations.Save(doc, animNode, eFormat);
+                if (animNode.HasChildNodes)
+                    node.AppendChild(animNode);
+            }
+        }
+
+        /// <summary>
+        /// Reads what Save wrote; an attribute that is missing leaves its property as it is.
+        /// The caller derives the calculated geometry afterwards (InitializeCalculatedGeometry).
+        /// </summary>
+        public virtual void Load(XmlNode node, uint graphicVersion)
+        {
+            if (node == null || graphicVersion < 1 || node.Attributes == null)
+                return;
+
+            string value;
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Name)) != null)
+            {
+                m_name = value;
+                RecalculateHierarchicalName(false);
+            }
+            if ((value = GetXmlAttribute(node, m_xmlAttr_ElementID)) != null)
+                m_elementId = uint.Parse(value, CultureInfo.InvariantCulture);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_BaseRect)) != null)
+            {
+                m_baseRect = StringToRect(value);
+                m_baseRectPts = null;
+            }
+            if ((value = GetXmlAttribute(node, m_xmlAttr_BaseRectLocal)) != null)
+            {
+                m_baseRectLocal = StringToRect(value);
+                m_baseRectLocalPts = null;
+            }
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Transform)) != null)
+            {
+                m_rftOriginalElements = StringToFloats(value);
+                m_rftLocal = new aaMatrix(m_rftOriginalElements);
+                m_rft = new aaMatrix(m_rftOriginalElements);
+            }
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Enabled)) != null) m_enabled = bool.Parse(value);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Locked)) != null) m_locked = bool.Parse(value);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Visible)) != null) m_visible = bool.Parse(value);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_TabStop)) != null) m_tabStop = bool.Parse(value);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_TabOrder)) != null) m_tabOrder = int.Parse(value, CultureInfo.InvariantCulture);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Square)) != null) m_square = bool.Parse(value);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Transparency)) != null) m_transparency = int.Parse(value, CultureInfo.InvariantCulture);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Dock)) != null) m_dock = (DockStyle)Enum.Parse(typeof(DockStyle), value, true);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Anchor)) != null) m_anchor = (AnchorStyles)int.Parse(value, CultureInfo.InvariantCulture);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_AutoSize)) != null) m_autoSize = bool.Parse(value);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_OriginOffset)) != null)
+            {
+                float[] ratio = StringToFloats(value);
+                m_originOffsetRatio.X = ratio[0];
+                m_originOffsetRatio.Y = ratio[1];
+            }
+            if ((value = GetXmlAttribute(node, m_xmlAttr_EndPointsSwapped)) != null) m_endPointsSwapped = bool.Parse(value);
+            m_originalBaseRect = m_baseRect;
+
+            if (m_fillStyleData != null)
+                m_fillStyleData.Load(node, graphicVersion);
+            if (m_lineStyleData != null)
+                m_lineStyleData.Load(node, graphicVersion);
+            if (m_textStyleData != null)
+                m_textStyleData.Load(node, graphicVersion);
+
+            XmlNode animNode = node.SelectSingleNode(m_xmlElement_Animations);
+            if (animNode != null)
+                Animations.Load(animNode, graphicVersion);
+        }
+
+        internal static void SetXmlAttribute(XmlDocument doc, XmlNode node, string name, string value)
+        {
+            XmlAttribute attribute = doc.CreateAttribute(name);
+            attribute.Value = value ?? string.Empty;
+            node.Attributes.SetNamedItem(attribute);
+        }
+
+        internal static string GetXmlAttribute(XmlNode node, string name)
+        {
+            XmlNode attribute = node.Attributes == null ? null : node.Attributes.GetNamedItem(name);
+            return attribute == null ? null : attribute.Value;
+        }
+
+        internal static string FloatsToString(float[] values)
+        {
+            string[] parts = new string[values.Length];
+            for (int i = 0; i < values.Length; i++)
+                parts[i] = values[i].ToString("R", CultureInfo.InvariantCulture);
+            return string.Join(",", parts);
+        }
+
+        internal static float[] StringToFloats(string text)
+        {
+            string[] parts = text.Split(',');
+            float[] values = new float[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
+                values[i] = float.Parse(parts[i], CultureInfo.InvariantCulture);
+            return values;
+        }
+
+        private static string RectToString(aaRectangleStruct r)
+        {
+            return FloatsToString(new float[] { r.X, r.Y, r.Width, r.Height });
+        }
+
+        private static aaRectangleStruct StringToRect(string text)
+        {
+            float[] v = StringToFloats(text);
+            return new aaRectangleStruct(v[0], v[1], v[2], v[3]);
+        }
+
+        /// <summary>
+        /// The element's font: the text style's font for elements with text, otherwise the font
+        /// of the container it sits in.
+        /// </summary>
+        public virtual aaFont Font
+        {
+            get
+            {
+                if (m_textStyleData != null)
+                    return m_textStyleData.Font;
+                if (m_owningContainer != null && !ReferenceEquals(m_owningContainer, this))
+                    return m_owningContainer.Font;
+                if (m_container != null && !ReferenceEquals(m_container, this))
+                    return m_container.Font;
+                return null;
+            }
+            set
+            {
+                if (m_textStyleData != null)
+                    m_textStyleData.Font = value;
+            }
+        }
+
+        /// <summary>Starts the element's data at run time: its properties, attributes and animations.</summary>
+        internal virtual void Startup(aaDataSubscriptionManager p_aaSubscriptionManager, aaGraphicContainer l_aaParentContainer, aaGraphicContainer l_aaOwningContainer)
+        {
+            if (m_animations != null)
+                m_animations.Startup(p_aaSubscriptionManager, l_aaParentContainer, l_aaOwningContainer, this, OwningObject);
+        }
+
+        /// <summary>Called once every element of the graphic has started.</summary>
+        public virtual void Started()
+        {
+        }
+
+        internal virtual void Shutdown(aaDataSubscriptionManager p_aaSubscriptionManager)
+        {
+            if (m_animations != null)
+                m_animations.Shutdown(p_aaSubscriptionManager, this);
+        }
+
+        internal virtual void OnShow(aaDataSubscriptionManager p_aaSubscriptionManager, bool runOnShowScript)
+        {
+            if (m_animations != null)
+                m_animations.OnShow(p_aaSubscriptionManager);
+        }
+
+        internal virtual void OnHide(aaDataSubscriptionManager p_aaSubscriptionManager, bool runOnHideScript)
+        {
+            if (m_animations != null)
+                m_animations.OnHide(p_aaSubscriptionManager);
+        }
+
+        /// <summary>Adds the animations' errors to the status; true when one was found.</summary>
+        internal virtual bool GetStatus(ref aaErrorStatus p_aaErrorStatus, bool p_simple)
+        {
+            return m_animations != null && m_animations.GetStatus(ref p_aaErrorStatus, p_simple);
+        }
+
+        /// <summary>The worst error state and quality of the animations; true when one was found.</summary>
+        internal virtual bool GetStatusSimple(ref aaErrorState p_aaErrorState, ref aaQuality p_quality)
+        {
+            return m_animations != null && m_animations.GetStatusSimple(ref p_aaErrorState, ref p_quality);
+        }
+
+        /// <summary>The compiled scripts of the graphic this element belongs to.</summary>
+        internal virtual aaCompiledBinaries GetCompiledBinaries()
+        {
+            aaGraphicContainer container = m_owningContainer ?? m_container;
+            if (container != null && !ReferenceEquals(container, this))
+                return container.GetCompiledBinaries();
+            return null;
+        }
+
+        /// <summary>Only symbols and displays keep a reference map; a plain element has none.</summary>
+        public virtual aaVisualElementReference[] EmbeddedVisualElementsIdMap
+        {
+            get { return null; }
+            set { }
+        }
+
+        /// <summary>A child changed its size or place: the containers up the chain recalculate their child bounds.</summary>
+        internal virtual void OnChildElementDimensionChanged()
+        {
+        }
+    }
+}
