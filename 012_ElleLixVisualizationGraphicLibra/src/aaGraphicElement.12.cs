@@ -12,24 +12,8 @@ namespace ElleLix.Visualization.GraphicLibrary
     /// </summary>
     public abstract partial class aaGraphicElement
     {
-        private const string m_xmlAttr_Name = "Name";
-        private const string m_xmlAttr_ElementID = "ElementID";
-        private const string m_xmlAttr_BaseRect = "BaseRect";
         private const string m_xmlAttr_BaseRectLocal = "BaseRectLocal";
-        private const string m_xmlAttr_Transform = "Transform";
-        private const string m_xmlAttr_Enabled = "Enabled";
-        private const string m_xmlAttr_Locked = "Locked";
-        private const string m_xmlAttr_Visible = "Visible";
-        private const string m_xmlAttr_TabStop = "TabStop";
-        private const string m_xmlAttr_TabOrder = "TabOrder";
-        private const string m_xmlAttr_Square = "Square";
-        private const string m_xmlAttr_Transparency = "Transparency";
-        private const string m_xmlAttr_Dock = "Dock";
-        private const string m_xmlAttr_Anchor = "Anchor";
-        private const string m_xmlAttr_AutoSize = "AutoSize";
-        private const string m_xmlAttr_OriginOffset = "OriginOffsetRatio";
         private const string m_xmlAttr_EndPointsSwapped = "EndPointsSwapped";
-        private const string m_xmlElement_Animations = "Animations";
 
         /// <summary>
         /// The XML element name of this element: its aaGraphicElementType name, which the
@@ -54,10 +38,19 @@ namespace ElleLix.Visualization.GraphicLibrary
             if ((eFormat & aaXMLFormat.NonLocalizable) != 0)
             {
                 SetXmlAttribute(doc, node, m_xmlAttr_ElementID, m_elementId.ToString(CultureInfo.InvariantCulture));
-                SetXmlAttribute(doc, node, m_xmlAttr_BaseRect, RectToString(m_baseRect));
-                SetXmlAttribute(doc, node, m_xmlAttr_BaseRectLocal, RectToString(m_baseRectLocal));
+                SetXmlAttribute(doc, node, m_xmlAttr_X, FloatsToString(new float[] { m_baseRect.X }));
+                SetXmlAttribute(doc, node, m_xmlAttr_Y, FloatsToString(new float[] { m_baseRect.Y }));
+                SetXmlAttribute(doc, node, m_xmlAttr_Width, FloatsToString(new float[] { m_baseRect.Width }));
+                SetXmlAttribute(doc, node, m_xmlAttr_Height, FloatsToString(new float[] { m_baseRect.Height }));
+                SetXmlAttribute(doc, node, m_xmlAttr_BaseRectLocal, FloatsToString(new float[] { m_baseRectLocal.X, m_baseRectLocal.Y, m_baseRectLocal.Width, m_baseRectLocal.Height }));
+                SetXmlAttribute(doc, node, m_xmlAttr_HasTransform, (m_rft != null).ToString());
                 if (m_rft != null)
-                    SetXmlAttribute(doc, node, m_xmlAttr_Transform, FloatsToString(m_rft.Elements));
+                {
+                    float[] e = m_rft.Elements;
+                    string[] names = { m_xmlAttr_Transform_0, m_xmlAttr_Transform_1, m_xmlAttr_Transform_2, m_xmlAttr_Transform_3, m_xmlAttr_Transform_4, m_xmlAttr_Transform_5 };
+                    for (int i = 0; i < 6; i++)
+                        SetXmlAttribute(doc, node, names[i], FloatsToString(new float[] { e[i] }));
+                }
                 SetXmlAttribute(doc, node, m_xmlAttr_Enabled, m_enabled.ToString());
                 SetXmlAttribute(doc, node, m_xmlAttr_Locked, m_locked.ToString());
                 SetXmlAttribute(doc, node, m_xmlAttr_Visible, m_visible.ToString());
@@ -66,29 +59,39 @@ namespace ElleLix.Visualization.GraphicLibrary
                 SetXmlAttribute(doc, node, m_xmlAttr_Square, m_square.ToString());
                 SetXmlAttribute(doc, node, m_xmlAttr_Transparency, m_transparency.ToString(CultureInfo.InvariantCulture));
                 SetXmlAttribute(doc, node, m_xmlAttr_Dock, m_dock.ToString());
-                SetXmlAttribute(doc, node, m_xmlAttr_Anchor, ((int)m_anchor).ToString(CultureInfo.InvariantCulture));
                 SetXmlAttribute(doc, node, m_xmlAttr_AutoSize, m_autoSize.ToString());
-                SetXmlAttribute(doc, node, m_xmlAttr_OriginOffset, FloatsToString(new float[] { m_originOffsetRatio.X, m_originOffsetRatio.Y }));
+                SetXmlAttribute(doc, node, m_xmlAttr_AutoSizeMode, m_autoSizeMode.ToString());
+                SetXmlAttribute(doc, node, m_xmlAttr_Anchor, ((int)m_anchor).ToString(CultureInfo.InvariantCulture));
+                SetXmlAttribute(doc, node, m_xmlAttr_OriginOffsetRatioX, FloatsToString(new float[] { m_originOffsetRatio.X }));
+                SetXmlAttribute(doc, node, m_xmlAttr_OriginOffsetRatioY, FloatsToString(new float[] { m_originOffsetRatio.Y }));
                 SetXmlAttribute(doc, node, m_xmlAttr_EndPointsSwapped, m_endPointsSwapped.ToString());
             }
 
             if ((eFormat & (aaXMLFormat.NonLocalizable | aaXMLFormat.LocalizableProperties)) != 0)
             {
-                if (m_fillStyleData != null)
-                    m_fillStyleData.Save(doc, node, eFormat);
-                if (m_lineStyleData != null)
-                    m_lineStyleData.Save(doc, node, eFormat);
-                if (m_textStyleData != null)
-                    m_textStyleData.Save(doc, node, eFormat);
+                SaveStyleData(doc, node, eFormat, m_xmlAttr_HasFillStyleData, m_xmlElement_FillStyleData, m_fillStyleData == null ? null : new Action<XmlDocument, XmlNode, aaXMLFormat>(m_fillStyleData.Save));
+                SaveStyleData(doc, node, eFormat, m_xmlAttr_HasLineStyleData, m_xmlElement_LineStyleData, m_lineStyleData == null ? null : new Action<XmlDocument, XmlNode, aaXMLFormat>(m_lineStyleData.Save));
+                SaveStyleData(doc, node, eFormat, m_xmlAttr_HasTextStyleData, m_xmlElement_TextStyleData, m_textStyleData == null ? null : new Action<XmlDocument, XmlNode, aaXMLFormat>(m_textStyleData.Save));
             }
 
-            if (HasAnimations)
+            int count = HasAnimations ? m_animations.Count : 0;
+            SetXmlAttribute(doc, node, m_xmlAttr_AnimationCount, count.ToString(CultureInfo.InvariantCulture));
+            if (count > 0)
             {
                 XmlNode animNode = doc.CreateElement(m_xmlElement_Animations);
                 m_animations.Save(doc, animNode, eFormat);
-                if (animNode.HasChildNodes)
-                    node.AppendChild(animNode);
+                node.AppendChild(animNode);
             }
+        }
+
+        private static void SaveStyleData(XmlDocument doc, XmlNode node, aaXMLFormat eFormat, string flagName, string elementName, Action<XmlDocument, XmlNode, aaXMLFormat> save)
+        {
+            SetXmlAttribute(doc, node, flagName, (save != null).ToString());
+            if (save == null)
+                return;
+            XmlNode styleNode = doc.CreateElement(elementName);
+            save(doc, styleNode, eFormat);
+            node.AppendChild(styleNode);
         }
 
         /// <summary>
@@ -108,19 +111,26 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             if ((value = GetXmlAttribute(node, m_xmlAttr_ElementID)) != null)
                 m_elementId = uint.Parse(value, CultureInfo.InvariantCulture);
-            if ((value = GetXmlAttribute(node, m_xmlAttr_BaseRect)) != null)
+            string x = GetXmlAttribute(node, m_xmlAttr_X), y = GetXmlAttribute(node, m_xmlAttr_Y);
+            string w = GetXmlAttribute(node, m_xmlAttr_Width), h = GetXmlAttribute(node, m_xmlAttr_Height);
+            if (x != null && y != null && w != null && h != null)
             {
-                m_baseRect = StringToRect(value);
+                m_baseRect = new aaRectangleStruct(StringToFloats(x)[0], StringToFloats(y)[0], StringToFloats(w)[0], StringToFloats(h)[0]);
+                m_baseRectLocal = m_baseRect;
                 m_baseRectPts = null;
+                m_baseRectLocalPts = null;
             }
             if ((value = GetXmlAttribute(node, m_xmlAttr_BaseRectLocal)) != null)
             {
-                m_baseRectLocal = StringToRect(value);
-                m_baseRectLocalPts = null;
+                float[] r = StringToFloats(value);
+                m_baseRectLocal = new aaRectangleStruct(r[0], r[1], r[2], r[3]);
             }
-            if ((value = GetXmlAttribute(node, m_xmlAttr_Transform)) != null)
+            if ((value = GetXmlAttribute(node, m_xmlAttr_HasTransform)) != null && bool.Parse(value))
             {
-                m_rftOriginalElements = StringToFloats(value);
+                string[] names = { m_xmlAttr_Transform_0, m_xmlAttr_Transform_1, m_xmlAttr_Transform_2, m_xmlAttr_Transform_3, m_xmlAttr_Transform_4, m_xmlAttr_Transform_5 };
+                m_rftOriginalElements = new float[6];
+                for (int i = 0; i < 6; i++)
+                    m_rftOriginalElements[i] = StringToFloats(GetXmlAttribute(node, names[i]))[0];
                 m_rftLocal = new aaMatrix(m_rftOriginalElements);
                 m_rft = new aaMatrix(m_rftOriginalElements);
             }
@@ -132,23 +142,21 @@ namespace ElleLix.Visualization.GraphicLibrary
             if ((value = GetXmlAttribute(node, m_xmlAttr_Square)) != null) m_square = bool.Parse(value);
             if ((value = GetXmlAttribute(node, m_xmlAttr_Transparency)) != null) m_transparency = int.Parse(value, CultureInfo.InvariantCulture);
             if ((value = GetXmlAttribute(node, m_xmlAttr_Dock)) != null) m_dock = (DockStyle)Enum.Parse(typeof(DockStyle), value, true);
-            if ((value = GetXmlAttribute(node, m_xmlAttr_Anchor)) != null) m_anchor = (AnchorStyles)int.Parse(value, CultureInfo.InvariantCulture);
             if ((value = GetXmlAttribute(node, m_xmlAttr_AutoSize)) != null) m_autoSize = bool.Parse(value);
-            if ((value = GetXmlAttribute(node, m_xmlAttr_OriginOffset)) != null)
-            {
-                float[] ratio = StringToFloats(value);
-                m_originOffsetRatio.X = ratio[0];
-                m_originOffsetRatio.Y = ratio[1];
-            }
+            if ((value = GetXmlAttribute(node, m_xmlAttr_AutoSizeMode)) != null) m_autoSizeMode = (AutoSizeMode)Enum.Parse(typeof(AutoSizeMode), value, true);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_Anchor)) != null) m_anchor = (AnchorStyles)int.Parse(value, CultureInfo.InvariantCulture);
+            if ((value = GetXmlAttribute(node, m_xmlAttr_OriginOffsetRatioX)) != null) m_originOffsetRatio.X = StringToFloats(value)[0];
+            if ((value = GetXmlAttribute(node, m_xmlAttr_OriginOffsetRatioY)) != null) m_originOffsetRatio.Y = StringToFloats(value)[0];
             if ((value = GetXmlAttribute(node, m_xmlAttr_EndPointsSwapped)) != null) m_endPointsSwapped = bool.Parse(value);
             m_originalBaseRect = m_baseRect;
 
-            if (m_fillStyleData != null)
-                m_fillStyleData.Load(node, graphicVersion);
-            if (m_lineStyleData != null)
-                m_lineStyleData.Load(node, graphicVersion);
-            if (m_textStyleData != null)
-                m_textStyleData.Load(node, graphicVersion);
+            XmlNode styleNode;
+            if (m_fillStyleData != null && (styleNode = node.SelectSingleNode(m_xmlElement_FillStyleData)) != null)
+                m_fillStyleData.Load(styleNode, graphicVersion);
+            if (m_lineStyleData != null && (styleNode = node.SelectSingleNode(m_xmlElement_LineStyleData)) != null)
+                m_lineStyleData.Load(styleNode, graphicVersion);
+            if (m_textStyleData != null && (styleNode = node.SelectSingleNode(m_xmlElement_TextStyleData)) != null)
+                m_textStyleData.Load(styleNode, graphicVersion);
 
             XmlNode animNode = node.SelectSingleNode(m_xmlElement_Animations);
             if (animNode != null)

@@ -14,9 +14,6 @@ using System.Xml.XPath;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.MessageExchange;
-using MxStatus = ElleLix.MessageExchange.MxStatus;
-using MxDataType = ElleLix.MessageExchange.MxDataType;
-using MxStatusCategory = ElleLix.MessageExchange.MxStatusCategory;
 using ElleLix.Core;
 using ElleLix.Scripting;
 
