@@ -4,7 +4,10 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build ElleLix.sln -c Release -nologo -v q
-runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+# The runner is copied next to the tests: on Mono a new AppDomain (ScriptImports makes one) takes
+# the base directory of the process, and must find the tested assemblies there.
+cp ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/* tests/bin/Release/
+runner=tests/bin/Release/xunit.console.exe
 status=0
 xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/Release/results.xml || status=$?
 python3 - <<'PY'

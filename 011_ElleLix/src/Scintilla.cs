@@ -17,20 +17,14 @@ internal class Scintilla
 	/// The static constructor uses this to load SciLexer into the process before any editor window
 	/// is created. The returned handle is discarded.
 	/// </summary>
-	[DllImport("Kernel32", EntryPoint="LoadLibrary")] static extern 
-		int LoadLibrary( string name );
+	// SciLexer.dll and User32 are Windows only: the calls go to the managed stand-in in stubs/.
+	static int LoadLibrary( string name ) { return SciLexer.LoadLibrary(name); }
 
-	[DllImport("User32", EntryPoint="SendMessage")]
-	[SuppressUnmanagedCodeSecurity]
-	static extern int SendMessage(IntPtr hWnd, uint msg, int wParam, int lParam);
+	static int SendMessage(IntPtr hWnd, uint msg, int wParam, int lParam) { return SciLexer.SendMessage(hWnd, msg, wParam, lParam); }
 
-	[DllImport("User32", EntryPoint="SendMessage")]
-	[SuppressUnmanagedCodeSecurity]
-	static extern int SendMessage(IntPtr hWnd, uint msg, int lParam, [MarshalAs(UnmanagedType.LPStr)]string wParam);
+	static int SendMessage(IntPtr hWnd, uint msg, int lParam, string wParam) { return SciLexer.SendMessage(hWnd, msg, lParam, wParam); }
 
-	[DllImport("User32", EntryPoint="SendMessage")]
-	[SuppressUnmanagedCodeSecurity]
-	static extern int SendMessage(IntPtr hWnd, uint msg, int wParam, byte[] lParam);
+	static int SendMessage(IntPtr hWnd, uint msg, int wParam, byte[] lParam) { return SciLexer.SendMessage(hWnd, msg, wParam, lParam); }
 	#endregion
 
 	#region Message constants

@@ -30,7 +30,11 @@ namespace ElleLix.Scripting
         Good = 0,
         Uncertain = 1,
         Initializing = 2,
-        Bad = 3
+        Bad = 3,
+        /// <summary>NotUsable and Unknown sort after Bad, so they are never acceptable (011 QuickScript).</summary>
+        NotUsable = 4,
+        Unknown = 5,
+        DataQualityGood = Good
     }
     #endregion
 

@@ -3,7 +3,6 @@ using System.IO;
 
 using ElleLix.Scripting;
 using ElleLix.QuickScript.Runtime;
-using ElleLix.Core;
 
 namespace ElleLix.QuickScript
 {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using ElleLix.Scripting;
 using ElleLix.QuickScript.Runtime;
-using ElleLix.Core;
+using ExternalReference = ElleLix.QuickScript.Runtime.ExternalReference;
 
 
 namespace ElleLix.QuickScript

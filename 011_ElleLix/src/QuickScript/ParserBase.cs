@@ -12,6 +12,7 @@ namespace ElleLix.QuickScript
 	using ElleLix.QuickScript.Model;
 	using ElleLix.QuickScript.Runtime;
 	using ElleLix.Scripting;
+	using ExternalReference = ElleLix.QuickScript.Runtime.ExternalReference;
 
 	// ReSharper disable CSharpRedundantBaseConstructorCall
 	public class ParserBase : yyInput
@@ -712,7 +713,7 @@ namespace ElleLix.QuickScript
 				// A value that is whole, in int range and written without '.' is stored as an
 				// integer. For example, "12" gives integer 12, "12.0" stays a double, and "1e3"
 				// becomes integer 1000.
-				double asInt = (int) d;
+				int asInt = (int) d;
 
 				if (asInt == d && s.IndexOf('.') == -1)
 				{

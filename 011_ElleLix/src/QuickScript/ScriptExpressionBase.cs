@@ -731,6 +731,13 @@ namespace ElleLix.QuickScript
       ExitLoop = false;
     }
 
+    /// <summary>
+    /// A context with no time limit, for expressions evaluated outside a script run.
+    /// </summary>
+    public RuntimeContext(IReferenceManagerRuntime rmr) : this(rmr, 0)
+    {
+    }
+
     public object CompileContext {
       get {
         return ReferenceManagerRuntime.CompileContext;
@@ -903,6 +910,11 @@ namespace ElleLix.QuickScript
 
     public void Set(int index, int sourceIndex, DateTime timestamp)
     {
+    }
+
+    public object GetValueElement(int index, int elementIndex)
+    {
+      return GetElement(index, elementIndex);
     }
 
     private object GetElement(int index, int elementIndex)

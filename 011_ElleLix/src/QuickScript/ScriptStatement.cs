@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using ElleLix.QuickScript.Runtime;
 using ElleLix.Scripting;
+using ExternalReference = ElleLix.QuickScript.Runtime.ExternalReference;
 
 namespace ElleLix.QuickScript
 {

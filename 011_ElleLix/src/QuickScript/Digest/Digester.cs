@@ -4,6 +4,7 @@ using ElleLix.QuickScript.Runtime;
 using System;
 using System.Collections;
 using System.Reflection;
+using ExternalReference = ElleLix.QuickScript.Runtime.ExternalReference;
 
 namespace ElleLix.QuickScript.Digest
 {

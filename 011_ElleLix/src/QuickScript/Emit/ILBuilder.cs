@@ -9,6 +9,7 @@ using ElleLix.QuickScript.Digest;
 using ElleLix.QuickScript.Runtime;
 using ElleLix.Scripting;
 using System.Diagnostics.SymbolStore;
+using ExternalReference = ElleLix.QuickScript.Runtime.ExternalReference;
 
 namespace ElleLix.QuickScript.Emit
 {
