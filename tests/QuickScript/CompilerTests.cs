@@ -27,3 +27,54 @@ namespace Tests.QuickScript
         }
     }
 }
+
+namespace Tests.QuickScript
+{
+    public class RuntimeRuleTests
+    {
+        [Fact]
+        public void BranchesAndLoopsTakeTheirPaths()
+        {
+            var host = new Host();
+            host.Script(@"dim i as integer; dim n as integer; n = 0;
+                if n > 0 then Out.A = 1; elseif n == 0 then Out.A = 2; else Out.A = 3; endif;
+                while n < 3 n = n + 1; endwhile; Out.B = n;
+                for i = 1 to 10 if i == 4 then exit for; endif; next; Out.C = i;").Run(host, 0);
+            Assert.Equal(new[] { "Out.A=2 0", "Out.B=3 0", "Out.C=4 0" }, host.Writes);
+        }
+
+        [Fact]
+        public void QualityRulesAndTimeout()
+        {
+            var host = new Host();
+            host.Tags["A"] = new ValueAndQuality(5, DataQuality.Uncertain);
+            host.Tags["B"] = new ValueAndQuality(1, DataQuality.Bad);
+            IList errors;
+            ValueAndQuality sum = Host.Expression("A + B", host, out errors).Evaluate(host);
+            Assert.Equal(6.0, sum.Value);
+            Assert.Equal(DataQuality.Bad, sum.Quality);
+            Assert.Equal(false, Host.Expression("B < 10", host, out errors).Evaluate(host).Value);
+            Assert.Equal(true, Host.Expression("A > 1", host, out errors).Evaluate(host).Value);
+            Assert.Equal(DataQuality.NotUsable, Host.Expression("Missing", host, out errors).Evaluate(host).Quality);
+            host.Script("if B then Out.X = 1; endif;").Run(host, 0);
+            Assert.Empty(host.Writes);
+            Assert.Throws<ScriptTimeoutException>(() => host.Script("while true endwhile;").Run(host, 50));
+        }
+
+        [Fact]
+        public void SavedTreesLoadAndRunTheSame()
+        {
+            var host = new Host();
+            host.Tags["A"] = new ValueAndQuality(2.5);
+            IList errors;
+            var stream = new System.IO.MemoryStream();
+            Host.Expression("A * 2 + Math.Max(1, 3)", host, out errors).Save(new System.IO.BinaryWriter(stream));
+            host.Script("dim s as string; s = \"x\" + A; Out.S = s;").Save(new System.IO.BinaryWriter(stream));
+            stream.Position = 0;
+            var reader = new System.IO.BinaryReader(stream);
+            Assert.Equal(8.0, ExpressionLoader.Load(reader).Evaluate(host).Value);
+            ClientScriptLoader.Load(reader).Run(host, 0);
+            Assert.Equal(new[] { "Out.S=x2.5 0" }, host.Writes);
+        }
+    }
+}
