@@ -691,7 +691,7 @@ namespace ElleLix.Visualization.GraphicLibrary {
                     // optimization off below.
                     if (newElement.HasAnimations
                         || newElement is aaCommonControl
-                        || (newElement.m_fillStyleData != null && newElement.m_fillStyleData.FillOrientation == aaFillOrientationType.ObjectOrientation)) {
+                        || (newElement.m_fillStyleData != null && newElement.m_fillStyleData.FillOrientation == aaFillOrientation.WithObjectBounds)) {
                         bVisualBoundincChanged = true;
                     }
                     newElement.InitializeCalculatedGeometry();

@@ -842,7 +842,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 foreach (aaGraphicElement anElement in elementArray)
                 {
-                    if (anElement != null && anElement.m_dock != aaDockType.None)
+                    if (anElement != null && anElement.m_dock != System.Windows.Forms.DockStyle.None)
                     {
                         anElement.m_preDockingBaseRect = anElement.m_baseRect;
                     }
@@ -852,7 +852,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 foreach (aaGraphicElement anElement in elementList)
                 {
-                    if (anElement != null && anElement.m_dock != aaDockType.None)
+                    if (anElement != null && anElement.m_dock != System.Windows.Forms.DockStyle.None)
                     {
                         anElement.m_preDockingBaseRect = anElement.m_baseRect;
                     }
@@ -1152,7 +1152,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public virtual void SetLocation(float left, float top)
         {
             // Docked elements take their position from docking, so moves are ignored.
-            if (m_locked == true || this.m_dock != aaDockType.None)
+            if (m_locked == true || this.m_dock != System.Windows.Forms.DockStyle.None)
             {
                 return;
             }

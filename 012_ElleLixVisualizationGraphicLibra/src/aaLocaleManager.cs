@@ -1706,7 +1706,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             aaEmbeddedSymbol symbol = graphicElement as aaEmbeddedSymbol;
 
-            if (symbol == null || symbol.EmbeddedSymbolLoadState == aaEmbeddedSymbolLoadStateType.NotLoaded)
+            if (symbol == null || symbol.EmbeddedSymbolLoadState == aaEmbeddedSymbolLoadState.NotLoaded)
             {
                 return;
             }
@@ -1742,7 +1742,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     {
                         aaEmbeddedSymbol symbol = item.Value.GraphicElement as aaEmbeddedSymbol;
 
-                        if (symbol == null || symbol.EmbeddedSymbolLoadState != aaEmbeddedSymbolLoadStateType.NotLoaded)
+                        if (symbol == null || symbol.EmbeddedSymbolLoadState != aaEmbeddedSymbolLoadState.NotLoaded)
                         {
                             localizedElementLocale = item.Value[LCID];
 
@@ -2547,7 +2547,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 if (fontItem != null && fontItem.IsEmpty() == false)
                 {
                     IFontElement fontElement = element as IFontElement;
-                    if (fontElement != null && fontElement.Font.Name != newFont.Name && firstTime == false && m_parentContainer != null && m_parentContainer.DesignMode == DesignModeType.Runtime)
+                    if (fontElement != null && fontElement.Font.Name != newFont.Name && firstTime == false && m_parentContainer != null && m_parentContainer.DesignMode == aaDesignMode.Runtime)
                     {
                         if (isCallingFromUndoRedo)
                         {

@@ -108,9 +108,8 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         internal override string CreateName(aaCheckBoxAnimationLocalizedTypes key)
         {
-            // The key is cast to the check box subtype enum and then to its number, so the name is
-            // the numeric subtype value, such as "0", rather than the enum name.
-            CheckBoxSubTypeEnum value = (CheckBoxSubTypeEnum)key;
+            // The name is the key's number, such as "0", rather than the enum name.
+            aaCheckBoxAnimationLocalizedTypes value = key;
 
             return ((int)value).ToString();
         }
@@ -151,8 +150,8 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         internal override string CreateName(aaEditBoxAnimationLocalizedTypes key)
         {
-            // As with check boxes, the name is the numeric edit box subtype value.
-            EditBoxSubTypeEnum value = (EditBoxSubTypeEnum)key;
+            // As with check boxes, the name is the key's number.
+            aaEditBoxAnimationLocalizedTypes value = key;
 
             return ((int)value).ToString();
         }

@@ -14,7 +14,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         private aaGraphicElement           m_graphicElement        = null;
         private aaGraphicContainer         m_orignalOwningContainer = null;
         private aaGraphicContainer m_originalParentContainer        = null;
-        private aaAnimationType            m_animationTypes        = aaAnimationType.kNoAnimation;
+        private aaAnimationType            m_animationTypes        = aaAnimationType.None;
         private aaLocalizedElement         m_localizedItems        = null;
         private ISelectionService          m_selectionService      = null;
         private string                     m_actionDescription     = null;
@@ -40,7 +40,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             m_animationList = new ArrayList ();
 
-            // Each enum value is tested against the flags; kNoAnimation gives zero when masked and
+            // Each enum value is tested against the flags; None gives zero when masked and
             // is skipped.
             foreach (aaAnimationType type in Enum.GetValues (typeof (aaAnimationType)))
             {

@@ -76,7 +76,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 					// At runtime the container is told the old and new values before the control
 					// is changed.
 					if (m_container != null && m_container.DesignMode == aaDesignMode.Runtime)
-						m_container.OnGraphicElementPropertyValueChanged(this, GraphicLibraryPublic.aaPropertyName.HorizontalScrollbar, value, oldValue);
+						m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.HorizontalScrollbar, value, oldValue);
 					
 					((ListBox)m_control).HorizontalScrollbar = value;
 					OnPropsChanged();
@@ -108,7 +108,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 						return;
 
 					if (m_container != null && m_container.DesignMode == aaDesignMode.Runtime)
-						m_container.OnGraphicElementPropertyValueChanged(this, GraphicLibraryPublic.aaPropertyName.IntegralHeight, value, oldValue);
+						m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.IntegralHeight, value, oldValue);
 					
 					((ListBox)m_control).IntegralHeight = value;
 					OnPropsChanged();

@@ -227,7 +227,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         protected override void RecalculateBounds_Internal(bool recalculateBaseBounds)
         {
             base.RecalculateBounds_Internal(recalculateBaseBounds);
-            if (m_control != null && m_control.Bounds.Size != Size.Round(new SizeF(m_boundingRect.Width, m_boundingRect.Height)))
+            if (m_control != null && m_control.Bounds.Size != System.Drawing.Size.Round(new SizeF(m_boundingRect.Width, m_boundingRect.Height)))
             {
                 DropImage();
             }

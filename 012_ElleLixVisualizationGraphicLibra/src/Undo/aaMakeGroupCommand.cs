@@ -63,7 +63,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             // The group takes its old slot before the children come back, so their bounds are made
             // relative to it.
             m_group.OwningContainer = m_graphicContainer;
-            m_graphicContainer.AddGraphicElement(m_group, Math.Min(Math.Max(m_zOrder, 0), m_graphicContainer.Count), false);
+            m_graphicContainer.AddGraphicElement(m_group, Math.Min(Math.Max(m_zOrder, 0), m_graphicContainer.m_graphicElementList.Count), false);
 
             for (int i = 0; i < m_childData.Length; i++)
             {
