@@ -389,6 +389,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                 }
                 m_font = new aaFont();
             }
+            // Every container has a font of its own to save, whatever the initialization mode.
+            if (m_font == null)
+                m_font = new aaFont();
 
             //Normally this is true unless we are in design mode and edit a Group.
             m_focusShouldWrapAround = true;
