@@ -3,10 +3,14 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+for c in stubs/native/*.c; do  # native stand-ins (see README)
+  gcc -shared -fPIC -O2 -o "stubs/native/lib$(basename "$c" .c).so" "$c"
+done
 dotnet build ElleLix.sln -c Release -nologo -v q
 runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 status=0
-xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/Release/results.xml || status=$?
+# MONO_PATH: the script-library domains that ScriptImports creates load ScriptFx from the tests' folder.
+MONO_PATH="$PWD/tests/bin/Release" xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/Release/results.xml || status=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET
 a = ET.parse("tests/bin/Release/results.xml").getroot().find("assembly")

@@ -380,6 +380,39 @@ namespace ElleLix.Scripting
 		}
 
 		/// <summary>
+		/// The array overloads write value[k] into element elementIndex + k, one native call each.
+		/// </summary>
+		public void SetElement(int attributeIndex, int elementIndex, int[] value)
+		{
+			for (int k = 0; k < value.Length; ++k)
+				SetElementInteger(ClientId, attributeIndex, elementIndex + k, value[k]);
+		}
+
+		public void SetElement(int attributeIndex, int elementIndex, double[] value)
+		{
+			for (int k = 0; k < value.Length; ++k)
+				SetElementDouble(ClientId, attributeIndex, elementIndex + k, value[k]);
+		}
+
+		public void SetElement(int attributeIndex, int elementIndex, float[] value)
+		{
+			for (int k = 0; k < value.Length; ++k)
+				SetElementDouble(ClientId, attributeIndex, elementIndex + k, value[k]);
+		}
+
+		public void SetElement(int attributeIndex, int elementIndex, bool[] value)
+		{
+			for (int k = 0; k < value.Length; ++k)
+				SetElementBoolean(ClientId, attributeIndex, elementIndex + k, value[k]);
+		}
+
+		public void SetElement(int attributeIndex, int elementIndex, string[] value)
+		{
+			for (int k = 0; k < value.Length; ++k)
+				SetElementString(ClientId, attributeIndex, elementIndex + k, value[k]);
+		}
+
+		/// <summary>
 		/// This copies the source attribute into the element and does not write a literal value.
 		/// </summary>
 		public void SetElementAttribute(int attributeIndex, int elementIndex, int attributeIndexSource)

@@ -1,0 +1,10 @@
+namespace ElleLix.Core
+{
+    /// <summary>
+    /// Status that configuration and browser calls return.
+    /// </summary>
+    public enum ERRORCODE
+    {
+        S_OK = 0
+    }
+}

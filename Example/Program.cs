@@ -1,0 +1,14 @@
+namespace Example
+{
+    /// <summary>
+    /// One short example for each part that no runtime host loads.
+    /// </summary>
+    static class Program
+    {
+        static void Main()
+        {
+            ThemeColorExample.Run();
+            BrowserFilterExample.Run();
+        }
+    }
+}
