@@ -21,6 +21,9 @@ namespace Tests.Scripting
             var when = new DateTime(2026, 12, 13, 20, 54, 45, DateTimeKind.Local);
             client.Set(2, when, when.AddMinutes(1), DataQuality.Good);
             Assert.Equal(when, client.GetTime(2));
+            // A date at or before the FILETIME epoch is sent as 0 instead of throwing.
+            client.Set(2, default(DateTime), DataQuality.Good);
+            Assert.Equal(DateTime.FromFileTime(0), client.GetTime(2));
 
             client.SetElement(3, 1, (object)new[] { 7, 8 });
             Assert.Equal(7, client.GetValueElement(3, 1));
