@@ -215,7 +215,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         private string m_name;
         private aaScript m_script;
         //runtime event handler
-        private ControlEventHandler m_ceh;
+        private ElleLix.Scripting.ControlEventHandler m_ceh;
 
         internal SortedList<string, ObjectEvent> m_eventsList;
         public ObjectEvent()
@@ -300,7 +300,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return m_script; }
         }
         // A runtime event handler
-        public ControlEventHandler Handler
+        public ElleLix.Scripting.ControlEventHandler Handler
         {
             get { return m_ceh; }
             set  { m_ceh = value;}

@@ -11,7 +11,6 @@ using System.ComponentModel.Design;
 using System.Security.Permissions;
 using ElleLix;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
-using ElleLix.QuickScript.QuickScriptCompiler;
 
 
 /// <summary>

@@ -9,7 +9,6 @@ namespace ElleLix.Visualization.GraphicLibrary
 	using System.Windows.Forms;
 	using ElleLix.Diagnostics;
 	using ElleLix.MessageExchange;
-	using ElleLix.QuickScript.QuickScriptCompiler;
 	using ElleLix.Scripting;
 	using ElleLix.Visualization.GraphicLibrary.Common;
 	using ElleLix.Visualization.GraphicLibraryInternal;

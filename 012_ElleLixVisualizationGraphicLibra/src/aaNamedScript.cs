@@ -6,7 +6,6 @@ using System.Resources;
 
 using ElleLix.Visualization.GraphicLibraryPublic;
 
-using ElleLix.QuickScript.QuickScriptCompiler;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Diagnostics;
 

@@ -11,9 +11,7 @@ using System.Xml;
 using ElleLix.QuickScript;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Visualization.GraphicLibraryPublic;
-using ElleLix.Visualization.GraphicLibraryPublic.VersionDependency;
 using ElleLix.Diagnostics;
-using ElleLix.Visualization.QuickScript.Compiler;
 
 using Timer         = System.Windows.Forms.Timer;
 using GraphConst    = ElleLix.Visualization.GraphicLibraryPublic.Constants;

@@ -4,9 +4,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     using System.IO;
     using System.Xml;
     using Diagnostics;
-    using ElleLix.Utilities;
     using ElleLix.Visualization.GraphicLibraryPublic;
-    using ElleLix.QuickScript.Compiler;
 
     /// <summary>
     /// Animates the visible property of a graphic element.

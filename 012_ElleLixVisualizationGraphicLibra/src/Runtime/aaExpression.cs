@@ -317,7 +317,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             object literal;
             if (text.Length == 0)
             {
-                SetConstant(null);
+                // An empty text keeps the default value its owner set on the constant.
+                m_expressionType = aaExpressionType.Constant;
+                m_compiled = true;
+                m_expressionValue = m_constantExpressionValue.Clone();
+                AllocateDataSourceArrays();
                 if (!m_allowEmpty)
                 {
                     error = aaGraphicLibraryResource.GetString("Animation.NoExpression");
@@ -973,6 +977,12 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_substitutionList.Clear();
             ExpressionString = text;
             return true;
+        }
+
+        /// <summary>True for a whole-array reference such as "Tags[]".</summary>
+        internal bool IsArraySyntax()
+        {
+            return m_expressionString.Trim().EndsWith("[]");
         }
 
         /// <summary>The reference of an array expression ("Tags[]") without its brackets.</summary>
