@@ -163,8 +163,10 @@ namespace ElleLix.Visualization.GraphicLibrary
 						}
 
 						// After each removal the selection moves to the container the element was
-						// in; with several elements, the last one processed wins.
-						m_selectionService.SetSelectedComponents( new object[] { currentOwningContainer },SelectionTypes.Replace);
+						// in; with several elements, the last one processed wins. A caller without
+						// a selection service gets the removal alone.
+						if (m_selectionService != null)
+							m_selectionService.SetSelectedComponents( new object[] { currentOwningContainer },SelectionTypes.Replace);
 				}
 
 			}

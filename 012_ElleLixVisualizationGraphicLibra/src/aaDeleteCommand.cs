@@ -225,8 +225,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                     {
                         localeManager = container.LocaleManager;
                     }
-                    // Elements are not restored without a selection service.
-                    if (m_selectionService != null && container != null && m_graphicElementList != null)
+                    // Elements are restored with or without a selection service; only the
+                    // selection below needs one.
+                    if (container != null && m_graphicElementList != null)
                     {
                         // Ascending key order matters: inserting lower indexes first means each
                         // later index refers to the already partly rebuilt list, e.g. keys 2 and 5
