@@ -5,7 +5,6 @@ using System.IO;
 using System.Resources;
 using System.Xml.Serialization;
 using System.Windows.Forms;
-using ElleLix.Visualization.GraphicLibraryPublicClient;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {

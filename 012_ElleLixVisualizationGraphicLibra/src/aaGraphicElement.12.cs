@@ -269,6 +269,44 @@ namespace ElleLix.Visualization.GraphicLibrary
             return m_animations != null && m_animations.GetStatusSimple(ref p_aaErrorState, ref p_quality);
         }
 
+        /// <summary>
+        /// The properties shown for this element: its supported properties that carry every one of
+        /// the given attributes (all of them when none are given).
+        /// </summary>
+        public virtual System.ComponentModel.PropertyDescriptorCollection GetCurrentProperties(Attribute[] attributes)
+        {
+            System.ComponentModel.PropertyDescriptorCollection supported = GetSupportedProperties();
+            if (attributes == null || attributes.Length == 0 || supported == null)
+                return supported;
+            System.ComponentModel.PropertyDescriptorCollection result = new System.ComponentModel.PropertyDescriptorCollection(null);
+            foreach (System.ComponentModel.PropertyDescriptor pd in supported)
+            {
+                bool match = true;
+                foreach (Attribute attribute in attributes)
+                {
+                    if (attribute != null && !pd.Attributes.Contains(attribute))
+                    {
+                        match = false;
+                        break;
+                    }
+                }
+                if (match)
+                    result.Add(pd);
+            }
+            return result;
+        }
+
+        /// <summary>Custom property access without a caller context (IScriptable).</summary>
+        public ElleLix.Scripting.ValueAndQuality GetCustomProperty(string name)
+        {
+            return GetCustomProperty(name, null);
+        }
+
+        public void SetCustomProperty(string name, ElleLix.Scripting.ValueAndQuality valueAndQuality)
+        {
+            SetCustomProperty(name, valueAndQuality, null);
+        }
+
         /// <summary>The compiled scripts of the graphic this element belongs to.</summary>
         internal virtual aaCompiledBinaries GetCompiledBinaries()
         {

@@ -10,6 +10,14 @@ namespace ElleLix.Visualization.GraphicLibrary
         //Increment this value every time the graphic file format changes!
         public static readonly uint LatestVersion = 203;
 
+        // Versions at which a format change happened, named by their number; loaders compare the
+        // stored version against them.
+        internal const uint GRPH_XMLVER1 = 1;
+        internal const uint GRPH_BINVER30 = 30;
+        internal const uint GRPH_BINVER33 = 33;
+        internal const uint GRPH_BINVER53 = 53;
+        internal const uint GRPH_BINVER82 = 82;
+
         internal static void Save(BinaryWriter bw)
         {
             // The marker byte is above 30, which is how Load tells a versioned file from a version

@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Text;
 using System.Windows.Forms;
 using ElleLix.Visualization.GraphicLibraryPublic;
-using ElleLix.MessageExchangeModel;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {
