@@ -26,12 +26,24 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// </summary>
         private Bitmap m_controlImage;
 
-        protected aaControlBase()
+        protected override void InitializeStyles()
         {
+            base.InitializeStyles();
             m_fillStyleData = new aaFillStyleData(this);
             m_fillStyleData.FillStyle = new aaFillStyle(new aaColor(SystemColors.Window));
             m_textStyleData = new aaTextStyleData(this);
             m_textStyleData.TextStyle = new aaFillStyle(new aaColor(SystemColors.ControlText));
+        }
+
+        /// <summary>
+        /// A clone is made by saving and loading (Clone): the new element gets its control first,
+        /// so the loaded settings reach it.
+        /// </summary>
+        protected override aaGraphicElement CreateElement()
+        {
+            aaControlBase clone = (aaControlBase)Activator.CreateInstance(GetType(), true);
+            clone.InitializeControl(false);
+            return clone;
         }
 
         /// <summary>
