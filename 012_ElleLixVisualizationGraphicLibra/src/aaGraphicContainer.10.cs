@@ -1,4 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using ElleLix.Visualization.GraphicLibrary.Common;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {
@@ -52,6 +57,376 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_childVisualBoundsDirty = true;
             if (m_owningContainer != null && !ReferenceEquals(m_owningContainer, this))
                 m_owningContainer.OnChildElementDimensionChanged();
+        }
+
+        /// <summary>The number of direct children.</summary>
+        public int Count
+        {
+            get { return m_graphicElementList.Count; }
+        }
+
+        /// <summary>The child at the given z-order index.</summary>
+        public aaGraphicElement this[int index]
+        {
+            get { return (aaGraphicElement)m_graphicElementList[index]; }
+        }
+
+        /// <summary>The child with exactly this name, or null.</summary>
+        public aaGraphicElement this[string name]
+        {
+            get { return GetElement(name, true); }
+        }
+
+        /// <summary>Whether the graphic changed since it was loaded or saved.</summary>
+        public bool IsModified
+        {
+            get { return m_isDirty; }
+            set
+            {
+                if (value && m_suspendMarkingDirty)
+                    return;
+                m_isDirty = value;
+            }
+        }
+
+        /// <summary>Set when loading had to update the graphic (the loaded data was migrated).</summary>
+        public bool IsModifiedDuringLoad
+        {
+            get { return m_isDirtyOnLoad; }
+            set { m_isDirtyOnLoad = value; }
+        }
+
+        public bool ReadOnly
+        {
+            get { return m_readOnly; }
+            set { m_readOnly = value; }
+        }
+
+        public bool DisplayTooltip
+        {
+            get { return m_displayTooltip; }
+            set
+            {
+                m_displayTooltip = value;
+                SetEmbeddedSymbolDisplayTooltipSetting(value);
+            }
+        }
+
+        public bool HostingPopupWindow
+        {
+            get { return m_hostingPopupWindow; }
+            set { m_hostingPopupWindow = value; }
+        }
+
+        public bool LoadedFromGraphicPackage
+        {
+            get { return m_loadedFromGraphicPackage; }
+            set { m_loadedFromGraphicPackage = value; }
+        }
+
+        public float ZoomScale
+        {
+            get { return m_zoomScale; }
+            set { m_zoomScale = value > 0 ? value : 1f; }
+        }
+
+        /// <summary>The undo history; kept in design mode only.</summary>
+        public aaUndoManager UndoManager
+        {
+            get { return m_undoManager; }
+        }
+
+        /// <summary>The data subscriptions of the running graphic: this container's, or its root's.</summary>
+        internal aaDataSubscriptionManager SubscriptionManager
+        {
+            get
+            {
+                if (m_aaSubscriptionManager == null && m_container != null && !ReferenceEquals(m_container, this))
+                    return m_container.SubscriptionManager;
+                return m_aaSubscriptionManager;
+            }
+        }
+
+        public Guid UserID
+        {
+            get { return m_userID; }
+        }
+
+        public string UserName
+        {
+            get { return m_userName; }
+        }
+
+        public int ScanPeriod
+        {
+            get { return m_scanPeriod; }
+        }
+
+        public int FastBlinkInterval
+        {
+            get { return m_FastBlinkInterval; }
+        }
+
+        public int MediumBlinkInterval
+        {
+            get { return m_MediumBlinkInterval; }
+        }
+
+        public int SlowBlinkInterval
+        {
+            get { return m_SlowBlinkInterval; }
+        }
+
+        /// <summary>The compiler of the graphic's client scripts, made on first use.</summary>
+        internal aaExpressionClientScriptCompiler ExpressionClientScriptCompiler
+        {
+            get
+            {
+                if (m_ExpressionClientScriptCompiler == null)
+                    m_ExpressionClientScriptCompiler = new aaExpressionClientScriptCompiler();
+                return m_ExpressionClientScriptCompiler;
+            }
+        }
+
+        /// <summary>The locale IDs the graphic has translations for.</summary>
+        public List<int> Locales
+        {
+            get
+            {
+                aaLocaleManager manager = LocaleManager;
+                return manager != null && manager.Locales != null ? manager.Locales : new List<int>();
+            }
+        }
+
+        /// <summary>The current locale's language name; setting it switches the locale.</summary>
+        public string Locale
+        {
+            get { return LocaleManager == null ? string.Empty : aaLocaleManager.GetLanguageNameFromID(LocaleID) ?? string.Empty; }
+            set
+            {
+                if (!string.IsNullOrEmpty(value))
+                    LocaleID = aaLocaleManager.GetLanguageIDFromName(value);
+            }
+        }
+
+        /// <summary>The element under the mouse, or null.</summary>
+        public aaGraphicElement GetHilightedGraphicElement()
+        {
+            return m_hilightedGraphicElement;
+        }
+
+        // A running blink animation registers with its container's blink list for its speed.
+        internal aaAnimation AddFastBlinkAnimation
+        {
+            set { AddBlinkAnimation(ref m_fastblinkanimations, value); }
+        }
+
+        internal aaAnimation AddMediumBlinkAnimation
+        {
+            set { AddBlinkAnimation(ref m_mediumblinkanimations, value); }
+        }
+
+        internal aaAnimation AddSlowBlinkAnimation
+        {
+            set { AddBlinkAnimation(ref m_slowblinkanimations, value); }
+        }
+
+        private static void AddBlinkAnimation(ref ArrayList list, aaAnimation animation)
+        {
+            if (animation == null)
+                return;
+            if (list == null)
+                list = new ArrayList();
+            if (!list.Contains(animation))
+                list.Add(animation);
+        }
+
+        // Each blink timer flips its phase, applies the blink animations again and repaints the
+        // elements whose status blinks at that speed.
+        private void FastBlinkEventHandler(object sender, EventArgs e)
+        {
+            m_fastBlinkSwitch = !m_fastBlinkSwitch;
+            Blink(m_fastblinkanimations, m_fastBlinkGraphicsList);
+        }
+
+        private void MediumBlinkEventHandler(object sender, EventArgs e)
+        {
+            m_mediumBlinkSwitch = !m_mediumBlinkSwitch;
+            Blink(m_mediumblinkanimations, m_mediumBlinkGraphicsList);
+        }
+
+        private void SlowBlinkEventHandler(object sender, EventArgs e)
+        {
+            m_slowBlinkSwitch = !m_slowBlinkSwitch;
+            Blink(m_slowblinkanimations, m_slowBlinkGraphicsList);
+        }
+
+        private static void Blink(ArrayList animations, List<aaGraphicElement> elements)
+        {
+            if (animations != null)
+            {
+                foreach (aaAnimation animation in animations.ToArray())
+                {
+                    if (animation != null && animation.IsActive)
+                        animation.Apply();
+                }
+            }
+            if (elements != null)
+            {
+                foreach (aaGraphicElement element in elements.ToArray())
+                    element.Invalidate();
+            }
+        }
+
+        /// <summary>Runs the queued I/O functions, oldest first.</summary>
+        private void IOFunctionTimerHandler(object sender, EventArgs e)
+        {
+            if (m_IOFunctionToProcess == null)
+                return;
+            while (m_IOFunctionToProcess.Count > 0)
+            {
+                Delegate function = m_IOFunctionToProcess.Dequeue() as Delegate;
+                if (function != null)
+                    function.DynamicInvoke();
+            }
+        }
+
+        /// <summary>Registers an element to be triggered by a shortcut key.</summary>
+        internal void ContainerAddShortcut(Keys shortcut, aaGraphicElement element)
+        {
+            if (element == null)
+                return;
+            if (m_shortcutTable == null)
+                m_shortcutTable = new SortedList();
+            ArrayList list = m_shortcutTable[shortcut] as ArrayList;
+            if (list == null)
+            {
+                list = new ArrayList();
+                m_shortcutTable[shortcut] = list;
+            }
+            if (!list.Contains(element))
+                list.Add(element);
+        }
+
+        internal void ContainerRemoveShortcut(Keys shortcut, aaGraphicElement element)
+        {
+            if (m_shortcutTable == null)
+                return;
+            ArrayList list = m_shortcutTable[shortcut] as ArrayList;
+            if (list == null)
+                return;
+            list.Remove(element);
+            if (list.Count == 0)
+                m_shortcutTable.Remove(shortcut);
+        }
+
+        /// <summary>
+        /// A key pressed in the window: the elements registered for it as a shortcut get it as a
+        /// key press (down and up). True when one of them handled it.
+        /// </summary>
+        public bool ContainerProcessCmdKey(Keys keyData)
+        {
+            if (m_shortcutTable == null)
+                return false;
+            ArrayList list = m_shortcutTable[keyData] as ArrayList;
+            if (list == null)
+                return false;
+            bool handled = false;
+            foreach (aaGraphicElement element in list.ToArray())
+            {
+                if (element == null || !element.ShouldProcessShortcut())
+                    continue;
+                KeyEventArgs args = new KeyEventArgs(keyData);
+                handled |= element.OnKeyDown(null, args);
+                handled |= element.OnKeyUp(null, new KeyEventArgs(keyData));
+            }
+            return handled;
+        }
+
+        /// <summary>Passes a key to the element under the mouse; true when it handled it.</summary>
+        public bool ContainerOnKeyDown(Form parentForm, KeyEventArgs e)
+        {
+            return m_hilightedGraphicElement != null && m_hilightedGraphicElement.OnKeyDown(parentForm, e);
+        }
+
+        public bool ContainerOnKeyUp(Form parentForm, KeyEventArgs e)
+        {
+            return m_hilightedGraphicElement != null && m_hilightedGraphicElement.OnKeyUp(parentForm, e);
+        }
+
+        /// <summary>Holds back repaints (nesting count) until the matching ResumeInvalidate.</summary>
+        public void SuspendInvalidate()
+        {
+            m_suspendInvalidate++;
+            IsInvalidateSuspended = true;
+        }
+
+        /// <summary>The last resume repaints the whole graphic, since changes were not drawn meanwhile.</summary>
+        public void ResumeInvalidate()
+        {
+            if (--m_suspendInvalidate > 0)
+                return;
+            m_suspendInvalidate = 0;
+            IsInvalidateSuspended = false;
+            aaRectangleStruct all = BoundingRect;
+            InvalidateRect(ref all);
+        }
+
+        /// <summary>Asks the host to repaint an area of the graphic (in graphic coordinates).</summary>
+        internal void InvalidateRect(ref aaRectangleStruct rect)
+        {
+            if (IsInvalidateSuspended)
+                return;
+            if (m_container != null && !ReferenceEquals(m_container, this))
+            {
+                m_container.InvalidateRect(ref rect);
+                return;
+            }
+            if (m_runtimeContainerHost != null)
+            {
+                m_runtimeContainerHost.InvalidateRect(ref rect);
+                return;
+            }
+            if (Host != null && Host.IsHandleCreated)
+            {
+                float zoom = m_zoomScale > 0 ? m_zoomScale : 1f;
+                Rectangle area = Rectangle.FromLTRB(aaMath.Round((float)Math.Floor(rect.X * zoom)) - 1, aaMath.Round((float)Math.Floor(rect.Y * zoom)) - 1,
+                    aaMath.Round((float)Math.Ceiling((rect.X + rect.Width) * zoom)) + 2, aaMath.Round((float)Math.Ceiling((rect.Y + rect.Height) * zoom)) + 2);
+                Host.Invalidate(area);
+            }
+        }
+
+        /// <summary>Holds back the layout of docked children until ResumeLayout.</summary>
+        public void SuspendLayout()
+        {
+            m_layoutSuspended = true;
+        }
+
+        public void ResumeLayout(bool performLayout)
+        {
+            m_layoutSuspended = false;
+            if (performLayout)
+                aaLayoutEngine.LayoutDockedControls(this);
+        }
+
+        internal bool IsLayoutSuspended
+        {
+            get { return m_layoutSuspended; }
+        }
+
+        /// <summary>Nesting count: child size changes are not processed until the matching resume.</summary>
+        internal void SuspendChildDimentionChangeEvent()
+        {
+            m_suspendChildDimensionChangeEventCount++;
+            m_suspendChildDimensionChangeEvent = true;
+        }
+
+        internal void ResumeChildDimentionChangeEvent()
+        {
+            if (--m_suspendChildDimensionChangeEventCount > 0)
+                return;
+            m_suspendChildDimensionChangeEventCount = 0;
+            m_suspendChildDimensionChangeEvent = false;
         }
     }
 }

@@ -51,6 +51,16 @@ namespace ElleLix.Visualization.GraphicLibrary
             OnChildElementDimensionChanged();
         }
 
+        internal void LayoutDockedControls()
+        {
+            aaLayoutEngine.LayoutDockedControls(this);
+        }
+
+        internal void LayoutAnchoredControls()
+        {
+            aaLayoutEngine.LayoutAnchoredControls(this);
+        }
+
         /// <summary>An embedded container has no background of its own; its children draw everything.</summary>
         public override void DrawBackground(Graphics g)
         {
