@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using ElleLix.Visualization.GraphicLibrary;
+using Xunit;
+
+namespace Tests.GraphicLibrary
+{
+    /// <summary>Undo and redo through a design-mode container's undo manager (issue 7).</summary>
+    public class UndoTests
+    {
+        [Fact]
+        public void UndoOfAnAddRemovesTheElementAndRedoPutsItBackAtItsIndex()
+        {
+            var s = new aaSymbolGraphicContainer();
+            s.AddRectangle(0, 0, 5, 5);
+            var r = s.AddRectangle(10, 10, 100, 50);
+            s.AddRectangle(20, 20, 5, 5);
+            // Index 1 is recorded: the rectangle must come back between the other two.
+            Assert.True(s.UndoManager.Add(new aaAddCommand(new List<aaGraphicElement> { r }, null, "Add")));
+
+            Assert.True(s.UndoManager.Undo());
+            Assert.Equal(2, s.Count);
+            Assert.Equal(-1, s.IndexOf(r));
+
+            Assert.True(s.UndoManager.Redo());
+            Assert.Equal(3, s.Count);
+            Assert.Equal(1, s.IndexOf(r));
+        }
+
+        [Fact]
+        public void UndoOfADeletePutsBothElementsBackAtTheirIndices()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var e = new List<aaGraphicElement>();
+            for (int i = 0; i < 4; i++)
+            {
+                e.Add(s.AddRectangle(10 * i, 0, 5, 5));
+            }
+            var deleted = new List<aaGraphicElement> { e[1], e[3] };
+            var command = new aaDeleteCommand(deleted, null, "Delete");
+            s.RemoveGraphicElement(e[1]);
+            s.RemoveGraphicElement(e[3]);
+            s.UndoManager.Add(command);
+
+            s.UndoManager.Undo();
+
+            Assert.Equal(4, s.Count);
+            Assert.Equal(1, s.IndexOf(e[1]));
+            Assert.Equal(3, s.IndexOf(e[3]));
+            Assert.False(s.UndoManager.CanUndo);
+            Assert.True(s.UndoManager.CanRedo);
+        }
+
+        /// <summary>A unit that toggles one flag and records its own reverse.</summary>
+        private class Toggle : aaBaseUndoUnit
+        {
+            public static int DroppedWithObjects;
+            private readonly bool[] m_flag;
+
+            public Toggle(bool[] flag) : base("toggle") { m_flag = flag; }
+
+            public override bool Do(aaUndoManager pUndoManager)
+            {
+                m_flag[0] = !m_flag[0];
+                pUndoManager.Add(new Toggle(m_flag));
+                return true;
+            }
+
+            public override void Dispose()
+            {
+                if (DisposingObjects) DroppedWithObjects++;
+                base.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ReversesGoToTheOtherStackAndANewEditDropsTheRedoHistory()
+        {
+            var manager = new aaUndoManager();
+            var flag = new bool[] { true };
+            manager.Add(new Toggle(flag));
+
+            manager.Undo();
+            Assert.False(flag[0]);
+            Assert.Equal(0, manager.UndoCount);
+            Assert.Equal(1, manager.RedoCount);
+
+            manager.Redo();
+            Assert.True(flag[0]);
+            Assert.Equal(1, manager.UndoCount);
+            Assert.Equal(0, manager.RedoCount);
+
+            manager.Undo();
+            int dropped = Toggle.DroppedWithObjects;
+            manager.Add(new Toggle(flag));
+            Assert.Equal(0, manager.RedoCount);
+            Assert.Equal(dropped + 1, Toggle.DroppedWithObjects);
+            Assert.False(manager.Redo());
+
+            manager.Dispose();
+            Assert.False(manager.Add(new Toggle(flag)));
+        }
+    }
+}
