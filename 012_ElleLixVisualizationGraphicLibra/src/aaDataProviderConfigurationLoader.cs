@@ -152,8 +152,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                             string type = attributeCollection[2].Value;
 
                             retVal.Add(new aaDataProviderConfiguration(nameSpace, 
-                                                                       assembly, 
-                                                                       type));
+                                                                       type, 
+                                                                       assembly));
                         }
                     }
                 }

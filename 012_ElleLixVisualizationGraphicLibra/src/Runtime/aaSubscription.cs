@@ -80,23 +80,14 @@ namespace ElleLix.Visualization.GraphicLibrary
             aaExpression source = null;
             if (DataSourceType == aaDataSourceType.CustomProperty)
             {
-                aaGraphicAttribute attribute = aaGraphicAttributeManager.ResolveScopedGraphicAttribute(GraphicElement, DataSourceTag);
+                aaGraphicAttribute attribute = GraphicElement != null ? GraphicElement.GraphicAttributeMgr.GetBySubscription(handle) : null;
                 source = attribute != null ? attribute.Expression : null;
             }
             else if (DataSourceType == aaDataSourceType.ElementProperty)
             {
-                aaRuntimeProperty property = aaRuntimePropertyManager.ResolveScopedRuntimeProperty(GraphicElement, DataSourceTag, aaCompileContext.Animation);
-                if (property != null)
-                {
-                    aaData value = property.GetValue();
-                    if (quality == null)
-                    {
-                        quality = new aaQuality();
-                    }
-                    quality.Quality = OpcQualityMask.QualityGood;
-                    status.Category = aaDataStatusCategory.aaCATEGORY_COMM_OK;
-                    return value;
-                }
+                return GraphicElement != null && GraphicElement.HasRuntimePropertyMgr
+                    ? GraphicElement.RuntimePropertyMgr.UserGetAttribute(handle, ref quality, ref status, ref description)
+                    : null;
             }
             if (source == null || source.m_expressionValue == null || source.m_expressionValue.IsEmpty)
             {
