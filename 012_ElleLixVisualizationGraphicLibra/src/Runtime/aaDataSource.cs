@@ -89,6 +89,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                     (Status.Category != aaDataStatusCategory.aaCATEGORY_COMM_OK && Status.Category != aaDataStatusCategory.Unspecified);
             }
         }
+
+        /// <summary>True when the status tooltip must show this source's value and quality (IsError).</summary>
+        public bool IsFlagged()
+        {
+            return IsError;
+        }
     }
 
     /// <summary>
