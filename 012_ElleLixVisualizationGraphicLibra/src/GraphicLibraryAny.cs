@@ -535,7 +535,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// load that symbol, it indicated that trying to load this symbol is not possible because
         /// of circular references.
         /// </summary>
-        SymbolHasCircularReference
+        SymbolHasCircularReference,
+        /// <summary>
+        /// The symbol's definition has not been asked for yet
+        /// </summary>
+        NotLoaded
     }
 
     /// <summary>

@@ -29,6 +29,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_matrix = new Matrix(m11, m12, m21, m22, dx, dy);
         }
 
+        public aaMatrix Clone()
+        {
+            return new aaMatrix(m_matrix.Elements);
+        }
+
         public float[] Elements
         {
             get { return m_matrix.Elements; }

@@ -13,6 +13,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal aaMatrix m_lst;
         /// <summary>The children's bounds when the container was made or loaded.</summary>
         internal aaRectangleStruct m_childBaseBounds;
+        /// <summary>The location-size transform the children had before the last resize.</summary>
+        internal aaMatrix m_previousLST;
         protected bool m_treatAsIcon;
         internal bool m_suspendTreatAsIconUpdates;
 
@@ -51,6 +53,25 @@ namespace ElleLix.Visualization.GraphicLibrary
             OnChildElementDimensionChanged();
         }
 
+        /// <summary>The children's bounds when the container was made or loaded.</summary>
+        public aaRectangleStruct ChildBaseBounds
+        {
+            get { return m_childBaseBounds; }
+        }
+
+        /// <summary>Writes this container's own element data (not its children), as LoadEmbeddedContainerElement reads it.</summary>
+        internal void SaveEmbeddedContainerElement(System.IO.BinaryWriter w)
+        {
+            SaveCommonProperties(w);
+            SaveExtendedProperties(w);
+        }
+
+        internal void LoadEmbeddedContainerElement(System.IO.BinaryReader r, uint graphicVersion)
+        {
+            LoadCommonProperties(r, graphicVersion);
+            LoadExtendedProperties(r, graphicVersion);
+        }
+
         internal void LayoutDockedControls()
         {
             aaLayoutEngine.LayoutDockedControls(this);
@@ -72,6 +93,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 m_lst.Dispose();
                 m_lst = null;
+            }
+            if (m_previousLST != null)
+            {
+                m_previousLST.Dispose();
+                m_previousLST = null;
             }
             base.Dispose();
         }
