@@ -124,6 +124,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
 
             UpdateControlBounds();
+            m_control.Enabled = m_enabled;
             ApplyStyles();
             ApplyFont();
 
@@ -255,6 +256,23 @@ namespace ElleLix.Visualization.GraphicLibrary
                 if (m_control != null && m_control.Parent != null)
                 {
                     m_control.Visible = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A disabled element's control takes no input and looks disabled.
+        /// </summary>
+        public override bool Enabled
+        {
+            get { return base.Enabled; }
+            set
+            {
+                base.Enabled = value;
+                if (m_control != null && m_control.Enabled != value)
+                {
+                    m_control.Enabled = value;
+                    OnPropsChanged();
                 }
             }
         }
