@@ -22,7 +22,10 @@ namespace ElleLix.Visualization.GraphicLibrary
         private const int DefaultTimeout = 3000;
 
         private Dictionary<int, aaStatusInfoHolder> m_statusInfoList = new Dictionary<int, aaStatusInfoHolder>();
-        private bool m_enabled;
+        /// <summary>
+        /// True once a configuration with at least one state is loaded and not switched off.
+        /// </summary>
+        internal bool m_qualityStatusEnabled;
         private int m_timeout = DefaultTimeout;
         private string m_loadedXml;
         private IaaQualityStatusInfoReader m_reader;
@@ -32,12 +35,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// </summary>
         public event FileChangedEventHandler OnFileChanged;
 
-        /// <summary>
-        /// True once a configuration with at least one state is loaded and not switched off.
-        /// </summary>
         public bool QualityStatusEnabled
         {
-            get { return m_enabled && m_statusInfoList.Count > 0; }
+            get { return m_qualityStatusEnabled; }
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     Logger.LogWarning("The quality status configuration has no " + XML_ROOT + " root.");
                     return;
                 }
-                m_enabled = !string.Equals(root.GetAttribute(XML_ENABLED).Trim(), "false", StringComparison.OrdinalIgnoreCase);
+                bool enabled = !string.Equals(root.GetAttribute(XML_ENABLED).Trim(), "false", StringComparison.OrdinalIgnoreCase);
                 int timeout;
                 if (int.TryParse(root.GetAttribute(XML_TIMEOUT), System.Globalization.NumberStyles.Integer,
                     System.Globalization.CultureInfo.InvariantCulture, out timeout) && timeout > 0)
@@ -153,6 +153,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                         statusInfo.Dispose();
                     }
                 }
+                m_qualityStatusEnabled = enabled && m_statusInfoList.Count > 0;
             }
             catch (XmlException ex)
             {
@@ -171,7 +172,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 }
             }
             m_statusInfoList.Clear();
-            m_enabled = false;
+            m_qualityStatusEnabled = false;
             m_timeout = DefaultTimeout;
         }
 
