@@ -92,7 +92,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     public class aaRuntimePropertyManager : IDisposable
     {
         private aaGraphicElement m_element;
-        private readonly Dictionary<string, aaRuntimeProperty> m_properties = new Dictionary<string, aaRuntimeProperty>(StringComparer.OrdinalIgnoreCase);
+        internal readonly Dictionary<string, aaRuntimeProperty> m_mapPropertyNameToData = new Dictionary<string, aaRuntimeProperty>(StringComparer.OrdinalIgnoreCase);
 
         public aaRuntimePropertyManager(aaGraphicElement element)
         {
@@ -126,7 +126,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal aaRuntimeProperty GetProperty(string name)
         {
             aaRuntimeProperty property;
-            if (m_properties.TryGetValue(name, out property))
+            if (m_mapPropertyNameToData.TryGetValue(name, out property))
             {
                 return property;
             }
@@ -136,7 +136,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return null;
             }
             property = new aaRuntimeProperty(m_element, info);
-            m_properties[name] = property;
+            m_mapPropertyNameToData[name] = property;
             return property;
         }
 
@@ -176,7 +176,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public void OnPropertyValueChanged(string propertyName)
         {
             aaRuntimeProperty property;
-            if (propertyName == null || !m_properties.TryGetValue(propertyName, out property) || property.m_dataSourceIDs.Count == 0)
+            if (propertyName == null || !m_mapPropertyNameToData.TryGetValue(propertyName, out property) || property.m_dataSourceIDs.Count == 0)
             {
                 return;
             }
@@ -210,7 +210,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         private aaRuntimeProperty FindByDataSource(int dataSourceID)
         {
-            foreach (aaRuntimeProperty property in m_properties.Values)
+            foreach (aaRuntimeProperty property in m_mapPropertyNameToData.Values)
             {
                 if (property.m_dataSourceIDs.Contains(dataSourceID))
                 {
@@ -263,7 +263,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal bool Unsubscribe(ref aaDataSource dataSource)
         {
             bool removed = false;
-            foreach (aaRuntimeProperty property in m_properties.Values)
+            foreach (aaRuntimeProperty property in m_mapPropertyNameToData.Values)
             {
                 removed |= property.m_dataSourceIDs.Remove(dataSource.m_dataSourceID);
             }
@@ -279,8 +279,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>The properties subscribed by name, so a loaded element offers the same ones.</summary>
         internal void Save(BinaryWriter w)
         {
-            w.Write(m_properties.Count);
-            foreach (string name in m_properties.Keys)
+            w.Write(m_mapPropertyNameToData.Count);
+            foreach (string name in m_mapPropertyNameToData.Keys)
             {
                 w.Write(name);
             }
@@ -297,7 +297,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         public void Dispose()
         {
-            m_properties.Clear();
+            m_mapPropertyNameToData.Clear();
             m_element = null;
         }
     }
