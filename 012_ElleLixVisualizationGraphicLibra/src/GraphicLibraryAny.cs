@@ -509,7 +509,19 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>
         /// There was a error evaluating the expression
         /// </summary>
-        Error = 4
+        Error = 4,
+        /// <summary>
+        /// Nothing to apply: the same state as NoChange, which the subscription manager skips.
+        /// </summary>
+        NotUpdated = NoChange,
+        /// <summary>
+        /// An event-type receiver took the change; evaluated and applied like Updated.
+        /// </summary>
+        UpdatedEvents = 8,
+        /// <summary>
+        /// Only the status changed, and the receiver wants it handled at once.
+        /// </summary>
+        ImmediateUpdatedStatus = 16
     }
 
     /// <summary>
@@ -649,6 +661,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     public enum TextSubstitutionDataType : byte
     {
         Undefined = 0,
+        Unknown = Undefined,
         AutomationObjectAttribute = 1,
         GraphicAttribute = 2,
         ElementProperty = 4,
@@ -713,7 +726,8 @@ namespace ElleLix.Visualization.GraphicLibrary
     public enum aaGradientShape
     {
         Triangular,
-        Bell
+        Bell,
+        Triangle = Triangular
     }
 
     public enum aaGradientVariant
@@ -721,7 +735,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         CenterToEdge,
         EdgeToCenter,
         LeftToRight,
-        RightToLeft
+        RightToLeft,
+        // The reversed directions under the names the brush code tests: a spread runs from the
+        // edge in, a line gradient's reverse switch from right to left.
+        Spread = EdgeToCenter,
+        Normal = RightToLeft
     }
 
     /// <remarks>
@@ -1044,6 +1062,11 @@ namespace ElleLix.Visualization.GraphicLibrary
     {
         RelativeToScreen = 0,
         RelativeToGraphic = 1,
+        // A fill that keeps to the screen's axes is laid out in the element's axis-aligned
+        // bounding box; the brush and percent-fill code names it by that box.
+        RelativeToBoundingBox = RelativeToScreen,
+        BorderRelative = RelativeToScreen,
+        WithObjectBounds = RelativeToScreen,
     }
 
     public enum aaFillType
@@ -1085,5 +1108,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         eJupiterGraphicNotFound = 4,
         eJupiterGraphicNotUpdated = 5,
         eJupiterGraphicUndefined = 6,
+        eJupiterGraphicNullArgument = eJupiterGraphicInvalidParams,
+        eJupiterGraphicGeneralError = eJupiterGraphicUndefined,
     }
 }

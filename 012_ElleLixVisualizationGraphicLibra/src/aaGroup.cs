@@ -2348,7 +2348,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (symbolToReplace.HasGraphicAttributeMgr)
             {
                 //This line is a noop now our attributes don't need caching.
-                aaGraphicAttributeMgr tempGraphicAttributeMgr = symbolToReplace.GraphicAttributeMgr;
+                aaGraphicAttributeManager tempGraphicAttributeMgr = symbolToReplace.GraphicAttributeMgr;
                 
                 //If we have a GraphicAttributeMgr for groups then delete it and reset the 
                 //private members to null

@@ -28,6 +28,43 @@ namespace ElleLix.Core
 
         public void FreeLocaleObject() { }
 
+        /// <summary>The value read as a data-type code.</summary>
+        public MxDataType GetMxDataType() { return (MxDataType)GetInteger(); }
+
+        /// <summary>Number of elements of an array value; 0 for a single value.</summary>
+        public void GetDimensionSize(out int size) { size = m_value is Array ? ((Array)m_value).Length : 0; }
+
+        /// <summary>Copies element <paramref name="index"/> (1-based) of an array value into element.</summary>
+        public void GetElement(int index, MxValueClass element)
+        {
+            Array array = (Array)m_value;
+            element.m_value = array.GetValue(index - 1);
+            element.m_type = m_type;
+        }
+
+        /// <summary>An enumeration value: the object and attribute that hold its strings, and its ordinal.</summary>
+        public void PutCustomEnum(string objectName, short enumAttributeId, short primitiveId, short attributeId, short ordinal)
+        {
+            m_enumObjectName = objectName;
+            m_enumAttributeId = enumAttributeId;
+            m_enumPrimitiveId = primitiveId;
+            m_enumStringsAttributeId = attributeId;
+            Put((int)ordinal, MxDataType.MxEnum);
+        }
+
+        public void GetCustomEnum(out string objectName, out short enumAttributeId, out short primitiveId, out short attributeId)
+        {
+            objectName = m_enumObjectName;
+            enumAttributeId = m_enumAttributeId;
+            primitiveId = m_enumPrimitiveId;
+            attributeId = m_enumStringsAttributeId;
+        }
+
+        private string m_enumObjectName = string.Empty;
+        private short m_enumAttributeId;
+        private short m_enumPrimitiveId;
+        private short m_enumStringsAttributeId;
+
         private void Put(object value, MxDataType type)
         {
             m_value = value;

@@ -137,6 +137,17 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
         }
 
+        /// <summary>Design or run mode of the graphic the animation is in.</summary>
+        internal aaDesignMode DesignMode
+        {
+            get
+            {
+                return m_graphicElement != null && m_graphicElement.m_container != null
+                    ? m_graphicElement.m_container.DesignMode
+                    : aaDesignMode.Design;
+            }
+        }
+
         internal bool IsInPrimaryLocale
         {
             get { return m_graphicElement == null || m_graphicElement.IsInPrimaryLocale; }

@@ -47,6 +47,26 @@ namespace ElleLix.Visualization.GraphicLibrary
             Value = value;
         }
 
+        /// <summary>A value of the message-exchange runtime, read through its type.</summary>
+        public aaData(ElleLix.Core.IMxValueLocale value)
+        {
+            if (value == null)
+            {
+                return;
+            }
+            switch (value.GetDataType())
+            {
+                case ElleLix.Core.MxDataType.MxBoolean: Set(value.GetBoolean(), aaDataType.Boolean); break;
+                case ElleLix.Core.MxDataType.MxInteger:
+                case ElleLix.Core.MxDataType.MxEnum: Set(value.GetInteger(), aaDataType.Integer); break;
+                case ElleLix.Core.MxDataType.MxFloat: Set(value.GetFloat(), aaDataType.Float); break;
+                case ElleLix.Core.MxDataType.MxDouble: Set(value.GetDouble(), aaDataType.Double); break;
+                case ElleLix.Core.MxDataType.MxNoData:
+                case ElleLix.Core.MxDataType.MxUnknown: break;
+                default: Set(value.GetString(), aaDataType.String); break;
+            }
+        }
+
         /// <summary>A copy of any provider's value, read through its type.</summary>
         public aaData(IData source)
         {

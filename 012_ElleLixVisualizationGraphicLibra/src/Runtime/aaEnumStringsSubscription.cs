@@ -21,9 +21,10 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         public event EventHandler EnumStringsChanged;
 
-        internal string[] EnumStringArray
+        /// <summary>The strings, as an array value for the list's items.</summary>
+        internal aaData EnumStringArray
         {
-            get { return m_enumStrings; }
+            get { return new aaData((object)m_enumStrings); }
         }
 
         internal void Startup(aaGraphicContainer container, aaDataSubscriptionManager subscriptionManager)
