@@ -12,6 +12,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// unknown value
         /// </summary>
         Unknown = 0,
+        None = Unknown,
         /// <summary>
         /// tagname
         /// </summary>
@@ -172,6 +173,14 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// Not initialized
         /// </summary>
         Uninitialized = 1,
+        // How a container is set up when it is made: a new graphic (a display gets its default
+        // background), with the default size and font (also after the element state was loaded),
+        // or as a run-time popup whose content comes from a load.
+        New = 2,
+        Normal = New,
+        CreateDefault = 3,
+        After_LoadElementState = CreateDefault,
+        Runtime = 4,
     }
 
     /// <summary>

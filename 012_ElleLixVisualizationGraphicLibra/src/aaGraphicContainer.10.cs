@@ -165,16 +165,19 @@ namespace ElleLix.Visualization.GraphicLibrary
         public int FastBlinkInterval
         {
             get { return m_FastBlinkInterval; }
+            set { m_FastBlinkInterval = value; }
         }
 
         public int MediumBlinkInterval
         {
             get { return m_MediumBlinkInterval; }
+            set { m_MediumBlinkInterval = value; }
         }
 
         public int SlowBlinkInterval
         {
             get { return m_SlowBlinkInterval; }
+            set { m_SlowBlinkInterval = value; }
         }
 
         /// <summary>The compiler of the graphic's client scripts, made on first use.</summary>
@@ -427,6 +430,66 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return;
             m_suspendChildDimensionChangeEventCount = 0;
             m_suspendChildDimensionChangeEvent = false;
+        }
+
+        /// <summary>An embedded symbol among the children changed size; the container's bounds follow.</summary>
+        internal virtual void OnChildEmbeddedSymbolSizeChanged()
+        {
+            OnChildElementDimensionChanged();
+        }
+
+        /// <summary>The controls of the embedded client controls, in the order they were added.</summary>
+        internal List<Control> ControlList
+        {
+            get
+            {
+                if (m_controlList == null)
+                    m_controlList = new List<Control>();
+                return m_controlList;
+            }
+        }
+
+        /// <summary>The locale the graphic was made in.</summary>
+        public int PrimaryLocaleID
+        {
+            get
+            {
+                aaLocaleManager manager = LocaleManager;
+                return manager != null ? manager.PrimaryLCID : LocaleID;
+            }
+        }
+
+        /// <summary>Evaluates and applies again the graphic attributes queued for a restart when the graphic shows.</summary>
+        internal void RestartGraphicAttributes()
+        {
+            if (m_dctRestartGraphicAttributes == null || m_dctRestartGraphicAttributes.Count == 0)
+                return;
+            List<aaGraphicAttribute> attributes = new List<aaGraphicAttribute>(m_dctRestartGraphicAttributes.Keys);
+            m_dctRestartGraphicAttributes.Clear();
+            foreach (aaGraphicAttribute attribute in attributes)
+            {
+                attribute.Evaluate();
+                attribute.Apply();
+            }
+        }
+
+        /// <summary>The refresh timer's tick: repaints the whole graphic in the host window.</summary>
+        protected void InvalidateHostWindow(object sender, EventArgs e)
+        {
+            aaRectangleStruct all = BoundingRect;
+            InvalidateRect(ref all);
+        }
+
+        /// <summary>Adds the embedded symbols of this graphic (in groups too, not inside other symbols) to the list.</summary>
+        internal void GetEmbeddedVisualElements(ArrayList list)
+        {
+            foreach (aaGraphicElement element in m_graphicElementList)
+            {
+                if (element is aaEmbeddedSymbol)
+                    list.Add(element);
+                else if (element is aaGraphicContainer)
+                    ((aaGraphicContainer)element).GetEmbeddedVisualElements(list);
+            }
         }
     }
 }

@@ -950,12 +950,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                     ge = new aaGroup();
                     // Groups and paths need DesignMode before they are sized, so it is set before
                     // Initialize.
-                    ge.DesignMode = DesignMode;
+                    ((aaGraphicContainer)ge).DesignMode = DesignMode;
                     ((aaGroup)ge).m_graphicContainerHost = this.m_graphicContainerHost;
                     break;
                 case aaGraphicElementType.Path:
                     ge = new aaPath();
-                    ge.DesignMode = DesignMode; // aaPath::SetSize() requires ME to set DesignMode.
+                    ((aaGraphicContainer)ge).DesignMode = DesignMode; // aaPath::SetSize() requires ME to set DesignMode.
                     break;
                 case aaGraphicElementType.EmbeddedSymbol:
                     // An embedded symbol gets the outermost container when there is one, otherwise

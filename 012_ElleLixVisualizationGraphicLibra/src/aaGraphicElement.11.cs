@@ -226,7 +226,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public virtual Rectangle OriginalBounds
         {
             get
-            { return m_originalBaseRect; }
+            { return (Rectangle)m_originalBaseRect; }
             set
             { m_originalBaseRect = new aaRectangleStruct(value); }
         }

@@ -307,6 +307,44 @@ namespace ElleLix.Visualization.GraphicLibrary
             SetCustomProperty(name, valueAndQuality, null);
         }
 
+        /// <summary>Recalculates the bounds from the base rectangle and transform, with the origin.</summary>
+        public void RecalculateBounds()
+        {
+            RecalculateBounds(false, true);
+        }
+
+        public void RecalculateBounds(bool recalculateBaseBounds)
+        {
+            RecalculateBounds(recalculateBaseBounds, true);
+        }
+
+        /// <summary>Rebuilds the hierarchical names of this element and everything in it.</summary>
+        internal void RecalculateHierarchicalName()
+        {
+            RecalculateHierarchicalName(true);
+        }
+
+        /// <summary>The outermost container of the graphic this element is in.</summary>
+        internal aaGraphicContainer Container
+        {
+            get { return m_container; }
+        }
+
+        // Element formats before version 18 were written by the first releases; their layouts
+        // are not known to this library, so such a stream is refused instead of being misread.
+        private void LoadVersion13(System.IO.BinaryReader r, uint graphicVersion) { RefuseOldFormat(graphicVersion); }
+        private void LoadVersion9(System.IO.BinaryReader r, uint graphicVersion) { RefuseOldFormat(graphicVersion); }
+        private void LoadVersion4(System.IO.BinaryReader r, uint graphicVersion) { RefuseOldFormat(graphicVersion); }
+        private void LoadVersion3(System.IO.BinaryReader r, uint graphicVersion) { RefuseOldFormat(graphicVersion); }
+        private void LoadVersion2(System.IO.BinaryReader r, uint graphicVersion) { RefuseOldFormat(graphicVersion); }
+        private void LoadVersion1(System.IO.BinaryReader r, uint graphicVersion) { RefuseOldFormat(graphicVersion); }
+
+        private static void RefuseOldFormat(uint graphicVersion)
+        {
+            throw new System.IO.InvalidDataException(string.Format(CultureInfo.InvariantCulture,
+                "Graphic element format version {0} is older than the oldest format this library reads (18).", graphicVersion));
+        }
+
         /// <summary>The compiled scripts of the graphic this element belongs to.</summary>
         internal virtual aaCompiledBinaries GetCompiledBinaries()
         {

@@ -1071,9 +1071,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                     return;
                 }
             }
-            // At runtime, shrinking a visible size below 1 snaps it to gridSize, so the element
+            // In design mode, shrinking a visible size below 1 snaps it to gridSize, so the element
             // does not collapse. Lines are exempt.
-            if (m_container != null && !m_container.DesignMode && !(this is aaLine))
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Design && !(this is aaLine))
             {
                 if (width < 0)
                 {
@@ -1121,7 +1121,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     return;
                 }
             }
-            if (m_container != null && !m_container.DesignMode && !(this is aaLine))
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Design && !(this is aaLine))
             {
                 if (width < 0f)
                 {
@@ -1179,7 +1179,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     return;
                 }
             }
-            if (m_container != null && !m_container.DesignMode && !(this is aaLine))
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Design && !(this is aaLine))
             {
                 if (width < 0f)
                 {

@@ -302,7 +302,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// </summary>
         private void ApplyControlPoints(PointF[] newPoints)
         {
-            if (m_container != null && !m_container.DesignMode)
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Design)
             {
                 m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.ControlPoints, newPoints, m_controlPoints);
             }
@@ -407,7 +407,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 m_canChangeWidth = canChangeWidth;
                 m_canChangeHeight = canChangeHeight;
-                if (m_container != null && !m_container.DesignMode && !m_container.IsInvalidateSuspended)
+                if (m_container != null && m_container.DesignMode == aaDesignMode.Design && !m_container.IsInvalidateSuspended)
                 {
                     UpdateProperties();
                 }

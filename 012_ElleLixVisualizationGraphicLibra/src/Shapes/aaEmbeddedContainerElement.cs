@@ -1,6 +1,7 @@
 namespace ElleLix.Visualization.GraphicLibrary
 {
     using System.Drawing;
+    using System.Drawing.Drawing2D;
 
     /// <summary>
     /// A container that sits inside a graphic as one element (group, path, embedded symbol). Its
@@ -16,6 +17,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>The location-size transform the children had before the last resize.</summary>
         internal aaMatrix m_previousLST;
         protected bool m_treatAsIcon;
+        /// <summary>Extra area around the visual bounds that a repaint of the container covers.</summary>
+        protected aaRectangleStruct m_offsetRect;
         internal bool m_suspendTreatAsIconUpdates;
 
         protected aaEmbeddedContainerElement()
@@ -47,39 +50,100 @@ namespace ElleLix.Visualization.GraphicLibrary
             return m_rft;
         }
 
-        /// <summary>An embedded symbol among the children changed size; the bounds are recalculated.</summary>
-        internal virtual void OnChildEmbeddedSymbolSizeChanged()
+        /// <summary>
+        /// Makes the location-size transform that maps the children's base bounds onto the
+        /// container's current base rectangle (scale, then move).
+        /// </summary>
+        internal void RecalculateLocationSizeTransform()
         {
-            OnChildElementDimensionChanged();
+            if (m_lst != null)
+            {
+                m_lst.Dispose();
+                m_lst = null;
+            }
+            if (m_childBaseBounds.Width == 0 || m_childBaseBounds.Height == 0)
+                return;
+            m_lst = new aaMatrix();
+            m_lst.Translate(-m_childBaseBounds.X, -m_childBaseBounds.Y, MatrixOrder.Append);
+            m_lst.Scale(m_baseRect.Width / m_childBaseBounds.Width, m_baseRect.Height / m_childBaseBounds.Height, MatrixOrder.Append);
+            m_lst.Translate(m_baseRect.X, m_baseRect.Y, MatrixOrder.Append);
         }
 
-        /// <summary>The children's bounds when the container was made or loaded.</summary>
-        public aaRectangleStruct ChildBaseBounds
+        /// <summary>Places every child by the current location-size and rotate-flip transforms.</summary>
+        internal void ApplyLocationSizeTransformToChildren()
         {
-            get { return m_childBaseBounds; }
+            RecalculateLocationSizeTransform();
+            if (m_lst == null)
+                return;
+            aaMatrix rft = GetRFT();
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child != null)
+                    child.ApplyContainerLocationSizeTransform(m_lst, rft);
+            }
+            m_childBoundsDirty = true;
+            m_childVisualBoundsDirty = true;
         }
 
-        /// <summary>Writes this container's own element data (not its children), as LoadEmbeddedContainerElement reads it.</summary>
-        internal void SaveEmbeddedContainerElement(System.IO.BinaryWriter w)
+        /// <summary>
+        /// Sets the container's bounds to those of its children: the base rectangle to their
+        /// placed bounds and the children's base bounds to their own (local) rectangles.
+        /// </summary>
+        internal void UpdateMyBounds()
         {
-            SaveCommonProperties(w);
-            SaveExtendedProperties(w);
+            bool first = true;
+            aaRectangleStruct placed = aaRectangleStruct.Empty, local = aaRectangleStruct.Empty;
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child == null)
+                    continue;
+                if (first)
+                {
+                    placed = child.BoundingRect;
+                    local = child.m_baseRectLocal;
+                    first = false;
+                }
+                else
+                {
+                    placed.Union(child.BoundingRect);
+                    local.Union(child.m_baseRectLocal);
+                }
+            }
+            if (first)
+                return;
+            m_baseRect = placed;
+            if (!(m_owningContainer is aaEmbeddedContainerElement))
+                m_baseRectLocal = placed;
+            m_childBaseBounds = m_lst == null ? placed : local;
+            RecalculateLocationSizeTransform();
+            m_childBoundsDirty = true;
+            m_childVisualBoundsDirty = true;
+            RecalculateBounds(false, true);
         }
 
-        internal void LoadEmbeddedContainerElement(System.IO.BinaryReader r, uint graphicVersion)
+        /// <summary>
+        /// Drawing from a cached bitmap of the container is not used: the container is drawn
+        /// element by element, so the caller goes on with the normal drawing.
+        /// </summary>
+        internal bool OptimizeRendering(ref Graphics g, aaDrawOptions drawOptions, out bool usingBlink)
         {
-            LoadCommonProperties(r, graphicVersion);
-            LoadExtendedProperties(r, graphicVersion);
+            usingBlink = false;
+            m_useRenderingOptimization = false;
+            return false;
         }
 
-        internal void LayoutDockedControls()
+        /// <summary>The children use their own status font again (false), or the given one (true).</summary>
+        internal void UpdateStatusFontOnChildren(bool useParentFont, Font parentFont)
         {
-            aaLayoutEngine.LayoutDockedControls(this);
-        }
-
-        internal void LayoutAnchoredControls()
-        {
-            aaLayoutEngine.LayoutAnchoredControls(this);
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child == null)
+                    continue;
+                child.UpdateRuntimeStatusTextFont(useParentFont, parentFont);
+                aaEmbeddedContainerElement container = child as aaEmbeddedContainerElement;
+                if (container != null)
+                    container.UpdateStatusFontOnChildren(useParentFont, parentFont);
+            }
         }
 
         /// <summary>An embedded container has no background of its own; its children draw everything.</summary>

@@ -32,6 +32,12 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal bool m_bSkipUpdatingNameId;
         internal aaDeprecatedSymbolOverrideManager m_deprecatedOverrideManager;
 
+        /// <summary>Shows the symbol's texts in the given locale.</summary>
+        internal void SwitchCurrentLocale(int localeID)
+        {
+            SwitchEmbeddedSymbolLocale(localeID);
+        }
+
         /// <summary>An empty symbol for loading; container is the root graphic, parent the direct owner.</summary>
         internal aaEmbeddedSymbol(aaGraphicContainer container, aaGraphicContainer parent)
         {
@@ -163,31 +169,6 @@ namespace ElleLix.Visualization.GraphicLibrary
             float halfWidth = 0.5f * childRect.Width;
             float halfHeight = 0.5f * childRect.Height;
             m_anchorPoint = new PointF(childRect.X + halfWidth + halfWidth * x, childRect.Y + halfHeight + halfHeight * y);
-        }
-
-        /// <summary>Sets the symbol's bounds to those of its elements.</summary>
-        internal void UpdateMyBounds()
-        {
-            aaRectangleStruct total = aaRectangleStruct.Empty;
-            bool first = true;
-            foreach (aaGraphicElement element in m_graphicElementList)
-            {
-                if (element == null)
-                    continue;
-                if (first)
-                {
-                    total = element.BoundingRect;
-                    first = false;
-                }
-                else
-                    total.Union(element.BoundingRect);
-            }
-            m_baseRect = total;
-            m_baseRectLocal = total;
-            m_childBaseBounds = total;
-            m_childBoundsDirty = true;
-            m_childVisualBoundsDirty = true;
-            RecalculateBounds(false, true);
         }
 
         /// <summary>
