@@ -50,6 +50,17 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 
         protected abstract void SaveControlProperties(System.IO.BinaryWriter w);
 
+        // The XML form of the control keeps the same settings block.
+        protected override void SaveControlSettings(BinaryWriter w)
+        {
+            SaveControlProperties(w);
+        }
+
+        protected override void LoadControlSettings(BinaryReader r, uint graphicVersion)
+        {
+            LoadControlProperties(r, graphicVersion);
+        }
+
         protected virtual void LoadControlVersion99(BinaryReader binReader, uint graphicVersion)
         {
             base.LoadControl(binReader, graphicVersion);

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 using ElleLix.Diagnostics;
 
 namespace ElleLix.Visualization.GraphicLibrary
@@ -292,6 +293,78 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             base.Load(r, graphicVersion);
             LoadControl(r, graphicVersion);
+        }
+
+        private const string XML_CONTROLSETTINGS = "ControlSettings";
+
+        /// <summary>
+        /// Writes the wrapped control's own settings; the same bytes as its binary block.
+        /// </summary>
+        protected virtual void SaveControlSettings(BinaryWriter w)
+        {
+        }
+
+        /// <summary>
+        /// Reads what SaveControlSettings wrote.
+        /// </summary>
+        protected virtual void LoadControlSettings(BinaryReader r, uint graphicVersion)
+        {
+        }
+
+        /// <summary>
+        /// The element node holds the common properties and, in a ControlSettings child, the
+        /// control's own settings as the base64 text of their binary block.
+        /// </summary>
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            if (doc == null || nodeIn == null)
+            {
+                return;
+            }
+            XmlNode node = nodeIn.Name == RealNodeName ? nodeIn : nodeIn.AppendChild(doc.CreateElement(RealNodeName));
+            base.Save(doc, node, eFormat);
+            if ((eFormat & aaXMLFormat.NonLocalizable) == 0 || m_control == null)
+            {
+                return;
+            }
+            using (MemoryStream ms = new MemoryStream())
+            {
+                using (BinaryWriter w = new BinaryWriter(ms))
+                {
+                    SaveControlSettings(w);
+                    w.Flush();
+                    XmlNode settings = doc.CreateElement(XML_CONTROLSETTINGS);
+                    settings.InnerText = Convert.ToBase64String(ms.ToArray());
+                    node.AppendChild(settings);
+                }
+            }
+        }
+
+        public override void Load(XmlNode node, uint graphicVersion)
+        {
+            if (node == null || node.Name != RealNodeName)
+            {
+                return;
+            }
+            base.Load(node, graphicVersion);
+            XmlNode settings = node.SelectSingleNode(XML_CONTROLSETTINGS);
+            if (settings != null && m_control != null && settings.InnerText.Length > 0)
+            {
+                try
+                {
+                    using (BinaryReader r = new BinaryReader(new MemoryStream(Convert.FromBase64String(settings.InnerText))))
+                    {
+                        LoadControlSettings(r, graphicVersion);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger.LogError("Unable to load properties of control " + this.Name + "-" + ex.ToString());
+                }
+            }
+            ApplyStyles();
+            ApplyFont();
+            OnPropsChanged();
         }
 
         /// <summary>
