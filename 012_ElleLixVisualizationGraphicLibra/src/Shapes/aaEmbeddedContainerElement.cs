@@ -146,6 +146,35 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
         }
 
+        /// <summary>The children's bounds when the container was made or loaded.</summary>
+        public aaRectangleStruct ChildBaseBounds
+        {
+            get { return m_childBaseBounds; }
+        }
+
+        /// <summary>Writes this container's own element data (not its children), as LoadEmbeddedContainerElement reads it.</summary>
+        internal void SaveEmbeddedContainerElement(System.IO.BinaryWriter w)
+        {
+            SaveCommonProperties(w);
+            SaveExtendedProperties(w);
+        }
+
+        internal void LoadEmbeddedContainerElement(System.IO.BinaryReader r, uint graphicVersion)
+        {
+            LoadCommonProperties(r, graphicVersion);
+            LoadExtendedProperties(r, graphicVersion);
+        }
+
+        internal void LayoutDockedControls()
+        {
+            aaLayoutEngine.LayoutDockedControls(this);
+        }
+
+        internal void LayoutAnchoredControls()
+        {
+            aaLayoutEngine.LayoutAnchoredControls(this);
+        }
+
         /// <summary>An embedded container has no background of its own; its children draw everything.</summary>
         public override void DrawBackground(Graphics g)
         {
