@@ -1031,7 +1031,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                             // not attach a second handler.
                             if (oe.Handler == null)
                             {
-                                oe.Handler = new ControlEventHandler(cBinding, oe.Name, sParamNames, iRefMgr, iClient, iScriptTimeout);
+                                oe.Handler = new ElleLix.Scripting.ControlEventHandler(cBinding, oe.Name, sParamNames, iRefMgr, iClient, iScriptTimeout);
                             }
                         }
                     }

@@ -93,7 +93,14 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>
         /// Custom is the highest bit in use.
         /// </summary>
-        Custom = 0x1000000000
+        Custom = 0x1000000000,
+        /// <summary>
+        /// Names for groups of the animations above: the fill colour, the text colour and both
+        /// percent fills.
+        /// </summary>
+        FillStyle = FillChangeColor,
+        TextStyle = TextChangeColor,
+        PercentFill = VerticalPercentFill | HorizontalPercentFill
     }
 
     public enum aaGraphicManagerMode

@@ -9,6 +9,12 @@ namespace ElleLix.Visualization.GraphicLibraryPublic
         public DateTime m_time;
         public aaQuality m_quality;
 
+        /// <summary>A value stamped now.</summary>
+        public aaVTQ(IData value, aaQuality quality)
+            : this(value, DateTime.Now, quality)
+        {
+        }
+
         public aaVTQ(IData value, DateTime time, aaQuality quality)
         {
             m_value = value;

@@ -104,6 +104,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public virtual bool HasErrors
         {
             get { return m_hasErrors; }
+            set { m_hasErrors = value; }
         }
 
         /// <summary>

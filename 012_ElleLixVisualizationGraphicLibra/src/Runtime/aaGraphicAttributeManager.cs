@@ -523,7 +523,12 @@ namespace ElleLix.Visualization.GraphicLibrary
         }
 
         /// <summary>A copy with copies of the attributes, scoped to the same element.</summary>
-        public object Clone()
+        object ICloneable.Clone()
+        {
+            return Clone();
+        }
+
+        public aaGraphicAttributeManager Clone()
         {
             aaGraphicAttributeManager copy = new aaGraphicAttributeManager(m_parentElement);
             copy.m_scopeContainer = m_scopeContainer;
