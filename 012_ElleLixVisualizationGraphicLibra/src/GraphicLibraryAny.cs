@@ -259,7 +259,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         Undefined,
         ExternalReference,
         CustomProperty,
-        ElementProperty
+        ElementProperty,
+        /// <summary>An attribute of the platform object: an external reference.</summary>
+        Attribute = ExternalReference
     }
 
     /// <summary>

@@ -224,7 +224,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         private readonly ArrayList m_errors;
         private readonly ArrayList m_attributes = new ArrayList();
         private readonly ArrayList m_libraries = new ArrayList();
-        private readonly Dictionary<int, aaGraphicElement> m_elementIDs = new Dictionary<int, aaGraphicElement>();
+        private readonly Dictionary<uint, aaGraphicElement> m_elementIDs = new Dictionary<uint, aaGraphicElement>();
         private readonly ArrayList m_showDisplayAnimations = new ArrayList();
         private readonly ArrayList m_showSymbolAnimations = new ArrayList();
 
@@ -240,7 +240,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public ArrayList Errors { get { return m_errors; } }
         public ArrayList Attributes { get { return m_attributes; } }
         public ArrayList Libraries { get { return m_libraries; } }
-        public Dictionary<int, aaGraphicElement> ElementIDs { get { return m_elementIDs; } }
+        public Dictionary<uint, aaGraphicElement> ElementIDs { get { return m_elementIDs; } }
         public ArrayList ShowDisplayAnimations { get { return m_showDisplayAnimations; } }
         public ArrayList ShowSymbolAnimations { get { return m_showSymbolAnimations; } }
         public aaCompiledBinaries CompiledBinaries { get; set; }

@@ -12,7 +12,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     /// its scope ("Name" and "Embedded.Name"), and their compile, run time, status, persistence
     /// and localization.
     /// </summary>
-    public class aaGraphicAttributeManager : ICloneable, IDisposable
+    public class aaGraphicAttributeManager : ICloneable, IDisposable, IEnumerable<aaGraphicAttribute>
     {
         internal aaGraphicElement m_parentElement;
         private aaGraphicElement m_scopeContainer;
@@ -488,6 +488,16 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
         }
         #endregion
+
+        public IEnumerator<aaGraphicAttribute> GetEnumerator()
+        {
+            return m_attributes.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return m_attributes.GetEnumerator();
+        }
 
         #region Persistence
         public void Save(BinaryWriter w)

@@ -35,6 +35,12 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return m_element; }
         }
 
+        /// <summary>A property stands for the element that owns it where an element is asked for.</summary>
+        public static implicit operator aaGraphicElement(aaRuntimeProperty property)
+        {
+            return property != null ? property.m_element : null;
+        }
+
         /// <summary>Hierarchical name of the element and the property, the subscription's name.</summary>
         public string Tag
         {
