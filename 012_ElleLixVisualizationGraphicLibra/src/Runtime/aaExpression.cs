@@ -522,12 +522,18 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_owningElement = p_aaOwningElement;
             }
             m_owningObject = p_owningObject ?? string.Empty;
-            if (!m_compiled || (m_expressionType == aaExpressionType.Expression && m_scriptExpression == null))
+            if (NeedsCompile)
             {
                 m_compiled = false;
                 SetScriptExpression();
             }
             ResetValues();
+        }
+
+        /// <summary>True while the text has no compiled form to run on.</summary>
+        protected virtual bool NeedsCompile
+        {
+            get { return !m_compiled || (m_expressionType == aaExpressionType.Expression && m_scriptExpression == null); }
         }
 
         private void ResetValues()

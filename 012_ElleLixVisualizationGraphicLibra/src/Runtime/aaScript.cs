@@ -166,6 +166,12 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
         }
 
+        /// <summary>A script compiles as a script (see Startup), never as an expression.</summary>
+        protected override bool NeedsCompile
+        {
+            get { return false; }
+        }
+
         /// <summary>The references a delayed script waits for join its data sources.</summary>
         private void AddReferenceDataSources()
         {
