@@ -50,8 +50,14 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>A value of the message-exchange runtime, read through its type.</summary>
         public aaData(ElleLix.Core.IMxValueLocale value)
         {
+            SetFromMx(value);
+        }
+
+        private void SetFromMx(ElleLix.Core.IMxValue value)
+        {
             if (value == null)
             {
+                Set(null, aaDataType.None);
                 return;
             }
             switch (value.GetDataType())
@@ -62,7 +68,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 case ElleLix.Core.MxDataType.MxFloat: Set(value.GetFloat(), aaDataType.Float); break;
                 case ElleLix.Core.MxDataType.MxDouble: Set(value.GetDouble(), aaDataType.Double); break;
                 case ElleLix.Core.MxDataType.MxNoData:
-                case ElleLix.Core.MxDataType.MxUnknown: break;
+                case ElleLix.Core.MxDataType.MxUnknown: Set(null, aaDataType.None); break;
                 default: Set(value.GetString(), aaDataType.String); break;
             }
         }
@@ -120,6 +126,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return m_value; }
             set
             {
+                if (value is ElleLix.Core.IMxValue)
+                {
+                    SetFromMx((ElleLix.Core.IMxValue)value);
+                    return;
+                }
                 m_value = value;
                 m_dataType = TypeOf(value);
                 if (value is aaCustomEnum)

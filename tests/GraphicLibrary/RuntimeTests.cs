@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using ElleLix.Core;
+using ElleLix.Visualization.GraphicLibrary;
+using ElleLix.Visualization.GraphicLibraryPublic;
+using Stubs;
+using Xunit;
+
+namespace Tests.GraphicLibrary
+{
+    /// <summary>
+    /// A graphic at run time (issue 8): a runtime display fed by the MX stand-in through the
+    /// subscription manager the host hands the library. ProcessData is called directly instead
+    /// of waiting for its timer.
+    /// </summary>
+    public class RuntimeTests : IDisposable
+    {
+        private readonly MxRuntimeStub m_runtime = new MxRuntimeStub();
+        private readonly aaDataSubscriptionManager m_manager;
+        private readonly Form m_form = new Form();
+        private readonly aaDisplayGraphicContainer m_display;
+
+        public RuntimeTests()
+        {
+            m_runtime.SetAttribute("Tank1.Level", Int(40), MxRuntimeStub.QualityGood);
+            m_manager = new aaDataSubscriptionManager(50, false, new object(), m_runtime, string.Empty);
+            aaGlobalGraphicData.m_subscriptionManager = m_manager;
+            m_display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                m_display.ContainerShutdown();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            aaGlobalGraphicData.m_subscriptionManager = null;
+            m_manager.Dispose();
+            m_form.Dispose();
+        }
+
+        private static MxValueClass Int(int value)
+        {
+            MxValueClass mx = new MxValueClass();
+            mx.PutInteger(value);
+            return mx;
+        }
+
+        private void Start()
+        {
+            m_display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            m_display.ContainerStartup();
+            m_display.ContainerOnShow(false);
+            Tick();
+        }
+
+        private void Tick()
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                Application.DoEvents();
+                m_manager.ProcessData(null, EventArgs.Empty);
+            }
+        }
+
+        private void SetLevel(int value)
+        {
+            m_runtime.SetAttribute("Tank1.Level", Int(value), MxRuntimeStub.QualityGood);
+            Tick();
+        }
+
+        [Fact]
+        public void AVisibilityAnimationHidesAndShowsTheElementAsTheTagCrossesItsLimit()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var visibility = (aaVisibilityAnimation)rectangle.Animations.Add(aaAnimationType.Visibility);
+            visibility.Expression.ExpressionString = "Tank1.Level > 50";
+            Start();
+            Assert.False(rectangle.Visible);
+
+            SetLevel(60);
+            Assert.True(rectangle.Visible);
+            SetLevel(45);
+            Assert.False(rectangle.Visible);
+        }
+
+        [Fact]
+        public void AMouseDownScriptWritesItsResultBackThroughTheProvider()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+            script.SetScriptText(aaScriptType.OnPrimaryDown, "Tank1.Level = Tank1.Level + 1;");
+            Start();
+
+            script.OnMouseDown(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 20, 20, 0));
+            Assert.Equal(41, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+        }
+
+        [Fact]
+        public void AUserInputWritesTheEnteredValue_AndOnlyValuesOfItsTypeAndRange()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var input = (aaUserInputAnimation)rectangle.Animations.Add(aaAnimationType.UserInput);
+            input.Expression.ExpressionString = "Tank1.Level";
+            input.Minimum = 0;
+            input.Maximum = 100;
+            Start();
+
+            object value;
+            Assert.False(input.TryConvertInput("150", out value));
+            Assert.False(input.TryConvertInput("full", out value));
+            Assert.True(input.TryConvertInput("75", out value));
+            Assert.True(input.WriteValue(value));
+            Assert.Equal(75, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+        }
+
+        [Fact]
+        public void CompileSortsTextsIntoConstantsReferencesAndExpressions()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            string error;
+            var constant = new aaExpression { ExpressionString = "42" };
+            var reference = new aaExpression { ExpressionString = "Tank1.Level" };
+            var expression = new aaExpression { ExpressionString = "Tank1.Level * 2 > Tank2.Level" };
+            var broken = new aaExpression { ExpressionString = "Tank1.Level >" };
+            var empty = new aaExpression { AllowEmpty = false };
+
+            Assert.True(constant.Compile(null, rectangle, aaCompileContext.Animation, false, null, out error));
+            Assert.True(reference.Compile(null, rectangle, aaCompileContext.Animation, false, null, out error));
+            Assert.True(expression.Compile(null, rectangle, aaCompileContext.Animation, false, null, out error));
+            Assert.False(broken.Compile(null, rectangle, aaCompileContext.Animation, false, null, out error));
+            Assert.NotEmpty(error);
+            Assert.False(empty.Compile(null, rectangle, aaCompileContext.Animation, false, null, out error));
+
+            Assert.Equal(aaExpressionType.Constant, constant.ExpressionType);
+            Assert.Equal(42, constant.ExpressionValueAsInt32);
+            Assert.Equal(aaExpressionType.Reference, reference.ExpressionType);
+            Assert.Equal(aaExpressionType.Expression, expression.ExpressionType);
+            Assert.Equal(2, expression.m_dataSourceList.Count);
+        }
+    }
+}
