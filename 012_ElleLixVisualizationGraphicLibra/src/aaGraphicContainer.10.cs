@@ -491,5 +491,79 @@ namespace ElleLix.Visualization.GraphicLibrary
                     ((aaGraphicContainer)element).GetEmbeddedVisualElements(list);
             }
         }
+
+        /// <summary>The graphic's description, kept with it.</summary>
+        public string Description
+        {
+            get { return m_strDescription ?? string.Empty; }
+            set
+            {
+                if (DesignMode == aaDesignMode.Design)
+                    OnGraphicElementPropertyValueChanged(this, aaPropertyName.Description, value, m_strDescription);
+                m_strDescription = value ?? string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Shows the graphic in the given locale when it has translations for it; false when it
+        /// has none, so the caller can switch the embedded symbols itself.
+        /// </summary>
+        public bool SetLocale(int localeID)
+        {
+            aaLocaleManager manager = LocaleManager;
+            if (manager == null || !manager.LocaleExists(localeID))
+                return false;
+            manager.CurrentLCID = localeID;
+            manager.TranslationsToElements(localeID);
+            SwitchEmbeddedSymbolLocale(localeID);
+            Invalidate();
+            return true;
+        }
+
+        // The element last pressed with the mouse; it gets the button release.
+        private aaGraphicElement m_mouseDownElement;
+
+        /// <summary>
+        /// The mouse moved over the graphic (window coordinates): the element under it becomes the
+        /// highlighted one (leave and hover are reported on a change) and gets the move. Returns
+        /// the tooltip text at that point.
+        /// </summary>
+        public string ContainerOnMouseMove(Form parentForm, MouseEventArgs e)
+        {
+            aaGraphicElement element = FindObjectAtPoint(e.X, e.Y, true);
+            if (!ReferenceEquals(element, m_hilightedGraphicElement))
+            {
+                if (m_hilightedGraphicElement != null)
+                    m_hilightedGraphicElement.OnMouseLeave(parentForm, e);
+                m_hilightedGraphicElement = element;
+                if (element != null)
+                    element.OnMouseHover(parentForm, e);
+            }
+            if (element != null)
+                element.OnMouseMove(parentForm, e);
+            return GetTooltipText(parentForm, e);
+        }
+
+        public void ContainerOnMouseDown(Form parentForm, MouseEventArgs e)
+        {
+            m_mouseDownElement = FindObjectAtPoint(e.X, e.Y, true);
+            if (m_mouseDownElement != null)
+                m_mouseDownElement.OnMouseDown(parentForm, e);
+        }
+
+        public void ContainerOnMouseUp(Form parentForm, MouseEventArgs e)
+        {
+            aaGraphicElement element = m_mouseDownElement ?? FindObjectAtPoint(e.X, e.Y, true);
+            m_mouseDownElement = null;
+            if (element != null)
+                element.OnMouseUp(parentForm, e);
+        }
+
+        /// <summary>A double click goes to the element under the mouse.</summary>
+        public void ContainerOnDoubleClick(Form parentForm, EventArgs e)
+        {
+            if (m_hilightedGraphicElement != null)
+                m_hilightedGraphicElement.OnDoubleClick(parentForm, e);
+        }
     }
 }

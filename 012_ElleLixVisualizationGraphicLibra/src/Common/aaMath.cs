@@ -39,6 +39,13 @@ namespace ElleLix.Visualization.GraphicLibrary.Common
             return new aaPointF((p1.X + p2.X) / 2f, (p1.Y + p2.Y) / 2f);
         }
 
+        /// <summary>The distance between two points.</summary>
+        public static double GetLength(System.Drawing.PointF p1, System.Drawing.PointF p2)
+        {
+            double dx = p2.X - p1.X, dy = p2.Y - p1.Y;
+            return Math.Sqrt(dx * dx + dy * dy);
+        }
+
         /// <summary>Brings an angle in degrees into the range [0, 360).</summary>
         public static float NormalizeAngle(float angle)
         {

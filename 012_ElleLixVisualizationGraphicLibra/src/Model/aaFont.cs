@@ -62,6 +62,14 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return m_font.Style; }
         }
 
+        public bool Bold { get { return m_font.Bold; } }
+
+        public bool Italic { get { return m_font.Italic; } }
+
+        public bool Underline { get { return m_font.Underline; } }
+
+        public bool Strikeout { get { return m_font.Strikeout; } }
+
         public GraphicsUnit Unit
         {
             get { return m_font.Unit; }

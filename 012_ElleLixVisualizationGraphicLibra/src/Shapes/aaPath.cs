@@ -43,6 +43,19 @@ namespace ElleLix.Visualization.GraphicLibrary
             return new aaPath();
         }
 
+        private aaPathEditMode m_editMode = aaPathEditMode.NoEdit;
+
+        /// <summary>Whether the path's points are being edited in the editor.</summary>
+        public aaPathEditMode EditMode
+        {
+            get { return m_editMode; }
+            set
+            {
+                m_editMode = value;
+                Invalidate();
+            }
+        }
+
         /// <summary>How overlapping parts of the outline are filled.</summary>
         public FillMode FillMode
         {
