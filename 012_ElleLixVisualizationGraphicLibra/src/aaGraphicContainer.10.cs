@@ -565,5 +565,39 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (m_hilightedGraphicElement != null)
                 m_hilightedGraphicElement.OnDoubleClick(parentForm, e);
         }
+
+        /// <summary>
+        /// Points the tag references of the graphic's symbols at other data: references through
+        /// the access name BaseAccessName go through NewAccessName, and MatchString in a reference
+        /// becomes SubstituteString. Mode 0 puts the original references back.
+        /// </summary>
+        public bool IOSetRemoteReferences(string BaseAccessName, string NewAccessName, string MatchString, string SubstituteString, int Mode)
+        {
+            List<string> from = new List<string>(), to = new List<string>();
+            if (!string.IsNullOrEmpty(BaseAccessName) && !string.IsNullOrEmpty(NewAccessName))
+            {
+                from.Add(BaseAccessName + ":");
+                to.Add(NewAccessName + ":");
+            }
+            if (!string.IsNullOrEmpty(MatchString))
+            {
+                from.Add(MatchString);
+                to.Add(SubstituteString ?? string.Empty);
+            }
+            if (from.Count == 0 || m_embeddedSymbolList.Count == 0)
+                return false;
+            if (Mode == 0)
+            {
+                List<string> swap = from;
+                from = to;
+                to = swap;
+            }
+            bool committed;
+            string error;
+            int result = SubstituteReferenceStrings(m_embeddedSymbolList.ToArray(), from.ToArray(), to.ToArray(), out committed, out error);
+            if (result != (int)aaGraphicErrorCode.eJupiterGraphicNoError)
+                ElleLix.Diagnostics.Logger.LogWarning(GetType().FullName + ": IOSetRemoteReferences failed: " + error);
+            return result == (int)aaGraphicErrorCode.eJupiterGraphicNoError;
+        }
     }
 }

@@ -2066,8 +2066,8 @@ namespace ElleLix.Visualization.GraphicLibrary
 						DrawPrimitive(g, usedPen, usedFillBrush, usedTextBrush, font, currentDrawOptions);
                         currentDrawOptions = aaDrawOptions.None;
                     }
-                    else if ((m_errorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone) ||
-                        (m_transErrorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone) ||
+                    else if ((m_errorState != aaErrorState.None) ||
+                        (m_transErrorState != aaTransitoryErrorState.None) ||
                         (m_userInputWritePending == true))
                     {
                         // With quality status enabled, the error state draws with no child options
@@ -2105,9 +2105,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                     // If the quality status is not FILLED with default colors then draw
                     // additional outline status.
-                    if ((m_errorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone) ||
+                    if ((m_errorState != aaErrorState.None) ||
                         (m_dataQuality != ElleLix.Visualization.GraphicLibraryPublic.aaDataQuality.Good) ||
-                        (m_userInputWritePending == true) || (m_transErrorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone)
+                        (m_userInputWritePending == true) || (m_transErrorState != aaTransitoryErrorState.None)
                         )
                     {
                         aaGraphicContainer owningContainer = RootContainer;
@@ -2119,7 +2119,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                             // write give 2*1000 + 0*100 + 3*10 + 1 = 2031.
                             qualityStatusKey = (int) m_errorState * 1000 + (int) m_transErrorState * 100 + (int) m_dataQuality * 10 + ((m_userInputWritePending)?1:0);
                             aaStatusInfoHolder holder = null;
-                            Dictionary<int, aaStatusInfoHolder> statusInfoList =gqsInfo.m_statusInfoList;
+                            Dictionary<int, aaStatusInfoHolder> statusInfoList =gqsInfo.StatusInfoList;
                             statusInfoList.TryGetValue(qualityStatusKey, out holder);
                             // If the cache has no entry for this key, a holder is built from the
                             // four values. A holder that is still null, or has outlining off,

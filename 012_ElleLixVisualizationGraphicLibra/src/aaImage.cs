@@ -772,7 +772,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (sourceImage != null)
             {
                 // Only the file name is kept, without its directory.
-                m_sourceImage = Path.GetFileName(sourceImage);
+                m_sourceImage = System.IO.Path.GetFileName(sourceImage);
             }
         }
 
@@ -959,7 +959,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                 // Error, bad-quality or pending-write states replace the drawing tools with their
                 // indicator versions.
-                if (m_errorState != aaErrorState.None || m_dataQuality != aaDataQuality.Good || m_userInputWritePending || m_transErrorState != aaErrorState.None)
+                if (m_errorState != aaErrorState.None || m_dataQuality != aaDataQuality.Good || m_userInputWritePending || m_transErrorState != aaTransitoryErrorState.None)
                 {
                     ResetDrawingTools(g, ref pen, m_lineStyleData, ref fillBrush, ref textBrush, ref drawoptions);
                 }

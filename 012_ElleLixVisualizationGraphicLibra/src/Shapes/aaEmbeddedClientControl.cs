@@ -78,6 +78,16 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return m_customAnimationTypes; }
         }
 
+        /// <summary>The custom configurations the control offers (its public CustomConfigurations property), or null.</summary>
+        public ICustomConfigurationData[] CustomConfigurations
+        {
+            get
+            {
+                PropertyInfo property = m_control == null ? null : m_control.GetType().GetProperty("CustomConfigurations", BindingFlags.Public | BindingFlags.Instance);
+                return property == null ? null : property.GetValue(m_control, null) as ICustomConfigurationData[];
+            }
+        }
+
         /// <summary>
         /// Asks the host which assembly and type the visual element is, loads the assembly through
         /// the container and creates the control.
