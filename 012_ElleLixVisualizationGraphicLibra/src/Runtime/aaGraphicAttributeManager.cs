@@ -254,11 +254,12 @@ namespace ElleLix.Visualization.GraphicLibrary
             RegisterGraphicAttributes(element);
         }
 
-        public void UnregisterGraphicAttributes(aaGraphicElement element)
+        /// <summary>Removes the names registered for the element; true when there were any.</summary>
+        public bool UnregisterGraphicAttributes(aaGraphicElement element)
         {
             if (element == null)
             {
-                return;
+                return false;
             }
             string prefix = element.Name + ".";
             List<string> names = new List<string>();
@@ -273,6 +274,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 m_registered.Remove(name);
             }
+            return names.Count > 0;
         }
 
         public void UnregisterGraphicAttributes()
