@@ -28,6 +28,29 @@ namespace ElleLix.Visualization.GraphicLibrary
     //==============================================================================
     public abstract class aaDrawingShape : aaGraphicElement
     {
+        /// <summary>
+        /// A shape with line, fill and text takes every animation of those, of its place, size
+        /// and angle, and of user actions; ShowDisplay only in graphics of older versions.
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        public override aaAnimationType SupportedAnimations
+        {
+            get
+            {
+                aaAnimationType animations = aaAnimationType.UserInput | aaAnimationType.LineChangeColor | aaAnimationType.FillChangeColor |
+                    aaAnimationType.TextChangeColor | aaAnimationType.VerticalPercentFill | aaAnimationType.HorizontalPercentFill |
+                    aaAnimationType.ValueDisplay | aaAnimationType.Orientation | aaAnimationType.Visibility | aaAnimationType.Disable |
+                    aaAnimationType.VerticalLocation | aaAnimationType.HorizontalLocation | aaAnimationType.Height | aaAnimationType.Width |
+                    aaAnimationType.ActionScript | aaAnimationType.VerticalSlider | aaAnimationType.HorizontalSlider | aaAnimationType.ShowSymbol |
+                    aaAnimationType.HideSymbol | aaAnimationType.Tooltip | aaAnimationType.PushButton | aaAnimationType.Blink;
+                if (OwningContainer != null && OwningContainer.m_graphicVersion < 36u)
+                {
+                    animations |= aaAnimationType.ShowDisplay;
+                }
+                return animations;
+            }
+        }
+
         public aaDrawingShape()
             : base()
         {
