@@ -64,7 +64,7 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
   #region Property Sources
   private List<IaaRuntimePropertyProvider> m_lstPropertySources = new List<IaaRuntimePropertyProvider>();
   #endregion
-  private aaQuality m_cachedDataQuality;
+  private aaQuality m_cachedDataQuality = new aaQuality();
 
 	#region "Constructors & Destructors"
 	/// <summary>
