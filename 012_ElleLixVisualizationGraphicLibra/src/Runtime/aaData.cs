@@ -249,11 +249,25 @@ namespace ElleLix.Visualization.GraphicLibrary
             return array != null ? array.GetValue(index) : null;
         }
 
-        /// <summary>Index 0 is the value itself unless it is an array.</summary>
+        /// <summary>
+        /// The value as the message-exchange runtime takes it; an index above zero picks that
+        /// element (counted from 1) of an array.
+        /// </summary>
         public object GetMxValue(int arrayIndex)
         {
+            object value = m_value;
             Array array = m_value as Array;
-            return array != null ? array.GetValue(arrayIndex) : m_value;
+            if (array != null && arrayIndex > 0 && arrayIndex <= array.Length)
+            {
+                value = array.GetValue(arrayIndex - 1);
+            }
+            ElleLix.Core.MxValueClass mx = new ElleLix.Core.MxValueClass();
+            if (value is bool) mx.PutBoolean((bool)value);
+            else if (value is int || value is short || value is byte) mx.PutInteger(Convert.ToInt32(value));
+            else if (value is float) mx.PutFloat((float)value);
+            else if (value is double || value is decimal || value is long) mx.PutDouble(Convert.ToDouble(value, CultureInfo.InvariantCulture));
+            else if (value != null) mx.PutString(value is IFormattable ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture) : value.ToString());
+            return mx;
         }
 
         /// <summary>The value converted to the .NET type of the given data type.</summary>
