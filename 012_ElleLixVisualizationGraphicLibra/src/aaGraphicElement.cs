@@ -785,6 +785,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                 // A clone shares its container and ambient data by reference. They are not copied.
                 clone.m_container = m_container;
                 clone.m_sharedAmbientData = m_sharedAmbientData;
+                // The copy was loaded through the versioned Load, which leaves the derived
+                // geometry (bounds, angle, origin) to the caller.
+                clone.InitializeCalculatedGeometry();
             }
         }
 

@@ -39,9 +39,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             try
             {
-                // The schema path comes from the registry; if the key is missing the path is null
-                // and the result is just the file name, which usually fails File.Exists.
-                string strSchemaFile = EllelixBinPath() + @"\aaGraphics.xsd";
+                // The schema lies in the product's bin folder (registry RootPath), or beside this
+                // library when no such folder is registered.
+                string strSchemaFile = Path.Combine(EllelixBinPath(), "aaGraphics.xsd");
 
                 // do validation only if graphic schema file is available.
                 if (!File.Exists(strSchemaFile))
@@ -61,7 +61,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 settings.ValidationEventHandler += new ValidationEventHandler(validator_ValidationEventHandler);                    
                 // Only elements in this namespace are checked against the schema; content in other
                 // namespaces is not validated against it.
-                settings.Schemas.Add("http://www.galleto.com/ElleLix", strSchemaFile );
+                settings.Schemas.Add("http://www.graphics-vendor.example/Platform", strSchemaFile );
                 using (XmlReader reader = XmlReader.Create(strFileName, settings))
                 {
                     // Validation happens as the reader advances, so the whole file must be read to
@@ -110,10 +110,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Ellelix\Framework");
             if (rk != null)
             {
-                // A missing RootPath value makes ToString throw a NullReferenceException.
-                ellelixBinPath = rk.GetValue("RootPath").ToString();
+                ellelixBinPath = rk.GetValue("RootPath") as string;
                 rk.Close();
             }
+            if (string.IsNullOrEmpty(ellelixBinPath))
+                ellelixBinPath = Path.GetDirectoryName(typeof(aaXmlValidator).Assembly.Location);
             return ellelixBinPath;
         }
 

@@ -18,9 +18,10 @@ namespace ElleLix.Visualization.GraphicLibrary
         protected aaColor m_color;
         protected int m_transparency;
 
+        /// <summary>A black fill, the colour of new lines and texts.</summary>
         public aaSolidFill()
         {
-            m_color = new aaColor(System.Drawing.Color.White);
+            m_color = new aaColor(System.Drawing.Color.Black);
         }
 
         public aaSolidFill(aaColor color) : this(color, 0)

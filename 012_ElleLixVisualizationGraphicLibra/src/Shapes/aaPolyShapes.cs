@@ -23,7 +23,28 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             m_lineStyleData = new aaLineStyleData(this, !IsClosed);
             if (IsClosed)
-                m_fillStyleData = new aaFillStyleData(this);
+                m_fillStyleData = aaBoxShape.CreateWhiteFill(this);
+        }
+
+        /// <summary>The base rectangle is the bounds of the unrotated control points.</summary>
+        protected override void RecalculateBounds_Internal(bool recalculateBaseBounds)
+        {
+            if (recalculateBaseBounds && m_baseControlPoints != null && m_baseControlPoints.Length > 0)
+            {
+                aaPointF[] points = new aaPointF[m_baseControlPoints.Length];
+                for (int i = 0; i < points.Length; i++)
+                    points[i] = new aaPointF(m_baseControlPoints[i]);
+                m_baseRect = ElleLix.Visualization.GraphicLibrary.Common.aaMath.GetBounds(points);
+                m_baseRectPts = null;
+                if (m_owningContainer is aaEmbeddedContainerElement)
+                    RecalculateBaseRect_Local();
+                else
+                {
+                    m_baseRectLocal = m_baseRect;
+                    m_baseRectLocalPts = null;
+                }
+            }
+            base.RecalculateBounds_Internal(recalculateBaseBounds);
         }
 
         /// <summary>Adds the outline through the points to the path.</summary>
