@@ -432,7 +432,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             if (m_Script != null)
             {
-                m_hasErrors = m_Script.Compile(compiler, hostingElement, compiledData,  null, out m_ErrorString);
+                m_hasErrors = !m_Script.Compile(compiler, hostingElement, compiledData,  null, out m_ErrorString);
 
                 error = m_ErrorString;
             }

@@ -986,7 +986,21 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_messageExchangeTimeout.Startup();
                 m_aaSubscriptionManager.SubscribeExpression(m_messageExchangeTimeout, this, m_messageExchangeTimeout, m_messageExchangeTimeout, string.Empty);
             }
+
+            // The window and named scripts start with the container; OnShow registers them.
+            foreach (DictionaryEntry entry in m_scripttable)
+            {
+                ((aaScript)entry.Value).Startup(p_aaSubscriptionManager, l_aaParentContainer, this, this, OwningObjectTagname);
+            }
+            if (m_Namedscripttable != null)
+            {
+                foreach (aaNamedScript script in m_Namedscripttable.Values)
+                {
+                    script.Startup(p_aaSubscriptionManager, l_aaParentContainer, this, this, OwningObjectTagname);
+                }
+            }
         }
+
 
         internal override void OnShow(aaDataSubscriptionManager p_aaSubscriptionManager, bool runOnShowScript)
         {
@@ -1166,6 +1180,18 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         internal override void Shutdown(aaDataSubscriptionManager p_aaSubscriptionManager)
         {
+            // The named and window scripts stop with the container, as they started with it.
+            if (m_Namedscripttable != null)
+            {
+                foreach (aaNamedScript script in m_Namedscripttable.Values)
+                {
+                    script.Shutdown(p_aaSubscriptionManager, this);
+                }
+            }
+            foreach (DictionaryEntry entry in m_scripttable)
+            {
+                ((aaScript)entry.Value).Shutdown(p_aaSubscriptionManager, this);
+            }
             base.Shutdown(p_aaSubscriptionManager);
             
             if (m_messageExchangeTimeout != null)

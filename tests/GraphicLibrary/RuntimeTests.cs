@@ -24,6 +24,7 @@ namespace Tests.GraphicLibrary
         public RuntimeTests()
         {
             m_runtime.SetAttribute("Tank1.Level", Int(40), MxRuntimeStub.QualityGood);
+            m_runtime.SetAttribute("Counter", Int(0), MxRuntimeStub.QualityGood);
             m_manager = new aaDataSubscriptionManager(50, false, new object(), m_runtime, string.Empty);
             aaGlobalGraphicData.m_subscriptionManager = m_manager;
             m_display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
@@ -98,6 +99,22 @@ namespace Tests.GraphicLibrary
 
             script.OnMouseDown(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 20, 20, 0));
             Assert.Equal(41, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+        }
+
+        [Fact]
+        public void AnOnTrueNamedScriptRunsOnceEachTimeItsConditionBecomesTrue()
+        {
+            var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
+            var script = new aaScript(aaScriptType.OnTrue) { ScriptText = "Counter = Counter + 1;" };
+            m_display.NamedScripts = new System.Collections.SortedList { { "Count", new aaNamedScript("Count", trigger, script, 0) } };
+            Start();
+
+            SetLevel(60);
+            SetLevel(70);
+            Assert.Equal(1, m_runtime.GetAttribute("Counter").GetInteger());
+            SetLevel(40);
+            SetLevel(55);
+            Assert.Equal(2, m_runtime.GetAttribute("Counter").GetInteger());
         }
 
         [Fact]
