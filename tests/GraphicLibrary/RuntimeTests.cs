@@ -90,6 +90,51 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AFillColourFollowsTheBreakpoints_AndBadQualityLeavesItAsItIs()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var fill = (aaColorChangeFillAnimation)rectangle.Animations.Add(aaAnimationType.FillChangeColor);
+            fill.Expression.ExpressionString = "Tank1.Level";
+            aaFillStyle low = new aaFillStyle(new aaColor(System.Drawing.Color.Green));
+            aaFillStyle high = new aaFillStyle(new aaColor(System.Drawing.Color.Red));
+            fill.SetBreakPointsAndColors(2, new[] { new aaExpression { ExpressionString = "0" }, new aaExpression { ExpressionString = "50" } },
+                new[] { low, high }, new[] { aaBreakpointOperator.GreaterThanEqual, aaBreakpointOperator.GreaterThanEqual }, new bool[2]);
+            Start();
+            Assert.Equal(low, rectangle.m_fillStyleData.FillStyle);
+
+            SetLevel(60);
+            Assert.Equal(high, rectangle.m_fillStyleData.FillStyle);
+            m_runtime.SetAttribute("Tank1.Level", Int(10), 0);
+            Tick();
+            Assert.Equal(high, rectangle.m_fillStyleData.FillStyle);
+        }
+
+        private class Changes : IExpressionDataChangeCallback
+        {
+            public int Count;
+            public void OnExpressionDataChange(int userData) { Count += userData; }
+        }
+
+        [Fact]
+        public void ClientCodeGetsTheChangesOfAnExpressionItSubscribes()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            Start();
+            var expression = new aaExpression { ExpressionString = "Tank1.Level * 2" };
+            string error;
+            Assert.True(expression.Compile(null, rectangle, aaCompileContext.ClientScriptExpresssion, false, null, out error));
+            var changes = new Changes();
+            int handle;
+            var subscription = new aaExpressionSubscription(rectangle);
+            subscription.Subscribe(expression, changes, 1, out handle);
+            subscription.Activate(handle);
+            Tick();
+            SetLevel(45);
+            Assert.Equal(90, expression.m_expressionValue.Integer);
+            Assert.True(changes.Count >= 1);
+        }
+
+        [Fact]
         public void AMouseDownScriptWritesItsResultBackThroughTheProvider()
         {
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
