@@ -1371,7 +1371,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             base.Save(w);
             w.Write(m_imageOnly);
             // This flag tells the loader whether a length-prefixed image block follows.
-            w.Write(m_image != null);
+            w.Write(m_imageStream != null);
             SaveImage(w, m_imageStream);
             w.Write((byte)m_imageStyle);
             w.Write((byte)m_imageAlignment);

@@ -114,7 +114,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 rk.Close();
             }
             if (string.IsNullOrEmpty(ellelixBinPath))
-                ellelixBinPath = Path.GetDirectoryName(typeof(aaXmlValidator).Assembly.Location);
+                ellelixBinPath = Path.GetDirectoryName(new Uri(typeof(aaXmlValidator).Assembly.CodeBase).LocalPath);
             return ellelixBinPath;
         }
 

@@ -1,0 +1,179 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using ElleLix.Visualization.GraphicLibrary;
+using Xunit;
+
+namespace Tests.GraphicLibrary
+{
+    /// <summary>Building, painting, saving and loading graphics through the containers (issue 6).</summary>
+    public class ModelTests
+    {
+        static string TempFile(string ext)
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
+        }
+
+        [Fact]
+        public void ShapesAddedInCodeHaveTheirPlaceAndUniqueNames()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var r = s.AddRectangle(10, 10, 100, 50);
+            var r2 = s.AddRectangle(0, 0, 5, 5);
+            var line = s.AddLine(new PointF(0, 0), new PointF(50, 0));
+            var poly = s.AddPolyLine(new[] { new PointF(0, 0), new PointF(20, 10), new PointF(40, 0) });
+            s.AddEllipse(20, 70, 30, 20);
+            s.AddText(5, 5, 40, 12);
+
+            Assert.Equal(6, s.Count);
+            Assert.Equal(new[] { 10, 10, 100, 50 }, new[] { r.X, r.Y, r.Width, r.Height });
+            Assert.Equal(50f, line.BoundingRect.Width);
+            Assert.Equal(new RectangleF(0, 0, 40, 10), (RectangleF)poly.BoundingRect);
+            Assert.NotEqual(r.Name, r2.Name);
+            Assert.Same(r, s.GetElement(r.Name, true));
+        }
+
+        [Fact]
+        public void DrawFillsTheInsideAndStrokesTheEdgeAndTheThumbnailIsAPng()
+        {
+            var s = new aaSymbolGraphicContainer();
+            s.AddRectangle(10, 10, 100, 50);
+            using (var bmp = new Bitmap(200, 100))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.Magenta);
+                s.Draw(g);
+                Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(50, 30).ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(10, 30).ToArgb());
+                Assert.Equal(Color.Magenta.ToArgb(), bmp.GetPixel(150, 80).ToArgb());
+            }
+            using (var png = Image.FromStream(new MemoryStream(s.GetThumbnail())))
+                Assert.True(png.Width >= 100 && png.Height >= 50);
+        }
+
+        [Fact]
+        public void BinarySaveLoadAndCloneKeepElementsAndNewerVersionsAreRefused()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var r = s.AddRectangle(10, 10, 100, 50);
+            r.Name = "R1";
+            r.LineWeight = 3;
+            s.AddCurve(new[] { new PointF(0, 0), new PointF(20, 10), new PointF(40, 0) });
+            byte[] bytes = s.Save();
+            Assert.Equal(0x32, bytes[0]);
+            Assert.Equal(203u, BitConverter.ToUInt32(bytes, 1));
+
+            var t = new aaSymbolGraphicContainer();
+            t.Load(bytes);
+            Assert.Equal(2, t.Count);
+            var copy = Assert.IsType<aaRectangle>(t.GetElement("R1", true));
+            Assert.Equal(new[] { 10, 10, 100, 50, 3 }, new[] { copy.X, copy.Y, copy.Width, copy.Height, copy.LineWeight });
+            Assert.IsType<aaCurve>(t[1]);
+
+            var clone = Assert.IsType<aaRectangle>(r.Clone());
+            Assert.NotSame(r, clone);
+            Assert.Equal(r.BoundingRect, clone.BoundingRect);
+
+            byte[] newer = (byte[])bytes.Clone();
+            BitConverter.GetBytes(204u).CopyTo(newer, 1);
+            var u = new aaSymbolGraphicContainer();
+            u.Load(newer);
+            Assert.Equal(0, u.Count);
+        }
+
+        [Fact]
+        public void XmlExportValidatesAndImportsTheSameGraphicWhateverTheCulture()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddRectangle(0.5f, 0, 10, 10);
+            var b = s.AddEllipse(20, 0, 10, 10);
+            s.AddGroup(new object[] { a, b });
+            s.AddLine(new PointF(0, 40), new PointF(30, 40));
+            string file = TempFile(".xml");
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                s.ExportXML(file);
+                var doc = new XmlDocument();
+                doc.Load(file);
+                Assert.Equal("aa:Symbol", doc.DocumentElement.Name);
+                Assert.Equal("203", doc.DocumentElement.GetAttribute("GraphicVersion"));
+                Assert.Equal(2, doc.DocumentElement["GraphicElements"].ChildNodes.Count);
+                using (var validator = new aaXmlValidator())
+                    Assert.Equal(0, validator.Validate(file));
+
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+                var t = new aaSymbolGraphicContainer();
+                t.ImportXML(file);
+                Assert.Equal(2, t.Count);
+                var group = Assert.IsType<aaGroup>(t[0]);
+                Assert.Equal(2, group.Count);
+                Assert.Equal(new RectangleF(0.5f, 0, 29.5f, 10), (RectangleF)group.BoundingRect);
+                Assert.IsType<aaLine>(t[1]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void GroupTakesTheUnionOfItsElementsAndUngroupPutsThemBack()
+        {
+            var s = new aaSymbolGraphicContainer();
+            s.AddRectangle(50, 50, 5, 5);
+            var a = s.AddRectangle(0, 0, 10, 10);
+            var b = s.AddRectangle(20, 0, 10, 10);
+            var group = s.AddGroup(new object[] { a, b });
+            Assert.Equal(2, s.Count);
+            Assert.Equal(new RectangleF(0, 0, 30, 10), (RectangleF)group.BoundingRect);
+            Assert.Same(a, s.FindObjectAtPoint(5, 5, false) == group ? a : s.FindObjectAtPoint(5, 5, false));
+
+            int index = s.IndexOf(group);
+            var parts = aaGraphicContainer.Ungroup(group);
+            Assert.Equal(2, parts.Count);
+            Assert.Equal(3, s.Count);
+            Assert.Same(a, s[index]);
+            Assert.Same(b, s[index + 1]);
+            Assert.Equal(new RectangleF(20, 0, 10, 10), (RectangleF)b.BoundingRect);
+        }
+
+        [Fact]
+        public void ImagesSurviveBinaryAndXmlAndKeepOnlyTheFileName()
+        {
+            var s = new aaSymbolGraphicContainer();
+            string png = TempFile(".png");
+            using (var bmp = new Bitmap(32, 32))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                    g.Clear(Color.Red);
+                bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                s.AddImage(0, 0, 32, 32, bmp).SetImageData(png);
+            }
+            Assert.Equal(Path.GetFileName(png), ((aaImage)s[0]).SourceImage);
+            File.Delete(png);
+            var t = new aaSymbolGraphicContainer();
+            t.Load(s.Save());
+            var loaded = Assert.IsType<aaImage>(t[0]);
+            Assert.Equal(Color.Red.ToArgb(), ((Bitmap)loaded.Image).GetPixel(16, 16).ToArgb());
+
+            string file = TempFile(".xml");
+            try
+            {
+                t.ExportXML(file);
+                var u = new aaSymbolGraphicContainer();
+                u.ImportXML(file);
+                Assert.Equal(Color.Red.ToArgb(), ((Bitmap)Assert.IsType<aaImage>(u[0]).Image).GetPixel(16, 16).ToArgb());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
