@@ -3,6 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+gcc -shared -fPIC -O2 -o stubs/TagServer/libwwclintf.so stubs/TagServer/wwclintf.c -lpthread
 dotnet build ElleLix.sln -c Release -nologo -v q
 runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 status=0
