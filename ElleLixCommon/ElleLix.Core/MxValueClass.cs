@@ -14,6 +14,9 @@ namespace ElleLix.Core
 
         public MxDataType GetDataType() { return m_type; }
 
+        /// <summary>The value read as an MX type code, as attributes that describe a type hold it.</summary>
+        public MxDataType GetMxDataType() { return (MxDataType)GetInteger(); }
+
         public bool GetBoolean() { return Convert.ToBoolean(m_value, CultureInfo.InvariantCulture); }
         public int GetInteger() { return Convert.ToInt32(m_value, CultureInfo.InvariantCulture); }
         public float GetFloat() { return Convert.ToSingle(m_value, CultureInfo.InvariantCulture); }

@@ -245,8 +245,8 @@ int wwCliUnAdviseEx(int hConn, int hItem)
 /*
  * Called as (h, item, type, pointer) for discrete, integer and string values and as
  * (h, item, type, float) for reals. The float is the first floating-point argument, so it
- * arrives in `real` wherever floats travel in their own registers (x86-64, Arm); on 32-bit x86
- * both travel on the stack and the float's bits are in `value`.
+ * arrives in `real` wherever floats travel in their own registers (x86-64, Arm64, Arm hard-float);
+ * on 32-bit x86 and soft-float Arm the float's bits are in `value`.
  */
 int wwCliPoke(int hConn, int hItem, int type, intptr_t value, float real)
 {
@@ -260,7 +260,7 @@ int wwCliPoke(int hConn, int hItem, int type, intptr_t value, float real)
         ack(c, hConn, CAL_SETDATAERROR, hItem);
         return 0;
     }
-#if defined(__i386__)
+#if defined(__i386__) || (defined(__arm__) && !defined(__ARM_PCS_VFP))
     if (type == PT_REAL)
         memcpy(&real, &value, sizeof real);
 #endif
