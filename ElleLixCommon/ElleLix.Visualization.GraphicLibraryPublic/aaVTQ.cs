@@ -15,5 +15,8 @@ namespace ElleLix.Visualization.GraphicLibraryPublic
             m_time = time;
             m_quality = quality;
         }
+
+        /// <summary>A value with no time (DateTime.MinValue).</summary>
+        public aaVTQ(IData value, aaQuality quality) : this(value, DateTime.MinValue, quality) { }
     }
 }
