@@ -1,0 +1,95 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ElleLix.Configuration.GraphicHelper;
+using ElleLix.Core;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace Tests.GraphicHelper
+{
+    public class GraphicHelperTests
+    {
+        static readonly byte[] Png = { 0x89, (byte)'P', (byte)'N', (byte)'G' };
+        static readonly Lazy<string> Gauges = new Lazy<string>(BuildGauges);
+
+        // Gauges.dll (company "Acme Corp") with one listable control, an abstract one and a Form,
+        // plus a German satellite beside it.
+        static string BuildGauges()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "gh-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "de"));
+            File.WriteAllBytes(Path.Combine(dir, "de", "Gauges.resources.dll"), new byte[0]);
+            var options = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll" }, Path.Combine(dir, "Gauges.dll"));
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options,
+                "[assembly: System.Reflection.AssemblyCompany(\"Acme Corp\")] namespace Ns { " +
+                "public class Dial : System.Windows.Forms.UserControl {} " +
+                "public abstract class Knob : System.Windows.Forms.UserControl {} " +
+                "public class Panel : System.Windows.Forms.Form {} }");
+            Assert.False(results.Errors.HasErrors);
+            return options.OutputAssembly;
+        }
+
+        [Fact]
+        public void ListsTheControlsOfADllInTheClientControlDomain()
+        {
+            string file = Gauges.Value, dir = Path.GetDirectoryName(file), error;
+            string[] fullNames, names;
+            IMxValue[] thumbnails;
+            List<string> locations, satellites;
+            string vendor;
+            Type worker = typeof(ClientControlInfoInternal);
+            using (ClientControlInfo info = ClientControlInfo.SetupClientControlInfo(new ClientControlInfo(), "ClientControl AppDomain", file, worker, worker.Assembly.FullName, out error))
+            {
+                info.m_cc.GetClientControlInfos(file, out fullNames, out names, out thumbnails, out locations, out satellites, out vendor, out error);
+            }
+            Assert.Equal(new[] { "Dial" }, names);
+            Assert.Equal(new[] { "Ns.Dial" }, fullNames);
+            Assert.Equal("Acme_Corp__Gauges.dll", vendor);
+            Assert.Equal(new[] { file, Path.Combine(dir, "de", "Gauges.resources.dll") }, locations);
+            Assert.Equal(new[] { Path.Combine(dir, "de") }, satellites);
+            int id;
+            Assert.Equal(Png, ((MxValue)thumbnails.Single()).GetCustomStructVB(out id).Take(4));
+        }
+
+        [Fact]
+        public void ThumbnailDataIsPngOrNullWithTheError()
+        {
+            var cc = new ClientControlInfoInternal();
+            string error;
+            Assert.Equal(Png, cc.GetThumbNailData(Gauges.Value, "Ns.Dial", true, out error).Take(4));
+            Assert.Null(cc.GetThumbNailData(Gauges.Value, "Ns.Gone", true, out error));
+            Assert.Contains("Ns.Gone", error);
+        }
+
+        [Fact]
+        public void WellKnownFinderNeedsAPath()
+        {
+            Assert.Throws<ArgumentNullException>(() => new WKCCFinder().Initialize(null));
+        }
+
+        [Fact]
+        public void DefinitionSavesVersion1AndLoadsBack()
+        {
+            byte[] bytes;
+            new aaClientControlVisualElementDefinition("Gauges.dll", "Ns.Dial", "Acme", "").Save(out bytes);
+            byte[] expected = new byte[] { 1, 0, 0, 0 }.Concat(new[] { "Gauges.dll", "Ns.Dial", "Acme", "" }
+                .SelectMany(f => new[] { (byte)f.Length }.Concat(System.Text.Encoding.ASCII.GetBytes(f)))).ToArray();
+            Assert.Equal(expected, bytes);
+            var loaded = new aaClientControlVisualElementDefinition(bytes);
+            Assert.Equal(new[] { "Gauges.dll", "Ns.Dial", "Acme", "" }, new[] { loaded.AssemblyName, loaded.ControlTypeName, loaded.VendorName, loaded.ErrorMessage });
+        }
+
+        [Fact]
+        public void DefinitionShortBufferLeavesFieldsEmptyAndNullFieldSavesNothing()
+        {
+            var empty = new aaClientControlVisualElementDefinition(new byte[] { 1 });
+            Assert.Equal(new[] { "", "", "", "" }, new[] { empty.AssemblyName, empty.ControlTypeName, empty.VendorName, empty.ErrorMessage });
+            byte[] bytes;
+            new aaClientControlVisualElementDefinition("Gauges.dll", null, "Acme", "").Save(out bytes);
+            Assert.Null(bytes);
+        }
+    }
+}
