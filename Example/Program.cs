@@ -9,6 +9,8 @@ namespace Example
         {
             ThemeColorExample.Run();
             BrowserFilterExample.Run();
+            LogOnEventsExample.Run();
+            FunctionCategoryExample.Run();
         }
     }
 }
