@@ -266,7 +266,6 @@ namespace ObjectDesignServerInterop {
     /// then read the wrong values.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack=2)]
-    [SuppressUnmanagedCodeSecurity()]
     public struct MxAttributeHandle {
         public short primitiveId;
         public short attributeId;
@@ -277,20 +276,17 @@ namespace ObjectDesignServerInterop {
 
     [StructLayout(LayoutKind.Sequential, Pack=4)]
     [GuidAttribute("3BCAE784-9DA2-46E8-9506-D00CE6D6E1B5")]
-    [SuppressUnmanagedCodeSecurity()]
     public struct ObjectContext {
         public ObjectCreatedByOperation createdBy;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack=4)]
-    [SuppressUnmanagedCodeSecurity()]
     public struct ObjectNameInfo {
         [MarshalAs(UnmanagedType.BStr)] public string bstrTagname;
         public Namespace namespaceId;
     }
 
     [StructLayout(LayoutKind.Sequential, Pack=4)]
-    [SuppressUnmanagedCodeSecurity()]
     [ComConversionLoss()]
     public struct PrimitiveAttributeTableEntry {
         [ComConversionLoss()] public IntPtr attributeData;
@@ -298,7 +294,6 @@ namespace ObjectDesignServerInterop {
 
     [StructLayout(LayoutKind.Sequential, Pack=4)]
     [GuidAttribute("43529BD9-3860-4343-BC7E-697B9F8B344D")]
-    [SuppressUnmanagedCodeSecurity()]
     public struct InternationalizedString {
         public int locale;
         [MarshalAs(UnmanagedType.BStr)] public string internationalizedStr;
@@ -310,7 +305,6 @@ namespace ObjectDesignServerInterop {
     /// and types must match the native struct exactly.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack=4)]
-    [SuppressUnmanagedCodeSecurity()]
     public struct MxStatus {
         public short success;
         public MxStatusCategory category;
@@ -318,7 +312,6 @@ namespace ObjectDesignServerInterop {
         public short detail;
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxSecurityClassification {
         MxSecurityUndefined = -1,
         MxSecurityFreeAccess = 0,
@@ -330,7 +323,6 @@ namespace ObjectDesignServerInterop {
         MxSecurityViewOnly = 6,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxStatusCategory {
         MxStatusCategoryUnknown = -1,
         MxCategoryOk = 0,
@@ -344,7 +336,6 @@ namespace ObjectDesignServerInterop {
         MxCategoryOtherError = 8,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxStatusDetail {
         MX_S_Success = 0,
         MX_E_RequestTimedOut = 1,
@@ -392,7 +383,6 @@ namespace ObjectDesignServerInterop {
         MX_E_AutomationObjectSpecificError = 8000,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxStatusSource {
         MxSourceUnknown = -1,
         MxSourceRequestingLmx = 0,
@@ -403,7 +393,6 @@ namespace ObjectDesignServerInterop {
         MxSourceRespondingAutomationObject = 5,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxDataType {
         MxDataTypeUnknown = -1,
         MxNoData = 0,
@@ -430,7 +419,6 @@ namespace ObjectDesignServerInterop {
         MxDataTypeEND = 17,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxAttributeCategory {
         MxCategoryUndefined = -1,
         MxCategoryPackageOnly = 0,
@@ -459,7 +447,6 @@ namespace ObjectDesignServerInterop {
         MxAttributeCategoryEND = 19,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxResolutionStatus {
         MxReferenceUndefined = -1,
         MxReferenceUnresolved = 0,
@@ -467,7 +454,6 @@ namespace ObjectDesignServerInterop {
         MxReferenceAttributeNotPresent = 2,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum MxPropertyLockedEnum {
         MxUndefinedLockedStatus = -1,
         MxUnLocked = 0,
@@ -479,7 +465,6 @@ namespace ObjectDesignServerInterop {
         MxPropertyLockedEnumEND = 3,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum Namespace {
         Undefined = 0,
         AutomationObject = 1,
@@ -487,7 +472,6 @@ namespace ObjectDesignServerInterop {
         VisualElement = 3,
     }
 
-    [SuppressUnmanagedCodeSecurity()]
     public enum ObjectCreatedByOperation {
         eCreatedByUndefined = 0,
         eCreatedByCreateObject = 1,

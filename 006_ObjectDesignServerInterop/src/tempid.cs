@@ -11,63 +11,63 @@ namespace ObjectDesignServerInterop
     /// in step. ComVisible(false) keeps these delegates out of COM while events are hooked from
     /// .NET.
     /// </summary>
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_ObjDefinitionAddedEventHandler([In, MarshalAs(UnmanagedType.Interface)] ObjectDefinition ObjectDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_ObjDefinitionModifiedEventHandler([In, MarshalAs(UnmanagedType.Interface)] ObjectDefinition ObjectDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_ObjDefinitionDeletedEventHandler([In, MarshalAs(UnmanagedType.Interface)] ObjectDefinition ObjectDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_AttrDefinitionAddedEventHandler([In, MarshalAs(UnmanagedType.Interface)] AttributeDefinition AttributeDefinitionx);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_AttrDefinitionModifiedEventHandler([In, MarshalAs(UnmanagedType.Interface)] AttributeDefinition AttributeDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_AttrDefinitionDeletedEventHandler([In, MarshalAs(UnmanagedType.Interface)] AttributeDefinition AttributeDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_PrimDefinitionAddedEventHandler([In, MarshalAs(UnmanagedType.Interface)] PrimitiveDefinition PrimitiveDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_PrimDefinitionModifiedEventHandler([In, MarshalAs(UnmanagedType.Interface)] PrimitiveDefinition PrimitiveDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_PrimDefinitionDeletedEventHandler([In, MarshalAs(UnmanagedType.Interface)] PrimitiveDefinition PrimitiveDefinition);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_PrimInstanceAddedEventHandler([In, MarshalAs(UnmanagedType.Interface)] PrimitiveInstance PrimitiveInstance);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_PrimInstanceModifiedEventHandler([In, MarshalAs(UnmanagedType.Interface)] PrimitiveInstance PrimitiveInstance);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_PrimInstanceDeletedEventHandler([In, MarshalAs(UnmanagedType.Interface)] PrimitiveInstance PrimitiveInstance);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_AttrInstanceAddedEventHandler([In, MarshalAs(UnmanagedType.Interface)] AttributeInstance AttributeInstance);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_AttrInstanceModifiedEventHandler([In, MarshalAs(UnmanagedType.Interface)] AttributeInstance AttributeInstance);
 
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_AttrInstanceDeletedEventHandler([In, MarshalAs(UnmanagedType.Interface)] AttributeInstance AttributeInstance);
 
     /// <summary>
     /// Delegate form of the Error event: message is the text to show, Buttons the requested button
     /// and icon flags, and result is written by the handler and returned to the server.
     /// </summary>
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_ErrorEventHandler([In, MarshalAs(UnmanagedType.BStr)] string message, [In, Out] ref short result, [In] short Buttons);
 
     /// <summary>
     /// Carries the name as it was before the change, since the definition passed in already holds
     /// the new name.
     /// </summary>
-    [TypeLibType((System.Int16) (16)), ComVisible(false)]
+    [ComVisible(false)]
     public delegate void __DesignEvent_AttrDefinitionNameModifiedEventHandler([In, MarshalAs(UnmanagedType.Interface)] AttributeDefinition AttributeDefinition, [In, MarshalAs(UnmanagedType.BStr)] string PreviousName);
 
     /// <summary>
@@ -194,7 +194,6 @@ namespace ObjectDesignServerInterop
     /// Reply values for the Error event's result argument. They range from 1 to 7, and 0 is not a
     /// defined reply.
     /// </summary>
-    [SuppressUnmanagedCodeSecurity]
     public enum __MIDL___MIDL_itf_ObjectDesignServerExt_0095_0001
     {
         vbOK = 1,
@@ -206,6 +205,8 @@ namespace ObjectDesignServerInterop
         vbNo = 7
     }
 
+    // The IStream.cs copy of tagSTATSTG is the one built; this duplicate stays out.
+#if TEMPID_TAGSTATSTG
     /// <summary>
     /// Pack 8 and sequential layout must match the native structure's layout, because any changed
     /// field order or size shifts every field after it.
@@ -230,6 +231,7 @@ namespace ObjectDesignServerInterop
         public uint grfStateBits;
         public uint reserved;
     }
+#endif
 
     /// <summary>
     /// Flags for the Error event's Buttons argument, combined by bitwise OR from separate groups:
@@ -238,7 +240,6 @@ namespace ObjectDesignServerInterop
     /// group's default. For example, vbYesNo | vbQuestion | vbDefaultButton2 = 4 + 0x20 + 0x100 =
     /// 0x124.
     /// </summary>
-    [SuppressUnmanagedCodeSecurity]
     public enum __MIDL___MIDL_itf_ObjectDesignServerExt_0095_0002
     {
         vbOKOnly = 0,
@@ -263,7 +264,6 @@ namespace ObjectDesignServerInterop
         vbMsgBoxSetForeground = 0x10000
     }
 
-    [SuppressUnmanagedCodeSecurity]
     public enum __MIDL___MIDL_itf_ObjectDesignServerExt_0117_0001
     {
         /// <summary>
@@ -273,7 +273,6 @@ namespace ObjectDesignServerInterop
         ATTRCOOKIE_INVALIDHANDLE = -1
     }
 
-    [SuppressUnmanagedCodeSecurity]
     public enum eFileType
     {
         eUndefinedFileType = 0,
@@ -293,7 +292,6 @@ namespace ObjectDesignServerInterop
     /// Members have no explicit values, so eAttribute_NoError is 0 and each following member counts
     /// up by one. Inserting or reordering members changes every code after that point.
     /// </summary>
-    [SuppressUnmanagedCodeSecurity]
     public enum eAttributeOperationResultCode
     {
         eAttribute_NoError,
