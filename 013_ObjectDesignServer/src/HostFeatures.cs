@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace ObjectDesignServer
 {
     using Microsoft.VisualBasic;
-    using Microsoft.VisualBasic.Compatibility.VB6;
     using ObjectDesignServerInterop;
     using System.Runtime.InteropServices;
     using Base = ObjectDesignServerInterop.HostFeatures;
@@ -41,6 +40,10 @@ namespace ObjectDesignServer
         {
             return mCol.Count;
         }
+
+        int Base.Count => get_Count();
+
+        VBGUID Base.this[short Index] => get_Item(Index);
 
         public void Remove(short Index)
         {

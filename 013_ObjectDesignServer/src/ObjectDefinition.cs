@@ -8,9 +8,7 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using Microsoft.VisualBasic;
 using ObjectDesignServerInterop;
-using Scripting;
 
-using stdole;
 
 using StringLists = System.Collections.Generic.List<string>;
 
