@@ -66,5 +66,10 @@ namespace ObjectDesignServer
         {
             ObjectDesign.HostFeaturesCount--;
         }
+
+        ~HostFeatures()
+        {
+            Class_Terminate_Renamed();
+        }
     }
 }

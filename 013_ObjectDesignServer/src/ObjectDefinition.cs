@@ -1024,6 +1024,7 @@ namespace ObjectDesignServer
         /// 100 and is advanced by reference as the primitive tree is walked.
         /// </summary>
         public void SetIDsAndOverrides() {
+            m_AttributeOverrides?.Destruct();
             m_AttributeOverrides = new AttributeInstances();
             PrimitiveDefinition MainPrim = (PrimitiveDefinition)get_MainPrimitive();
             short LatestIOTagNumber = 100;

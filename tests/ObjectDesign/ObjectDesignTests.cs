@@ -243,6 +243,7 @@ namespace Tests.ObjectDesign
             def.set_ExtraData("A", "2");
             Assert.Equal(1, Modified);
             def.SetIDsAndOverrides();
+            def.SetIDsAndOverrides();
             def.Destruct();
             Assert.Equal(new[] { "An override for the unknown attribute: \"Bogus\" was found within \"\"." }, Errors);
             Assert.Null(ObjectDesignServer.ObjectDesign.TopLevelObject);
