@@ -178,15 +178,14 @@ namespace ObjectDesignServer
         /// </summary>
         public ObjectDesignServerInterop.PrimitiveInstance AddExisting(string FileName, bool Reusable, string ExternalName)
         {
-            string Path = FileName.Replace('\\', System.IO.Path.DirectorySeparatorChar);
             XmlDocument PriDoc;
-            if (ObjectDesign.LoadedPriDOMS.Contains(Path))
-                PriDoc = (XmlDocument)ObjectDesign.LoadedPriDOMS[Path];
+            if (ObjectDesign.LoadedPriDOMS.Contains(FileName))
+                PriDoc = (XmlDocument)ObjectDesign.LoadedPriDOMS[FileName];
             else
             {
                 PriDoc = new XmlDocument();
-                PriDoc.Load(Path);
-                ObjectDesign.LoadedPriDOMS.Add(PriDoc, Path);
+                PriDoc.Load(FileName);
+                ObjectDesign.LoadedPriDOMS.Add(PriDoc, FileName);
             }
             XmlNode Container = m_Owner.Node.SelectSingleNode("ChildPrimitives")
                 ?? m_Owner.Node.AppendChild(ObjectDesign.Doc.CreateElement("ChildPrimitives"));
