@@ -11,6 +11,7 @@ namespace Example
             BrowserFilterExample.Run();
             LogOnEventsExample.Run();
             FunctionCategoryExample.Run();
+            ObjectDesignExample.Run();
         }
     }
 }

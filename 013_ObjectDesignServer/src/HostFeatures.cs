@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace ObjectDesignServer
 {
     using Microsoft.VisualBasic;
-    using Microsoft.VisualBasic.Compatibility.VB6;
     using ObjectDesignServerInterop;
     using System.Runtime.InteropServices;
     using Base = ObjectDesignServerInterop.HostFeatures;
@@ -42,6 +41,10 @@ namespace ObjectDesignServer
             return mCol.Count;
         }
 
+        int Base.Count => get_Count();
+
+        VBGUID Base.this[short Index] => get_Item(Index);
+
         public void Remove(short Index)
         {
             mCol.Remove((int)Index);
@@ -62,6 +65,11 @@ namespace ObjectDesignServer
         private void Class_Terminate_Renamed()
         {
             ObjectDesign.HostFeaturesCount--;
+        }
+
+        ~HostFeatures()
+        {
+            Class_Terminate_Renamed();
         }
     }
 }
