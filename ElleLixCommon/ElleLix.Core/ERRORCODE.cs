@@ -1,11 +1,12 @@
 namespace ElleLix.Core
 {
     /// <summary>
-    /// Status that configuration calls return.
+    /// Status that configuration and browser calls return.
     /// </summary>
     public enum ERRORCODE
     {
-        ERRORCODE_SUCCESS = 0,
+        S_OK = 0,
+        ERRORCODE_SUCCESS = S_OK,
         ERRORCODE_FAILURE = 1
     }
 }
