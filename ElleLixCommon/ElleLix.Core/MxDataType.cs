@@ -13,6 +13,7 @@ namespace ElleLix.Core
         MxString,
         MxTime,
         MxElapsedTime,
-        MxEnum
+        MxEnum,
+        MxCustomStruct
     }
 }

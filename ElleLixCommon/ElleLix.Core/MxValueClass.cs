@@ -5,12 +5,14 @@ namespace ElleLix.Core
 {
     /// <summary>
     /// The creatable MX value: holds one value and its MX type; Get converts it to the asked type.
+    /// Serializable, so it crosses app domains by value.
     /// </summary>
     [Serializable]
     public class MxValueClass : IMxValueLocale
     {
         private object m_value;
         private MxDataType m_type = MxDataType.MxNoData;
+        private int m_structId;
 
         public MxDataType GetDataType() { return m_type; }
 
@@ -28,6 +30,19 @@ namespace ElleLix.Core
         public void PutFloat(float value) { Put(value, MxDataType.MxFloat); }
         public void PutDouble(double value) { Put(value, MxDataType.MxDouble); }
         public void PutString(string value) { Put(value, MxDataType.MxString); }
+
+        /// <summary>Holds a custom struct: its id and its bytes.</summary>
+        public void PutCustomStructVB(int structId, ref byte[] data)
+        {
+            m_structId = structId;
+            Put(data, MxDataType.MxCustomStruct);
+        }
+
+        public byte[] GetCustomStructVB(out int structId)
+        {
+            structId = m_structId;
+            return m_value as byte[];
+        }
 
         public void FreeLocaleObject() { }
 
