@@ -146,6 +146,7 @@ static void drop_items(int hConn)
 static void *connected(void *arg)
 {
     int hConn = (int)(intptr_t)arg;
+    usleep(10000);          /* lets wwCliConnect return and the caller store the handle first */
     Conn *c = conn(hConn);
     if (c)
         c->cb(hConn, CAL_CONNECT, NULL, c->appData);
