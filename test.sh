@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 for c in stubs/native/*.c; do  # native stand-ins (see README)
-  gcc -shared -fPIC -O2 -o "stubs/native/lib$(basename "$c" .c).so" "$c"
+  gcc -shared -fPIC -O2 -o "stubs/native/lib$(basename "$c" .c).so" "$c" -lpthread
 done
 dotnet build ElleLix.sln -c Release -nologo -v q
 # The runner is copied next to the tests: on Mono a new AppDomain (ScriptImports makes one) takes

@@ -9,6 +9,10 @@ namespace Example
         {
             ThemeColorExample.Run();
             BrowserFilterExample.Run();
+            LogOnEventsExample.Run();
+            FunctionCategoryExample.Run();
+            ObjectDesignExample.Run();
+            GraphicHelperExample.Run();
         }
     }
 }

@@ -5,6 +5,8 @@ namespace ElleLix.Core
     /// </summary>
     public enum ERRORCODE
     {
-        S_OK = 0
+        S_OK = 0,
+        ERRORCODE_SUCCESS = S_OK,
+        ERRORCODE_FAILURE = 1
     }
 }

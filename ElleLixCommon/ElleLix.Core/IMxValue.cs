@@ -1,6 +1,9 @@
 namespace ElleLix.Core
 {
-    /// <summary>A value of the MX runtime, typed by MxDataType.</summary>
+    /// <summary>
+    /// A value of the MX runtime, typed by MxDataType, such as an attribute value that a
+    /// configuration editor site fills in or a custom struct.
+    /// </summary>
     public interface IMxValue
     {
         MxDataType GetDataType();
@@ -14,5 +17,6 @@ namespace ElleLix.Core
         void PutFloat(float value);
         void PutDouble(double value);
         void PutString(string value);
+        void PutCustomStructVB(int structId, ref byte[] data);
     }
 }

@@ -5,14 +5,19 @@ namespace ElleLix.Core
 {
     /// <summary>
     /// The creatable MX value: holds one value and its MX type; Get converts it to the asked type.
+    /// Serializable, so it crosses app domains by value.
     /// </summary>
     [Serializable]
     public class MxValueClass : IMxValueLocale
     {
         private object m_value;
         private MxDataType m_type = MxDataType.MxNoData;
+        private int m_structId;
 
         public MxDataType GetDataType() { return m_type; }
+
+        /// <summary>The value read as an MX type code, as attributes that describe a type hold it.</summary>
+        public MxDataType GetMxDataType() { return (MxDataType)GetInteger(); }
 
         public bool GetBoolean() { return Convert.ToBoolean(m_value, CultureInfo.InvariantCulture); }
         public int GetInteger() { return Convert.ToInt32(m_value, CultureInfo.InvariantCulture); }
@@ -26,10 +31,20 @@ namespace ElleLix.Core
         public void PutDouble(double value) { Put(value, MxDataType.MxDouble); }
         public void PutString(string value) { Put(value, MxDataType.MxString); }
 
-        public void FreeLocaleObject() { }
+        /// <summary>Holds a custom struct: its id and its bytes.</summary>
+        public void PutCustomStructVB(int structId, ref byte[] data)
+        {
+            m_structId = structId;
+            Put(data, MxDataType.MxCustomStruct);
+        }
 
-        /// <summary>The value read as a data-type code.</summary>
-        public MxDataType GetMxDataType() { return (MxDataType)GetInteger(); }
+        public byte[] GetCustomStructVB(out int structId)
+        {
+            structId = m_structId;
+            return m_value as byte[];
+        }
+
+        public void FreeLocaleObject() { }
 
         /// <summary>Number of elements of an array value; 0 for a single value.</summary>
         public void GetDimensionSize(out int size) { size = m_value is Array ? ((Array)m_value).Length : 0; }

@@ -9,17 +9,14 @@ namespace ElleLix.Visualization.GraphicLibraryPublic
         public DateTime m_time;
         public aaQuality m_quality;
 
-        /// <summary>A value stamped now.</summary>
-        public aaVTQ(IData value, aaQuality quality)
-            : this(value, DateTime.Now, quality)
-        {
-        }
-
         public aaVTQ(IData value, DateTime time, aaQuality quality)
         {
             m_value = value;
             m_time = time;
             m_quality = quality;
         }
+
+        /// <summary>A value with no time (DateTime.MinValue).</summary>
+        public aaVTQ(IData value, aaQuality quality) : this(value, DateTime.MinValue, quality) { }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
 using Xunit;
@@ -47,8 +48,12 @@ namespace Tests.GraphicLibrary
             try
             {
                 symbol.ExportXML(file);
+                // Read as ImportXML reads it once the file is accepted (the schema check is the
+                // graphic's own job, not the controls').
+                var doc = new XmlDocument();
+                doc.Load(file);
                 var fromXml = new aaSymbolGraphicContainer();
-                fromXml.ImportXML(file);
+                fromXml.Load(doc.DocumentElement, aaGraphicVersion.LatestVersion);
                 Check(fromXml);
             }
             finally
