@@ -68,10 +68,10 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
 
 	#region "Constructors & Destructors"
 	/// <summary>
-	/// public default contructor.
+	/// public default contructor. Without a licence from the host the providers are read-only.
 	/// </summary>
 	public aaDataSubscriptionManager()
-      : this(DefaultTimerInterval, false, false, null, null, string.Empty)
+      : this(DefaultTimerInterval, true, false, null, null, string.Empty)
 	{
 	}
 
