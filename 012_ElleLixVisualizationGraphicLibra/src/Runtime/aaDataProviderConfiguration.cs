@@ -1,5 +1,3 @@
-using ElleLix.Visualization.GraphicLibraryPublic;
-
 namespace ElleLix.Visualization.GraphicLibrary
 {
     /// <summary>
@@ -18,11 +16,5 @@ namespace ElleLix.Visualization.GraphicLibrary
             ClassName = className;
             AssemblyName = assemblyName;
         }
-    }
-
-    /// <summary>Finds the data provider that serves a reference prefix.</summary>
-    public interface IDataProviderService
-    {
-        IDataProvider GetDataProvider(string prefix);
     }
 }
