@@ -26,7 +26,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     //                  defines the line (pen) properties. 
     //
     //==============================================================================
-    public abstract class aaDrawingShape : aaGraphicElement
+    public abstract partial class aaDrawingShape : aaGraphicElement
     {
         /// <summary>
         /// A shape with line, fill and text takes every animation of those, of its place, size

@@ -175,5 +175,50 @@ namespace Tests.GraphicLibrary
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void EditingOperationsMoveOrderAndCopyTheSelection()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddRectangle(0, 0, 10, 10);
+            var b = s.AddRectangle(20, 5, 20, 30);
+            s.Align(new object[] { a, b }, aaAlignmentType.Top);
+            Assert.Equal(0, b.Y);
+            s.MakeSameSize(new object[] { a, b }, aaSameSize.Size);
+            Assert.Equal(new[] { 10, 10 }, new[] { b.Width, b.Height });
+
+            s.BringToFront(new object[] { a });
+            Assert.Equal(1, s.IndexOf(a));
+            s.SendBackward(new object[] { a });
+            Assert.Equal(0, s.IndexOf(a));
+
+            var copies = s.Duplicate(new object[] { a }, 10, false);
+            Assert.Equal(new[] { 10, 10 }, new[] { copies[0].X, copies[0].Y });
+            aaPasteState state;
+            string error;
+            var pasted = s.PasteFromClipboard(new PointF(100, 100), s.CopyToClipboard(new object[] { b }), out state, out error);
+            Assert.Equal(aaPasteState.AllElementsWerePasted, state);
+            Assert.Equal(4, s.Count);
+            Assert.Equal(3, s.FindObjectsInBounds(new RectangleF(-1, -1, 32, 32)).Count);
+            foreach (aaGraphicElement p in pasted)
+                Assert.Equal(100, p.X);
+        }
+
+        [Fact]
+        public void FillAndLineStylesSurviveSaveAndLoad()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var r = s.AddRectangle(0, 0, 10, 10);
+            r.FillColor = new aaFillStyle(new aaColor(Color.FromArgb(10, 20, 30)), 40);
+            r.LineWeight = 4;
+            r.LinePattern = aaLinePattern.Dots;
+            var t = new aaSymbolGraphicContainer();
+            t.Load(s.Save());
+            var copy = (aaRectangle)t[0];
+            Assert.True(copy.FillColor == r.FillColor);
+            Assert.Equal(40, copy.FillColor.Transparency);
+            Assert.Equal(4, copy.LineWeight);
+            Assert.Equal(aaLinePattern.Dots, copy.LinePattern);
+        }
     }
 }
