@@ -135,6 +135,23 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void DisableAndVerticalLocationFollowTheTag()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var disable = (aaDisableAnimation)rectangle.Animations.Add(aaAnimationType.Disable);
+            disable.Expression.ExpressionString = "Tank1.Level > 50";
+            var location = (aaLocationVerticalAnimation)rectangle.Animations.Add(aaAnimationType.VerticalLocation);
+            location.Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.True(rectangle.Enabled);
+            Assert.Equal(50f, rectangle.m_baseRectLocal.Y);
+
+            SetLevel(60);
+            Assert.False(rectangle.Enabled);
+            Assert.Equal(70f, rectangle.m_baseRectLocal.Y);
+        }
+
+        [Fact]
         public void AMouseDownScriptWritesItsResultBackThroughTheProvider()
         {
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
