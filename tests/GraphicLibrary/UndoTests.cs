@@ -1,4 +1,7 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel.Design;
 using ElleLix.Visualization.GraphicLibrary;
 using Xunit;
 
@@ -48,6 +51,64 @@ namespace Tests.GraphicLibrary
             Assert.Equal(3, s.IndexOf(e[3]));
             Assert.False(s.UndoManager.CanUndo);
             Assert.True(s.UndoManager.CanRedo);
+        }
+
+        /// <summary>The editor's selection, which grouping commands update.</summary>
+        private class Selection : ISelectionService
+        {
+            private object[] m_selected = new object[0];
+            public object PrimarySelection { get { return m_selected.Length > 0 ? m_selected[0] : null; } }
+            public int SelectionCount { get { return m_selected.Length; } }
+            public event EventHandler SelectionChanged { add { } remove { } }
+            public event EventHandler SelectionChanging { add { } remove { } }
+            public bool GetComponentSelected(object component) { return Array.IndexOf(m_selected, component) >= 0; }
+            public ICollection GetSelectedComponents() { return m_selected; }
+            public void SetSelectedComponents(ICollection components) { m_selected = new object[components.Count]; components.CopyTo(m_selected, 0); }
+            public void SetSelectedComponents(ICollection components, SelectionTypes selectionType) { SetSelectedComponents(components); }
+        }
+
+        [Fact]
+        public void UndoOfAGroupPutsTheChildrenBackAndRedoGroupsThemAgain()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddRectangle(0, 0, 10, 10);
+            var b = s.AddRectangle(20, 20, 10, 10);
+            aaGroup group = s.AddGroup(new object[] { a, b });
+            var data = new aaOriginalElementData[2];
+            for (int i = 0; i < 2; i++)
+            {
+                aaGraphicElement e = i == 0 ? a : b;
+                data[i] = new aaOriginalElementData { Element = e, Name = e.Name, OriginalBounds = e.OriginalBounds, Dock = e.Dock, ZOrder = i };
+            }
+            s.UndoManager.Add(new aaUnGroupCommand(group, data, s, s, new Selection(), null, s.IndexOf(group), "Group"));
+
+            Assert.True(s.UndoManager.Undo());
+            Assert.Equal(2, s.Count);
+            Assert.Same(a, s[0]);
+            Assert.Same(b, s[1]);
+            Assert.Equal(20f, b.X_Internal);
+
+            Assert.True(s.UndoManager.Redo());
+            Assert.Equal(1, s.Count);
+            Assert.Same(group, s[0]);
+            Assert.Same(group, a.OwningContainer);
+            Assert.Equal(30f, group.Width_Internal);
+        }
+
+        [Fact]
+        public void UndoOfAPositionChangeRestoresTheBoundsAndRedoMovesAgain()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var r = s.AddRectangle(10, 10, 100, 50);
+            aaRectangleStruct before = r.BaseRect;
+            r.SetDimension(50, 60, 20, 30);
+            s.UndoManager.Add(new aaElementPositionCommand(r, before, "Move"));
+
+            s.UndoManager.Undo();
+            Assert.Equal(before, r.BaseRect);
+            s.UndoManager.Redo();
+            Assert.Equal(50f, r.BaseRect.X);
+            Assert.Equal(30f, r.BaseRect.Height);
         }
 
         /// <summary>A unit that toggles one flag and records its own reverse.</summary>
