@@ -152,6 +152,47 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AnimationSettingsSurviveBinaryAndXmlSaveAndLoad()
+        {
+            var symbol = new aaSymbolGraphicContainer();
+            aaRectangle rectangle = symbol.AddRectangle(10, 10, 100, 50);
+            ((aaVisibilityAnimation)rectangle.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "Tank1.Level > 50";
+            var blink = (aaBlinkAnimation)rectangle.Animations.Add(aaAnimationType.Blink);
+            blink.Expression.ExpressionString = "Alarm1";
+            blink.BlinkSpeed = aaBlinkSpeed.Fast;
+            var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+            script.SetScriptText(aaScriptType.OnPrimaryDown, "Counter = Counter + 1;");
+
+            var fromBinary = new aaSymbolGraphicContainer();
+            fromBinary.Load(symbol.Save());
+            Check(fromBinary[0]);
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                symbol.ExportXML(file);
+                var doc = new System.Xml.XmlDocument();
+                doc.Load(file);
+                var fromXml = new aaSymbolGraphicContainer();
+                fromXml.Load(doc.DocumentElement, aaGraphicVersion.LatestVersion);
+                Check(fromXml[0]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        private static void Check(aaGraphicElement element)
+        {
+            Assert.Equal("Tank1.Level > 50", ((aaVisibilityAnimation)element.Animations[aaAnimationType.Visibility]).Expression.ExpressionString);
+            var blink = (aaBlinkAnimation)element.Animations[aaAnimationType.Blink];
+            Assert.Equal("Alarm1", blink.Expression.ExpressionString);
+            Assert.Equal(aaBlinkSpeed.Fast, blink.BlinkSpeed);
+            Assert.Equal("Counter = Counter + 1;", ((aaActionScript)element.Animations[aaAnimationType.ActionScript]).GetScriptText(aaScriptType.OnPrimaryDown));
+        }
+
+        [Fact]
         public void AMouseDownScriptWritesItsResultBackThroughTheProvider()
         {
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
