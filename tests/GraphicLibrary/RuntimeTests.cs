@@ -192,6 +192,46 @@ namespace Tests.GraphicLibrary
             Assert.Equal("Counter = Counter + 1;", ((aaActionScript)element.Animations[aaAnimationType.ActionScript]).GetScriptText(aaScriptType.OnPrimaryDown));
         }
 
+        private class Monitor : IDataChangeCallback
+        {
+            public readonly System.Collections.Generic.List<bool> Values = new System.Collections.Generic.List<bool>();
+            public void OnDataChange(int userData, aaVTQ vtq, ref aaDataStatus status, string description)
+            {
+                Values.Add(((aaData)vtq.m_value).Boolean);
+            }
+        }
+
+        [Fact]
+        public void AFailOverExpressionTellsItsMonitorEachChangeOfItsInTouchTags()
+        {
+            if (Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory") == null)
+            {
+                Environment.SetEnvironmentVariable("Intouch_ApplicationDirectory", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "intouch-app")).FullName);
+            }
+            TagServer.SetTag("Fail1", TagServer.Integer, "0");
+            var monitor = new Monitor();
+            var failOver = new aaIntouchFailOverExpressionMgr(m_manager);
+            bool constant;
+            failOver.AddExpression("Fail1 == 1", monitor, out constant);
+            failOver.SubscribeExpression(monitor);
+            Assert.True(WaitFor(() => monitor.Values.Count > 0 && !monitor.Values[monitor.Values.Count - 1]));
+
+            TagServer.SetTag("Fail1", TagServer.Integer, "1");
+            Assert.True(WaitFor(() => monitor.Values[monitor.Values.Count - 1]));
+            failOver.Dispose();
+        }
+
+        private bool WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < end)
+            {
+                Tick();
+                System.Threading.Thread.Sleep(10);
+            }
+            return condition();
+        }
+
         [Fact]
         public void AMouseDownScriptWritesItsResultBackThroughTheProvider()
         {
