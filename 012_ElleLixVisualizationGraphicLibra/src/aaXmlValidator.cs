@@ -59,9 +59,16 @@ namespace ElleLix.Visualization.GraphicLibrary
                 // empty.
                 settings.ValidationFlags |= XmlSchemaValidationFlags.ReportValidationWarnings;
                 settings.ValidationEventHandler += new ValidationEventHandler(validator_ValidationEventHandler);                    
-                // Only elements in this namespace are checked against the schema; content in other
-                // namespaces is not validated against it.
-                settings.Schemas.Add("http://www.graphics-vendor.example/Platform", strSchemaFile );
+                // Symbols and displays are written in different namespaces; the schema is applied
+                // to both. Content in other namespaces is not validated against it.
+                foreach (string ns in new string[] { "http://www.graphics-vendor.example/Platform", "http://www.galleto.com/ElleLix" })
+                {
+                    XmlSchema schema;
+                    using (XmlReader schemaReader = XmlReader.Create(strSchemaFile))
+                        schema = XmlSchema.Read(schemaReader, null);
+                    schema.TargetNamespace = ns;
+                    settings.Schemas.Add(schema);
+                }
                 using (XmlReader reader = XmlReader.Create(strFileName, settings))
                 {
                     // Validation happens as the reader advances, so the whole file must be read to

@@ -59,9 +59,16 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_value = (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
 
+        /// <summary>Takes the value of another typed value of this type, a T, or anything convertible to T.</summary>
         public override void FromObject(object value)
         {
-            m_value = value is T ? (T)value : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            aaGenericType<T> other = value as aaGenericType<T>;
+            if (other != null)
+                m_value = other.m_value;
+            else if (value is T || value == null)
+                m_value = (T)value;
+            else
+                m_value = (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
 
         public override object Clone()
@@ -143,7 +150,10 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         public override void FromObject(object value)
         {
-            aaFont font = value as aaFont;
+            aaFontType other = value as aaFontType;
+            aaFont font = other != null ? other.m_value : value as aaFont;
+            if (m_value != null && !ReferenceEquals(m_value, font))
+                m_value.Dispose();
             m_value = font == null ? null : font.Clone();
         }
 
