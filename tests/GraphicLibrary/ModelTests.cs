@@ -220,5 +220,29 @@ namespace Tests.GraphicLibrary
             Assert.Equal(4, copy.LineWeight);
             Assert.Equal(aaLinePattern.Dots, copy.LinePattern);
         }
+
+        [Fact]
+        public void FormatPainterCopiesFillLineAndTextStylesButButtonsGiveNoLine()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var source = s.AddRectangle(0, 0, 10, 10);
+            source.FillColor = new aaFillStyle(new aaColor(Color.Blue));
+            source.LineWeight = 5;
+            aaGraphicElement target = s.AddEllipse(20, 0, 10, 10);
+            var painter = new aaFormatPainterData();
+            painter.GetFormatPainterDataFromGraphic(source);
+            painter.ApplyFormatPainterDataToGraphic(ref target);
+            var ellipse = (aaEllipse)target;
+            Assert.True(ellipse.FillColor == source.FillColor);
+            Assert.Equal(5, ellipse.LineWeight);
+            Assert.True(s.IsModified);
+
+            var button = s.AddButton(0, 20, 30, 10);
+            aaGraphicElement other = s.AddRectangle(40, 0, 10, 10);
+            var fromButton = new aaFormatPainterData();
+            fromButton.GetFormatPainterDataFromGraphic(button);
+            fromButton.ApplyFormatPainterDataToGraphic(ref other);
+            Assert.Equal(1, ((aaRectangle)other).LineWeight);
+        }
     }
 }
