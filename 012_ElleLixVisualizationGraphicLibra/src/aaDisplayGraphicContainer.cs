@@ -1411,14 +1411,13 @@ namespace ElleLix.Visualization.GraphicLibrary
 			if ((eFormat & aaXMLFormat.LocalizableProperties) != 0)
 			{
 				xaAttrib = doc.CreateAttribute(m_xmlAttr_Width);
-				// Float ToString and float.Parse in LoadLatestVersion both use the current
-				// culture, so a file written under one decimal separator may not parse under
-				// another.
-				xaAttrib.Value = m_baseRect.Width.ToString();
+				// Sizes are written and read with the invariant culture, so a file loads under
+				// any decimal separator.
+				xaAttrib.Value = m_baseRect.Width.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				node.Attributes.SetNamedItem(xaAttrib);
 
 				xaAttrib = doc.CreateAttribute(m_xmlAttr_Height);
-				xaAttrib.Value = m_baseRect.Height.ToString();
+				xaAttrib.Value = m_baseRect.Height.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				node.Attributes.SetNamedItem(xaAttrib);
 
 				xaAttrib = doc.CreateAttribute(m_xmlAttr_Locked);
@@ -1497,11 +1496,11 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             currentNode = node.Attributes.GetNamedItem(m_xmlAttr_Width);
             if (currentNode != null)
-                m_baseRect.Width = float.Parse(currentNode.Value);
+                m_baseRect.Width = float.Parse(currentNode.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             currentNode = node.Attributes.GetNamedItem(m_xmlAttr_Height);
             if (currentNode != null)
-                m_baseRect.Height = float.Parse(currentNode.Value);
+                m_baseRect.Height = float.Parse(currentNode.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             currentNode = node.Attributes.GetNamedItem(m_xmlAttr_Locked);
             if (currentNode != null)

@@ -1809,13 +1809,12 @@ namespace ElleLix.Visualization.GraphicLibrary
 			node.AppendChild(xelement);
 
 			xnode = doc.CreateAttribute(m_xmlAttr_VerticalPercentFill);					// Add custom properties： Save fill vertical percent
-			// Written with the current culture. Load reads it back with float.Parse, which uses
-			// the same culture.
-			xnode.Value = m_verticalPercentFill.ToString();
+			// Written with the invariant culture, as Load reads it.
+			xnode.Value = m_verticalPercentFill.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			node.Attributes.SetNamedItem(xnode);
 
 			xnode = doc.CreateAttribute(m_xmlAttr_HorizontalPercentFill);				// Add custom properties： Save fill horizontal percent
-			xnode.Value = m_horizontalPercentFill.ToString();
+			xnode.Value = m_horizontalPercentFill.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			node.Attributes.SetNamedItem(xnode);
 			
 		}
@@ -1915,16 +1914,15 @@ namespace ElleLix.Visualization.GraphicLibrary
 			xnode = node.Attributes.GetNamedItem(m_xmlAttr_VerticalPercentFill);
 			if(xnode != null)
 			{
-				// The value is parsed with the current culture, which matches the
-				// culture-dependent ToString used by Save.
-				VerticalPercentFill = float.Parse(xnode.Value);
+				// The value is parsed with the invariant culture Save writes it in.
+				VerticalPercentFill = float.Parse(xnode.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			// Load fill horizontal percent
 			xnode = node.Attributes.GetNamedItem(m_xmlAttr_HorizontalPercentFill);
 			if(xnode != null)
 			{
-				HorizontalPercentFill = float.Parse(xnode.Value);
+				HorizontalPercentFill = float.Parse(xnode.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		#endregion

@@ -1439,18 +1439,17 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                n = doc.CreateElement( m_xmlElement_GradientCenter );
                XmlAttribute a = doc.CreateAttribute(m_xmlAttr_GradientCenter_X);
-               // Floats are written with the current culture, and Load parses them with the
-               // current culture, so both sides need matching number formats.
-               a.Value = CenterPoint.X.ToString();
+               // Floats are written and parsed with the invariant culture.
+               a.Value = CenterPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
                n.Attributes.SetNamedItem(a);
                a = doc.CreateAttribute(m_xmlAttr_GradientCenter_Y);
-               a.Value = CenterPoint.Y.ToString();
+               a.Value = CenterPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
                n.Attributes.SetNamedItem(a);
                gradientFillNode.AppendChild( n );
             }
 
             n = doc.CreateElement( m_xmlElement_Transparency );
-            n.InnerText = Transparency.ToString();
+            n.InnerText = Transparency.ToString(System.Globalization.CultureInfo.InvariantCulture);
             gradientFillNode.AppendChild(n);
 
             // Each stop gets its own GradientStop element in list order. Load restores them in
@@ -1464,10 +1463,10 @@ namespace ElleLix.Visualization.GraphicLibrary
                gradientFillNode.AppendChild(n);
             }
             n = doc.CreateElement( m_xmlNode_PeakPosition );
-            n.InnerText = PeakPosition.ToString();
+            n.InnerText = PeakPosition.ToString(System.Globalization.CultureInfo.InvariantCulture);
             gradientFillNode.AppendChild( n );
             n = doc.CreateElement( m_xmlNode_FallOffRate );
-            n.InnerText = FallOffRate.ToString();
+            n.InnerText = FallOffRate.ToString(System.Globalization.CultureInfo.InvariantCulture);
             gradientFillNode.AppendChild( n );
             // These two flags are attributes on the fill node, not child elements.
             XmlAttribute attr = doc.CreateAttribute(m_xmlAttr_OneColorOption);
@@ -1484,10 +1483,10 @@ namespace ElleLix.Visualization.GraphicLibrary
             gradientFillNode.AppendChild(n);
             n = doc.CreateElement( m_xmlElement_FocusScale );
             attr = doc.CreateAttribute( m_xmlAttr_FocusScale_Width );
-            attr.Value = this.FocusScale.X.ToString();
+            attr.Value = this.FocusScale.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
             n.Attributes.SetNamedItem(attr);
             attr = doc.CreateAttribute( m_xmlAttr_FocusScale_Height );
-            attr.Value = this.FocusScale.Y.ToString();
+            attr.Value = this.FocusScale.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
             n.Attributes.SetNamedItem(attr);
             gradientFillNode.AppendChild(n);
          }
@@ -1545,10 +1544,10 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                attribNode = n.Attributes.GetNamedItem(m_xmlAttr_GradientCenter_X);
                if (attribNode != null)
-                  x = float.Parse(attribNode.Value);
+                  x = float.Parse(attribNode.Value, System.Globalization.CultureInfo.InvariantCulture);
                attribNode = n.Attributes.GetNamedItem(m_xmlAttr_GradientCenter_Y);
                if (attribNode != null)
-                  y = float.Parse(attribNode.Value);
+                  y = float.Parse(attribNode.Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             // A missing Center element or attribute gives 0 for that coordinate rather than
             // keeping the old center.
@@ -1576,11 +1575,11 @@ namespace ElleLix.Visualization.GraphicLibrary
          //peak position
          n = node.SelectSingleNode(m_xmlNode_PeakPosition);
          if (n != null)
-            PeakPosition = float.Parse(n.InnerText);
+            PeakPosition = float.Parse(n.InnerText, System.Globalization.CultureInfo.InvariantCulture);
          //falloff rate
          n = node.SelectSingleNode(m_xmlNode_FallOffRate);
          if (n != null)
-            FallOffRate = float.Parse(n.InnerText);
+            FallOffRate = float.Parse(n.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
          XmlNode a = null;
          //one color option
@@ -1603,10 +1602,10 @@ namespace ElleLix.Visualization.GraphicLibrary
          {
             a = n.Attributes.GetNamedItem( m_xmlAttr_FocusScale_Width );
             if (a != null)
-               x = float.Parse( a.Value );
+               x = float.Parse( a.Value , System.Globalization.CultureInfo.InvariantCulture);
             a = n.Attributes.GetNamedItem( m_xmlAttr_FocusScale_Height );
             if (a != null)
-               y = float.Parse( a.Value );
+               y = float.Parse( a.Value , System.Globalization.CultureInfo.InvariantCulture);
          }
          // A missing FocusScale element or attribute gives 0 for that axis.
          this.FocusScale = new PointF( x, y );

@@ -3017,21 +3017,21 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             //Add attributes	
             pAttrItem = doc.CreateAttribute(m_xmlAttr_X);
-            // Written with the current culture's number format. The float.Parse calls in the
-            // loader read with the current culture too.
-            pAttrItem.Value = this.m_childBaseBounds.X.ToString();
+            // Numbers are written and read with the invariant culture, so a file loads under any
+            // regional settings.
+            pAttrItem.Value = this.m_childBaseBounds.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             pAttrItem = doc.CreateAttribute(m_xmlAttr_Y);
-            pAttrItem.Value = this.m_childBaseBounds.Y.ToString();
+            pAttrItem.Value = this.m_childBaseBounds.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             pAttrItem = doc.CreateAttribute(m_xmlAttr_Width);
-            pAttrItem.Value = this.m_childBaseBounds.Width.ToString();
+            pAttrItem.Value = this.m_childBaseBounds.Width.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             pAttrItem = doc.CreateAttribute(m_xmlAttr_Height);
-            pAttrItem.Value = this.m_childBaseBounds.Height.ToString();
+            pAttrItem.Value = this.m_childBaseBounds.Height.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             //Call base class to save other specific attributes and child symbols/elements/
@@ -3066,19 +3066,19 @@ namespace ElleLix.Visualization.GraphicLibrary
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_X);
             // A missing attribute leaves the matching bound at its current value.
             if (pAttrItem != null)
-                this.m_childBaseBounds.X = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.X = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_Y);
             if (pAttrItem != null)
-                this.m_childBaseBounds.Y = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.Y = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_Width);
             if (pAttrItem != null)
-                this.m_childBaseBounds.Width = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.Width = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_Height);
             if (pAttrItem != null)
-                this.m_childBaseBounds.Height = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.Height = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             //Call base method to load base attributes and child elements
             base.Load(node, graphicVersion);

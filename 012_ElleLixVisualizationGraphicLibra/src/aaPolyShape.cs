@@ -550,13 +550,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                 {
                     pointNode = doc.CreateElement(m_xmlNode_ControlPoint);
                     attribute = doc.CreateAttribute(m_xmlAttr_ControlPointX);
-                    // ToString and float.Parse both use the current culture, so the text
-                    // round-trips only when saving and loading run under the same culture
-                    // settings.
-                    attribute.Value = point.X.ToString();
+                    // Written and read with the invariant culture, so the points load under
+                    // any regional settings.
+                    attribute.Value = point.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     pointNode.Attributes.SetNamedItem(attribute);
                     attribute = doc.CreateAttribute(m_xmlAttr_ControlPointY);
-                    attribute.Value = point.Y.ToString();
+                    attribute.Value = point.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     pointNode.Attributes.SetNamedItem(attribute);
                     node.AppendChild(pointNode);
                 }
@@ -596,12 +595,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                     attribute = pointNode.Attributes.GetNamedItem(m_xmlAttr_ControlPointX);
                     if (attribute != null)
                     {
-                        m_controlPoints[i].X = float.Parse(attribute.Value);
+                        m_controlPoints[i].X = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     attribute = pointNode.Attributes.GetNamedItem(m_xmlAttr_ControlPointY);
                     if (attribute != null)
                     {
-                        m_controlPoints[i].Y = float.Parse(attribute.Value);
+                        m_controlPoints[i].Y = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
                 // This recomputes the base points, the bounds and the ratios from the loaded

@@ -881,16 +881,16 @@ namespace ElleLix.Visualization.GraphicLibrary
 			propNode = doc.CreateAttribute(m_xmlAttr_AnchorOffsetRatioX);
 			if (propNode != null)
 			{
-				// ToString here and Single.Parse in Load both use the current culture, so export
-				// and import need the same number format.
-				propNode.Value = m_masterSymbolRelativeAnchorRatio.X.ToString();
+				// Written and read with the invariant culture, so export and import may run
+				// under different regional settings.
+				propNode.Value = m_masterSymbolRelativeAnchorRatio.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			subNode.Attributes.SetNamedItem(propNode);
 
 			propNode = doc.CreateAttribute(m_xmlAttr_AnchorOffsetRatioY);
 			if (propNode != null)
 			{
-				propNode.Value = m_masterSymbolRelativeAnchorRatio.Y.ToString();
+				propNode.Value = m_masterSymbolRelativeAnchorRatio.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			subNode.Attributes.SetNamedItem(propNode);
 		}
@@ -904,12 +904,12 @@ namespace ElleLix.Visualization.GraphicLibrary
 			XmlNode xmlNode = node.Attributes.GetNamedItem(m_xmlAttr_AnchorOffsetRatioX);
 			if (xmlNode != null)
 			{
-				m_masterSymbolRelativeAnchorRatio.X = Single.Parse(xmlNode.Value);
+				m_masterSymbolRelativeAnchorRatio.X = Single.Parse(xmlNode.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			xmlNode = node.Attributes.GetNamedItem(m_xmlAttr_AnchorOffsetRatioY);
 			if (xmlNode != null)
 			{
-				m_masterSymbolRelativeAnchorRatio.Y = Single.Parse(xmlNode.Value);
+				m_masterSymbolRelativeAnchorRatio.Y = Single.Parse(xmlNode.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		#endregion

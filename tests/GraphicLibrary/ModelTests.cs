@@ -91,7 +91,7 @@ namespace Tests.GraphicLibrary
             var a = s.AddRectangle(0.5f, 0, 10, 10);
             var b = s.AddEllipse(20, 0, 10, 10);
             s.AddGroup(new object[] { a, b });
-            s.AddLine(new PointF(0, 40), new PointF(30, 40));
+            s.AddLine(new PointF(0.5f, 40), new PointF(30, 40));
             string file = TempFile(".xml");
             CultureInfo saved = Thread.CurrentThread.CurrentCulture;
             try
@@ -113,7 +113,7 @@ namespace Tests.GraphicLibrary
                 var group = Assert.IsType<aaGroup>(t[0]);
                 Assert.Equal(2, group.Count);
                 Assert.Equal(new RectangleF(0.5f, 0, 29.5f, 10), (RectangleF)group.BoundingRect);
-                Assert.IsType<aaLine>(t[1]);
+                Assert.Equal(0.5f, Assert.IsType<aaLine>(t[1]).Start.X);
             }
             finally
             {
