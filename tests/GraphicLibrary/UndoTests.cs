@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
+using System.IO;
 using ElleLix.Visualization.GraphicLibrary;
 using Xunit;
 
@@ -109,6 +110,39 @@ namespace Tests.GraphicLibrary
             s.UndoManager.Redo();
             Assert.Equal(50f, r.BaseRect.X);
             Assert.Equal(30f, r.BaseRect.Height);
+        }
+
+        [Fact]
+        public void StringSubstitutionReplacesATextInAnEmbeddedSymbolAndUndoes()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                ((ITextElement)pump.AddText(0, 0, 80, 20)).Text = "Start";
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 10, "Pump");
+                var text = (ITextElement)embedded[0];
+                Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { embedded }));
+
+                bool committed;
+                string error;
+                Assert.Equal(0, s.SubstituteStrings(new[] { embedded }, new[] { "Start" }, new[] { "Go" }, out committed, out error));
+                Assert.True(committed);
+                Assert.Equal("Go", text.Text);
+
+                s.UndoManager.Undo();
+                Assert.Equal("Start", text.Text);
+                s.UndoManager.Redo();
+                Assert.Equal("Go", text.Text);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>A unit that toggles one flag and records its own reverse.</summary>
