@@ -339,8 +339,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         [DllImport("user32.dll", EntryPoint = "SetCursorPos")]
         private static extern bool SetCursorPos(int X, int Y);
 
-        [DllImport("user32.dll", EntryPoint = "PostMessage", CharSet = CharSet.Auto)]
-        public static extern IntPtr PostMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam);
+        /// <summary>Posts a window message, through the managed Win32 calls (no user32 off Windows).</summary>
+        public static IntPtr PostMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam)
+        {
+            return Win32.PostMessage(hWnd, msg, wParam, lParam.ToInt32()) ? new IntPtr(1) : IntPtr.Zero;
+        }
 
         [DllImport("IntSpt.dll", EntryPoint = "SetObjCoordinates", CharSet = CharSet.Auto)]
         private static extern void SetObjCoordinates(int x, int y);

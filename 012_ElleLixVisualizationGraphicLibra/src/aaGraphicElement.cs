@@ -709,11 +709,13 @@ namespace ElleLix.Visualization.GraphicLibrary
         #region MessageBeep Support
         
         /// <summary>
-        /// This is a Win32 import. It returns false on failure, and SetLastError lets the caller
-        /// read the error code.
+        /// The system's beep, played through the managed sound API (no user32 off Windows).
         /// </summary>
-        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-        public  static extern bool MessageBeep(int type);
+        public static bool MessageBeep(int type)
+        {
+            System.Media.SystemSounds.Beep.Play();
+            return true;
+        }
         #endregion
 
         #region Events
