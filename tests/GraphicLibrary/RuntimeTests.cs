@@ -232,6 +232,57 @@ namespace Tests.GraphicLibrary
             return condition();
         }
 
+        /// <summary>A client control from an assembly of its own (WinForms' own is the runtime's).</summary>
+        public class TestButton : Button
+        {
+        }
+
+        /// <summary>A host whose one client control is a button.</summary>
+        private class ButtonHost : IGraphicContainerHost
+        {
+            private readonly aaGraphicContainerHost m_host = new aaGraphicContainerHost(Path.GetTempPath());
+
+            public bool GetClientControl(aaVisualElementReference reference, out string assembly, out string type, out string vendor)
+            {
+                assembly = Path.ChangeExtension(typeof(TestButton).Assembly.Location, null);
+                type = typeof(TestButton).FullName;
+                vendor = string.Empty;
+                return true;
+            }
+
+            public Stream GetGraphic(aaVisualElementReference reference, out aaVisualElementReference[] embedded, out aaSymbolInfo info) { return m_host.GetGraphic(reference, out embedded, out info); }
+            public bool FindDisplayHolder(string name, out aaDisplayHolder holder) { return m_host.FindDisplayHolder(name, out holder); }
+            public byte[] GetThumbnail(aaVisualElementReference reference) { return m_host.GetThumbnail(reference); }
+            public bool WillEmbedCauseCircularReference(string o1, string v1, string o2, string v2, out string message) { return m_host.WillEmbedCauseCircularReference(o1, v1, o2, v2, out message); }
+            public bool RequestShowPopup(aaShowPopupInfo info) { return m_host.RequestShowPopup(info); }
+            public ElleLix.Visualization.GraphicLibraryInternal.IaaQualityStatusInfoReader GetQualityStatusInfoReader() { return m_host.GetQualityStatusInfoReader(); }
+            public ElleLix.Visualization.GraphicLibraryInternal.IaaServices Services { get { return m_host.Services; } }
+        }
+
+        [Fact]
+        public void AnEventScriptRunsOnTheControlsDotNetEvent()
+        {
+            var display = new aaDisplayGraphicContainer(new ButtonHost(), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+            var control = (aaEmbeddedClientControl)display.EmbedClientControl("Button", 1);
+            var events = (aaEventAnimation)control.Animations.Add(aaAnimationType.Events);
+            foreach (ObjectEvent objectEvent in events.EventInfo.ObjectEvents)
+            {
+                if (objectEvent.Name == "Click")
+                {
+                    objectEvent.ScriptText = "Counter = Counter + 1;";
+                }
+            }
+            display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            display.ContainerStartup();
+            display.ContainerOnShow(false);
+            Tick();
+
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(control.InnerControl, new object[] { EventArgs.Empty });
+            Assert.Equal(1, m_runtime.GetAttribute("Counter").GetInteger());
+            display.ContainerShutdown();
+        }
+
         [Fact]
         public void AMouseDownScriptWritesItsResultBackThroughTheProvider()
         {

@@ -115,6 +115,12 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return new aaExpression[0]; }
         }
 
+        /// <summary>Expressions, or none when an animation hands out null.</summary>
+        private aaExpression[] ConfiguredExpressions
+        {
+            get { return Expressions ?? new aaExpression[0]; }
+        }
+
         public virtual bool SupportsMouseEvents { get { return false; } }
         public virtual bool SupportsKeyboardEvents { get { return false; } }
         public virtual bool SupportsMouseDownEvents { get { return false; } }
@@ -203,7 +209,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public virtual bool Compile(aaExpressionClientScriptCompiler compiler, aaGraphicElement hostingElement, bool ignoreConstants, aaCompiledData compiledData)
         {
             bool ok = true;
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression == null)
                 {
@@ -245,7 +251,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         internal virtual void GetConfiguredReferences(ref aaReferenceList ReferenceList, aaGraphicElement OwningElement)
         {
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null)
                 {
@@ -268,7 +274,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return;
             }
             bool evaluateNow = false;
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression == null)
                 {
@@ -305,7 +311,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 return;
             }
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null && expression.HasExternalDataSources)
                 {
@@ -320,7 +326,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 return;
             }
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null && expression.HasExternalDataSources)
                 {
@@ -335,7 +341,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 return;
             }
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null && expression.HasExternalDataSources)
                 {
@@ -352,7 +358,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             ref aaDataStatus p_mxStatus, ref string p_description)
         {
             aaDataValueUpdateStatus result = aaDataValueUpdateStatus.NoChange;
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null)
                 {
@@ -372,7 +378,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public virtual aaDataValueUpdateStatus Evaluate()
         {
             aaDataValueUpdateStatus result = aaDataValueUpdateStatus.NoChange;
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null && expression.m_expressionValueChanged && expression.ValidateDataSources(Type, false))
                 {
@@ -400,7 +406,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal virtual bool GetStatus(ref aaErrorStatus p_aaErrorStatus, bool p_simple)
         {
             bool hasError = false;
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression == null)
                 {
@@ -422,7 +428,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal virtual bool GetStatusSimple(ref aaErrorState p_aaErrorState, ref aaQuality p_quality)
         {
             bool hasError = false;
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null)
                 {
@@ -435,7 +441,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal virtual bool GetExpressionStatus(ref aaExpressionStatus p_aaExpressionStatus, bool p_simple)
         {
             bool hasError = false;
-            foreach (aaExpression expression in Expressions)
+            foreach (aaExpression expression in ConfiguredExpressions)
             {
                 if (expression != null)
                 {

@@ -78,6 +78,29 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return m_customAnimationTypes; }
         }
 
+        /// <summary>
+        /// A client control takes the animations of its place, size and visibility, its .NET
+        /// events, bindings of its properties, and the custom animations it asks for.
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        public override aaAnimationType SupportedAnimations
+        {
+            get
+            {
+                aaAnimationType animations = aaAnimationType.Visibility | aaAnimationType.Disable | aaAnimationType.VerticalLocation |
+                    aaAnimationType.HorizontalLocation | aaAnimationType.Height | aaAnimationType.Width | aaAnimationType.Tooltip |
+                    aaAnimationType.ShowSymbol | aaAnimationType.HideSymbol | aaAnimationType.Events | aaAnimationType.DataBinding;
+                if (m_customAnimationTypes != null)
+                {
+                    foreach (aaAnimationType custom in m_customAnimationTypes)
+                    {
+                        animations |= custom;
+                    }
+                }
+                return animations;
+            }
+        }
+
         /// <summary>The custom configurations the control offers (its public CustomConfigurations property), or null.</summary>
         public ICustomConfigurationData[] CustomConfigurations
         {
