@@ -90,6 +90,28 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AVisibilityAnimationOnAnInTouchTagFollowsTheTagServer()
+        {
+            UseInTouchApplication();
+            TagServer.SetTag("Pump1", TagServer.Integer, "0");
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            ((aaVisibilityAnimation)rectangle.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "intouch:Pump1";
+            Start();
+            Assert.True(WaitFor(() => !rectangle.Visible));
+
+            TagServer.SetTag("Pump1", TagServer.Integer, "1");
+            Assert.True(WaitFor(() => rectangle.Visible));
+        }
+
+        private static void UseInTouchApplication()
+        {
+            if (Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory") == null)
+            {
+                Environment.SetEnvironmentVariable("Intouch_ApplicationDirectory", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "intouch-app")).FullName);
+            }
+        }
+
+        [Fact]
         public void AFillColourFollowsTheBreakpoints_AndBadQualityLeavesItAsItIs()
         {
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
@@ -204,10 +226,7 @@ namespace Tests.GraphicLibrary
         [Fact]
         public void AFailOverExpressionTellsItsMonitorEachChangeOfItsInTouchTags()
         {
-            if (Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory") == null)
-            {
-                Environment.SetEnvironmentVariable("Intouch_ApplicationDirectory", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "intouch-app")).FullName);
-            }
+            UseInTouchApplication();
             TagServer.SetTag("Fail1", TagServer.Integer, "0");
             var monitor = new Monitor();
             var failOver = new aaIntouchFailOverExpressionMgr(m_manager);
