@@ -174,6 +174,38 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void EveryAnimationReadsBackWhatItWrites()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var list = new aaAnimationList(rectangle);
+            foreach (aaAnimationType type in Enum.GetValues(typeof(aaAnimationType)))
+            {
+                aaAnimation animation = list.CreateAnimation(type, true);
+                if (animation == null)
+                {
+                    continue;
+                }
+                using (var stream = new MemoryStream())
+                {
+                    var writer = new BinaryWriter(stream);
+                    animation.Save(writer);
+                    animation.Save(writer);
+                    writer.Flush();
+                    stream.Position = 0;
+                    var reader = new BinaryReader(stream);
+                    aaAnimation copy = list.CreateAnimation(type, false);
+                    copy.Load(reader, aaGraphicVersion.LatestVersion, null);
+                    copy.Load(reader, aaGraphicVersion.LatestVersion, null);
+                    Assert.True(stream.Position == stream.Length, type + " reads back a different length");
+                }
+                var doc = new System.Xml.XmlDocument();
+                System.Xml.XmlNode node = doc.AppendChild(doc.CreateElement("Animations"));
+                animation.Save(doc, node, aaXMLFormat.NonLocalizable | aaXMLFormat.LocalizableProperties | aaXMLFormat.LocalizableText);
+                list.CreateAnimation(type, false).Load(node.FirstChild ?? node, aaGraphicVersion.LatestVersion);
+            }
+        }
+
+        [Fact]
         public void AnimationSettingsSurviveBinaryAndXmlSaveAndLoad()
         {
             var symbol = new aaSymbolGraphicContainer();
