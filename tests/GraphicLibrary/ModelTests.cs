@@ -134,13 +134,16 @@ namespace Tests.GraphicLibrary
             Assert.Equal(new RectangleF(0, 0, 30, 10), (RectangleF)group.BoundingRect);
             Assert.Same(a, s.FindObjectAtPoint(5, 5, false) == group ? a : s.FindObjectAtPoint(5, 5, false));
 
+            group.SetLocation(5, 5);
+            Assert.Equal(new[] { 5, 5, 25, 5 }, new[] { a.X, a.Y, b.X, b.Y });
+
             int index = s.IndexOf(group);
             var parts = aaGraphicContainer.Ungroup(group);
             Assert.Equal(2, parts.Count);
             Assert.Equal(3, s.Count);
             Assert.Same(a, s[index]);
             Assert.Same(b, s[index + 1]);
-            Assert.Equal(new RectangleF(20, 0, 10, 10), (RectangleF)b.BoundingRect);
+            Assert.Equal(new RectangleF(25, 5, 10, 10), (RectangleF)b.BoundingRect);
         }
 
         [Fact]

@@ -61,12 +61,23 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_lst.Dispose();
                 m_lst = null;
             }
-            if (m_childBaseBounds.Width == 0 || m_childBaseBounds.Height == 0)
+            if (m_childBaseBounds.Width == 0 && m_childBaseBounds.Height == 0)
                 return;
+            // A flat set of children (only horizontal lines, say) keeps its flat dimension.
+            float sx = m_childBaseBounds.Width == 0 ? 1f : m_baseRect.Width / m_childBaseBounds.Width;
+            float sy = m_childBaseBounds.Height == 0 ? 1f : m_baseRect.Height / m_childBaseBounds.Height;
             m_lst = new aaMatrix();
             m_lst.Translate(-m_childBaseBounds.X, -m_childBaseBounds.Y, MatrixOrder.Append);
-            m_lst.Scale(m_baseRect.Width / m_childBaseBounds.Width, m_baseRect.Height / m_childBaseBounds.Height, MatrixOrder.Append);
+            m_lst.Scale(sx, sy, MatrixOrder.Append);
             m_lst.Translate(m_baseRect.X, m_baseRect.Y, MatrixOrder.Append);
+        }
+
+        /// <summary>When the container is moved or sized, its children follow.</summary>
+        protected override void BoundsChanged()
+        {
+            base.BoundsChanged();
+            if (m_graphicElementList.Count > 0)
+                ApplyLocationSizeTransformToChildren();
         }
 
         /// <summary>Places every child by the current location-size and rotate-flip transforms.</summary>
