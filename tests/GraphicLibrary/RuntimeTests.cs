@@ -206,6 +206,26 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ASavedGraphicRunsItsAnimationsWhenLoadedForRunTime()
+        {
+            var design = new aaSymbolGraphicContainer();
+            aaRectangle drawn = design.AddRectangle(10, 10, 100, 50);
+            ((aaVisibilityAnimation)drawn.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "Tank1.Level > 50";
+
+            var running = new aaSymbolGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+            running.Load(design.Save());
+            running.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            running.ContainerStartup();
+            running.ContainerOnShow(false);
+            Tick();
+            Assert.False(running[0].Visible);
+
+            SetLevel(60);
+            Assert.True(running[0].Visible);
+            running.ContainerShutdown();
+        }
+
+        [Fact]
         public void AnimationSettingsSurviveBinaryAndXmlSaveAndLoad()
         {
             var symbol = new aaSymbolGraphicContainer();
