@@ -1372,6 +1372,12 @@ namespace ElleLix.Visualization.GraphicLibrary
 
       public virtual string GetTooltipText(MouseEventArgs mouseEventArgs)
       {
+         // An active tooltip animation gives the element its tooltip; otherwise the status text.
+         aaTooltipAnimation tooltip = m_animations != null ? m_animations[aaAnimationType.Tooltip] as aaTooltipAnimation : null;
+         if (tooltip != null && tooltip.IsActive && tooltip.TooltipText.Length > 0)
+         {
+            return tooltip.TooltipText;
+         }
          return GetTooltipText_Internal(mouseEventArgs); 
       }
       #endregion
