@@ -355,6 +355,24 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AValueDisplayShowsTheValue_OrTheMessageOfATrueFalseValue()
+        {
+            aaText level = m_display.AddText(10, 10, 100, 20);
+            ((aaValueDisplayAnimation)level.Animations.Add(aaAnimationType.ValueDisplay)).Expression.ExpressionString = "Tank1.Level";
+            aaText state = m_display.AddText(10, 40, 100, 20);
+            var message = (aaValueDisplayAnimation)state.Animations.Add(aaAnimationType.ValueDisplay);
+            message.Expression.ExpressionString = "Tank1.Level > 50";
+            message.DataType = aaAnimationDataType.Discrete;
+            message.TrueMessage = "High";
+            message.FalseMessage = "Normal";
+            Start();
+            Assert.Equal(new[] { "40", "Normal" }, new[] { level.Text, state.Text });
+
+            SetLevel(60);
+            Assert.Equal(new[] { "60", "High" }, new[] { level.Text, state.Text });
+        }
+
+        [Fact]
         public void AMouseDownScriptWritesItsResultBackThroughTheProvider()
         {
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
