@@ -1817,13 +1817,13 @@ namespace ElleLix.QuickScript
 
 		private AutoCompleteType GetAutoCompleteType(Type type)
 		{
-			if (type.IsValueType)
-			{
-				return AutoCompleteType.Struct;
-			}
-			else if (type.IsEnum)
+			if (type.IsEnum)
 			{
 				return AutoCompleteType.Enumeration;
+			}
+			else if (type.IsValueType)
+			{
+				return AutoCompleteType.Struct;
 			}
 			else if (type.IsInterface)
 			{
@@ -1871,7 +1871,7 @@ namespace ElleLix.QuickScript
 				Add(s, AutoCompleteType.KeyWord);
 			}
 
-			foreach (Assembly a in ScriptImports.Assemblies)
+			foreach (Assembly a in Types.Assemblies)
 			{
 				foreach (Type t in a.GetTypes())
 				{
@@ -2219,7 +2219,7 @@ namespace ElleLix.QuickScript
 					return AutoCompleteHash.Values;
 				}
 
-				foreach (Assembly a in ScriptImports.Assemblies)
+				foreach (Assembly a in Types.Assemblies)
 				{
 					foreach (Type t in a.GetTypes())
 					{

@@ -43,7 +43,7 @@ namespace ElleLix.QuickScript
     /// Matches "attribute" followed by optional whitespace and '(' characters. IsMatch is
     /// unanchored, so it also hits later text in the script.
     /// </summary>
-    private static readonly Regex Regex = new Regex(@"attribute\s*\(*", RegexOptions.IgnoreCase);
+    private static readonly Regex Regex = new Regex(@"^attribute\s*\(*", RegexOptions.IgnoreCase);
 
     public void RenameTags(string scriptText, IEnumerable nameReplacements)
     {
