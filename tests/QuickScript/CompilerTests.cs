@@ -39,8 +39,10 @@ namespace Tests.QuickScript
             host.Script(@"dim i as integer; dim n as integer; n = 0;
                 if n > 0 then Out.A = 1; elseif n == 0 then Out.A = 2; else Out.A = 3; endif;
                 while n < 3 n = n + 1; endwhile; Out.B = n;
-                for i = 1 to 10 if i == 4 then exit for; endif; next; Out.C = i;").Run(host, 0);
-            Assert.Equal(new[] { "Out.A=2 0", "Out.B=3 0", "Out.C=4 0" }, host.Writes);
+                for i = 1 to 10 if i == 4 then exit for; endif; next; Out.C = i; { a comment }
+                dim a[3] as integer; a[1] = 5; a[3] = 7; n = 0; for each i in a[] n = n + i; next; Out.D = n;
+                Out.E = -2 ** 2 + 7 mod 4 + (1 shl 2) + (6 & 3);").Run(host, 0);
+            Assert.Equal(new[] { "Out.A=2 0", "Out.B=3 0", "Out.C=4 0", "Out.D=12 0", "Out.E=5 0" }, host.Writes);
         }
 
         [Fact]
@@ -75,6 +77,7 @@ namespace Tests.QuickScript
             Assert.Equal(8.0, ExpressionLoader.Load(reader).Evaluate(host).Value);
             ClientScriptLoader.Load(reader).Run(host, 0);
             Assert.Equal(new[] { "Out.S=x2.5 0" }, host.Writes);
+            Assert.Same(typeof(IScriptExchange).Assembly, ElleLix.QuickScript.AssemblyLoader.Load("ScriptFx, Version=2.0.0.0, Culture=neutral, PublicKeyToken=23106a86e706d0ae"));
         }
     }
 }

@@ -176,6 +176,7 @@ namespace ElleLix.QuickScript
             if (Tok == '[')
             {
                 dimensions = ParseArguments(']');
+                Next();
                 Push(dimensions);
             }
             if (Tok == '=' && dimensions == null)
@@ -409,6 +410,7 @@ namespace ElleLix.QuickScript
                 Expect('(');
                 Text open = Value;
                 IList arguments = ParseArguments(')');
+                Next();
                 PopTo(mark);
                 chain = new Chain(CreateConstructor(typeName, arguments, CodeSpan.Combine(text, open)));
             }
