@@ -98,7 +98,7 @@ namespace ElleLix.QuickScript
 		private static readonly MethodInfo IsInitializing = typeof(QuickQuality).GetMethod("AnyInitializing");
 		private static readonly MethodInfo IsUncertain = typeof(QuickQuality).GetMethod("AllUncertain");
 		private static readonly MethodInfo IsUsable = typeof(QuickQuality).GetMethod("AllUsable");
-		private static readonly MethodInfo SetCustomPropertyValueAndTime = typeof(IScriptable).GetMethod("SetCustomPropertyValueAndTime");
+		private static readonly MethodInfo SetCustomPropertyValueAndTime = typeof(IScriptable2).GetMethod("SetCustomPropertyValueAndTime");
 
 		private static readonly Field Good = new Field(null, typeof(DataQuality).GetField("Good"));
 		private static readonly Field Bad = new Field(null, typeof(DataQuality).GetField("Bad"));
