@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using ElleLix.QuickScript.Edit;
 using ElleLix.QuickScript.Runtime;
@@ -53,6 +54,10 @@ namespace Tests.QuickScript
                 Assert.Equal(1, styles[0] & 0x1F);
                 Assert.Equal(0x20, styles[box.Text.IndexOf(';')] & 0xE0);
                 Assert.Equal(0, styles[3] & 0xE0);
+                box.Text = "dim s as string; s = Math.Max(1, ";
+                box.SelectionStart = box.TextLength;
+                box.SelectedText = "2); s.";
+                Assert.Contains(form.Controls.OfType<ListBox>(), list => list.Visible && list.Items.Contains("Length"));
             }
         }
     }

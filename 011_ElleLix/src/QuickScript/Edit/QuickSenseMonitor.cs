@@ -8,7 +8,9 @@ namespace ElleLix.QuickScript.Edit
     /// <summary>
     /// Drives an edit box: on each change of its text it parses the text, colours keywords,
     /// strings, numbers and comments through Scintilla styles, underlines every error with the
-    /// squiggle indicator, and after "(" or "," inside a call shows the method help box.
+    /// squiggle indicator, and after "(" or "," inside a call shows the method help box. After "."
+    /// or on Ctrl+Space it lists the words that may follow (Enter or a double click inserts one,
+    /// Escape closes the list); resting the mouse on an error shows its message in a tip.
     /// </summary>
     internal sealed class QuickSenseMonitor : IDisposable
     {
@@ -17,6 +19,8 @@ namespace ElleLix.QuickScript.Edit
         private readonly QuickEditBox EditBox;
         private readonly Parser Parser = new Parser();
         private ParamsHelperBox ParamsHelperBox;
+        private readonly ListBox AutoCompleteList = new ListBox { Visible = false, Height = 120, Width = 180 };
+        private readonly IntelliTip IntelliTip = new IntelliTip { Visible = false, AutoSize = true };
 
         public QuickSenseMonitor(QuickEditBox editBox)
         {
@@ -30,6 +34,9 @@ namespace ElleLix.QuickScript.Edit
             editBox.TextChanged += OnTextChanged;
             editBox.KeyUp += OnSelection;
             editBox.MouseUp += OnSelection;
+            editBox.KeyDown += OnKeyDown;
+            editBox.MouseMove += OnMouseMove;
+            AutoCompleteList.DoubleClick += delegate { Complete(); };
             Colour();
         }
 
@@ -38,6 +45,10 @@ namespace ElleLix.QuickScript.Edit
             EditBox.TextChanged -= OnTextChanged;
             EditBox.KeyUp -= OnSelection;
             EditBox.MouseUp -= OnSelection;
+            EditBox.KeyDown -= OnKeyDown;
+            EditBox.MouseMove -= OnMouseMove;
+            AutoCompleteList.Dispose();
+            IntelliTip.Dispose();
             if (ParamsHelperBox != null)
                 ParamsHelperBox.Dispose();
         }
@@ -51,6 +62,92 @@ namespace ElleLix.QuickScript.Edit
         {
             Colour();
             ShowMethodHelp();
+            if (EditBox.SelectionStart > 0 && EditBox.Text[EditBox.SelectionStart - 1] == '.')
+                ShowAutoComplete();
+        }
+
+        private void OnKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Control && e.KeyCode == Keys.Space)
+                ShowAutoComplete();
+            else if (AutoCompleteList.Visible && (e.KeyCode == Keys.Down || e.KeyCode == Keys.Up))
+                AutoCompleteList.SelectedIndex = Math.Max(0, Math.Min(AutoCompleteList.Items.Count - 1,
+                    AutoCompleteList.SelectedIndex + (e.KeyCode == Keys.Down ? 1 : -1)));
+            else if (AutoCompleteList.Visible && e.KeyCode == Keys.Enter)
+                Complete();
+            else if (e.KeyCode == Keys.Escape)
+                AutoCompleteList.Visible = false;
+            else
+                return;
+            e.Handled = e.SuppressKeyPress = true;
+        }
+
+        /// <summary>Lists the words that may stand at the caret, the partial word selected.</summary>
+        private void ShowAutoComplete()
+        {
+            string text = EditBox.Text.Substring(0, EditBox.SelectionStart);
+            AutoComplete autoComplete = new AutoComplete { ShapeInfo = EditBox.GetShapeInfoXml() };
+            string declarations = EditBox.IsDeclarations || EditBox.Declarations == null ? "" : EditBox.Declarations.Text;
+            System.Collections.Generic.List<string> words = new System.Collections.Generic.List<string>();
+            foreach (AutoCompleteInfo info in autoComplete.GetList(declarations, text))
+                words.Add(info.Name);
+            words.Sort(StringComparer.OrdinalIgnoreCase);
+            if (words.Count == 0)
+                return;
+            AutoCompleteList.Items.Clear();
+            AutoCompleteList.Items.AddRange(words.ToArray());
+            string partial = text.Substring(PartialWordStart(text));
+            int match = words.FindIndex(w => w.StartsWith(partial, StringComparison.OrdinalIgnoreCase));
+            AutoCompleteList.SelectedIndex = Math.Max(0, match);
+            Place(AutoCompleteList, text.Length);
+        }
+
+        private static int PartialWordStart(string text)
+        {
+            int start = text.Length;
+            while (start > 0 && char.IsLetter(text[start - 1]))
+                start--;
+            return start;
+        }
+
+        private void Complete()
+        {
+            if (AutoCompleteList.SelectedItem == null)
+                return;
+            int caret = EditBox.SelectionStart;
+            int start = PartialWordStart(EditBox.Text.Substring(0, caret));
+            AutoCompleteList.Visible = false;
+            EditBox.Select(start, caret - start);
+            EditBox.SelectedText = (string)AutoCompleteList.SelectedItem;
+        }
+
+        private void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            Scintilla scintilla = new Scintilla(EditBox.Handle);
+            int position = scintilla.GetPositionFromPoint(e.X, e.Y);
+            int line = scintilla.GetLineFromPosition(position), column = scintilla.GetColumnFromPosition(position);
+            foreach (ErrorInfo error in Parser.Errors)
+            {
+                if ((line > error.Line || line == error.Line && column >= error.Column)
+                    && (line < error.EndLine || line == error.EndLine && column <= error.EndColumn))
+                {
+                    IntelliTip.Text = error.Message;
+                    Place(IntelliTip, position);
+                    return;
+                }
+            }
+            IntelliTip.Visible = false;
+        }
+
+        /// <summary>Shows a helper control below the character at the position.</summary>
+        private void Place(Control control, int position)
+        {
+            if (control.Parent == null)
+                (EditBox.Parent ?? EditBox).Controls.Add(control);
+            Point at = EditBox.GetPositionFromCharIndex(Math.Max(0, Math.Min(position, EditBox.TextLength) - 1));
+            control.Location = new Point(EditBox.Left + at.X, EditBox.Top + at.Y + EditBox.Font.Height + 2);
+            control.Visible = true;
+            control.BringToFront();
         }
 
         private void Colour()
@@ -107,15 +204,9 @@ namespace ElleLix.QuickScript.Edit
                 return;
             }
             if (ParamsHelperBox == null)
-            {
                 ParamsHelperBox = new ParamsHelperBox();
-                (EditBox.Parent ?? EditBox).Controls.Add(ParamsHelperBox);
-            }
             ParamsHelperBox.Initialize(info.MethodName, info.Overloads, info.ParameterIndex, info.HelpFilePath, info.XpathNames);
-            Point caret = EditBox.GetPositionFromCharIndex(Math.Max(0, text.Length - 1));
-            ParamsHelperBox.Location = new Point(EditBox.Left + caret.X, EditBox.Top + caret.Y + EditBox.Font.Height + 2);
-            ParamsHelperBox.Visible = true;
-            ParamsHelperBox.BringToFront();
+            Place(ParamsHelperBox, text.Length);
         }
     }
 }
