@@ -24,6 +24,7 @@ namespace Tests.QuickScript
             var host = new Host();
             host.Script("dim i as integer; dim t as double; t = 0; for i = 1 to 4 t = t + i; next; Tank.Level = t;").Run(host, 0);
             Assert.Equal(new[] { "Tank.Level=10 0" }, host.Writes);
+            Assert.Equal("Expected ';'", Assert.ThrowsAny<System.Exception>(() => host.Script("Tank.Level = 1")).Message);
         }
     }
 }

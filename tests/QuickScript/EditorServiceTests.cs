@@ -21,6 +21,8 @@ namespace Tests.QuickScript
             Assert.Contains("If", Words("x = 1; "));
             Assert.Contains("Then", Words("if s "));
             Assert.Contains("To", Words("dim i as integer; for i = 1 "));
+            Assert.Contains("In", Words("dim i as integer; for each i "));
+            Assert.Contains("As", Words("dim x "));
             Assert.Contains("EndIf", Words("if true then x = 1; "));
             Assert.Contains("Not", Words("x = "));
             Assert.Empty(Words("x = \"s."));

@@ -239,9 +239,8 @@ namespace ElleLix.QuickScript
                 Shift();
             Expect(Token.Name);
             Text name = Value;
+            Shift();
             Variable variable = new Variable(name, GetVariableType(name));
-            Push(variable);
-            Next();
             IList body = new ArrayList();
             if (each)
             {

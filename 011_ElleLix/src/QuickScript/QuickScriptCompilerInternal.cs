@@ -33,12 +33,16 @@ namespace ElleLix.QuickScript
             IReferenceManager referenceManager, out IList libraries, out IList errors)
         {
             ParserBase parser = Parse(text, referenceManager, out libraries, out errors);
+            Expression expression = parser.Tree as Expression;
+            if (errors.Count == 0 && expression != null)
+            {
+                // A script's statements end with ';': a text without one parsed as an expression.
+                CodeSpan end = expression.CodeSpan;
+                errors.Add(new ErrorInfo("Expected ';'", end.End.Line, end.End.Column + 1, end.End.Line, end.End.Column + 1));
+            }
             if (errors.Count > 0)
                 return null;
-            IList statements = parser.Tree as IList;
-            if (statements == null)
-                statements = new Statement[] { new ExpressionStatement((Expression)parser.Tree) };
-            return new ClientScript(Translator.Translate(statements));
+            return new ClientScript(Translator.Translate((IList)parser.Tree));
         }
 
         private static ParserBase Parse(string text, IReferenceManager referenceManager, out IList libraries, out IList errors)
