@@ -18,6 +18,21 @@ namespace Tests.QuickScript
             Assert.Equal("Incomplete expression", ((ErrorInfo)errors[0]).Message);
         }
 
+        [Theory]
+        [InlineData("dim i as integer; for i = 1 to 3 x = 1;", "Expected NEXT")]
+        [InlineData("if a x = 1; endif;", "Expected THEN")]
+        [InlineData("x = (1 + 2;", "Expected ')'")]
+        [InlineData("x = \"abc;", "String not closed: expected '\"'")]
+        [InlineData("return 1;", "'return' is a reserved word")]
+        [InlineData("x = 1 y = 2;", "Not expecting 'y'")]
+        [InlineData("x = 1; { open", "Comment not closed: expected '}'")]
+        public void SyntaxErrorsSayWhatIsWrong(string script, string message)
+        {
+            var parser = new ElleLix.QuickScript.Parser();
+            parser.Parse(script);
+            Assert.Equal(message, ((ErrorInfo)parser.Errors[0]).Message);
+        }
+
         [Fact]
         public void ScriptWritesTheSumOfAForLoop()
         {

@@ -95,6 +95,7 @@ namespace ElleLix.QuickScript
                 else if (Input[Position] == '{')
                 {
                     InComment = true;
+                    CodeSpan = new CodeSpan(Line, Column, Line, Column);
                     while (Position < Input.Length && Input[Position] != '}')
                         Skip();
                     if (Position == Input.Length)
