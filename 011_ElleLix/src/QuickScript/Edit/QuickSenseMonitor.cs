@@ -196,7 +196,7 @@ namespace ElleLix.QuickScript.Edit
         private void ShowMethodHelp()
         {
             string text = EditBox.Text.Substring(0, Math.Min(EditBox.SelectionStart, EditBox.TextLength));
-            MethodHelpInfo info = text.EndsWith("(") || text.EndsWith(",") ? Parser.GetMethodHelpInfo(text) : null;
+            MethodHelpInfo info = text.EndsWith("(") || text.EndsWith(",") ? new Parser().GetMethodHelpInfo(text) : null;
             if (info == null)
             {
                 if (ParamsHelperBox != null)
