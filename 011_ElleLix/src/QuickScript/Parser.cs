@@ -176,6 +176,7 @@ namespace ElleLix.QuickScript
             if (Tok == '[')
             {
                 dimensions = ParseArguments(']');
+                Next();
                 Push(dimensions);
             }
             if (Tok == '=' && dimensions == null)
@@ -238,9 +239,8 @@ namespace ElleLix.QuickScript
                 Shift();
             Expect(Token.Name);
             Text name = Value;
+            Shift();
             Variable variable = new Variable(name, GetVariableType(name));
-            Push(variable);
-            Next();
             IList body = new ArrayList();
             if (each)
             {
@@ -409,6 +409,7 @@ namespace ElleLix.QuickScript
                 Expect('(');
                 Text open = Value;
                 IList arguments = ParseArguments(')');
+                Next();
                 PopTo(mark);
                 chain = new Chain(CreateConstructor(typeName, arguments, CodeSpan.Combine(text, open)));
             }

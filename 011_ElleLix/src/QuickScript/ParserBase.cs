@@ -98,7 +98,7 @@ namespace ElleLix.QuickScript
 		private static readonly MethodInfo IsInitializing = typeof(QuickQuality).GetMethod("AnyInitializing");
 		private static readonly MethodInfo IsUncertain = typeof(QuickQuality).GetMethod("AllUncertain");
 		private static readonly MethodInfo IsUsable = typeof(QuickQuality).GetMethod("AllUsable");
-		private static readonly MethodInfo SetCustomPropertyValueAndTime = typeof(IScriptable).GetMethod("SetCustomPropertyValueAndTime");
+		private static readonly MethodInfo SetCustomPropertyValueAndTime = typeof(IScriptable2).GetMethod("SetCustomPropertyValueAndTime");
 
 		private static readonly Field Good = new Field(null, typeof(DataQuality).GetField("Good"));
 		private static readonly Field Bad = new Field(null, typeof(DataQuality).GetField("Bad"));
@@ -1817,13 +1817,13 @@ namespace ElleLix.QuickScript
 
 		private AutoCompleteType GetAutoCompleteType(Type type)
 		{
-			if (type.IsValueType)
-			{
-				return AutoCompleteType.Struct;
-			}
-			else if (type.IsEnum)
+			if (type.IsEnum)
 			{
 				return AutoCompleteType.Enumeration;
+			}
+			else if (type.IsValueType)
+			{
+				return AutoCompleteType.Struct;
 			}
 			else if (type.IsInterface)
 			{
@@ -1871,7 +1871,7 @@ namespace ElleLix.QuickScript
 				Add(s, AutoCompleteType.KeyWord);
 			}
 
-			foreach (Assembly a in ScriptImports.Assemblies)
+			foreach (Assembly a in Types.Assemblies)
 			{
 				foreach (Type t in a.GetTypes())
 				{
@@ -2219,7 +2219,7 @@ namespace ElleLix.QuickScript
 					return AutoCompleteHash.Values;
 				}
 
-				foreach (Assembly a in ScriptImports.Assemblies)
+				foreach (Assembly a in Types.Assemblies)
 				{
 					foreach (Type t in a.GetTypes())
 					{
