@@ -401,6 +401,38 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AWhileTrueNamedScriptRunsEachPeriodOnlyWhileItsConditionIsTrue()
+        {
+            var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
+            var script = new aaScript(aaScriptType.WhileTrue) { ScriptText = "Counter = Counter + 1;", TriggerPeriod = 20 };
+            m_display.NamedScripts = new System.Collections.SortedList { { "Repeat", new aaNamedScript("Repeat", trigger, script, 0) } };
+            Start();
+            Pump(200);
+            Assert.Equal(0, m_runtime.GetAttribute("Counter").GetInteger());
+
+            SetLevel(60);
+            Pump(400);
+            int whileTrue = m_runtime.GetAttribute("Counter").GetInteger();
+            Assert.True(whileTrue >= 2, "runs while true: " + whileTrue);
+
+            SetLevel(40);
+            int atStop = m_runtime.GetAttribute("Counter").GetInteger();
+            Pump(300);
+            Assert.Equal(atStop, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        private void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (DateTime.UtcNow < end)
+            {
+                Application.DoEvents();
+                m_manager.ProcessData(null, EventArgs.Empty);
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        [Fact]
         public void ADataChangeScriptRunsOnChangesBeyondItsDeadband()
         {
             MxValueClass flow = new MxValueClass();
