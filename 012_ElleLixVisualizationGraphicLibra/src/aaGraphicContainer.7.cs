@@ -7,7 +7,6 @@ namespace ElleLix.Visualization.GraphicLibrary {
 
 
     using ElleLix.Diagnostics;
-    using ElleLix.QuickScript.Interpreter;
     using ElleLix.Visualization.GraphicLibrary.CommonControls;
     using System.Runtime.InteropServices;
     using ElleLix.MessageExchange;
