@@ -52,6 +52,33 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void LocaleSwitchesAndConfiguredLocalesUndoThroughTheUndoManager()
+        {
+            ITextElement text;
+            aaSymbolGraphicContainer s = Translated(out text);
+            aaLocaleManager locales = s.LocaleManager;
+
+            string english = s.Locale;
+            s.Locale = aaLocaleManager.GetLanguageNameFromID(1031);
+            Assert.Equal("Starten", text.Text);
+            s.UndoManager.Add(new aaLocaleSwitchCommand(s, english, "Switch"));
+            s.UndoManager.Undo();
+            Assert.Equal(1033, s.LocaleID);
+            Assert.Equal("Start", text.Text);
+            s.UndoManager.Redo();
+            Assert.Equal("Starten", text.Text);
+            s.LocaleID = 1033;
+
+            var configured = new aaConfiguredLocalesChangedCommand(locales, "Locales");
+            locales.AddLocale(1036);
+            s.UndoManager.Add(configured);
+            s.UndoManager.Undo();
+            Assert.Equal(new[] { 1033, 1031 }, locales.Locales.ToArray());
+            s.UndoManager.Redo();
+            Assert.Equal(new[] { 1033, 1031, 1036 }, locales.Locales.ToArray());
+        }
+
+        [Fact]
         public void LanguageNamesAndIdsRoundTripAndAnUnknownIdFallsBackToTheCurrentCulture()
         {
             Assert.Equal("en-US", aaLocaleManager.GetShortLanguageNameFromID(1033));
