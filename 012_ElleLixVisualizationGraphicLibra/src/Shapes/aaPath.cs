@@ -68,6 +68,28 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
         }
 
+        /// <summary>A path has its own line and fill (black line, white fill), not a group's.</summary>
+        protected override void InitializeStyles()
+        {
+            m_lineStyleData = new aaLineStyleData(this);
+            m_fillStyleData = aaBoxShape.CreateWhiteFill(this);
+            m_textStyleData = new aaTextStyleData(this);
+        }
+
+        /// <summary>
+        /// In the editor the path is drawn as one outline with its own styles; at run time the
+        /// group's drawing picks the brushes (animations, status) and calls DrawPrimitive.
+        /// </summary>
+        internal override void Draw(Graphics g, Pen pen, Brush fillBrush, Brush textBrush, Font font, aaDrawOptions drawoptions)
+        {
+            if (Container != null && Container.DesignMode == aaDesignMode.Runtime)
+            {
+                base.Draw(g, pen, fillBrush, textBrush, font, drawoptions);
+                return;
+            }
+            DrawPrimitive(g, m_lineStyleData.Pen, m_fillStyleData.FillBrush, null, font, drawoptions);
+        }
+
         /// <summary>Joins the children's outlines again, after one of them changed.</summary>
         internal void RecalculatePath()
         {

@@ -12,9 +12,9 @@ namespace ElleLix.Visualization.GraphicLibrary
     /// </summary>
     public abstract class aaControlPointShape : aaPolyShape
     {
-        protected aaControlPointShape() { }
+        protected aaControlPointShape() { m_isOpenShape = !IsClosed; }
 
-        protected aaControlPointShape(PointF[] points) : base(points) { }
+        protected aaControlPointShape(PointF[] points) : base(points) { m_isOpenShape = !IsClosed; }
 
         /// <summary>Whether the outline is closed and filled.</summary>
         protected abstract bool IsClosed { get; }
