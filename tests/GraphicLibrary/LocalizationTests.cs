@@ -79,6 +79,38 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ExportedTranslationsImportIntoAFreshCopyOfTheGraphic()
+        {
+            var s = new aaSymbolGraphicContainer();
+            aaLocaleManager locales = s.LocaleManager;
+            locales.PrimaryLCID = 1033;
+            locales.AddLocale(1033);
+            locales.CurrentLCID = 1033;
+            var text = (ITextElement)s.AddText(0, 0, 80, 20);
+            text.Text = "Start";
+            locales.AddLocale(1031);
+            byte[] untranslated = s.Save();
+            locales.SwitchLocales(1031, true);
+            text.Text = "Starten";
+            locales.SwitchLocales(1033, true);
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                Assert.Equal(1, s.ExportLocalizedXML(file, 1031, false, string.Empty, "Pump", 1, string.Empty, 0));
+                var copy = new aaSymbolGraphicContainer();
+                copy.Load(untranslated);
+                Assert.Equal(1, copy.ImportLocalizedXML(file));
+                copy.LocaleID = 1031;
+                Assert.Equal("Starten", ((ITextElement)copy[0]).Text);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void LanguageNamesAndIdsRoundTripAndAnUnknownIdFallsBackToTheCurrentCulture()
         {
             Assert.Equal("en-US", aaLocaleManager.GetShortLanguageNameFromID(1033));
@@ -100,6 +132,10 @@ namespace Tests.GraphicLibrary
             font.LocalizedElementID = (int)aaLocalizedElementTypes.ElementFont;
             Assert.Equal("12;1031;1;0", font.IdentifierString);
             Assert.Equal("12;1031;0;0", identifier.IdentifierString);
+
+            // The phrase id of an exported translation names the graphic before the element.
+            identifier.IdentifierString = "7:12;1031;0;0";
+            Assert.Equal(12u, identifier.ElementID);
         }
     }
 }

@@ -6,7 +6,8 @@ namespace ElleLix.Visualization.GraphicLibrary
     /// <summary>
     /// Addresses one locale item in a locale manager: element id, LCID, localized element type and
     /// item id. Its IdentifierString is the item's hierarchical name in the manager
-    /// ("ElementID;LCID;LocalizedElementID;LocaleItemID"), the path CreateItem and Find walk.
+    /// ("ElementID;LCID;LocalizedElementID;LocaleItemID"), the path CreateItem and Find walk; set,
+    /// it also takes the exported phrase form, whose element id carries the graphic's id before a ':'.
     /// A value type, so a changed copy leaves the original alone.
     /// </summary>
     public struct aaLocaleItemIdentifier
@@ -30,7 +31,10 @@ namespace ElleLix.Visualization.GraphicLibrary
             set
             {
                 string[] parts = (value ?? string.Empty).Split(new char[] { Separator }, 4);
-                ElementID = parts.Length > 0 && parts[0].Length > 0 ? UInt32.Parse(parts[0]) : 0;
+                // A phrase id of an exported translation names the graphic first
+                // ("visualElementId:ElementID;..."); the element id follows the last ':'.
+                string element = parts[0].Substring(parts[0].LastIndexOf(':') + 1);
+                ElementID = element.Length > 0 ? UInt32.Parse(element) : 0;
                 LocaleID = parts.Length > 1 ? Int32.Parse(parts[1]) : 0;
                 LocalizedElementID = parts.Length > 2 ? Int32.Parse(parts[2]) : 0;
                 LocaleItemID = parts.Length > 3 ? parts[3] : string.Empty;
