@@ -145,6 +145,40 @@ namespace Tests.GraphicLibrary
             }
         }
 
+        [Fact]
+        public void TagSubstitutionRenamesAReferenceInAnEmbeddedSymbolAndUndoes()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                var visibility = (aaVisibilityAnimation)pump.AddRectangle(0, 0, 80, 20).Animations.Add(aaAnimationType.Visibility);
+                visibility.Expression.ExpressionString = "Tank1.Level > 50";
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 10, "Pump");
+                aaExpression expression = ((aaVisibilityAnimation)embedded[0].Animations[aaAnimationType.Visibility]).Expression;
+                Assert.Equal(new[] { "Tank1.Level" }, s.GetSubstitutableReferenceStrings(new[] { embedded }));
+
+                bool committed;
+                string error;
+                Assert.Equal(0, s.SubstituteReferenceStrings(new[] { embedded }, new[] { "Tank1.Level" }, new[] { "Tank2.Level" }, out committed, out error));
+                Assert.True(committed);
+                Assert.Equal("Tank2.Level > 50", expression.ExpressionString);
+
+                s.UndoManager.Undo();
+                Assert.Equal("Tank1.Level > 50", expression.ExpressionString);
+                s.UndoManager.Redo();
+                Assert.Equal("Tank2.Level > 50", expression.ExpressionString);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         /// <summary>A unit that toggles one flag and records its own reverse.</summary>
         private class Toggle : aaBaseUndoUnit
         {
