@@ -226,6 +226,39 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void TagSubstitutionRenamesTheReferenceInAnEmbeddedSymbolsAnimation_AndUndoes()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glb-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                aaRectangle drawn = pump.AddRectangle(0, 0, 80, 20);
+                ((aaVisibilityAnimation)drawn.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "Tank1.Level > 50";
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 10, "Pump");
+                var visibility = (aaVisibilityAnimation)((aaGraphicElement)embedded[0]).Animations[aaAnimationType.Visibility];
+
+                bool committed;
+                string error;
+                Assert.Equal(0, s.SubstituteReferenceStrings(new[] { embedded }, new[] { "Tank1.Level" }, new[] { "Tank2.Level" }, out committed, out error));
+                Assert.True(committed, error);
+                Assert.Equal("Tank2.Level > 50", visibility.Expression.ExpressionString);
+
+                s.UndoManager.Undo();
+                Assert.Equal("Tank1.Level > 50", visibility.Expression.ExpressionString);
+                s.UndoManager.Redo();
+                Assert.Equal("Tank2.Level > 50", visibility.Expression.ExpressionString);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void AnimationSettingsSurviveBinaryAndXmlSaveAndLoad()
         {
             var symbol = new aaSymbolGraphicContainer();
