@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
@@ -59,6 +60,27 @@ namespace Tests.GraphicLibrary
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        private class Error : ErrorControl
+        {
+            public Error() : base(null) { }
+            public string Message { get { return m_ClientControlNotFoundMsg; } }
+        }
+
+        [Fact]
+        public void ErrorControlPaintsARedCrossInAWhiteBoxWithTheMissingControlMessage()
+        {
+            using (var error = new Error())
+            using (var image = new Bitmap(200, 100))
+            {
+                error.Size = image.Size;
+                error.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(0, 50).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(20, 10).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(100, 10).ToArgb());
+                Assert.False(string.IsNullOrEmpty(error.Message));
             }
         }
 
