@@ -247,5 +247,30 @@ namespace Tests.GraphicLibrary
             fromButton.ApplyFormatPainterDataToGraphic(ref other);
             Assert.Equal(1, ((aaRectangle)other).LineWeight);
         }
+
+        [Fact]
+        public void APathJoinsOpenShapesIntoOneFilledOutlineAndBreaksBackIntoThem()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var lines = new object[]
+            {
+                s.AddLine(new PointF(0, 0), new PointF(40, 0)),
+                s.AddLine(new PointF(40, 0), new PointF(20, 30)),
+                s.AddLine(new PointF(20, 30), new PointF(0, 0)),
+            };
+            var rect = s.AddRectangle(50, 50, 5, 5);
+            var path = s.AddPath(new object[] { lines[0], lines[1], lines[2], rect });
+            Assert.Equal(2, s.Count);
+            Assert.Equal(3, path.Count);
+            using (var bmp = new Bitmap(60, 60))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.Magenta);
+                s.Draw(g);
+                Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(20, 10).ToArgb());
+            }
+            Assert.Equal(3, aaGraphicContainer.BreakPath(path).Count);
+            Assert.Equal(4, s.Count);
+        }
     }
 }
