@@ -27,12 +27,27 @@ namespace ElleLix.Visualization.GraphicLibrary {
       }
 
       #region IDLLImport
-      /// <summary>Helper function to post Win32 messages.</summary>
-      [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "PostMessage", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-      public static extern IntPtr PostMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam);
-      /// <summary>Helper function to retrieve the window at a screen point.</summary>
-      [System.Runtime.InteropServices.DllImport("user32", EntryPoint = "WindowFromPoint")]
-      public static extern IntPtr WindowFromPoint(aaShowSymbolAnimation.POINT pt);
+      /// <summary>Helper function to post Win32 messages (managed, through Win32, so it works without user32).</summary>
+      public static IntPtr PostMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam) {
+         return Win32.PostMessage(hWnd, msg, wParam, lParam.ToInt32()) ? new IntPtr(1) : IntPtr.Zero;
+      }
+      /// <summary>Helper function to retrieve the window at a screen point: the deepest visible
+      /// control of the last opened form that holds the point, or zero.</summary>
+      public static IntPtr WindowFromPoint(aaShowSymbolAnimation.POINT pt) {
+         System.Drawing.Point screen = new System.Drawing.Point(pt.X, pt.Y);
+         for (int i = System.Windows.Forms.Application.OpenForms.Count - 1; i >= 0; i--) {
+            System.Windows.Forms.Control control = System.Windows.Forms.Application.OpenForms[i];
+            if (!control.Visible || !control.Bounds.Contains(screen)) {
+               continue;
+            }
+            System.Windows.Forms.Control child;
+            while ((child = control.GetChildAtPoint(control.PointToClient(screen), System.Windows.Forms.GetChildAtPointSkip.Invisible)) != null) {
+               control = child;
+            }
+            return control.Handle;
+         }
+         return IntPtr.Zero;
+      }
       #endregion
 
       #region Constants
@@ -82,6 +97,8 @@ namespace ElleLix.Visualization.GraphicLibrary {
 
       #region Constructor/Destructor
       /// <summary>Class constructor</summary>
+      private System.Drawing.Icon m_icon;
+
       public aaShowSymbolAnimationDialog() {
          // UserPaint, AllPaintingInWmPaint and DoubleBuffer together make all drawing happen in
          // OnPaint through an off-screen buffer; OnPaintBackground is left empty to match this.
@@ -97,7 +114,12 @@ namespace ElleLix.Visualization.GraphicLibrary {
          this.Font = this.m_uiFont;
          this.m_activeIndex = "-1";
          m_toolTip = new System.Windows.Forms.ToolTip();
-         this.Icon = aaGraphicLibraryResource.GetLocaleIndependentIcon("smartsymbol.ico");
+         // Only an icon made here is disposed with the dialog; without one the form keeps the
+         // shared default icon, which must outlive it.
+         m_icon = aaGraphicLibraryResource.GetLocaleIndependentIcon("smartsymbol.ico");
+         if (m_icon != null) {
+            this.Icon = m_icon;
+         }
 
          this.m_toolTip.AutomaticDelay = 500;
          this.m_toolTip.ShowAlways = true;
@@ -167,8 +189,9 @@ namespace ElleLix.Visualization.GraphicLibrary {
             m_ctrlTooltipCurrent = null;
          }
 
-         if (this.Icon != null) {
-            this.Icon.Dispose();
+         if (m_icon != null) {
+            m_icon.Dispose();
+            m_icon = null;
          }
 
          if (m_graphics != null) {

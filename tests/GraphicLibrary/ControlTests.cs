@@ -63,6 +63,46 @@ namespace Tests.GraphicLibrary
             }
         }
 
+        [Fact]
+        public void AShowSymbolRequestOpensThePopupWithTheSymbolAndItsNameAndClosesIt()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                pump.AddRectangle(0, 0, 120, 60);
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+                using (var form = new Form { Size = new Size(400, 300) })
+                {
+                    form.Show();
+                    var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(folder), form, aaDesignMode.Runtime, new aaSharedAmbientData());
+                    display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+                    display.ContainerStartup();
+
+                    var info = new aaShowPopupInfo { AbsoluteSymbolReference = "Pump", UniqueSymbolMoniker = "pump" };
+                    Assert.True(display.RequestShowPopup(info));
+                    var popup = (aaShowSymbolAnimationDialog)info.Window;
+                    Assert.True(popup.Visible);
+                    Assert.Equal("Pump", popup.Text);
+                    Assert.Equal(60, popup.ClientSize.Height);
+
+                    popup.PostCloseMessage();
+                    for (int i = 0; i < 20 && !popup.IsDisposed; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    Assert.True(popup.IsDisposed);
+                    display.ContainerShutdown();
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         private class Error : ErrorControl
         {
             public Error() : base(null) { }

@@ -33,7 +33,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         }
 
         /// <summary>
-        /// Asked when a graphic wants a popup; the result says whether it was shown.
+        /// Asked when a graphic wants a popup, instead of showing it; the result says whether it
+        /// was shown.
         /// </summary>
         public event Func<aaShowPopupInfo, bool> PopupRequested;
 
@@ -174,10 +175,26 @@ namespace ElleLix.Visualization.GraphicLibrary
             return circular;
         }
 
+        /// <summary>
+        /// A popup is shown by the graphic that asks for it, owned by the form that hosts that
+        /// graphic, unless a PopupRequested handler takes the request.
+        /// </summary>
         public bool RequestShowPopup(aaShowPopupInfo sPopupName)
         {
             Func<aaShowPopupInfo, bool> handler = PopupRequested;
-            return handler != null && handler(sPopupName);
+            if (handler != null)
+            {
+                return handler(sPopupName);
+            }
+            aaGraphicContainer client = sPopupName == null ? null : sPopupName.Client;
+            if (client == null)
+            {
+                return false;
+            }
+            aaGraphicContainer root = client.RootContainer ?? client;
+            System.Windows.Forms.Control host = root.Host ?? client.Host;
+            System.Windows.Forms.IWin32Window owner = host == null ? null : (host.FindForm() ?? host);
+            return owner != null && client.ShowPopup(owner, sPopupName);
         }
 
         public IaaQualityStatusInfoReader GetQualityStatusInfoReader()

@@ -32,10 +32,14 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal bool m_bSkipUpdatingNameId;
         internal aaDeprecatedSymbolOverrideManager m_deprecatedOverrideManager;
 
-        /// <summary>Shows the symbol's texts in the given locale.</summary>
+        /// <summary>Shows the symbol's texts in the given locale, from its own locale data (the
+        /// caller, SwitchEmbeddedSymbolLocale, handles the nested symbols).</summary>
         internal void SwitchCurrentLocale(int localeID)
         {
-            SwitchEmbeddedSymbolLocale(localeID);
+            if (m_localeManager != null)
+            {
+                m_localeManager.SwitchLocales(localeID, false);
+            }
         }
 
         /// <summary>An empty symbol for loading; container is the root graphic, parent the direct owner.</summary>
