@@ -40,6 +40,9 @@ namespace Tests.GraphicLibrary
             aaCheckBox box = symbol.AddCheckbox(10, 200, 100, 20);
             box.Caption = "Pump on";
             box.Checked = true;
+            aaEditBox edit = symbol.AddEditBox(10, 230, 100, 60);
+            edit.Multiline = true;
+            edit.MaxLength = 12;
 
             var fromBinary = new aaSymbolGraphicContainer();
             fromBinary.Load(symbol.Save());
@@ -133,6 +136,9 @@ namespace Tests.GraphicLibrary
             var box = (aaCheckBox)loaded[1];
             Assert.Equal("Pump on", box.Caption);
             Assert.True(box.Checked);
+            var edit = (aaEditBox)loaded[2];
+            Assert.True(edit.Multiline);
+            Assert.Equal(12, edit.MaxLength);
         }
     }
 }
