@@ -7,7 +7,10 @@ for c in stubs/native/*.c; do  # native stand-ins (see README)
   gcc -shared -fPIC -O2 -o "stubs/native/lib$(basename "$c" .c).so" "$c" -lpthread
 done
 dotnet build ElleLix.sln -c Release -nologo -v q
-runner=~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+# The runner is copied next to the tests: on Mono a new AppDomain (ScriptImports makes one) takes
+# the base directory of the process, and must find the tested assemblies there.
+cp ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/* tests/bin/Release/
+runner=tests/bin/Release/xunit.console.exe
 status=0
 # MONO_PATH: the script-library domains that ScriptImports creates load ScriptFx from the tests' folder.
 MONO_PATH="$PWD/tests/bin/Release" xvfb-run -a mono "$runner" tests/bin/Release/Tests.dll -noshadow -xml tests/bin/Release/results.xml || status=$?
