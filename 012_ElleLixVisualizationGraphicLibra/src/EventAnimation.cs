@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using ElleLix.Diagnostics;
 using ElleLix.Scripting;
-using ElleLix.Visualization.Resources;
 using System.Xml;
 using System.Collections;
 
@@ -216,7 +215,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         private string m_name;
         private aaScript m_script;
         //runtime event handler
-        private ControlEventHandler m_ceh;
+        private ElleLix.Scripting.ControlEventHandler m_ceh;
 
         internal SortedList<string, ObjectEvent> m_eventsList;
         public ObjectEvent()
@@ -301,7 +300,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             get { return m_script; }
         }
         // A runtime event handler
-        public ControlEventHandler Handler
+        public ElleLix.Scripting.ControlEventHandler Handler
         {
             get { return m_ceh; }
             set  { m_ceh = value;}
@@ -1032,7 +1031,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                             // not attach a second handler.
                             if (oe.Handler == null)
                             {
-                                oe.Handler = new ControlEventHandler(cBinding, oe.Name, sParamNames, iRefMgr, iClient, iScriptTimeout);
+                                oe.Handler = new ElleLix.Scripting.ControlEventHandler(cBinding, oe.Name, sParamNames, iRefMgr, iClient, iScriptTimeout);
                             }
                         }
                     }

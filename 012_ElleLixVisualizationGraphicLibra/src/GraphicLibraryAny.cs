@@ -11,7 +11,6 @@ using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Visualization.GraphicLibraryInternal;
-using ElleLix.Visualization.GraphicLibrary.ExpressionBuilder;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {
@@ -94,7 +93,14 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>
         /// Custom is the highest bit in use.
         /// </summary>
-        Custom = 0x1000000000
+        Custom = 0x1000000000,
+        /// <summary>
+        /// Names for groups of the animations above: the fill colour, the text colour and both
+        /// percent fills.
+        /// </summary>
+        FillStyle = FillChangeColor,
+        TextStyle = TextChangeColor,
+        PercentFill = VerticalPercentFill | HorizontalPercentFill
     }
 
     public enum aaGraphicManagerMode
@@ -253,7 +259,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         Undefined,
         ExternalReference,
         CustomProperty,
-        ElementProperty
+        ElementProperty,
+        /// <summary>An attribute of the platform object: an external reference.</summary>
+        Attribute = ExternalReference
     }
 
     /// <summary>
@@ -510,7 +518,19 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>
         /// There was a error evaluating the expression
         /// </summary>
-        Error = 4
+        Error = 4,
+        /// <summary>
+        /// Nothing to apply: the same state as NoChange, which the subscription manager skips.
+        /// </summary>
+        NotUpdated = NoChange,
+        /// <summary>
+        /// An event-type receiver took the change; evaluated and applied like Updated.
+        /// </summary>
+        UpdatedEvents = 8,
+        /// <summary>
+        /// Only the status changed, and the receiver wants it handled at once.
+        /// </summary>
+        ImmediateUpdatedStatus = 16
     }
 
     /// <summary>
@@ -536,7 +556,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// load that symbol, it indicated that trying to load this symbol is not possible because
         /// of circular references.
         /// </summary>
-        SymbolHasCircularReference
+        SymbolHasCircularReference,
+        /// <summary>
+        /// The symbol's definition has not been asked for yet
+        /// </summary>
+        NotLoaded
     }
 
     /// <summary>
@@ -646,6 +670,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     public enum TextSubstitutionDataType : byte
     {
         Undefined = 0,
+        Unknown = Undefined,
         AutomationObjectAttribute = 1,
         GraphicAttribute = 2,
         ElementProperty = 4,
@@ -710,7 +735,8 @@ namespace ElleLix.Visualization.GraphicLibrary
     public enum aaGradientShape
     {
         Triangular,
-        Bell
+        Bell,
+        Triangle = Triangular
     }
 
     public enum aaGradientVariant
@@ -718,7 +744,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         CenterToEdge,
         EdgeToCenter,
         LeftToRight,
-        RightToLeft
+        RightToLeft,
+        // The reversed directions under the names the brush code tests: a spread runs from the
+        // edge in, a line gradient's reverse switch from right to left.
+        Spread = EdgeToCenter,
+        Normal = RightToLeft
     }
 
     /// <remarks>
@@ -999,6 +1029,16 @@ namespace ElleLix.Visualization.GraphicLibrary
         DesignTime = 0,
         Runtime = 1,
         Test = 2,
+        // Other names the files use for the same states: the editor's design mode (drawn by the
+        // design branch, changes reported to the editor) and the run-time modes.
+        Design = DesignTime,
+        EditMode = DesignTime,
+        On = DesignTime,
+        Configured = DesignTime,
+        Off = Runtime,
+        RunTimeDesignMode = Runtime,
+        // Hosted on an external canvas; no container of this library sets it.
+        aaCanvas = 3,
     }
 
     internal enum aaEditBoxAnimationLocalizedTypes : byte
@@ -1031,6 +1071,11 @@ namespace ElleLix.Visualization.GraphicLibrary
     {
         RelativeToScreen = 0,
         RelativeToGraphic = 1,
+        // A fill that keeps to the screen's axes is laid out in the element's axis-aligned
+        // bounding box; the brush and percent-fill code names it by that box.
+        RelativeToBoundingBox = RelativeToScreen,
+        BorderRelative = RelativeToScreen,
+        WithObjectBounds = RelativeToScreen,
     }
 
     public enum aaFillType
@@ -1072,5 +1117,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         eJupiterGraphicNotFound = 4,
         eJupiterGraphicNotUpdated = 5,
         eJupiterGraphicUndefined = 6,
+        eJupiterGraphicNullArgument = eJupiterGraphicInvalidParams,
+        eJupiterGraphicGeneralError = eJupiterGraphicUndefined,
     }
 }

@@ -10,9 +10,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Security.Permissions;
 using ElleLix;
-using ElleLix.Visualization.GraphicLibraryCommon;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
-using ElleLix.QuickScript.QuickScriptCompiler;
 
 
 /// <summary>

@@ -64,14 +64,14 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
   #region Property Sources
   private List<IaaRuntimePropertyProvider> m_lstPropertySources = new List<IaaRuntimePropertyProvider>();
   #endregion
-  private aaQuality m_cachedDataQuality;
+  private aaQuality m_cachedDataQuality = new aaQuality();
 
 	#region "Constructors & Destructors"
 	/// <summary>
-	/// public default contructor.
+	/// public default contructor. Without a licence from the host the providers are read-only.
 	/// </summary>
 	public aaDataSubscriptionManager()
-      : this(DefaultTimerInterval, false, false, null, null, string.Empty)
+      : this(DefaultTimerInterval, true, false, null, null, string.Empty)
 	{
 	}
 

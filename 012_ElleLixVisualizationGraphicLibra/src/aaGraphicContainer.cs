@@ -24,8 +24,6 @@ using System.Xml.XPath;
 using System.Xml.Serialization;
 using ElleLix.Core;
 using ElleLix.MessageExchange;
-using ElleLix.Configuration.GalaxyGraphics;
-using ElleLix.Configuration.GraphicHelper;
 using ElleLix.Visualization.GraphicLibraryInternal;
 using ElleLix.Visualization.GraphicLibraryPublic;
 
@@ -341,8 +339,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         [DllImport("user32.dll", EntryPoint = "SetCursorPos")]
         private static extern bool SetCursorPos(int X, int Y);
 
-        [DllImport("user32.dll", EntryPoint = "PostMessage", CharSet = CharSet.Auto)]
-        public static extern IntPtr PostMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam);
+        /// <summary>Posts a window message, through the managed Win32 calls (no user32 off Windows).</summary>
+        public static IntPtr PostMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam)
+        {
+            return Win32.PostMessage(hWnd, msg, wParam, lParam.ToInt32()) ? new IntPtr(1) : IntPtr.Zero;
+        }
 
         [DllImport("IntSpt.dll", EntryPoint = "SetObjCoordinates", CharSet = CharSet.Auto)]
         private static extern void SetObjCoordinates(int x, int y);
@@ -391,6 +392,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                 }
                 m_font = new aaFont();
             }
+            // Every container has a font of its own to save, whatever the initialization mode.
+            if (m_font == null)
+                m_font = new aaFont();
 
             //Normally this is true unless we are in design mode and edit a Group.
             m_focusShouldWrapAround = true;

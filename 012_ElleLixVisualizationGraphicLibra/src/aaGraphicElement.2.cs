@@ -14,9 +14,6 @@ using System.Xml.XPath;
 using ElleLix.Visualization.GraphicLibraryPublic;
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.MessageExchange;
-using MxStatus = ElleLix.MessageExchange.MxStatus;
-using MxDataType = ElleLix.MessageExchange.MxDataType;
-using MxStatusCategory = ElleLix.MessageExchange.MxStatusCategory;
 using ElleLix.Core;
 using ElleLix.Scripting;
 
@@ -577,9 +574,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                    // The hook gets the old name first, then the new one, and runs in any mode as
                    // long as there is a container.
-                   if (i != null)
+                   if (GraphicElementNameChangedEvent != null)
                    {
-                       i(m_name, value);
+                       GraphicElementNameChangedEvent(m_name, value);
                    }
                 }
 

@@ -7,7 +7,6 @@ using System.Resources;
 
 using ElleLix.Visualization.GraphicLibrary;
 using ElleLix.Visualization.GraphicLibrary.Common;
-using ElleLix.Visualization.GraphicLibrary.Interfaces;
 
 using ElleLix.Visualization.GraphicLibraryPublic;
 
@@ -843,7 +842,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 foreach (aaGraphicElement anElement in elementArray)
                 {
-                    if (anElement != null && anElement.m_dock != aaDockType.None)
+                    if (anElement != null && anElement.m_dock != System.Windows.Forms.DockStyle.None)
                     {
                         anElement.m_preDockingBaseRect = anElement.m_baseRect;
                     }
@@ -853,7 +852,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 foreach (aaGraphicElement anElement in elementList)
                 {
-                    if (anElement != null && anElement.m_dock != aaDockType.None)
+                    if (anElement != null && anElement.m_dock != System.Windows.Forms.DockStyle.None)
                     {
                         anElement.m_preDockingBaseRect = anElement.m_baseRect;
                     }
@@ -1072,9 +1071,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                     return;
                 }
             }
-            // At runtime, shrinking a visible size below 1 snaps it to gridSize, so the element
+            // In design mode, shrinking a visible size below 1 snaps it to gridSize, so the element
             // does not collapse. Lines are exempt.
-            if (m_container != null && !m_container.DesignMode && !(this is aaLine))
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Design && !(this is aaLine))
             {
                 if (width < 0)
                 {
@@ -1122,7 +1121,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     return;
                 }
             }
-            if (m_container != null && !m_container.DesignMode && !(this is aaLine))
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Design && !(this is aaLine))
             {
                 if (width < 0f)
                 {
@@ -1153,7 +1152,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         public virtual void SetLocation(float left, float top)
         {
             // Docked elements take their position from docking, so moves are ignored.
-            if (m_locked == true || this.m_dock != aaDockType.None)
+            if (m_locked == true || this.m_dock != System.Windows.Forms.DockStyle.None)
             {
                 return;
             }
@@ -1180,7 +1179,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     return;
                 }
             }
-            if (m_container != null && !m_container.DesignMode && !(this is aaLine))
+            if (m_container != null && m_container.DesignMode == aaDesignMode.Design && !(this is aaLine))
             {
                 if (width < 0f)
                 {

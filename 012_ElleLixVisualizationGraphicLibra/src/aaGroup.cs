@@ -2066,8 +2066,8 @@ namespace ElleLix.Visualization.GraphicLibrary
 						DrawPrimitive(g, usedPen, usedFillBrush, usedTextBrush, font, currentDrawOptions);
                         currentDrawOptions = aaDrawOptions.None;
                     }
-                    else if ((m_errorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone) ||
-                        (m_transErrorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone) ||
+                    else if ((m_errorState != aaErrorState.None) ||
+                        (m_transErrorState != aaTransitoryErrorState.None) ||
                         (m_userInputWritePending == true))
                     {
                         // With quality status enabled, the error state draws with no child options
@@ -2105,9 +2105,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                     // If the quality status is not FILLED with default colors then draw
                     // additional outline status.
-                    if ((m_errorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone) ||
+                    if ((m_errorState != aaErrorState.None) ||
                         (m_dataQuality != ElleLix.Visualization.GraphicLibraryPublic.aaDataQuality.Good) ||
-                        (m_userInputWritePending == true) || (m_transErrorState != ElleLix.Visualization.GraphicLibraryPublic.aaErrorState.ErrorNone)
+                        (m_userInputWritePending == true) || (m_transErrorState != aaTransitoryErrorState.None)
                         )
                     {
                         aaGraphicContainer owningContainer = RootContainer;
@@ -2119,7 +2119,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                             // write give 2*1000 + 0*100 + 3*10 + 1 = 2031.
                             qualityStatusKey = (int) m_errorState * 1000 + (int) m_transErrorState * 100 + (int) m_dataQuality * 10 + ((m_userInputWritePending)?1:0);
                             aaStatusInfoHolder holder = null;
-                            Dictionary<int, aaStatusInfoHolder> statusInfoList =gqsInfo.m_statusInfoList;
+                            Dictionary<int, aaStatusInfoHolder> statusInfoList =gqsInfo.StatusInfoList;
                             statusInfoList.TryGetValue(qualityStatusKey, out holder);
                             // If the cache has no entry for this key, a holder is built from the
                             // four values. A holder that is still null, or has outlining off,
@@ -2348,7 +2348,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (symbolToReplace.HasGraphicAttributeMgr)
             {
                 //This line is a noop now our attributes don't need caching.
-                aaGraphicAttributeMgr tempGraphicAttributeMgr = symbolToReplace.GraphicAttributeMgr;
+                aaGraphicAttributeManager tempGraphicAttributeMgr = symbolToReplace.GraphicAttributeMgr;
                 
                 //If we have a GraphicAttributeMgr for groups then delete it and reset the 
                 //private members to null
@@ -3017,21 +3017,21 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             //Add attributes	
             pAttrItem = doc.CreateAttribute(m_xmlAttr_X);
-            // Written with the current culture's number format. The float.Parse calls in the
-            // loader read with the current culture too.
-            pAttrItem.Value = this.m_childBaseBounds.X.ToString();
+            // Numbers are written and read with the invariant culture, so a file loads under any
+            // regional settings.
+            pAttrItem.Value = this.m_childBaseBounds.X.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             pAttrItem = doc.CreateAttribute(m_xmlAttr_Y);
-            pAttrItem.Value = this.m_childBaseBounds.Y.ToString();
+            pAttrItem.Value = this.m_childBaseBounds.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             pAttrItem = doc.CreateAttribute(m_xmlAttr_Width);
-            pAttrItem.Value = this.m_childBaseBounds.Width.ToString();
+            pAttrItem.Value = this.m_childBaseBounds.Width.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             pAttrItem = doc.CreateAttribute(m_xmlAttr_Height);
-            pAttrItem.Value = this.m_childBaseBounds.Height.ToString();
+            pAttrItem.Value = this.m_childBaseBounds.Height.ToString(System.Globalization.CultureInfo.InvariantCulture);
             pNode.Attributes.SetNamedItem(pAttrItem);
 
             //Call base class to save other specific attributes and child symbols/elements/
@@ -3066,19 +3066,19 @@ namespace ElleLix.Visualization.GraphicLibrary
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_X);
             // A missing attribute leaves the matching bound at its current value.
             if (pAttrItem != null)
-                this.m_childBaseBounds.X = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.X = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_Y);
             if (pAttrItem != null)
-                this.m_childBaseBounds.Y = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.Y = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_Width);
             if (pAttrItem != null)
-                this.m_childBaseBounds.Width = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.Width = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_Height);
             if (pAttrItem != null)
-                this.m_childBaseBounds.Height = float.Parse(pAttrItem.Value);
+                this.m_childBaseBounds.Height = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
 
             //Call base method to load base attributes and child elements
             base.Load(node, graphicVersion);

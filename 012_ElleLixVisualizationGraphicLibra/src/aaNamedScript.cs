@@ -6,7 +6,6 @@ using System.Resources;
 
 using ElleLix.Visualization.GraphicLibraryPublic;
 
-using ElleLix.QuickScript.QuickScriptCompiler;
 using ElleLix.Visualization.GraphicLibrary.Common;
 using ElleLix.Diagnostics;
 
@@ -433,7 +432,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             if (m_Script != null)
             {
-                m_hasErrors = m_Script.Compile(compiler, hostingElement, compiledData,  null, out m_ErrorString);
+                m_hasErrors = !m_Script.Compile(compiler, hostingElement, compiledData,  null, out m_ErrorString);
 
                 error = m_ErrorString;
             }

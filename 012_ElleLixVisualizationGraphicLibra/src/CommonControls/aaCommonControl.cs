@@ -5,9 +5,6 @@ using System.Drawing.Design;
 using System.IO;
 
 using ElleLix.Visualization.GraphicLibraryInternal;
-using ElleLix.Visualization.GraphicLibrary.TypeConverters;
-using ElleLix.Visualization.GraphicLibrary.Editors;
-using ElleLix.Visualization.GraphicLibrary.ClientControlInterOP;
 using ElleLix.Visualization.GraphicLibrary.CommonControls;
 
 namespace ElleLix.Visualization.GraphicLibrary.CommonControls
@@ -52,6 +49,17 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
         protected abstract void LoadControlProperties(System.IO.BinaryReader r, uint graphicVersion) ;
 
         protected abstract void SaveControlProperties(System.IO.BinaryWriter w);
+
+        // The XML form of the control keeps the same settings block.
+        protected override void SaveControlSettings(BinaryWriter w)
+        {
+            SaveControlProperties(w);
+        }
+
+        protected override void LoadControlSettings(BinaryReader r, uint graphicVersion)
+        {
+            LoadControlProperties(r, graphicVersion);
+        }
 
         protected virtual void LoadControlVersion99(BinaryReader binReader, uint graphicVersion)
         {

@@ -6,12 +6,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using ElleLix.CommonUI.ThemeColor;
-using ElleLix.VisualizationHelper;
 using Microsoft.Win32;
-using ElleLix.VisualizationCommonHelper;
-using ElleLix.GraphicConfig;
-using ElleLix.Visualization.ClientControlInterop;
 
 
 namespace ElleLix.Visualization.GraphicLibrary.CommonControls
@@ -81,7 +76,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 					// At runtime the container is told the old and new values before the control
 					// is changed.
 					if (m_container != null && m_container.DesignMode == aaDesignMode.Runtime)
-						m_container.OnGraphicElementPropertyValueChanged(this, GraphicLibraryPublic.aaPropertyName.HorizontalScrollbar, value, oldValue);
+						m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.HorizontalScrollbar, value, oldValue);
 					
 					((ListBox)m_control).HorizontalScrollbar = value;
 					OnPropsChanged();
@@ -113,7 +108,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 						return;
 
 					if (m_container != null && m_container.DesignMode == aaDesignMode.Runtime)
-						m_container.OnGraphicElementPropertyValueChanged(this, GraphicLibraryPublic.aaPropertyName.IntegralHeight, value, oldValue);
+						m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.IntegralHeight, value, oldValue);
 					
 					((ListBox)m_control).IntegralHeight = value;
 					OnPropsChanged();

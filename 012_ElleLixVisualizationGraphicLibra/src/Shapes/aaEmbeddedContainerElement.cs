@@ -1,0 +1,198 @@
+namespace ElleLix.Visualization.GraphicLibrary
+{
+    using System.Drawing;
+    using System.Drawing.Drawing2D;
+
+    /// <summary>
+    /// A container that sits inside a graphic as one element (group, path, embedded symbol). Its
+    /// children keep their layout relative to it through the location-size transform m_lst, and it
+    /// can be shown as one icon-like unit (TreatAsIcon).
+    /// </summary>
+    public abstract class aaEmbeddedContainerElement : aaGraphicContainer
+    {
+        /// <summary>Location-size transform from the children's original bounds to the current ones.</summary>
+        internal aaMatrix m_lst;
+        /// <summary>The children's bounds when the container was made or loaded.</summary>
+        internal aaRectangleStruct m_childBaseBounds;
+        /// <summary>The location-size transform the children had before the last resize.</summary>
+        internal aaMatrix m_previousLST;
+        protected bool m_treatAsIcon;
+        /// <summary>Extra area around the visual bounds that a repaint of the container covers.</summary>
+        protected aaRectangleStruct m_offsetRect;
+        internal bool m_suspendTreatAsIconUpdates;
+
+        protected aaEmbeddedContainerElement()
+        {
+        }
+
+        /// <summary>
+        /// Adds a child at the given index of this container. The embedded index is the place the
+        /// child takes in the enclosing graphic's order; this container keeps its own order only.
+        /// </summary>
+        public virtual void AddGraphicElement(aaGraphicElement graphicElement, int mainZorderIndex, int embeddedZorderIndex, bool bLoading)
+        {
+            if (graphicElement == null)
+                return;
+            int index = mainZorderIndex < 0 || mainZorderIndex > m_graphicElementList.Count ? m_graphicElementList.Count : mainZorderIndex;
+            AddGraphicElement(graphicElement, index, bLoading);
+        }
+
+        /// <summary>When true the children act as one unit: the container's styles and mouse handling apply to all of them.</summary>
+        public virtual bool TreatAsIcon
+        {
+            get { return m_treatAsIcon; }
+            set { m_treatAsIcon = value; }
+        }
+
+        /// <summary>The rotate-flip transform that this container passes on to its children.</summary>
+        internal virtual aaMatrix GetRFT()
+        {
+            return m_rft;
+        }
+
+        /// <summary>
+        /// Makes the location-size transform that maps the children's base bounds onto the
+        /// container's current base rectangle (scale, then move).
+        /// </summary>
+        internal void RecalculateLocationSizeTransform()
+        {
+            if (m_lst != null)
+            {
+                m_lst.Dispose();
+                m_lst = null;
+            }
+            if (m_childBaseBounds.Width == 0 || m_childBaseBounds.Height == 0)
+                return;
+            m_lst = new aaMatrix();
+            m_lst.Translate(-m_childBaseBounds.X, -m_childBaseBounds.Y, MatrixOrder.Append);
+            m_lst.Scale(m_baseRect.Width / m_childBaseBounds.Width, m_baseRect.Height / m_childBaseBounds.Height, MatrixOrder.Append);
+            m_lst.Translate(m_baseRect.X, m_baseRect.Y, MatrixOrder.Append);
+        }
+
+        /// <summary>Places every child by the current location-size and rotate-flip transforms.</summary>
+        internal void ApplyLocationSizeTransformToChildren()
+        {
+            RecalculateLocationSizeTransform();
+            if (m_lst == null)
+                return;
+            aaMatrix rft = GetRFT();
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child != null)
+                    child.ApplyContainerLocationSizeTransform(m_lst, rft);
+            }
+            m_childBoundsDirty = true;
+            m_childVisualBoundsDirty = true;
+        }
+
+        /// <summary>
+        /// Sets the container's bounds to those of its children: the base rectangle to their
+        /// placed bounds and the children's base bounds to their own (local) rectangles.
+        /// </summary>
+        internal void UpdateMyBounds()
+        {
+            bool first = true;
+            aaRectangleStruct placed = aaRectangleStruct.Empty, local = aaRectangleStruct.Empty;
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child == null)
+                    continue;
+                if (first)
+                {
+                    placed = child.BoundingRect;
+                    local = child.m_baseRectLocal;
+                    first = false;
+                }
+                else
+                {
+                    placed.Union(child.BoundingRect);
+                    local.Union(child.m_baseRectLocal);
+                }
+            }
+            if (first)
+                return;
+            m_baseRect = placed;
+            if (!(m_owningContainer is aaEmbeddedContainerElement))
+                m_baseRectLocal = placed;
+            m_childBaseBounds = m_lst == null ? placed : local;
+            RecalculateLocationSizeTransform();
+            m_childBoundsDirty = true;
+            m_childVisualBoundsDirty = true;
+            RecalculateBounds(false, true);
+        }
+
+        /// <summary>
+        /// Drawing from a cached bitmap of the container is not used: the container is drawn
+        /// element by element, so the caller goes on with the normal drawing.
+        /// </summary>
+        internal bool OptimizeRendering(ref Graphics g, aaDrawOptions drawOptions, out bool usingBlink)
+        {
+            usingBlink = false;
+            m_useRenderingOptimization = false;
+            return false;
+        }
+
+        /// <summary>The children use their own status font again (false), or the given one (true).</summary>
+        internal void UpdateStatusFontOnChildren(bool useParentFont, Font parentFont)
+        {
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child == null)
+                    continue;
+                child.UpdateRuntimeStatusTextFont(useParentFont, parentFont);
+                aaEmbeddedContainerElement container = child as aaEmbeddedContainerElement;
+                if (container != null)
+                    container.UpdateStatusFontOnChildren(useParentFont, parentFont);
+            }
+        }
+
+        /// <summary>The children's bounds when the container was made or loaded.</summary>
+        public aaRectangleStruct ChildBaseBounds
+        {
+            get { return m_childBaseBounds; }
+        }
+
+        /// <summary>Writes this container's own element data (not its children), as LoadEmbeddedContainerElement reads it.</summary>
+        internal void SaveEmbeddedContainerElement(System.IO.BinaryWriter w)
+        {
+            SaveCommonProperties(w);
+            SaveExtendedProperties(w);
+        }
+
+        internal void LoadEmbeddedContainerElement(System.IO.BinaryReader r, uint graphicVersion)
+        {
+            LoadCommonProperties(r, graphicVersion);
+            LoadExtendedProperties(r, graphicVersion);
+        }
+
+        internal void LayoutDockedControls()
+        {
+            aaLayoutEngine.LayoutDockedControls(this);
+        }
+
+        internal void LayoutAnchoredControls()
+        {
+            aaLayoutEngine.LayoutAnchoredControls(this);
+        }
+
+        /// <summary>An embedded container has no background of its own; its children draw everything.</summary>
+        public override void DrawBackground(Graphics g)
+        {
+        }
+
+        public override void Dispose()
+        {
+            if (m_lst != null)
+            {
+                m_lst.Dispose();
+                m_lst = null;
+            }
+            if (m_previousLST != null)
+            {
+                m_previousLST.Dispose();
+                m_previousLST = null;
+            }
+            base.Dispose();
+        }
+    }
+}

@@ -1,0 +1,198 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.IO;
+using ElleLix.Visualization.GraphicLibrary;
+using Xunit;
+
+namespace Tests.GraphicLibrary
+{
+    /// <summary>Undo and redo through a design-mode container's undo manager (issue 7).</summary>
+    public class UndoTests
+    {
+        [Fact]
+        public void UndoOfAnAddRemovesTheElementAndRedoPutsItBackAtItsIndex()
+        {
+            var s = new aaSymbolGraphicContainer();
+            s.AddRectangle(0, 0, 5, 5);
+            var r = s.AddRectangle(10, 10, 100, 50);
+            s.AddRectangle(20, 20, 5, 5);
+            // Index 1 is recorded: the rectangle must come back between the other two.
+            Assert.True(s.UndoManager.Add(new aaAddCommand(new List<aaGraphicElement> { r }, null, "Add")));
+
+            Assert.True(s.UndoManager.Undo());
+            Assert.Equal(2, s.Count);
+            Assert.Equal(-1, s.IndexOf(r));
+
+            Assert.True(s.UndoManager.Redo());
+            Assert.Equal(3, s.Count);
+            Assert.Equal(1, s.IndexOf(r));
+        }
+
+        [Fact]
+        public void UndoOfADeletePutsBothElementsBackAtTheirIndices()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var e = new List<aaGraphicElement>();
+            for (int i = 0; i < 4; i++)
+            {
+                e.Add(s.AddRectangle(10 * i, 0, 5, 5));
+            }
+            var deleted = new List<aaGraphicElement> { e[1], e[3] };
+            var command = new aaDeleteCommand(deleted, null, "Delete");
+            s.RemoveGraphicElement(e[1]);
+            s.RemoveGraphicElement(e[3]);
+            s.UndoManager.Add(command);
+
+            s.UndoManager.Undo();
+
+            Assert.Equal(4, s.Count);
+            Assert.Equal(1, s.IndexOf(e[1]));
+            Assert.Equal(3, s.IndexOf(e[3]));
+            Assert.False(s.UndoManager.CanUndo);
+            Assert.True(s.UndoManager.CanRedo);
+        }
+
+        /// <summary>The editor's selection, which grouping commands update.</summary>
+        private class Selection : ISelectionService
+        {
+            private object[] m_selected = new object[0];
+            public object PrimarySelection { get { return m_selected.Length > 0 ? m_selected[0] : null; } }
+            public int SelectionCount { get { return m_selected.Length; } }
+            public event EventHandler SelectionChanged { add { } remove { } }
+            public event EventHandler SelectionChanging { add { } remove { } }
+            public bool GetComponentSelected(object component) { return Array.IndexOf(m_selected, component) >= 0; }
+            public ICollection GetSelectedComponents() { return m_selected; }
+            public void SetSelectedComponents(ICollection components) { m_selected = new object[components.Count]; components.CopyTo(m_selected, 0); }
+            public void SetSelectedComponents(ICollection components, SelectionTypes selectionType) { SetSelectedComponents(components); }
+        }
+
+        [Fact]
+        public void UndoOfAGroupPutsTheChildrenBackAndRedoGroupsThemAgain()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddRectangle(0, 0, 10, 10);
+            var b = s.AddRectangle(20, 20, 10, 10);
+            aaGroup group = s.AddGroup(new object[] { a, b });
+            var data = new aaOriginalElementData[2];
+            for (int i = 0; i < 2; i++)
+            {
+                aaGraphicElement e = i == 0 ? a : b;
+                data[i] = new aaOriginalElementData { Element = e, Name = e.Name, OriginalBounds = e.OriginalBounds, Dock = e.Dock, ZOrder = i };
+            }
+            s.UndoManager.Add(new aaUnGroupCommand(group, data, s, s, new Selection(), null, s.IndexOf(group), "Group"));
+
+            Assert.True(s.UndoManager.Undo());
+            Assert.Equal(2, s.Count);
+            Assert.Same(a, s[0]);
+            Assert.Same(b, s[1]);
+            Assert.Equal(20f, b.X_Internal);
+
+            Assert.True(s.UndoManager.Redo());
+            Assert.Equal(1, s.Count);
+            Assert.Same(group, s[0]);
+            Assert.Same(group, a.OwningContainer);
+            Assert.Equal(30f, group.Width_Internal);
+        }
+
+        [Fact]
+        public void UndoOfAPositionChangeRestoresTheBoundsAndRedoMovesAgain()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var r = s.AddRectangle(10, 10, 100, 50);
+            aaRectangleStruct before = r.BaseRect;
+            r.SetDimension(50, 60, 20, 30);
+            s.UndoManager.Add(new aaElementPositionCommand(r, before, "Move"));
+
+            s.UndoManager.Undo();
+            Assert.Equal(before, r.BaseRect);
+            s.UndoManager.Redo();
+            Assert.Equal(50f, r.BaseRect.X);
+            Assert.Equal(30f, r.BaseRect.Height);
+        }
+
+        [Fact]
+        public void StringSubstitutionReplacesATextInAnEmbeddedSymbolAndUndoes()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                ((ITextElement)pump.AddText(0, 0, 80, 20)).Text = "Start";
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 10, "Pump");
+                var text = (ITextElement)embedded[0];
+                Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { embedded }));
+
+                bool committed;
+                string error;
+                Assert.Equal(0, s.SubstituteStrings(new[] { embedded }, new[] { "Start" }, new[] { "Go" }, out committed, out error));
+                Assert.True(committed);
+                Assert.Equal("Go", text.Text);
+
+                s.UndoManager.Undo();
+                Assert.Equal("Start", text.Text);
+                s.UndoManager.Redo();
+                Assert.Equal("Go", text.Text);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>A unit that toggles one flag and records its own reverse.</summary>
+        private class Toggle : aaBaseUndoUnit
+        {
+            public static int DroppedWithObjects;
+            private readonly bool[] m_flag;
+
+            public Toggle(bool[] flag) : base("toggle") { m_flag = flag; }
+
+            public override bool Do(aaUndoManager pUndoManager)
+            {
+                m_flag[0] = !m_flag[0];
+                pUndoManager.Add(new Toggle(m_flag));
+                return true;
+            }
+
+            public override void Dispose()
+            {
+                if (DisposingObjects) DroppedWithObjects++;
+                base.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ReversesGoToTheOtherStackAndANewEditDropsTheRedoHistory()
+        {
+            var manager = new aaUndoManager();
+            var flag = new bool[] { true };
+            manager.Add(new Toggle(flag));
+
+            manager.Undo();
+            Assert.False(flag[0]);
+            Assert.Equal(0, manager.UndoCount);
+            Assert.Equal(1, manager.RedoCount);
+
+            manager.Redo();
+            Assert.True(flag[0]);
+            Assert.Equal(1, manager.UndoCount);
+            Assert.Equal(0, manager.RedoCount);
+
+            manager.Undo();
+            int dropped = Toggle.DroppedWithObjects;
+            manager.Add(new Toggle(flag));
+            Assert.Equal(0, manager.RedoCount);
+            Assert.Equal(dropped + 1, Toggle.DroppedWithObjects);
+            Assert.False(manager.Redo());
+
+            manager.Dispose();
+            Assert.False(manager.Add(new Toggle(flag)));
+        }
+    }
+}
