@@ -4,7 +4,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ElleLix.Configuration.GraphicHelper;
+using ElleLix.Configuration.GalaxyGraphics;
+using ElleLix.Configuration.GraphicInterOp;
 using ElleLix.Core;
+using ElleLix.Visualization.GraphicLibrary;
 using Microsoft.CSharp;
 using Xunit;
 
@@ -71,6 +74,24 @@ namespace Tests.GraphicHelper
         }
 
         [Fact]
+        public void WellKnownControlsAreThoseTheGraphicLibraryHosts()
+        {
+            string file = Path.Combine(Path.GetDirectoryName(Gauges.Value), "Entries.dll");
+            var options = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, file);
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options, "namespace Ns { " +
+                "public class Entry : System.Windows.Forms.TextBox {} public class Dial : System.Windows.Forms.UserControl {} }").Errors.HasErrors);
+            var finder = new WKCCFinder();
+            finder.Initialize(file);
+            string[] names, toolboxInfos;
+            ERRORCODE status;
+            string message;
+            finder.GetWellKnownClientControls(out names, out toolboxInfos, out status, out message);
+            Assert.Equal(ERRORCODE.ERRORCODE_SUCCESS, status);
+            Assert.Equal(new[] { "Ns.Entry" }, names);
+            Assert.Equal(new[] { "Editbox" }, toolboxInfos);
+        }
+
+        [Fact]
         public void DefinitionSavesVersion1AndLoadsBack()
         {
             byte[] bytes;
@@ -90,6 +111,39 @@ namespace Tests.GraphicHelper
             byte[] bytes;
             new aaClientControlVisualElementDefinition("Gauges.dll", null, "Acme", "").Save(out bytes);
             Assert.Null(bytes);
+        }
+    
+        class MetaData : IThumbnailMetaData
+        {
+            public byte[] VisualElementData { get; set; }
+            public IVisualElementReference VisualElementReference { get { return null; } }
+            public IVisualElementReference[] VisualElementReferences { get { return null; } }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void TheLibrarysCreatorMakesAPngOfTheGraphicInTheAskedLocale()
+        {
+            var symbol = new aaSymbolGraphicContainer();
+            aaLocaleManager locales = symbol.LocaleManager;
+            locales.PrimaryLCID = 1033;
+            locales.AddLocale(1033);
+            locales.CurrentLCID = 1033;
+            ITextElement text = symbol.AddText(0, 0, 80, 20);
+            text.Text = "Start";
+            locales.AddLocale(1031);
+            locales.SwitchLocales(1031, true);
+            text.Text = "Starten";
+            byte[] german = symbol.GetThumbnail();
+            locales.SwitchLocales(1033, true);
+
+            var creator = Assert.IsType<aaThumbnailCreator>(new aaThumbnailCreatorFactory().CreateInstance());
+            creator.Initialize(new IThumbnailMetaData[] { new MetaData { VisualElementData = symbol.Save() } });
+            byte[] english = creator.CreateThumbnail();
+            Assert.Equal(symbol.GetThumbnail(), english);
+            Assert.Equal(Png, english.Take(4));
+            Assert.Equal(german, creator.CreateThumbnail(1031));
+            Assert.NotEqual(english, german);
         }
     }
 }
