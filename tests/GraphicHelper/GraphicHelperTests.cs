@@ -68,9 +68,18 @@ namespace Tests.GraphicHelper
         }
 
         [Fact]
-        public void WellKnownFinderNeedsAPath()
+        public void WellKnownFinderNeedsAPathAndFailsOnAMissingFile()
         {
             Assert.Throws<ArgumentNullException>(() => new WKCCFinder().Initialize(null));
+            var finder = new WKCCFinder();
+            finder.Initialize(Path.Combine(Path.GetTempPath(), "gone-" + Guid.NewGuid().ToString("N") + ".dll"));
+            string[] names, toolboxInfos;
+            ERRORCODE status;
+            string message;
+            finder.GetWellKnownClientControls(out names, out toolboxInfos, out status, out message);
+            Assert.Equal(ERRORCODE.ERRORCODE_FAILURE, status);
+            Assert.NotEmpty(message);
+            Assert.Null(names);
         }
 
         [Fact]
