@@ -52,6 +52,22 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// </summary>
         protected abstract Control CreateControl();
 
+        /// <summary>
+        /// A control takes its own animation (RequiredAnimation), the colour and percent-fill
+        /// animations of its fill and text, and those that place, size, show, enable or explain
+        /// an element.
+        /// </summary>
+        public override aaAnimationType SupportedAnimations
+        {
+            get
+            {
+                return RequiredAnimation | aaAnimationType.FillStyle | aaAnimationType.TextStyle | aaAnimationType.PercentFill |
+                    aaAnimationType.Visibility | aaAnimationType.Disable | aaAnimationType.VerticalLocation |
+                    aaAnimationType.HorizontalLocation | aaAnimationType.Height | aaAnimationType.Width |
+                    aaAnimationType.Tooltip | aaAnimationType.ShowSymbol | aaAnimationType.HideSymbol | aaAnimationType.Events;
+            }
+        }
+
         protected virtual bool SupportsTextColor
         {
             get { return true; }
