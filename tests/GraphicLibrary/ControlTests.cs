@@ -106,6 +106,31 @@ namespace Tests.GraphicLibrary
             }
         }
 
+        [Fact]
+        public void AComboBoxListTakesFindsAndDropsItemsAndSelectsByValue()
+        {
+            using (var host = new Form())
+            {
+                var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), host, aaDesignMode.Runtime, new aaSharedAmbientData());
+                aaComboBox combo = display.AddComboBox(0, 0, 120, 20);
+                var items = ((ComboBox)combo.m_control).Items;
+
+                Assert.Equal(0, combo.AddItem("Pump A"));
+                Assert.Equal(1, combo.AddItem("Pump B"));
+                Assert.Equal(2, items.Count);
+                Assert.Equal(1, combo.FindItem("pump b", true));
+                Assert.Equal(-1, combo.FindItem("pump b", false));
+
+                combo.DeleteItem(0);
+                Assert.Equal(1, items.Count);
+                Assert.Equal("Pump B", combo.GetItem(0));
+
+                combo.AddItem("Pump C");
+                combo.Value = "Pump C";
+                Assert.Equal("Pump C", combo.Value);
+            }
+        }
+
         private class Error : ErrorControl
         {
             public Error() : base(null) { }
