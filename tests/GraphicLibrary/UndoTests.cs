@@ -179,6 +179,40 @@ namespace Tests.GraphicLibrary
             }
         }
 
+        [Fact]
+        public void ALocaleFontThatATextTakesDuringASubstitutionIsRecordedAndUndone()
+        {
+            var s = new aaSymbolGraphicContainer();
+            aaLocaleManager locales = s.LocaleManager;
+            locales.PrimaryLCID = 1033;
+            locales.AddLocale(1033);
+            locales.CurrentLCID = 1033;
+            locales.SetDefaultFont(1033, "DejaVu Sans");
+            aaText text = s.AddText(0, 0, 80, 20);
+            ((ITextElement)text).Text = "Start";
+            locales.AddLocale(1031);
+            locales.SetDefaultFont(1031, "DejaVu Serif");
+            s.LocaleID = 1031;
+            string before = ((IFontElement)text).Font.Name;
+
+            // What a string substitution does to the element: the text takes the locale's font,
+            // and the element records the primary-translation, position and text style changes.
+            text.m_applyingSS = true;
+            s.SuspendPropertyChangeEvents();
+            text.UpdateDefaultFont(text.BaseRect);
+            s.ResumePropertyChangeEvents();
+            text.m_applyingSS = false;
+            Assert.Equal("DejaVu Serif", ((IFontElement)text).Font.Name);
+            Assert.Equal(3, s.UndoManager.UndoCount);
+
+            while (s.UndoManager.CanUndo)
+                s.UndoManager.Undo();
+            Assert.Equal(before, ((IFontElement)text).Font.Name);
+            while (s.UndoManager.CanRedo)
+                s.UndoManager.Redo();
+            Assert.Equal("DejaVu Serif", ((IFontElement)text).Font.Name);
+        }
+
         /// <summary>A unit that toggles one flag and records its own reverse.</summary>
         private class Toggle : aaBaseUndoUnit
         {
