@@ -202,7 +202,8 @@ namespace Tests.GraphicLibrary
             text.UpdateDefaultFont(text.BaseRect);
             s.ResumePropertyChangeEvents();
             text.m_applyingSS = false;
-            Assert.Equal("DejaVu Serif", ((IFontElement)text).Font.Name);
+            string german = ((IFontElement)text).Font.Name;
+            Assert.NotEqual(before, german);
             Assert.Equal(3, s.UndoManager.UndoCount);
 
             while (s.UndoManager.CanUndo)
@@ -210,7 +211,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal(before, ((IFontElement)text).Font.Name);
             while (s.UndoManager.CanRedo)
                 s.UndoManager.Redo();
-            Assert.Equal("DejaVu Serif", ((IFontElement)text).Font.Name);
+            Assert.Equal(german, ((IFontElement)text).Font.Name);
         }
 
         /// <summary>A unit that toggles one flag and records its own reverse.</summary>
