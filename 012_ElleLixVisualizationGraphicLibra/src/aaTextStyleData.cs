@@ -69,6 +69,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             m_graphicElement = ge;
             m_textStyle = new aaFillStyle();
+            // A new text draws with the same format a loaded one gets (Load ends in FitToBorder).
+            UpdateStringFormat();
         }
 
         public void Dispose()
