@@ -147,6 +147,41 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void GroupsGrowWhenAnElementLeavesThemAndKeepTheirLayoutThroughSaveAndLoad()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddRectangle(0, 0, 10, 10);
+            var b = s.AddRectangle(20, 0, 10, 10);
+            var c = s.AddEllipse(0, 30, 10, 10);
+            var inner = s.AddGroup(new object[] { a, b });
+            var outer = s.AddGroup(new object[] { inner, c });
+            inner.SetDimension(0, 0, 60, 20);
+            Assert.Equal(new RectangleF(40, 0, 20, 20), (RectangleF)b.BoundingRect);
+            Assert.Equal(new RectangleF(0, 0, 60, 40), (RectangleF)outer.BoundingRect);
+
+            // An element moved out of its group: the group and the group around it grow to hold it.
+            b.X = 100;
+            a.Y = 50;
+            Assert.Equal(new RectangleF(0, 0, 120, 70), (RectangleF)inner.BoundingRect);
+            Assert.Equal(new RectangleF(0, 0, 120, 70), (RectangleF)outer.BoundingRect);
+            // Moving the outer group moves everything as it is, sizes unchanged.
+            outer.SetLocation(10, 10);
+            Assert.Equal(new RectangleF(10, 60, 20, 20), (RectangleF)a.BoundingRect);
+            Assert.Equal(new RectangleF(110, 10, 20, 20), (RectangleF)b.BoundingRect);
+            Assert.Equal(new RectangleF(10, 40, 10, 10), (RectangleF)c.BoundingRect);
+
+            var t = new aaSymbolGraphicContainer();
+            t.Load(s.Save());
+            var loaded = Assert.IsType<aaGroup>(t[0]);
+            Assert.Equal(new RectangleF(10, 10, 120, 70), (RectangleF)loaded.BoundingRect);
+            // Halving the loaded outer group halves and moves every element in it.
+            loaded.SetDimension(10, 10, 60, 35);
+            var loadedInner = Assert.IsType<aaGroup>(loaded[0] is aaGroup ? loaded[0] : loaded[1]);
+            Assert.Equal(new RectangleF(10, 35, 10, 10), (RectangleF)loadedInner[0].BoundingRect);
+            Assert.Equal(new RectangleF(60, 10, 10, 10), (RectangleF)loadedInner[1].BoundingRect);
+        }
+
+        [Fact]
         public void ImagesSurviveBinaryAndXmlAndKeepOnlyTheFileName()
         {
             var s = new aaSymbolGraphicContainer();

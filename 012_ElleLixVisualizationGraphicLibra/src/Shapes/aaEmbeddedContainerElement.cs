@@ -123,13 +123,39 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (first)
                 return;
             m_baseRect = placed;
-            if (!(m_owningContainer is aaEmbeddedContainerElement))
-                m_baseRectLocal = placed;
+            // Inside another embedded container the local rectangle is in that owner's child
+            // space (its layout undone); otherwise it is the base rectangle itself.
+            RecalculateBaseRect_Local();
             m_childBaseBounds = m_lst == null ? placed : local;
             RecalculateLocationSizeTransform();
             m_childBoundsDirty = true;
             m_childVisualBoundsDirty = true;
             RecalculateBounds(false, true);
+        }
+
+        /// <summary>
+        /// A child left this container's bounds (its callers check that first): the container takes
+        /// the bounds of its children again and tells its own owner, unless the events are
+        /// suspended (a load or a batch of child changes, which update once at their end).
+        /// </summary>
+        internal override void OnChildElementDimensionChanged()
+        {
+            m_childBoundsDirty = true;
+            m_childVisualBoundsDirty = true;
+            if (m_suspendChildDimensionChangeEvent || m_graphicElementList.Count == 0)
+                return;
+            aaRectangleStruct before = m_boundingRect;
+            UpdateMyBounds();
+            OnChildBoundsUpdated();
+            if (before.X == m_boundingRect.X && before.Y == m_boundingRect.Y
+                && before.Width == m_boundingRect.Width && before.Height == m_boundingRect.Height)
+                return;
+            NotifyDimensionChangeToOwningContainer();
+        }
+
+        /// <summary>After the container took its children's bounds again (a path rebuilds its outline).</summary>
+        internal virtual void OnChildBoundsUpdated()
+        {
         }
 
         /// <summary>

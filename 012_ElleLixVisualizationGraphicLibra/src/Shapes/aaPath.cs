@@ -90,6 +90,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             DrawPrimitive(g, m_lineStyleData.Pen, m_fillStyleData.FillBrush, null, font, drawoptions);
         }
 
+        internal override void OnChildBoundsUpdated()
+        {
+            RecalculatePath();
+        }
+
         /// <summary>Joins the children's outlines again, after one of them changed.</summary>
         internal void RecalculatePath()
         {
