@@ -131,6 +131,38 @@ namespace Tests.GraphicLibrary
             Assert.Equal(high, rectangle.m_fillStyleData.FillStyle);
         }
 
+        [Fact]
+        public void LineColourFollowsATrueFalseCondition_AndTextColourItsBreakpoints()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var line = (aaColorChangeLineAnimation)rectangle.Animations.Add(aaAnimationType.LineChangeColor);
+            line.Expression.ExpressionString = "Tank1.Level > 50";
+            line.ColorChangeType = aaColorChangeType.Discrete;
+            aaFillStyle on = new aaFillStyle(new aaColor(System.Drawing.Color.Red));
+            aaFillStyle off = new aaFillStyle(new aaColor(System.Drawing.Color.Gray));
+            line.SetTrueFalseColors(on, off, false, false);
+
+            aaText text = m_display.AddText(10, 80, 100, 20);
+            var textColour = (aaColorChangeTextAnimation)text.Animations.Add(aaAnimationType.TextChangeColor);
+            textColour.Expression.ExpressionString = "Tank1.Level";
+            textColour.ColorChangeType = aaColorChangeType.Analog;
+            aaFillStyle low = new aaFillStyle(new aaColor(System.Drawing.Color.Blue));
+            aaFillStyle high = new aaFillStyle(new aaColor(System.Drawing.Color.Orange));
+            textColour.SetBreakPointsAndColors(2, new[] { new aaExpression { ExpressionString = "0" }, new aaExpression { ExpressionString = "50" } },
+                new[] { low, high }, new[] { aaBreakpointOperator.GreaterThanEqual, aaBreakpointOperator.GreaterThanEqual },
+                new[] { new aaFont(), new aaFont() }, new bool[2], new bool[2]);
+            Start();
+            Assert.Equal(off, rectangle.m_lineStyleData.LineStyle.LineColor);
+            Assert.Equal(low, text.m_textStyleData.TextStyle);
+
+            SetLevel(60);
+            Assert.Equal(on, rectangle.m_lineStyleData.LineStyle.LineColor);
+            Assert.Equal(high, text.m_textStyleData.TextStyle);
+            SetLevel(20);
+            Assert.Equal(off, rectangle.m_lineStyleData.LineStyle.LineColor);
+            Assert.Equal(low, text.m_textStyleData.TextStyle);
+        }
+
         private class Changes : IExpressionDataChangeCallback
         {
             public int Count;
