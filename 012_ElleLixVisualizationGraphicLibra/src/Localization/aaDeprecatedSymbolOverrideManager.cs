@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 
 namespace ElleLix.Visualization.GraphicLibrary
 {
@@ -34,32 +33,6 @@ namespace ElleLix.Visualization.GraphicLibrary
         public SortedList OverridedValueTable
         {
             get { return m_overridedValueTable; }
-        }
-
-        public void Add(string oldHierarchicalID, string text)
-        {
-            m_overridedValueTable[oldHierarchicalID] = new aaOverridedTextValue(text);
-        }
-
-        public void Save(BinaryWriter w)
-        {
-            w.Write(m_overridedValueTable.Count);
-            for (int i = 0; i < m_overridedValueTable.Count; i++)
-            {
-                w.Write((string)m_overridedValueTable.GetKey(i));
-                w.Write(((aaOverridedTextValue)m_overridedValueTable.GetByIndex(i)).GetValue() ?? string.Empty);
-            }
-        }
-
-        public void Load(BinaryReader r, uint graphicVersion)
-        {
-            m_overridedValueTable.Clear();
-            int count = r.ReadInt32();
-            for (int i = 0; i < count; i++)
-            {
-                string key = r.ReadString();
-                Add(key, r.ReadString());
-            }
         }
 
         public void Dispose()

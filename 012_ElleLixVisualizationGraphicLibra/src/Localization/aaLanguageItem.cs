@@ -23,7 +23,6 @@ namespace ElleLix.Visualization.GraphicLibrary
         public string FontName
         {
             get { return m_fontName; }
-            set { m_fontName = value; }
         }
 
         /// <summary>
@@ -33,16 +32,6 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             get { return m_isRemovable; }
             set { m_isRemovable = value; }
-        }
-
-        public string LanguageName
-        {
-            get { return aaLocaleManager.GetLanguageNameFromID(m_localeID); }
-        }
-
-        public override string ToString()
-        {
-            return LanguageName;
         }
     }
 }

@@ -16,14 +16,6 @@ namespace ElleLix.Visualization.GraphicLibrary
         private List<aaBaseUndoUnit> m_redoStack = new List<aaBaseUndoUnit>();
         private aaUndoManagerState m_state = aaUndoManagerState.Base;
 
-        /// <summary>
-        /// Whether the manager is idle, undoing or redoing.
-        /// </summary>
-        public aaUndoManagerState State
-        {
-            get { return m_state; }
-        }
-
         public bool CanUndo
         {
             get { return m_undoStack != null && m_undoStack.Count > 0; }
@@ -42,22 +34,6 @@ namespace ElleLix.Visualization.GraphicLibrary
         public int RedoCount
         {
             get { return m_redoStack == null ? 0 : m_redoStack.Count; }
-        }
-
-        /// <summary>
-        /// Description of the unit the next Undo runs, or null.
-        /// </summary>
-        public string UndoDescription
-        {
-            get { return CanUndo ? m_undoStack[m_undoStack.Count - 1].Description : null; }
-        }
-
-        /// <summary>
-        /// Description of the unit the next Redo runs, or null.
-        /// </summary>
-        public string RedoDescription
-        {
-            get { return CanRedo ? m_redoStack[m_redoStack.Count - 1].Description : null; }
         }
 
         /// <summary>
@@ -151,15 +127,6 @@ namespace ElleLix.Visualization.GraphicLibrary
                 }
             }
             return list;
-        }
-
-        /// <summary>
-        /// Drops the whole history.
-        /// </summary>
-        public void Clear()
-        {
-            Drop(m_undoStack, false);
-            Drop(m_redoStack, false);
         }
 
         public void Dispose()
