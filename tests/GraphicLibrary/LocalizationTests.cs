@@ -20,6 +20,7 @@ namespace Tests.GraphicLibrary
             text = s.AddText(0, 0, 80, 20);
             text.Text = "Start";
             locales.AddLocale(1031);
+            locales.SetDefaultFont(1031, "Courier New");
             // The editor way: switch to German, type the German text, switch back.
             locales.SwitchLocales(1031, true);
             text.Text = "Starten";
@@ -38,6 +39,7 @@ namespace Tests.GraphicLibrary
             running.Load(bytes);
             var loaded = (ITextElement)running[0];
             Assert.Equal(new[] { 1033, 1031 }, running.LocaleManager.Locales.ToArray());
+            Assert.Equal("Courier New", running.LocaleManager.GetDefaultFont(1031));
 
             // The host hands the locale block of the saved graphic (after its presence flag).
             var stream = new MemoryStream(bytes);
