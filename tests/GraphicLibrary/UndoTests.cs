@@ -214,6 +214,24 @@ namespace Tests.GraphicLibrary
             Assert.Equal(german, ((IFontElement)text).Font.Name);
         }
 
+        [Fact]
+        public void UndoOfRemovedAnimationsPutsThemBackAndRedoRemovesThemAgain()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var r = s.AddRectangle(0, 0, 10, 10);
+            var visibility = (aaVisibilityAnimation)r.Animations.Add(aaAnimationType.Visibility);
+            visibility.Expression.ExpressionString = "Tank1.Level > 50";
+            var command = new aaRemoveAnimationsCommand(r, null, aaAnimationType.Visibility, "Remove");
+            r.Animations.Remove(aaAnimationType.Visibility);
+            s.UndoManager.Add(command);
+
+            s.UndoManager.Undo();
+            var restored = (aaVisibilityAnimation)r.Animations[aaAnimationType.Visibility];
+            Assert.Equal("Tank1.Level > 50", restored.Expression.ExpressionString);
+            s.UndoManager.Redo();
+            Assert.Equal(0, r.Animations.Count);
+        }
+
         /// <summary>A unit that toggles one flag and records its own reverse.</summary>
         private class Toggle : aaBaseUndoUnit
         {
