@@ -1136,7 +1136,8 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
                     setDataSucceeded = setDataResult == aaSetDataResult.Succeeded;
                     readOnlyFailed = setDataResult == aaSetDataResult.ReadOnlyFailed;
                     // A write the provider did not accept is removed from the pending table at
-                    // once. Only accepted writes wait for ContainerWriteDataComplete.
+                    // once, and its element no longer waits for it. Only accepted writes wait
+                    // for ContainerWriteDataComplete.
                     if (!setDataSucceeded && setDataCallback != null)
                     {
                         // It did not succeed so lets dispose of the outgoing write callback.
@@ -1145,6 +1146,7 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
                             m_outgoingDataWrites.Remove(setDataCallback.UniqueWriteID);
                         }
                         setDataCallback.Dispose();
+                        WritePendingEnded(ge);
                     }
                 }
                 else
@@ -1170,6 +1172,11 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
                             setDataCallback.Dispose();
                             setDataCallback = null;
                         }
+                        // A write to a property with nothing external behind it is done now.
+                        if (setDataCallback == null)
+                        {
+                            WritePendingEnded(ge);
+                        }
                     }
                 }
             }
@@ -1192,12 +1199,43 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
       return setDataSucceeded;
     }
 
+    /// <summary>
+    /// The provider answered a write: it no longer waits, and its element stops showing a pending
+    /// write once none of its writes waits any more. The answer may come on the provider's
+    /// thread; the element is then redrawn on the thread that created this manager.
+    /// </summary>
     internal void ContainerWriteDataComplete(aaSetDataCallback callback)
     {
         if (callback != null)
         {
             this.m_outgoingDataWrites.Remove(callback.UniqueWriteID);
+            WritePendingEnded(callback.Element);
             callback.Dispose();
+        }
+    }
+
+    private void WritePendingEnded(aaGraphicElement element)
+    {
+        if (element == null)
+        {
+            return;
+        }
+        foreach (aaSetDataCallback pending in m_outgoingDataWrites.Values)
+        {
+            if (pending != null && ReferenceEquals(pending.Element, element))
+            {
+                return;
+            }
+        }
+        element.m_userInputWritePending = false;
+        Control control = m_ctrlForCallback;
+        if (control != null && control.IsHandleCreated && control.InvokeRequired)
+        {
+            control.BeginInvoke(new MethodInvoker(element.Invalidate));
+        }
+        else
+        {
+            element.Invalidate();
         }
     }
 

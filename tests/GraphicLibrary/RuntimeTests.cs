@@ -535,6 +535,30 @@ namespace Tests.GraphicLibrary
             Assert.True(input.TryConvertInput("75", out value));
             Assert.True(input.WriteValue(value));
             Assert.Equal(75, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+            Assert.False(rectangle.m_userInputWritePending);
+        }
+
+        [Fact]
+        public void AReadOnlyRuntimeRefusesWrites()
+        {
+            using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
+            {
+                aaGlobalGraphicData.m_subscriptionManager = readOnly;
+                var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+                aaRectangle rectangle = display.AddRectangle(10, 10, 100, 50);
+                var input = (aaUserInputAnimation)rectangle.Animations.Add(aaAnimationType.UserInput);
+                input.Expression.ExpressionString = "Tank1.Level";
+                display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+                display.ContainerStartup();
+                display.ContainerOnShow(false);
+                readOnly.ProcessData(null, EventArgs.Empty);
+                Assert.True(((aaDataSource)input.Expression.m_dataSourceList[0]).m_dataSourceID >= 0);
+
+                Assert.False(input.WriteValue(75));
+                Assert.Equal(40, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+                Assert.False(rectangle.m_userInputWritePending);
+                display.ContainerShutdown();
+            }
         }
 
         [Fact]
