@@ -20,9 +20,19 @@ namespace ElleLix.Diagnostics
 
         public static void LogTrace(string message) { Write("Trace", message); }
 
+        /// <summary>
+        /// Logging never throws: a finalizer that reports an undisposed object at process exit,
+        /// when the error stream is already closed, must not end the process.
+        /// </summary>
         private static void Write(string level, string message)
         {
-            Console.Error.WriteLine("{0:HH:mm:ss.fff} {1} [{2}] {3}", DateTime.Now, level, s_identityName, message);
+            try
+            {
+                Console.Error.WriteLine("{0:HH:mm:ss.fff} {1} [{2}] {3}", DateTime.Now, level, s_identityName, message);
+            }
+            catch (Exception e) when (e is System.IO.IOException || e is NotSupportedException || e is ObjectDisposedException)
+            {
+            }
         }
     }
 }

@@ -450,6 +450,24 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AStartupScriptRunsOnceItsDataHasCome_AndAKeyRunsTheDownScript()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+            script.SetScriptText(aaScriptType.OnPrimaryDown, "Tank1.Level = Tank1.Level + 1;");
+            script.SetScriptText(aaScriptType.OnStartup, "Counter = Tank1.Level * 2;");
+            Start();
+            Pump(1500);
+            Assert.Equal(80, m_runtime.GetAttribute("Counter").GetInteger());
+
+            script.OnKeyDown(m_display, rectangle, m_form, new KeyEventArgs(Keys.Space));
+            script.OnKeyUp(m_display, rectangle, m_form, new KeyEventArgs(Keys.Space));
+            Assert.Equal(41, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+            Pump(700);
+            Assert.Equal(80, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
         public void AnOnTrueNamedScriptRunsOnceEachTimeItsConditionBecomesTrue()
         {
             var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
