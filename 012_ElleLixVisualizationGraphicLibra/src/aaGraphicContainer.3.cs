@@ -517,6 +517,9 @@ namespace ElleLix.Visualization.GraphicLibrary
             aaLine line = new aaLine(p1, p2);
             line.HVLine = true;
             AddGraphicElement(line, m_graphicElementList.Count, false);
+            // The line's bounds were set when it was built, but its repaint area needs the
+            // container; without it the line is not drawn where the drawing is clipped.
+            line.RecalcuateInvalidateRect();
             return line;
         }
 

@@ -147,6 +147,57 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void EveryShapeDrawsTheSameAfterBinaryAndXmlSaveAndLoad()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var rect = s.AddRectangle(10, 10, 40, 20);
+            rect.FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Red));
+            rect.LineStyleData.LineWeight = 3;
+            rect.Rotate(30);
+            s.AddRoundRectangle(60, 10, 40, 20, 8).FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Blue));
+            s.AddEllipse(110, 10, 40, 20).Flip(aaFlipDirection.Horizontal);
+            s.AddArc(10, 50, 40, 40, 0, 120);
+            s.AddPie(60, 50, 40, 40, 45, 200).FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Green));
+            s.AddChord(110, 50, 40, 40, 10, 180);
+            s.AddLine(new PointF(10, 100), new PointF(50, 130));
+            s.AddHVLine(new PointF(60, 100), new PointF(100, 100));
+            s.AddPolyLine(new[] { new PointF(110, 100), new PointF(130, 130), new PointF(150, 100) });
+            s.AddPolygon(new[] { new PointF(10, 140), new PointF(30, 170), new PointF(50, 140) });
+            s.AddCurve(new[] { new PointF(60, 140), new PointF(80, 170), new PointF(100, 140) });
+            s.AddClosedCurve(new[] { new PointF(110, 140), new PointF(130, 170), new PointF(150, 140) });
+            var text = s.AddText(10, 180, 40, 20);
+            text.Text = "Hi";
+            text.Rotate(90);
+            s.AddTextBox(60, 180, 60, 20).Text = "Box text";
+            s.AddButton(130, 180, 50, 20).Text = "Go";
+            byte[] thumbnail = s.GetThumbnail();
+
+            var fromBinary = new aaSymbolGraphicContainer();
+            fromBinary.Load(s.Save());
+            Assert.Equal(s.Count, fromBinary.Count);
+            Assert.Equal(3, fromBinary[0].LineStyleData.LineWeight);
+            Assert.Equal(thumbnail, fromBinary.GetThumbnail());
+
+            string file = TempFile(".xml");
+            try
+            {
+                s.ExportXML(file);
+                using (var validator = new aaXmlValidator())
+                    Assert.Equal(0, validator.Validate(file));
+                var fromXml = new aaSymbolGraphicContainer();
+                fromXml.ImportXML(file);
+                Assert.Equal(s.Count, fromXml.Count);
+                Assert.Equal(3, fromXml[0].LineStyleData.LineWeight);
+                Assert.Equal(30, fromXml[0].Angle);
+                Assert.Equal(thumbnail, fromXml.GetThumbnail());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void GroupsGrowWhenAnElementLeavesThemAndKeepTheirLayoutThroughSaveAndLoad()
         {
             var s = new aaSymbolGraphicContainer();

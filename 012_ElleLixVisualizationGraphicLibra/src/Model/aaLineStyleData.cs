@@ -355,7 +355,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 if (m_lineStyle == null)
                     m_lineStyle = new aaLineStyle();
-                m_lineStyle.Load(styleNode, graphicVersion);
+                // aaLineStyle.Load looks for its LineStyle element among the children of the node it is given.
+                m_lineStyle.Load(node, graphicVersion);
             }
             if (m_hasLineEnds && node.Attributes != null)
             {
