@@ -54,6 +54,22 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AnAnimationsLocalizedTextFollowsTheLanguage()
+        {
+            ITextElement text;
+            aaSymbolGraphicContainer s = Translated(out text);
+            var display = (aaValueDisplayAnimation)((aaGraphicElement)text).Animations.Add(aaAnimationType.ValueDisplay);
+            display.DataType = aaAnimationDataType.Discrete;
+            display.TrueMessage = "Open";
+            s.LocaleID = 1031;
+            display.TrueMessage = "Offen";
+            s.LocaleID = 1033;
+            Assert.Equal("Open", display.TrueMessage);
+            s.LocaleID = 1031;
+            Assert.Equal("Offen", display.TrueMessage);
+        }
+
+        [Fact]
         public void LocaleSwitchesAndConfiguredLocalesUndoThroughTheUndoManager()
         {
             ITextElement text;
