@@ -2260,6 +2260,67 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_textStyle.Load(r, graphicVersion);
         }
 
+        private const string m_xmlAttr_WordWrap = "WordWrap";
+        private const string m_xmlAttr_AutoScale = "AutoScale";
+        private const string m_xmlAttr_Expandable = "Expandable";
+        private const string m_xmlAttr_ReadingOrder = "ReadingOrder";
+        private const string m_xmlAttr_HorizontalAlignment = "HorizontalAlignment";
+        private const string m_xmlAttr_VerticalAlignment = "VerticalAlignment";
+        private const string m_xmlAttr_Orientation = "Orientation";
+        private const string m_xmlAttr_TextFormat = "TextFormat";
+        private const string m_xmlAttr_FitToBorder = "FitToBorder";
+
+        /// <summary>
+        /// Writes the text layout the binary form keeps (wrap, auto-scale, expand, reading order,
+        /// alignment, orientation, format, fit to border) as attributes of the element's node.
+        /// </summary>
+        internal void SaveLayout(XmlDocument doc, XmlNode elementNode)
+        {
+            if (doc == null || elementNode == null)
+                return;
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_WordWrap, m_wordWrap.ToString());
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_AutoScale, m_autoScale.ToString());
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_Expandable, m_expandable.ToString());
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_ReadingOrder, m_readingOrder.ToString());
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_HorizontalAlignment, m_horizontalAlignment.ToString());
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_VerticalAlignment, m_verticalAlignment.ToString());
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_Orientation, m_orientation.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            if (!string.IsNullOrEmpty(m_textFormat))
+                aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_TextFormat, m_textFormat);
+            aaGraphicElement.SetXmlAttribute(doc, elementNode, m_xmlAttr_FitToBorder, m_bFitToBorder.ToString());
+        }
+
+        /// <summary>Reads what SaveLayout wrote; a missing attribute keeps the current setting.</summary>
+        internal void LoadLayout(XmlNode elementNode)
+        {
+            if (elementNode == null)
+                return;
+            string value;
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_WordWrap)) != null)
+                m_wordWrap = bool.Parse(value);
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_AutoScale)) != null)
+                m_autoScale = bool.Parse(value);
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_Expandable)) != null)
+                m_expandable = bool.Parse(value);
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_ReadingOrder)) != null)
+                m_readingOrder = (aaReadingOrder)Enum.Parse(typeof(aaReadingOrder), value, true);
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_HorizontalAlignment)) != null)
+                m_horizontalAlignment = (StringAlignment)Enum.Parse(typeof(StringAlignment), value, true);
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_VerticalAlignment)) != null)
+                m_verticalAlignment = (StringAlignment)Enum.Parse(typeof(StringAlignment), value, true);
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_Orientation)) != null)
+                m_orientation = ushort.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_TextFormat)) != null)
+            {
+                m_textFormat = value;
+                m_bFormatString = m_textFormat.Length > 0;
+            }
+            if ((value = aaGraphicElement.GetXmlAttribute(elementNode, m_xmlAttr_FitToBorder)) != null)
+                m_bFitToBorder = bool.Parse(value);
+            // As after a binary load: the string format follows the settings just read.
+            UpdateStringFormat();
+        }
+
         public virtual void Save(XmlDocument doc, XmlNode node, aaXMLFormat eFormat)
         {
             if (doc == null || node == null)

@@ -170,6 +170,28 @@ namespace Tests.GraphicLibrary
             text.Rotate(90);
             s.AddTextBox(60, 180, 60, 20).Text = "Box text";
             s.AddButton(130, 180, 50, 20).Text = "Go";
+            // Gradient, pattern and texture fills, a dashed line with ends, a styled text box.
+            s.AddRectangle(10, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Red, Color.Yellow, aaGradientType.Horizontal, aaGradientVariant.CenterToEdge));
+            s.AddEllipse(60, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Blue, Color.White, aaGradientType.Radial, aaGradientVariant.EdgeToCenter));
+            s.AddRectangle(110, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaPatternFill(System.Drawing.Drawing2D.HatchStyle.Cross, new aaColor(Color.White), new aaColor(Color.Green), 0));
+            using (var tile = new Bitmap(8, 8))
+            {
+                using (var g = Graphics.FromImage(tile))
+                {
+                    g.Clear(Color.Orange);
+                    g.FillRectangle(Brushes.Black, 0, 0, 4, 4);
+                }
+                s.AddRectangle(160, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaTextureFill(tile, aaWrapMode.Tile, 0));
+            }
+            var dashed = s.AddLine(new PointF(10, 240), new PointF(60, 270));
+            dashed.LineStyleData.LinePattern = aaLinePattern.LongDash;
+            dashed.LineStyleData.LineWeight = 2;
+            dashed.LineStyleData.StartCap = aaLineCapType.ArrowAnchor;
+            var styled = s.AddTextBox(70, 240, 100, 40);
+            styled.Text = "Right, wrapped at the bottom";
+            styled.TextStyleData.Alignment = aaTextAlignment.BottomRight;
+            styled.TextStyleData.TextStyle = new aaFillStyle(new aaColor(Color.Red));
+            styled.TextStyleData.Font = new aaFont(new Font(FontFamily.GenericSerif, 12, FontStyle.Bold));
             byte[] thumbnail = s.GetThumbnail();
 
             var fromBinary = new aaSymbolGraphicContainer();
@@ -189,6 +211,9 @@ namespace Tests.GraphicLibrary
                 Assert.Equal(s.Count, fromXml.Count);
                 Assert.Equal(3, fromXml[0].LineStyleData.LineWeight);
                 Assert.Equal(30, fromXml[0].Angle);
+                var styledBack = Assert.IsType<aaTextBox>(fromXml[fromXml.Count - 1]);
+                Assert.Equal(aaTextAlignment.BottomRight, styledBack.TextStyleData.Alignment);
+                Assert.True(styledBack.TextStyleData.WordWrap);
                 Assert.Equal(thumbnail, fromXml.GetThumbnail());
             }
             finally
