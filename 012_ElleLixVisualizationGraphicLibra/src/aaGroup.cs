@@ -3037,7 +3037,12 @@ namespace ElleLix.Visualization.GraphicLibrary
             //Call base class to save other specific attributes and child symbols/elements/
             //and scripts
             base.Save(doc, pNode, eFormat);
+            // The element's own bounds, written by the base under the same four names, replace
+            // the values above; the children's base bounds are kept under their own name too.
+            SetXmlAttribute(doc, pNode, m_xmlAttr_ChildBaseBounds, FloatsToString(new float[] { m_childBaseBounds.X, m_childBaseBounds.Y, m_childBaseBounds.Width, m_childBaseBounds.Height }));
         }
+
+        private const string m_xmlAttr_ChildBaseBounds = "ChildBaseBounds";
 		
         /// <summary>
         /// Retrieves an aaGroup from an XMLNode.  All child elements are created
@@ -3079,6 +3084,13 @@ namespace ElleLix.Visualization.GraphicLibrary
             pAttrItem = node.Attributes.GetNamedItem(m_xmlAttr_Height);
             if (pAttrItem != null)
                 this.m_childBaseBounds.Height = float.Parse(pAttrItem.Value, System.Globalization.CultureInfo.InvariantCulture);
+
+            string childBaseBounds = GetXmlAttribute(node, m_xmlAttr_ChildBaseBounds);
+            if (childBaseBounds != null)
+            {
+                float[] bounds = StringToFloats(childBaseBounds);
+                this.m_childBaseBounds = new aaRectangleStruct(bounds[0], bounds[1], bounds[2], bounds[3]);
+            }
 
             //Call base method to load base attributes and child elements
             base.Load(node, graphicVersion);

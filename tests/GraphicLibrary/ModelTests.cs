@@ -246,10 +246,42 @@ namespace Tests.GraphicLibrary
             Assert.Equal(new RectangleF(110, 10, 20, 20), (RectangleF)b.BoundingRect);
             Assert.Equal(new RectangleF(10, 40, 10, 10), (RectangleF)c.BoundingRect);
 
+            // A resized group with a text: the text's box follows its new text inside the group.
+            var text = s.AddText(0, 100, 10, 10);
+            text.Text = "Some text";
+            var withText = s.AddGroup(new object[] { text, s.AddRectangle(0, 0, 10, 10) });
+            withText.SetDimension(0, 0, 300, 420);
+            text.Text = "x";
+            RectangleF textBox = text.BoundingRect;
+
             var t = new aaSymbolGraphicContainer();
             t.Load(s.Save());
             var loaded = Assert.IsType<aaGroup>(t[0]);
             Assert.Equal(new RectangleF(10, 10, 120, 70), (RectangleF)loaded.BoundingRect);
+            Assert.Equal(textBox, (RectangleF)((aaGroup)t[1])[0].BoundingRect);
+
+            // XML keeps the same layout (the groups' own and their elements' base bounds).
+            string file = TempFile(".xml");
+            try
+            {
+                s.ExportXML(file);
+                var x = new aaSymbolGraphicContainer();
+                x.ImportXML(file);
+                for (int i = 0; i < 2; i++)
+                {
+                    var a1 = (aaGroup)t[i];
+                    var a2 = Assert.IsType<aaGroup>(x[i]);
+                    Assert.Equal((RectangleF)a1.BoundingRect, (RectangleF)a2.BoundingRect);
+                    for (int j = 0; j < a1.Count; j++)
+                        Assert.Equal((RectangleF)a1[j].BoundingRect, (RectangleF)a2[j].BoundingRect);
+                }
+                var xInner = (aaGroup)(((aaGroup)x[0])[0] is aaGroup ? ((aaGroup)x[0])[0] : ((aaGroup)x[0])[1]);
+                Assert.Equal(new RectangleF(110, 10, 20, 20), (RectangleF)xInner[1].BoundingRect);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
             // Halving the loaded outer group halves and moves every element in it.
             loaded.SetDimension(10, 10, 60, 35);
             var loadedInner = Assert.IsType<aaGroup>(loaded[0] is aaGroup ? loaded[0] : loaded[1]);
