@@ -557,6 +557,25 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ASliderFollowsTheValue_AndADragWritesTheValueOfTheNewPlace()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 20, 20);
+            var slider = (aaSliderHorizontalAnimation)rectangle.Animations.Add(aaAnimationType.HorizontalSlider);
+            slider.Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.Equal(50f, rectangle.m_baseRectLocal.X);
+
+            slider.OnMouseDown(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 55, 20, 0));
+            slider.OnMouseMove(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 0, 75, 20, 0));
+            Assert.Equal(70f, rectangle.m_baseRectLocal.X);
+            slider.OnMouseUp(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 75, 20, 0));
+            Assert.Equal(60, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+
+            SetLevel(25);
+            Assert.Equal(35f, rectangle.m_baseRectLocal.X);
+        }
+
+        [Fact]
         public void AReadOnlyRuntimeRefusesWrites()
         {
             using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
