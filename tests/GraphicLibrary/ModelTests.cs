@@ -290,6 +290,58 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ARotatedOrFlippedGroupTurnsItsElementsAndKeepsThemThroughMovesAndSaves()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddEllipse(100, 10, 40, 40);
+            var b = s.AddRectangle(110, 40, 20, 20);
+            var group = s.AddGroup(new object[] { a, b });
+            group.SetLocation(20, 100);
+            // A mirror about the group's centre leaves this symmetric pair where it was.
+            group.Flip(aaFlipDirection.Vertical);
+            Assert.Equal(new RectangleF(20, 100, 40, 40), (RectangleF)a.BoundingRect);
+            Assert.Equal(new RectangleF(30, 130, 20, 20), (RectangleF)b.BoundingRect);
+
+            // A quarter turn about the group's centre (40, 125) turns the elements with it.
+            group.Rotate(90);
+            Assert.Equal(90, a.Angle);
+            Assert.Equal(new RectangleF(15, 105, 50, 40), Round(group.BoundingRect));
+            Assert.Equal(new RectangleF(25, 105, 40, 40), Round(a.BoundingRect));
+            Assert.Equal(new RectangleF(15, 115, 20, 20), Round(b.BoundingRect));
+            // Moving the turned group moves the elements the same way.
+            group.SetLocation(0, 0);
+            Assert.Equal(new RectangleF(10, 0, 40, 40), Round(a.BoundingRect));
+            Assert.Equal(new RectangleF(0, 10, 20, 20), Round(b.BoundingRect));
+
+            var fromBinary = new aaSymbolGraphicContainer();
+            fromBinary.Load(s.Save());
+            string file = TempFile(".xml");
+            try
+            {
+                s.ExportXML(file);
+                var fromXml = new aaSymbolGraphicContainer();
+                fromXml.ImportXML(file);
+                foreach (var loaded in new[] { fromBinary, fromXml })
+                {
+                    var g = Assert.IsType<aaGroup>(loaded[0]);
+                    Assert.Equal(Round(group.BoundingRect), Round(g.BoundingRect));
+                    Assert.Equal(Round(a.BoundingRect), Round(g[0].BoundingRect));
+                    Assert.Equal(Round(b.BoundingRect), Round(g[1].BoundingRect));
+                    Assert.Equal(s.GetThumbnail(), loaded.GetThumbnail());
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        static RectangleF Round(aaRectangleStruct r)
+        {
+            return new RectangleF((float)Math.Round(r.X, 3), (float)Math.Round(r.Y, 3), (float)Math.Round(r.Width, 3), (float)Math.Round(r.Height, 3));
+        }
+
+        [Fact]
         public void ImagesSurviveBinaryAndXmlAndKeepOnlyTheFileName()
         {
             var s = new aaSymbolGraphicContainer();

@@ -73,11 +73,84 @@ namespace ElleLix.Visualization.GraphicLibrary
         }
 
         /// <summary>When the container is moved or sized, its children follow.</summary>
+        private bool m_holdChildLayout;
+
         protected override void BoundsChanged()
         {
             base.BoundsChanged();
-            if (m_graphicElementList.Count > 0)
+            if (m_graphicElementList.Count > 0 && !m_holdChildLayout)
                 ApplyLocationSizeTransformToChildren();
+        }
+
+        /// <summary>
+        /// In design mode a rotation of the container turns its children with it, about the same
+        /// origin (each child keeps the turn in its own rotate-flip transform, so it draws, saves
+        /// and loads rotated). At run time the base rotates by angle, which the children follow.
+        /// </summary>
+        internal override void Rotate_Internal(float rotateByAngle, PointF origin, bool recalculateOrigin)
+        {
+            bool turnChildren = rotateByAngle != 0 && !m_locked && m_container != null && m_container.DesignMode == aaDesignMode.Design;
+            if (!turnChildren)
+            {
+                base.Rotate_Internal(rotateByAngle, origin, recalculateOrigin);
+                return;
+            }
+            // The turn leaves the base rectangle as it is; the children are not laid out again
+            // while this container's transform is ahead of theirs.
+            m_holdChildLayout = true;
+            try { base.Rotate_Internal(rotateByAngle, origin, recalculateOrigin); }
+            finally { m_holdChildLayout = false; }
+            using (aaMatrix change = new aaMatrix())
+            {
+                change.RotateAt(rotateByAngle, origin, MatrixOrder.Append);
+                ApplyRotateFlipToChildren(change);
+            }
+        }
+
+        /// <summary>A flip of the container mirrors its children about the same line.</summary>
+        public override void Flip(aaFlipDirection flipDirection, PointF flipAboutPt)
+        {
+            if (m_locked)
+                return;
+            m_holdChildLayout = true;
+            try { base.Flip(flipDirection, flipAboutPt); }
+            finally { m_holdChildLayout = false; }
+            using (aaMatrix change = new aaMatrix())
+            {
+                if (flipDirection == aaFlipDirection.Horizontal)
+                {
+                    change.Scale(1, -1, MatrixOrder.Append);
+                    change.Translate(0, 2 * flipAboutPt.Y, MatrixOrder.Append);
+                }
+                else
+                {
+                    change.Scale(-1, 1, MatrixOrder.Append);
+                    change.Translate(2 * flipAboutPt.X, 0, MatrixOrder.Append);
+                }
+                ApplyRotateFlipToChildren(change);
+            }
+        }
+
+        /// <summary>A rotation or flip of an enclosing container reaches this one's children too.</summary>
+        internal override void ApplyContainerRotateFlipTransform(aaMatrix parentTransformMatrix)
+        {
+            base.ApplyContainerRotateFlipTransform(parentTransformMatrix);
+            if (parentTransformMatrix != null && m_container != null && m_container.DesignMode == aaDesignMode.Design)
+                ApplyRotateFlipToChildren(parentTransformMatrix);
+        }
+
+        private void ApplyRotateFlipToChildren(aaMatrix change)
+        {
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child == null)
+                    continue;
+                child.ApplyContainerRotateFlipTransform(change);
+                child.RecalculateRelativeBounds();
+            }
+            m_childBoundsDirty = true;
+            m_childVisualBoundsDirty = true;
+            Invalidate();
         }
 
         /// <summary>Places every child by the current location-size and rotate-flip transforms.</summary>
@@ -86,7 +159,9 @@ namespace ElleLix.Visualization.GraphicLibrary
             RecalculateLocationSizeTransform();
             if (m_lst == null)
                 return;
-            aaMatrix rft = GetRFT();
+            // In design mode the container's own rotate-flip transform holds its whole turn (its
+            // children carry it too); at run time the children take the render transform.
+            aaMatrix rft = m_container != null && m_container.DesignMode == aaDesignMode.Design ? m_rft : GetRFT();
             foreach (aaGraphicElement child in m_graphicElementList)
             {
                 if (child != null)
@@ -104,20 +179,25 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             bool first = true;
             aaRectangleStruct placed = aaRectangleStruct.Empty, local = aaRectangleStruct.Empty;
+            // In design mode the bounds are taken in this container's own unturned frame (its
+            // rotate-flip transform undone), the frame its base rectangle and layout live in.
+            aaMatrix frame = m_container != null && m_container.DesignMode == aaDesignMode.Design ? m_rft : null;
             foreach (aaGraphicElement child in m_graphicElementList)
             {
                 if (child == null)
                     continue;
+                aaRectangleStruct childPlaced = frame == null ? child.BoundingRect : InFrame(child, child.m_baseRect, frame);
+                aaRectangleStruct childLocal = frame == null ? child.m_baseRectLocal : InFrame(child, child.m_baseRectLocal, frame);
                 if (first)
                 {
-                    placed = child.BoundingRect;
-                    local = child.m_baseRectLocal;
+                    placed = childPlaced;
+                    local = childLocal;
                     first = false;
                 }
                 else
                 {
-                    placed.Union(child.BoundingRect);
-                    local.Union(child.m_baseRectLocal);
+                    placed.Union(childPlaced);
+                    local.Union(childLocal);
                 }
             }
             if (first)
@@ -156,6 +236,17 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>After the container took its children's bounds again (a path rebuilds its outline).</summary>
         internal virtual void OnChildBoundsUpdated()
         {
+        }
+
+        /// <summary>The bounds of a child's rectangle turned by the child's transform and then taken back out of the frame.</summary>
+        private static aaRectangleStruct InFrame(aaGraphicElement child, aaRectangleStruct rect, aaMatrix frame)
+        {
+            aaPointF[] corners = new aaPointF[4];
+            rect.GetCornerPoints(corners);
+            if (child.m_rft != null)
+                child.m_rft.TransformPoints(corners);
+            frame.InvertTransformPoints(corners);
+            return ElleLix.Visualization.GraphicLibrary.Common.aaMath.GetBounds(corners);
         }
 
         /// <summary>
