@@ -576,6 +576,27 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void HeightPercentFillAndOrientationFollowTheValue()
+        {
+            aaRectangle tall = m_display.AddRectangle(10, 10, 40, 50);
+            ((aaSizeHeightAnimation)tall.Animations.Add(aaAnimationType.Height)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle tank = m_display.AddRectangle(100, 10, 40, 50);
+            ((aaPercentFillVerticalAnimation)tank.Animations.Add(aaAnimationType.VerticalPercentFill)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle needle = m_display.AddRectangle(200, 10, 40, 10);
+            ((aaOrientationAnimation)needle.Animations.Add(aaAnimationType.Orientation)).Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.Equal(20f, tall.m_baseRectLocal.Height);
+            Assert.Equal(10f, tall.m_baseRectLocal.Y);
+            Assert.Equal(40.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(40.0, needle.m_angleLocal, 3);
+
+            SetLevel(60);
+            Assert.Equal(30f, tall.m_baseRectLocal.Height);
+            Assert.Equal(60.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(60.0, needle.m_angleLocal, 3);
+        }
+
+        [Fact]
         public void AReadOnlyRuntimeRefusesWrites()
         {
             using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
