@@ -336,6 +336,47 @@ namespace Tests.GraphicLibrary
             }
         }
 
+        [Fact]
+        public void AResizedAndTurnedEmbeddedSymbolKeepsItsLayoutThroughBinaryAndXml()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "gla-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                pump.AddEllipse(0, 0, 40, 40).FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Blue));
+                pump.AddRectangle(10, 30, 20, 20);
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(100, 10, "Pump");
+                Assert.Equal(new RectangleF(100, 10, 40, 50), (RectangleF)embedded.BoundingRect);
+                embedded.SetDimension(100, 10, 80, 100);
+                Assert.Equal(new RectangleF(100, 10, 80, 80), (RectangleF)embedded[0].BoundingRect);
+                embedded.Rotate(90);
+                Assert.Equal(90, embedded[1].Angle);
+                byte[] thumbnail = s.GetThumbnail();
+
+                var fromBinary = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                fromBinary.Load(s.Save());
+                string file = Path.Combine(folder, "s.xml");
+                s.ExportXML(file);
+                var fromXml = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                fromXml.ImportXML(file);
+                foreach (var loaded in new[] { fromBinary, fromXml })
+                {
+                    var symbol = Assert.IsType<aaEmbeddedSymbol>(loaded[0]);
+                    for (int i = 0; i < 2; i++)
+                        Assert.Equal(Round(embedded[i].BoundingRect), Round(symbol[i].BoundingRect));
+                    Assert.Equal(thumbnail, loaded.GetThumbnail());
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         static RectangleF Round(aaRectangleStruct r)
         {
             return new RectangleF((float)Math.Round(r.X, 3), (float)Math.Round(r.Y, 3), (float)Math.Round(r.Width, 3), (float)Math.Round(r.Height, 3));

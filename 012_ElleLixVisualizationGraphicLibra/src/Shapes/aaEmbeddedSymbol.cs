@@ -284,7 +284,10 @@ namespace ElleLix.Visualization.GraphicLibrary
             SetXmlAttribute(doc, node, m_xmlAttr_DynamicSizeChange, m_dynamicSizeChange.ToString());
             SetXmlAttribute(doc, node, m_xmlAttr_TouchLink, m_touchLinkConfigured.ToString());
             base.Save(doc, node, eFormat);
+            SetXmlAttribute(doc, node, m_xmlAttr_ChildBaseBounds, FloatsToString(new float[] { m_childBaseBounds.X, m_childBaseBounds.Y, m_childBaseBounds.Width, m_childBaseBounds.Height }));
         }
+
+        private const string m_xmlAttr_ChildBaseBounds = "ChildBaseBounds";
 
         public override void Load(XmlNode node, uint graphicVersion)
         {
@@ -297,7 +300,17 @@ namespace ElleLix.Visualization.GraphicLibrary
             if ((value = GetXmlAttribute(node, m_xmlAttr_DynamicSizeChange)) != null) m_dynamicSizeChange = bool.Parse(value);
             if ((value = GetXmlAttribute(node, m_xmlAttr_TouchLink)) != null) m_touchLinkConfigured = bool.Parse(value);
             base.Load(node, graphicVersion);
-            m_childBaseBounds = ChildBoundingRect;
+            // The children are placed by the layout from their base bounds to the symbol's box
+            // (a resized symbol scales them); an older file without those bounds uses theirs.
+            if ((value = GetXmlAttribute(node, m_xmlAttr_ChildBaseBounds)) != null)
+            {
+                float[] bounds = StringToFloats(value);
+                m_childBaseBounds = new aaRectangleStruct(bounds[0], bounds[1], bounds[2], bounds[3]);
+                if (m_graphicElementList.Count > 0)
+                    ApplyLocationSizeTransformToChildren();
+            }
+            else
+                m_childBaseBounds = ChildBoundingRect;
             m_loadState = m_graphicElementList.Count == 0 ? aaEmbeddedSymbolLoadState.SymbolLoadedEmpty : aaEmbeddedSymbolLoadState.SymbolLoaded;
         }
 
