@@ -597,6 +597,40 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ABlinkAnimationBlinksWhileItsConditionIsTrue()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 40, 50);
+            var blink = (aaBlinkAnimation)rectangle.Animations.Add(aaAnimationType.Blink);
+            blink.Expression.ExpressionString = "Tank1.Level > 50";
+            blink.BlinkSpeed = aaBlinkSpeed.Fast;
+            Start();
+            Assert.Equal(new[] { true }, Sample(() => rectangle.Visible, 800));
+
+            SetLevel(60);
+            Assert.Equal(new[] { true, false }, Sample(() => rectangle.Visible, 1500));
+
+            SetLevel(40);
+            Assert.Equal(new[] { true }, Sample(() => rectangle.Visible, 800));
+        }
+
+        /// <summary>The distinct values a state takes while the messages are pumped.</summary>
+        private bool[] Sample(Func<bool> state, int milliseconds)
+        {
+            var seen = new System.Collections.Generic.SortedSet<bool>();
+            DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (DateTime.UtcNow < end)
+            {
+                Application.DoEvents();
+                m_manager.ProcessData(null, EventArgs.Empty);
+                seen.Add(state());
+                System.Threading.Thread.Sleep(5);
+            }
+            var values = new System.Collections.Generic.List<bool>(seen);
+            values.Reverse();
+            return values.ToArray();
+        }
+
+        [Fact]
         public void AReadOnlyRuntimeRefusesWrites()
         {
             using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
