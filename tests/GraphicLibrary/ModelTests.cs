@@ -377,6 +377,62 @@ namespace Tests.GraphicLibrary
             }
         }
 
+        [Fact]
+        public void ASavedGraphicDrawsAtRunTimeAsInTheEditorWithoutOutliningItsGroups()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "gla-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                pump.AddEllipse(0, 0, 40, 40).FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Blue));
+                pump.AddRectangle(10, 30, 20, 20);
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                var rect = s.AddRectangle(10, 10, 40, 20);
+                rect.FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Red));
+                rect.Rotate(30);
+                s.AddPie(60, 10, 40, 40, 45, 200);
+                s.AddTextBox(60, 60, 60, 20).Text = "Box";
+                var group = s.AddGroup(new object[] { s.AddEllipse(10, 100, 40, 40), s.AddRectangle(20, 130, 20, 20) });
+                group.SetDimension(10, 100, 80, 50);
+                group.Rotate(90);
+                s.AddEmbeddedSymbol(120, 100, "Pump").SetDimension(120, 100, 60, 80);
+
+                using (var form = new System.Windows.Forms.Form())
+                {
+                    var running = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), form, aaDesignMode.Runtime, new aaSharedAmbientData());
+                    // Loaded for run time, not started: no data is subscribed (the other tests'
+                    // run-time set-up is shared and stays untouched).
+                    running.Load(s.Save());
+                    Assert.Equal(Round(group.BoundingRect), Round(running[3].BoundingRect));
+                    using (var edited = Paint(s))
+                    using (var run = Paint(running))
+                    {
+                        for (int x = 0; x < edited.Width; x++)
+                            for (int y = 0; y < edited.Height; y++)
+                                Assert.Equal(edited.GetPixel(x, y).ToArgb(), run.GetPixel(x, y).ToArgb());
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        static Bitmap Paint(aaGraphicContainer container)
+        {
+            var bmp = new Bitmap(200, 200);
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.Magenta);
+                container.Draw(g);
+            }
+            return bmp;
+        }
+
         static RectangleF Round(aaRectangleStruct r)
         {
             return new RectangleF((float)Math.Round(r.X, 3), (float)Math.Round(r.Y, 3), (float)Math.Round(r.Width, 3), (float)Math.Round(r.Height, 3));

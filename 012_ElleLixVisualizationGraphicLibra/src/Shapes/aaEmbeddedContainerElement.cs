@@ -179,9 +179,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             bool first = true;
             aaRectangleStruct placed = aaRectangleStruct.Empty, local = aaRectangleStruct.Empty;
-            // In design mode the bounds are taken in this container's own unturned frame (its
-            // rotate-flip transform undone), the frame its base rectangle and layout live in.
-            aaMatrix frame = m_container != null && m_container.DesignMode == aaDesignMode.Design ? m_rft : null;
+            // The bounds are taken in this container's own unturned frame (its rotate-flip
+            // transform undone), the frame its base rectangle and layout live in.
+            aaMatrix frame = m_rft;
             foreach (aaGraphicElement child in m_graphicElementList)
             {
                 if (child == null)
@@ -301,6 +301,24 @@ namespace ElleLix.Visualization.GraphicLibrary
         internal void LayoutAnchoredControls()
         {
             aaLayoutEngine.LayoutAnchoredControls(this);
+        }
+
+        /// <summary>
+        /// The container's draw asks every group or symbol for its focus outlines: it outlines
+        /// itself only while the mouse is over it as a whole, and passes the call on to its
+        /// groups and symbols and to the element under the mouse.
+        /// </summary>
+        internal override void DrawFocusOutline(Graphics g)
+        {
+            if (m_graphicElementState == aaGraphicElementState.Hover)
+                base.DrawFocusOutline(g);
+            foreach (aaGraphicElement child in m_graphicElementList)
+            {
+                if (child == null || !child.m_visible)
+                    continue;
+                if ((child is aaEmbeddedContainerElement && !(child is aaPath)) || child.m_graphicElementState == aaGraphicElementState.Hover)
+                    child.DrawFocusOutline(g);
+            }
         }
 
         /// <summary>An embedded container has no background of its own; its children draw everything.</summary>
