@@ -1214,6 +1214,25 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
         }
     }
 
+    /// <summary>
+    /// The element that shows a client's data reads its quality and error state again before it
+    /// is next drawn; a change of status alone also asks for that drawing.
+    /// </summary>
+    private static void StatusChanged(aaSubscriptionClient client)
+    {
+        aaAnimation animation = client.IDataChange as aaAnimation;
+        aaGraphicElement element = animation != null ? animation.m_graphicElement : client.IDataChange as aaGraphicElement;
+        if (element == null)
+        {
+            return;
+        }
+        element.m_statusDirty = true;
+        if (client.DataValueUpdateStatus == aaDataValueUpdateStatus.UpdatedStatus)
+        {
+            element.Invalidate();
+        }
+    }
+
     private void WritePendingEnded(aaGraphicElement element)
     {
         if (element == null)
@@ -1534,6 +1553,7 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
                             dataChangeSubscriberHolder.DataValueUpdateStatus == aaDataValueUpdateStatus.UpdatedStatus ||
                             dataChangeSubscriberHolder.DataValueUpdateStatus == aaDataValueUpdateStatus.UpdatedEvents)
                         {
+                          StatusChanged(dataChangeSubscriberHolder);
                           // The dictionary de-duplicates clients. A client that is bound to
                           // several sources changing in the same tick is evaluated and applied
                           // only once in passes 3 and 4.

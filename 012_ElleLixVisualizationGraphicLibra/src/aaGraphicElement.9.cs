@@ -36,29 +36,23 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             if (m_runtimeMxDataQuality == null)
             {
-               // The quality object is created on the first call and reused afterwards. It is
-               // reset to no quality before each status read so a value from the previous cycle
-               // cannot carry over.
+               // The quality object is created on the first call and reused afterwards. It starts
+               // at good before each status read, so a value from the previous cycle cannot carry
+               // over: each data source of the element's expressions lowers it to its own quality,
+               // and an element without data stays good.
                m_runtimeMxDataQuality
-						   = new aaQuality(OpcQualityMask.OPCQualityMask_NONE);
+						   = new aaQuality(OpcQualityMask.QualityGood);
             }
             else
             {
-               m_runtimeMxDataQuality.OpcQuality = OpcQualityMask.OPCQualityMask_NONE;
+               m_runtimeMxDataQuality.OpcQuality = OpcQualityMask.QualityGood;
             }
 
-            if (GetStatusSimple(ref errorState, ref m_runtimeMxDataQuality))
-            {
-               m_errorState = errorState;
-               m_dataQuality = m_runtimeMxDataQuality.GraphicLibraryQuality;
-            }
-            else
-            {
-               // If the status read fails, the quality is forced to Bad. The error state it
-               // returned is still kept.
-               m_dataQuality = aaDataQuality.Bad;
-               m_errorState = errorState;
-            }
+            // GetStatusSimple answers whether an expression is in error; the error state and the
+            // worst quality come back through its arguments.
+            GetStatusSimple(ref errorState, ref m_runtimeMxDataQuality);
+            m_errorState = errorState;
+            m_dataQuality = m_runtimeMxDataQuality.GraphicLibraryQuality;
 
             #endregion
 

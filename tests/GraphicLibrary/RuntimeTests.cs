@@ -631,6 +631,34 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void TheElementShowsTheQualityOfItsData()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 40, 50);
+            ((aaVisibilityAnimation)rectangle.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "Tank1.Level > 0";
+            Start();
+            Draw();
+            Assert.Equal(aaDataQuality.Good, rectangle.m_dataQuality);
+
+            m_runtime.SetAttribute("Tank1.Level", Int(10), 0);
+            Tick();
+            Draw();
+            Assert.Equal(aaDataQuality.Bad, rectangle.m_dataQuality);
+
+            SetLevel(20);
+            Draw();
+            Assert.Equal(aaDataQuality.Good, rectangle.m_dataQuality);
+        }
+
+        private void Draw()
+        {
+            using (var bitmap = new System.Drawing.Bitmap(300, 200))
+            using (var g = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                m_display.Draw(g);
+            }
+        }
+
+        [Fact]
         public void AReadOnlyRuntimeRefusesWrites()
         {
             using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
