@@ -12,7 +12,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     /// </summary>
     public abstract partial class aaGraphicElement
     {
-        private const string m_xmlAttr_BaseRectLocal = "BaseRectLocal";
+        internal const string m_xmlAttr_BaseRectLocal = "BaseRectLocal";
         private const string m_xmlAttr_EndPointsSwapped = "EndPointsSwapped";
 
         /// <summary>

@@ -2099,7 +2099,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                         }
                         
                         //Enable color override on status
-                        base.Draw(g, pen, fillBrush, textBrush, font, p_drawoptions);
+                        // A path is one outline: it fills and strokes its joined outline with the
+                        // brushes picked above instead of drawing its parts one by one.
+                        if (this is aaPath)
+                            DrawPrimitive(g, pen, fillBrush, textBrush, font, p_drawoptions);
+                        else
+                            base.Draw(g, pen, fillBrush, textBrush, font, p_drawoptions);
                     }
                     
 

@@ -170,6 +170,11 @@ namespace Tests.GraphicLibrary
             text.Rotate(90);
             s.AddTextBox(60, 180, 60, 20).Text = "Box text";
             s.AddButton(130, 180, 50, 20).Text = "Go";
+            // A filled path, turned and resized (its lines keep their place in it).
+            var path = s.AddPath(new object[] { s.AddLine(new PointF(160, 10), new PointF(200, 10)), s.AddLine(new PointF(200, 10), new PointF(180, 40)), s.AddLine(new PointF(180, 40), new PointF(160, 10)) });
+            path.FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Green));
+            path.Rotate(90);
+            path.SetDimension(160, 50, 80, 60);
             // Gradient, pattern and texture fills, a dashed line with ends, a styled text box.
             s.AddRectangle(10, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Red, Color.Yellow, aaGradientType.Horizontal, aaGradientVariant.CenterToEdge));
             s.AddEllipse(60, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Blue, Color.White, aaGradientType.Radial, aaGradientVariant.EdgeToCenter));
@@ -399,6 +404,9 @@ namespace Tests.GraphicLibrary
                 group.SetDimension(10, 100, 80, 50);
                 group.Rotate(90);
                 s.AddEmbeddedSymbol(120, 100, "Pump").SetDimension(120, 100, 60, 80);
+                var path = s.AddPath(new object[] { s.AddLine(new PointF(10, 160), new PointF(50, 160)), s.AddLine(new PointF(50, 160), new PointF(30, 190)), s.AddLine(new PointF(30, 190), new PointF(10, 160)) });
+                path.FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Green));
+                path.Rotate(90);
 
                 using (var form = new System.Windows.Forms.Form())
                 {

@@ -89,6 +89,15 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (node == null || node.Name != RealNodeName)
                 return;
             base.Load(node, graphicVersion);
+            // The points just read reset the local rectangle to the placed one; inside a resized
+            // group the saved local rectangle (in the group's child space) is the right one.
+            string local = GetXmlAttribute(node, m_xmlAttr_BaseRectLocal);
+            if (local != null)
+            {
+                float[] r = StringToFloats(local);
+                m_baseRectLocal = new aaRectangleStruct(r[0], r[1], r[2], r[3]);
+                m_baseRectLocalPts = null;
+            }
         }
     }
 
