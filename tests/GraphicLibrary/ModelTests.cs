@@ -169,7 +169,9 @@ namespace Tests.GraphicLibrary
             text.Text = "Hi";
             text.Rotate(90);
             s.AddTextBox(60, 180, 60, 20).Text = "Box text";
-            s.AddButton(130, 180, 50, 20).Text = "Go";
+            var button = s.AddButton(130, 180, 50, 20);
+            button.Text = "Go";
+            Assert.Equal(aaTextAlignment.Centers, button.TextStyleData.Alignment);
             // A filled path, turned and resized (its lines keep their place in it).
             var path = s.AddPath(new object[] { s.AddLine(new PointF(160, 10), new PointF(200, 10)), s.AddLine(new PointF(200, 10), new PointF(180, 40)), s.AddLine(new PointF(180, 40), new PointF(160, 10)) });
             path.FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Green));
