@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using ElleLix.Core;
-using ElleLix.Diagnostics;
 using ElleLix.Visualization.GraphicLibrary;
 using Stubs;
 
@@ -51,7 +50,9 @@ namespace Viewer
             m_subscriptionManager = new aaDataSubscriptionManager(Interval, true, m_mxRuntime, m_mxRuntime, string.Empty);
             aaGlobalGraphicData.m_subscriptionManager = m_subscriptionManager;
 
-            m_display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetDirectoryName(Path.GetFullPath(file))), this, aaDesignMode.Runtime, new aaSharedAmbientData());
+            // The graphic's folder holds the graphics it refers to (none: the current folder).
+            string folder = file.Length > 0 ? Path.GetDirectoryName(Path.GetFullPath(file)) : null;
+            m_display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(folder), this, aaDesignMode.Runtime, new aaSharedAmbientData());
             try
             {
                 if (file.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
@@ -61,7 +62,7 @@ namespace Viewer
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is XmlException || ex is ArgumentException)
             {
-                Logger.LogError("Viewer: " + file + ": " + ex.Message);
+                ElleLix.Diagnostics.Logger.LogError("Viewer: " + file + ": " + ex.Message);
             }
             if (m_display.Width > 0 && m_display.Height > 0)
                 ClientSize = new System.Drawing.Size(m_display.Width, m_display.Height);
