@@ -450,6 +450,24 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AStartupScriptRunsOnceItsDataHasCome_AndAKeyRunsTheDownScript()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+            script.SetScriptText(aaScriptType.OnPrimaryDown, "Tank1.Level = Tank1.Level + 1;");
+            script.SetScriptText(aaScriptType.OnStartup, "Counter = Tank1.Level * 2;");
+            Start();
+            Pump(1500);
+            Assert.Equal(80, m_runtime.GetAttribute("Counter").GetInteger());
+
+            script.OnKeyDown(m_display, rectangle, m_form, new KeyEventArgs(Keys.Space));
+            script.OnKeyUp(m_display, rectangle, m_form, new KeyEventArgs(Keys.Space));
+            Assert.Equal(41, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+            Pump(700);
+            Assert.Equal(80, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
         public void AnOnTrueNamedScriptRunsOnceEachTimeItsConditionBecomesTrue()
         {
             var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
@@ -536,6 +554,80 @@ namespace Tests.GraphicLibrary
             Assert.True(input.WriteValue(value));
             Assert.Equal(75, m_runtime.GetAttribute("Tank1.Level").GetInteger());
             Assert.False(rectangle.m_userInputWritePending);
+        }
+
+        [Fact]
+        public void ASliderFollowsTheValue_AndADragWritesTheValueOfTheNewPlace()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 20, 20);
+            var slider = (aaSliderHorizontalAnimation)rectangle.Animations.Add(aaAnimationType.HorizontalSlider);
+            slider.Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.Equal(50f, rectangle.m_baseRectLocal.X);
+
+            slider.OnMouseDown(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 55, 20, 0));
+            slider.OnMouseMove(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 0, 75, 20, 0));
+            Assert.Equal(70f, rectangle.m_baseRectLocal.X);
+            slider.OnMouseUp(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 75, 20, 0));
+            Assert.Equal(60, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+
+            SetLevel(25);
+            Assert.Equal(35f, rectangle.m_baseRectLocal.X);
+        }
+
+        [Fact]
+        public void HeightPercentFillAndOrientationFollowTheValue()
+        {
+            aaRectangle tall = m_display.AddRectangle(10, 10, 40, 50);
+            ((aaSizeHeightAnimation)tall.Animations.Add(aaAnimationType.Height)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle tank = m_display.AddRectangle(100, 10, 40, 50);
+            ((aaPercentFillVerticalAnimation)tank.Animations.Add(aaAnimationType.VerticalPercentFill)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle needle = m_display.AddRectangle(200, 10, 40, 10);
+            ((aaOrientationAnimation)needle.Animations.Add(aaAnimationType.Orientation)).Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.Equal(20f, tall.m_baseRectLocal.Height);
+            Assert.Equal(10f, tall.m_baseRectLocal.Y);
+            Assert.Equal(40.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(40.0, needle.m_angleLocal, 3);
+
+            SetLevel(60);
+            Assert.Equal(30f, tall.m_baseRectLocal.Height);
+            Assert.Equal(60.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(60.0, needle.m_angleLocal, 3);
+        }
+
+        [Fact]
+        public void ABlinkAnimationBlinksWhileItsConditionIsTrue()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 40, 50);
+            var blink = (aaBlinkAnimation)rectangle.Animations.Add(aaAnimationType.Blink);
+            blink.Expression.ExpressionString = "Tank1.Level > 50";
+            blink.BlinkSpeed = aaBlinkSpeed.Fast;
+            Start();
+            Assert.Equal(new[] { true }, Sample(() => rectangle.Visible, 800));
+
+            SetLevel(60);
+            Assert.Equal(new[] { true, false }, Sample(() => rectangle.Visible, 1500));
+
+            SetLevel(40);
+            Assert.Equal(new[] { true }, Sample(() => rectangle.Visible, 800));
+        }
+
+        /// <summary>The distinct values a state takes while the messages are pumped.</summary>
+        private bool[] Sample(Func<bool> state, int milliseconds)
+        {
+            var seen = new System.Collections.Generic.SortedSet<bool>();
+            DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (DateTime.UtcNow < end)
+            {
+                Application.DoEvents();
+                m_manager.ProcessData(null, EventArgs.Empty);
+                seen.Add(state());
+                System.Threading.Thread.Sleep(5);
+            }
+            var values = new System.Collections.Generic.List<bool>(seen);
+            values.Reverse();
+            return values.ToArray();
         }
 
         [Fact]
