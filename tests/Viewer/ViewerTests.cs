@@ -8,12 +8,7 @@ using Xunit;
 
 namespace Tests.Viewer
 {
-    /// <summary>
-    /// The start (issue 12): the viewer's entry point on its sample graphic. It sets the library's
-    /// global subscription manager, so it runs alone, after the tests that run in parallel.
-    /// </summary>
-    [CollectionDefinition("Viewer", DisableParallelization = true)]
-    [Collection("Viewer")]
+    /// <summary>The start (issue 12): the viewer's entry point on its sample graphic.</summary>
     public class ViewerTests
     {
         [Fact]
