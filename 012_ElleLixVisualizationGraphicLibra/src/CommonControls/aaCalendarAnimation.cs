@@ -19,7 +19,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
       /// <summary>
       /// Element name used in Gfx file
       /// </summary>
-      internal const string NodeName = "CalendarAnimation";
+      internal const string NodeName = "Calendar";
 
       /// <summary>
       /// XML serialization constants: Member expression tag.

@@ -52,6 +52,20 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// </summary>
         protected abstract Control CreateControl();
 
+        /// <summary>
+        /// The control's own animation (RequiredAnimation) and those that change the element's
+        /// colours, visibility, state, place and size, tooltip and blinking.
+        /// </summary>
+        public override aaAnimationType SupportedAnimations
+        {
+            get
+            {
+                return RequiredAnimation | aaAnimationType.FillStyle | aaAnimationType.TextStyle | aaAnimationType.PercentFill |
+                    aaAnimationType.Visibility | aaAnimationType.Disable | aaAnimationType.VerticalLocation | aaAnimationType.HorizontalLocation |
+                    aaAnimationType.Height | aaAnimationType.Width | aaAnimationType.Tooltip | aaAnimationType.Blink;
+            }
+        }
+
         protected virtual bool SupportsTextColor
         {
             get { return true; }

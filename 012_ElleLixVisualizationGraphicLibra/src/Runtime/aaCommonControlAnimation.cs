@@ -15,6 +15,7 @@ namespace ElleLix.Visualization.GraphicLibrary
     internal abstract class aaCommonControlAnimation : aaAnimation
     {
         private const string m_xmlElement_Value = "ValueReference";
+        private const string m_xmlAttribute_DataType = "DataType";
 
         protected aaExpression m_exprValue;
         private object m_value;
@@ -237,15 +238,19 @@ namespace ElleLix.Visualization.GraphicLibrary
         #endregion
 
         #region Persistence
+        // The kind of data (a list's static, array or enum items) goes first: the list
+        // animations read their items by it.
         public override void Save(BinaryWriter w)
         {
             base.Save(w);
+            w.Write((short)m_animationDataType);
             m_exprValue.Save(w);
         }
 
         public override void Load(BinaryReader r, uint graphicVersion, aaCompiledBinaries compiledBinaries)
         {
             base.Load(r, graphicVersion, compiledBinaries);
+            m_animationDataType = (aaAnimationDataType)r.ReadInt16();
             if (m_exprValue == null)
             {
                 m_exprValue = new aaExpression();
@@ -259,15 +264,36 @@ namespace ElleLix.Visualization.GraphicLibrary
             base.Save(doc, nodeIn, eFormat);
             if (doc != null && nodeIn != null && (eFormat & aaXMLFormat.NonLocalizable) != 0)
             {
+                XmlAttribute dataType = doc.CreateAttribute(m_xmlAttribute_DataType);
+                dataType.Value = m_animationDataType.ToString();
+                nodeIn.Attributes.SetNamedItem(dataType);
                 XmlElement element = doc.CreateElement(m_xmlElement_Value);
                 element.InnerText = m_exprValue.ExpressionString;
                 nodeIn.AppendChild(element);
             }
         }
 
+        /// <summary>
+        /// The node of this animation, named by its type as the animation list reads it back.
+        /// </summary>
+        protected XmlNode OwnNode(XmlDocument doc, XmlNode nodeIn)
+        {
+            string name = Type.ToString();
+            if (doc == null || nodeIn == null || nodeIn.Name == name)
+            {
+                return nodeIn;
+            }
+            return nodeIn.AppendChild(doc.CreateElement(name));
+        }
+
         public override void Load(XmlNode node, uint graphicVersion)
         {
             base.Load(node, graphicVersion);
+            XmlNode dataType = node != null && node.Attributes != null ? node.Attributes.GetNamedItem(m_xmlAttribute_DataType) : null;
+            if (dataType != null)
+            {
+                m_animationDataType = (aaAnimationDataType)Enum.Parse(typeof(aaAnimationDataType), dataType.Value, true);
+            }
             XmlNode element = node != null ? node.SelectSingleNode(m_xmlElement_Value) : null;
             if (element != null)
             {
@@ -299,6 +325,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             get { return aaGraphicLibraryResource.GetString("ComboBoxAnimation"); }
         }
+
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            base.Save(doc, OwnNode(doc, nodeIn), eFormat);
+        }
     }
 
     /// <summary>Items and bound value of a list box.</summary>
@@ -323,6 +354,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             get { return aaGraphicLibraryResource.GetString("ListBoxAnimation"); }
         }
+
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            base.Save(doc, OwnNode(doc, nodeIn), eFormat);
+        }
     }
 
     /// <summary>Buttons and bound value of a radio button group.</summary>
@@ -346,6 +382,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         public override string DisplayName
         {
             get { return aaGraphicLibraryResource.GetString("RadioButtonGroupAnimation"); }
+        }
+
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            base.Save(doc, OwnNode(doc, nodeIn), eFormat);
         }
     }
 
@@ -372,6 +413,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             get { return aaGraphicLibraryResource.GetString("CheckBoxAnimation"); }
         }
+
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            base.Save(doc, OwnNode(doc, nodeIn), eFormat);
+        }
     }
 
     /// <summary>Bound value of an edit box: its text.</summary>
@@ -396,6 +442,11 @@ namespace ElleLix.Visualization.GraphicLibrary
         public override string DisplayName
         {
             get { return aaGraphicLibraryResource.GetString("EditBoxAnimation"); }
+        }
+
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            base.Save(doc, OwnNode(doc, nodeIn), eFormat);
         }
     }
 }
