@@ -40,6 +40,9 @@ namespace Tests.GraphicLibrary
             aaCheckBox box = symbol.AddCheckbox(10, 200, 100, 20);
             box.Caption = "Pump on";
             box.Checked = true;
+            aaEditBox edit = symbol.AddEditBox(10, 230, 100, 60);
+            edit.Multiline = true;
+            edit.MaxLength = 12;
 
             var fromBinary = new aaSymbolGraphicContainer();
             fromBinary.Load(symbol.Save());
@@ -60,6 +63,71 @@ namespace Tests.GraphicLibrary
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void AShowSymbolRequestOpensThePopupWithTheSymbolAndItsNameAndClosesIt()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                pump.AddRectangle(0, 0, 120, 60);
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+                using (var form = new Form { Size = new Size(400, 300) })
+                {
+                    form.Show();
+                    var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(folder), form, aaDesignMode.Runtime, new aaSharedAmbientData());
+                    display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+                    display.ContainerStartup();
+
+                    var info = new aaShowPopupInfo { AbsoluteSymbolReference = "Pump", UniqueSymbolMoniker = "pump" };
+                    Assert.True(display.RequestShowPopup(info));
+                    var popup = (aaShowSymbolAnimationDialog)info.Window;
+                    Assert.True(popup.Visible);
+                    Assert.Equal("Pump", popup.Text);
+                    Assert.Equal(60, popup.ClientSize.Height);
+
+                    popup.PostCloseMessage();
+                    for (int i = 0; i < 20 && !popup.IsDisposed; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    Assert.True(popup.IsDisposed);
+                    display.ContainerShutdown();
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void AComboBoxListTakesFindsAndDropsItemsAndSelectsByValue()
+        {
+            using (var host = new Form())
+            {
+                var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), host, aaDesignMode.Runtime, new aaSharedAmbientData());
+                aaComboBox combo = display.AddComboBox(0, 0, 120, 20);
+                var items = ((ComboBox)combo.m_control).Items;
+
+                Assert.Equal(0, combo.AddItem("Pump A"));
+                Assert.Equal(1, combo.AddItem("Pump B"));
+                Assert.Equal(2, items.Count);
+                Assert.Equal(1, combo.FindItem("pump b", true));
+                Assert.Equal(-1, combo.FindItem("pump b", false));
+
+                combo.DeleteItem(0);
+                Assert.Equal(1, items.Count);
+                Assert.Equal("Pump B", combo.GetItem(0));
+
+                combo.AddItem("Pump C");
+                combo.Value = "Pump C";
+                Assert.Equal("Pump C", combo.Value);
             }
         }
 
@@ -93,6 +161,9 @@ namespace Tests.GraphicLibrary
             var box = (aaCheckBox)loaded[1];
             Assert.Equal("Pump on", box.Caption);
             Assert.True(box.Checked);
+            var edit = (aaEditBox)loaded[2];
+            Assert.True(edit.Multiline);
+            Assert.Equal(12, edit.MaxLength);
         }
     }
 }

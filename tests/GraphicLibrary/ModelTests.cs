@@ -147,6 +147,117 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void EveryShapeDrawsTheSameAfterBinaryAndXmlSaveAndLoad()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var rect = s.AddRectangle(10, 10, 40, 20);
+            rect.FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Red));
+            rect.LineStyleData.LineWeight = 3;
+            rect.Rotate(30);
+            s.AddRoundRectangle(60, 10, 40, 20, 8).FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Blue));
+            s.AddEllipse(110, 10, 40, 20).Flip(aaFlipDirection.Horizontal);
+            s.AddArc(10, 50, 40, 40, 0, 120);
+            s.AddPie(60, 50, 40, 40, 45, 200).FillStyleData.FillStyle = new aaFillStyle(new aaColor(Color.Green));
+            s.AddChord(110, 50, 40, 40, 10, 180);
+            s.AddLine(new PointF(10, 100), new PointF(50, 130));
+            s.AddHVLine(new PointF(60, 100), new PointF(100, 100));
+            s.AddPolyLine(new[] { new PointF(110, 100), new PointF(130, 130), new PointF(150, 100) });
+            s.AddPolygon(new[] { new PointF(10, 140), new PointF(30, 170), new PointF(50, 140) });
+            s.AddCurve(new[] { new PointF(60, 140), new PointF(80, 170), new PointF(100, 140) });
+            s.AddClosedCurve(new[] { new PointF(110, 140), new PointF(130, 170), new PointF(150, 140) });
+            var text = s.AddText(10, 180, 40, 20);
+            text.Text = "Hi";
+            text.Rotate(90);
+            s.AddTextBox(60, 180, 60, 20).Text = "Box text";
+            s.AddButton(130, 180, 50, 20).Text = "Go";
+            // Gradient, pattern and texture fills, a dashed line with ends, a styled text box.
+            s.AddRectangle(10, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Red, Color.Yellow, aaGradientType.Horizontal, aaGradientVariant.CenterToEdge));
+            s.AddEllipse(60, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Blue, Color.White, aaGradientType.Radial, aaGradientVariant.EdgeToCenter));
+            s.AddRectangle(110, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaPatternFill(System.Drawing.Drawing2D.HatchStyle.Cross, new aaColor(Color.White), new aaColor(Color.Green), 0));
+            using (var tile = new Bitmap(8, 8))
+            {
+                using (var g = Graphics.FromImage(tile))
+                {
+                    g.Clear(Color.Orange);
+                    g.FillRectangle(Brushes.Black, 0, 0, 4, 4);
+                }
+                s.AddRectangle(160, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaTextureFill(tile, aaWrapMode.Tile, 0));
+            }
+            var dashed = s.AddLine(new PointF(10, 240), new PointF(60, 270));
+            dashed.LineStyleData.LinePattern = aaLinePattern.LongDash;
+            dashed.LineStyleData.LineWeight = 2;
+            dashed.LineStyleData.StartCap = aaLineCapType.ArrowAnchor;
+            var styled = s.AddTextBox(70, 240, 100, 40);
+            styled.Text = "Right, wrapped at the bottom";
+            styled.TextStyleData.Alignment = aaTextAlignment.BottomRight;
+            styled.TextStyleData.TextStyle = new aaFillStyle(new aaColor(Color.Red));
+            styled.TextStyleData.Font = new aaFont(new Font(FontFamily.GenericSerif, 12, FontStyle.Bold));
+            byte[] thumbnail = s.GetThumbnail();
+
+            var fromBinary = new aaSymbolGraphicContainer();
+            fromBinary.Load(s.Save());
+            Assert.Equal(s.Count, fromBinary.Count);
+            Assert.Equal(3, fromBinary[0].LineStyleData.LineWeight);
+            Assert.Equal(thumbnail, fromBinary.GetThumbnail());
+
+            string file = TempFile(".xml");
+            try
+            {
+                s.ExportXML(file);
+                using (var validator = new aaXmlValidator())
+                    Assert.Equal(0, validator.Validate(file));
+                var fromXml = new aaSymbolGraphicContainer();
+                fromXml.ImportXML(file);
+                Assert.Equal(s.Count, fromXml.Count);
+                Assert.Equal(3, fromXml[0].LineStyleData.LineWeight);
+                Assert.Equal(30, fromXml[0].Angle);
+                var styledBack = Assert.IsType<aaTextBox>(fromXml[fromXml.Count - 1]);
+                Assert.Equal(aaTextAlignment.BottomRight, styledBack.TextStyleData.Alignment);
+                Assert.True(styledBack.TextStyleData.WordWrap);
+                Assert.Equal(thumbnail, fromXml.GetThumbnail());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void GroupsGrowWhenAnElementLeavesThemAndKeepTheirLayoutThroughSaveAndLoad()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddRectangle(0, 0, 10, 10);
+            var b = s.AddRectangle(20, 0, 10, 10);
+            var c = s.AddEllipse(0, 30, 10, 10);
+            var inner = s.AddGroup(new object[] { a, b });
+            var outer = s.AddGroup(new object[] { inner, c });
+            inner.SetDimension(0, 0, 60, 20);
+            Assert.Equal(new RectangleF(40, 0, 20, 20), (RectangleF)b.BoundingRect);
+            Assert.Equal(new RectangleF(0, 0, 60, 40), (RectangleF)outer.BoundingRect);
+
+            // An element moved out of its group: the group and the group around it grow to hold it.
+            b.X = 100;
+            a.Y = 50;
+            Assert.Equal(new RectangleF(0, 0, 120, 70), (RectangleF)inner.BoundingRect);
+            Assert.Equal(new RectangleF(0, 0, 120, 70), (RectangleF)outer.BoundingRect);
+            // Moving the outer group moves everything as it is, sizes unchanged.
+            outer.SetLocation(10, 10);
+            Assert.Equal(new RectangleF(10, 60, 20, 20), (RectangleF)a.BoundingRect);
+            Assert.Equal(new RectangleF(110, 10, 20, 20), (RectangleF)b.BoundingRect);
+            Assert.Equal(new RectangleF(10, 40, 10, 10), (RectangleF)c.BoundingRect);
+
+            var t = new aaSymbolGraphicContainer();
+            t.Load(s.Save());
+            var loaded = Assert.IsType<aaGroup>(t[0]);
+            Assert.Equal(new RectangleF(10, 10, 120, 70), (RectangleF)loaded.BoundingRect);
+            // Halving the loaded outer group halves and moves every element in it.
+            loaded.SetDimension(10, 10, 60, 35);
+            var loadedInner = Assert.IsType<aaGroup>(loaded[0] is aaGroup ? loaded[0] : loaded[1]);
+            Assert.Equal(new RectangleF(10, 35, 10, 10), (RectangleF)loadedInner[0].BoundingRect);
+            Assert.Equal(new RectangleF(60, 10, 10, 10), (RectangleF)loadedInner[1].BoundingRect);
+        }
+
+        [Fact]
         public void ImagesSurviveBinaryAndXmlAndKeepOnlyTheFileName()
         {
             var s = new aaSymbolGraphicContainer();
@@ -246,6 +357,31 @@ namespace Tests.GraphicLibrary
             fromButton.GetFormatPainterDataFromGraphic(button);
             fromButton.ApplyFormatPainterDataToGraphic(ref other);
             Assert.Equal(1, ((aaRectangle)other).LineWeight);
+        }
+
+        [Fact]
+        public void APathJoinsOpenShapesIntoOneFilledOutlineAndBreaksBackIntoThem()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var lines = new object[]
+            {
+                s.AddLine(new PointF(0, 0), new PointF(40, 0)),
+                s.AddLine(new PointF(40, 0), new PointF(20, 30)),
+                s.AddLine(new PointF(20, 30), new PointF(0, 0)),
+            };
+            var rect = s.AddRectangle(50, 50, 5, 5);
+            var path = s.AddPath(new object[] { lines[0], lines[1], lines[2], rect });
+            Assert.Equal(2, s.Count);
+            Assert.Equal(3, path.Count);
+            using (var bmp = new Bitmap(60, 60))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.Magenta);
+                s.Draw(g);
+                Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(20, 10).ToArgb());
+            }
+            Assert.Equal(3, aaGraphicContainer.BreakPath(path).Count);
+            Assert.Equal(4, s.Count);
         }
     }
 }

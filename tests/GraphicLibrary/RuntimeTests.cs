@@ -131,6 +131,38 @@ namespace Tests.GraphicLibrary
             Assert.Equal(high, rectangle.m_fillStyleData.FillStyle);
         }
 
+        [Fact]
+        public void LineColourFollowsATrueFalseCondition_AndTextColourItsBreakpoints()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var line = (aaColorChangeLineAnimation)rectangle.Animations.Add(aaAnimationType.LineChangeColor);
+            line.Expression.ExpressionString = "Tank1.Level > 50";
+            line.ColorChangeType = aaColorChangeType.Discrete;
+            aaFillStyle on = new aaFillStyle(new aaColor(System.Drawing.Color.Red));
+            aaFillStyle off = new aaFillStyle(new aaColor(System.Drawing.Color.Gray));
+            line.SetTrueFalseColors(on, off, false, false);
+
+            aaText text = m_display.AddText(10, 80, 100, 20);
+            var textColour = (aaColorChangeTextAnimation)text.Animations.Add(aaAnimationType.TextChangeColor);
+            textColour.Expression.ExpressionString = "Tank1.Level";
+            textColour.ColorChangeType = aaColorChangeType.Analog;
+            aaFillStyle low = new aaFillStyle(new aaColor(System.Drawing.Color.Blue));
+            aaFillStyle high = new aaFillStyle(new aaColor(System.Drawing.Color.Orange));
+            textColour.SetBreakPointsAndColors(2, new[] { new aaExpression { ExpressionString = "0" }, new aaExpression { ExpressionString = "50" } },
+                new[] { low, high }, new[] { aaBreakpointOperator.GreaterThanEqual, aaBreakpointOperator.GreaterThanEqual },
+                new[] { new aaFont(), new aaFont() }, new bool[2], new bool[2]);
+            Start();
+            Assert.Equal(off, rectangle.m_lineStyleData.LineStyle.LineColor);
+            Assert.Equal(low, text.m_textStyleData.TextStyle);
+
+            SetLevel(60);
+            Assert.Equal(on, rectangle.m_lineStyleData.LineStyle.LineColor);
+            Assert.Equal(high, text.m_textStyleData.TextStyle);
+            SetLevel(20);
+            Assert.Equal(off, rectangle.m_lineStyleData.LineStyle.LineColor);
+            Assert.Equal(low, text.m_textStyleData.TextStyle);
+        }
+
         private class Changes : IExpressionDataChangeCallback
         {
             public int Count;
@@ -418,6 +450,24 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AStartupScriptRunsOnceItsDataHasCome_AndAKeyRunsTheDownScript()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+            script.SetScriptText(aaScriptType.OnPrimaryDown, "Tank1.Level = Tank1.Level + 1;");
+            script.SetScriptText(aaScriptType.OnStartup, "Counter = Tank1.Level * 2;");
+            Start();
+            Pump(1500);
+            Assert.Equal(80, m_runtime.GetAttribute("Counter").GetInteger());
+
+            script.OnKeyDown(m_display, rectangle, m_form, new KeyEventArgs(Keys.Space));
+            script.OnKeyUp(m_display, rectangle, m_form, new KeyEventArgs(Keys.Space));
+            Assert.Equal(41, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+            Pump(700);
+            Assert.Equal(80, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
         public void AnOnTrueNamedScriptRunsOnceEachTimeItsConditionBecomesTrue()
         {
             var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
@@ -503,6 +553,30 @@ namespace Tests.GraphicLibrary
             Assert.True(input.TryConvertInput("75", out value));
             Assert.True(input.WriteValue(value));
             Assert.Equal(75, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+            Assert.False(rectangle.m_userInputWritePending);
+        }
+
+        [Fact]
+        public void AReadOnlyRuntimeRefusesWrites()
+        {
+            using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
+            {
+                aaGlobalGraphicData.m_subscriptionManager = readOnly;
+                var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+                aaRectangle rectangle = display.AddRectangle(10, 10, 100, 50);
+                var input = (aaUserInputAnimation)rectangle.Animations.Add(aaAnimationType.UserInput);
+                input.Expression.ExpressionString = "Tank1.Level";
+                display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+                display.ContainerStartup();
+                display.ContainerOnShow(false);
+                readOnly.ProcessData(null, EventArgs.Empty);
+                Assert.True(((aaDataSource)input.Expression.m_dataSourceList[0]).m_dataSourceID >= 0);
+
+                Assert.False(input.WriteValue(75));
+                Assert.Equal(40, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+                Assert.False(rectangle.m_userInputWritePending);
+                display.ContainerShutdown();
+            }
         }
 
         [Fact]

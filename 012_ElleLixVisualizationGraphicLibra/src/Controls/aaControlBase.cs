@@ -53,16 +53,18 @@ namespace ElleLix.Visualization.GraphicLibrary
         protected abstract Control CreateControl();
 
         /// <summary>
-        /// The control's own animation (RequiredAnimation) and those that change the element's
-        /// colours, visibility, state, place and size, tooltip and blinking.
+        /// A control takes its own animation (RequiredAnimation), the colour and percent-fill
+        /// animations of its fill and text, and those that place, size, show, enable or explain
+        /// an element.
         /// </summary>
         public override aaAnimationType SupportedAnimations
         {
             get
             {
                 return RequiredAnimation | aaAnimationType.FillStyle | aaAnimationType.TextStyle | aaAnimationType.PercentFill |
-                    aaAnimationType.Visibility | aaAnimationType.Disable | aaAnimationType.VerticalLocation | aaAnimationType.HorizontalLocation |
-                    aaAnimationType.Height | aaAnimationType.Width | aaAnimationType.Tooltip | aaAnimationType.Blink;
+                    aaAnimationType.Visibility | aaAnimationType.Disable | aaAnimationType.VerticalLocation |
+                    aaAnimationType.HorizontalLocation | aaAnimationType.Height | aaAnimationType.Width |
+                    aaAnimationType.Tooltip | aaAnimationType.ShowSymbol | aaAnimationType.HideSymbol | aaAnimationType.Events;
             }
         }
 
