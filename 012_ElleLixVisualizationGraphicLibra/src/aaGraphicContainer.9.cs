@@ -1207,6 +1207,16 @@ namespace ElleLix.Visualization.GraphicLibrary
         #region Tooltips
 
         /// <summary>
+        /// As an element (an embedded symbol), the tooltip of its element at the point, else its
+        /// own.
+        /// </summary>
+        public override string GetTooltipText(MouseEventArgs mouseEventArgs)
+        {
+            string text = GetTooltipText(null, mouseEventArgs);
+            return text.Length > 0 ? text : base.GetTooltipText(mouseEventArgs);
+        }
+
+        /// <summary>
         /// Gets the tooltip text at the point defined by e.X and e.Y.
         /// </summary>
         /// <param name="parentForm">The parent form.</param>

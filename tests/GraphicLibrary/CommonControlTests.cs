@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using ElleLix.Core;
@@ -16,6 +17,8 @@ namespace Tests.GraphicLibrary
     /// Common controls in a running graphic, their animations, the show-symbol popup, tooltips
     /// and the error display (issue 10), fed by the MX stand-in as in RuntimeTests.
     /// </summary>
+    // One at a time: the library takes its subscription manager from a static (aaGlobalGraphicData).
+    [Collection("GraphicRuntime")]
     public class CommonControlTests : IDisposable
     {
         private readonly MxRuntimeStub m_runtime = new MxRuntimeStub();
@@ -258,6 +261,80 @@ namespace Tests.GraphicLibrary
             Tick();
             Assert.True(m_runtime.GetAttribute("On").GetBoolean());
             Assert.Equal("new", Get("Memo"));
+        }
+
+        // Job 5: a click opens the symbol in a popup at the place and size its settings give,
+        // titled from the title expression; the popup closes again on its close message.
+        [Fact]
+        public void AShowSymbolAnimationOpensTheSymbolInAPopupAndClosesIt()
+        {
+            var pump = new aaSymbolGraphicContainer();
+            pump.AddRectangle(0, 0, 80, 40);
+            aaShowSymbolAnimationDialog popup = OpenPopup(pump, settings =>
+            {
+                settings.UseSymbolNameForTitle = false;
+                settings.TitleText.ExpressionString = "Mode";
+                settings.StartLocation = aaSymbolStartLocation.TopLeftParent;
+                settings.RelativeTo = aaSymbolRelativeTo.ScreenXY;
+                settings.RelativeToX = 100;
+                settings.RelativeToY = 120;
+                settings.StartSize = aaSymbolWindowSize.CustomWidthHeight;
+                settings.StartWidth = 500;
+                settings.StartHeight = 300;
+            });
+            Assert.True(popup.Visible);
+            Assert.Equal(1, ((aaEmbeddedSymbol)popup.m_displayContainer[0]).Count);
+            Assert.Equal(new Point(100, 120), popup.DesktopLocation);
+            // The width is left out: shown, the form widens itself by its font's width against
+            // the 5 x 13 it was laid out for, and Mono substitutes a wider font for Tahoma.
+            Assert.Equal(300, popup.Height);
+            Assert.Equal("b", popup.Text);
+
+            popup.PostCloseMessage();
+            Tick();
+            Assert.True(popup.IsDisposed || !popup.Visible);
+        }
+
+        // Job 6: moving the mouse over an element of the popup shows its tooltip, static or from
+        // a reference.
+        [Fact]
+        public void HoveringAnElementShowsItsTooltip()
+        {
+            var pump = new aaSymbolGraphicContainer();
+            ((aaTooltipAnimation)pump.AddRectangle(0, 0, 80, 40).Animations.Add(aaAnimationType.Tooltip)).Expression.ExpressionString = "\"Pump 1\"";
+            ((aaTooltipAnimation)pump.AddRectangle(0, 50, 80, 40).Animations.Add(aaAnimationType.Tooltip)).Expression.ExpressionString = "Mode";
+            aaShowSymbolAnimationDialog popup = OpenPopup(pump, settings => settings.HasCaption = false);
+            var tooltip = (ToolTip)typeof(aaShowSymbolAnimationDialog).GetField("m_toolTip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup);
+            MethodInfo mouseMove = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            mouseMove.Invoke(popup, new object[] { new MouseEventArgs(MouseButtons.None, 0, 20, 20, 0) });
+            Assert.Equal("Pump 1", tooltip.GetToolTip(popup));
+            mouseMove.Invoke(popup, new object[] { new MouseEventArgs(MouseButtons.None, 0, 20, 70, 0) });
+            Assert.Equal("b", tooltip.GetToolTip(popup));
+        }
+
+        /// <summary>Clicks an element whose show-symbol animation shows the symbol.</summary>
+        private aaShowSymbolAnimationDialog OpenPopup(aaSymbolGraphicContainer symbol, Action<aaShowPopupInfo> settings)
+        {
+            string name = "Popup" + Guid.NewGuid().ToString("N");
+            string file = Path.Combine(Path.GetTempPath(), name + ".sym");
+            File.WriteAllBytes(file, symbol.Save());
+            aaRectangle button = m_display.AddRectangle(10, 10, 50, 20);
+            var show = (aaShowSymbolAnimation)button.Animations.Add(aaAnimationType.ShowSymbol);
+            show.Symbol = name;
+            settings(show.Settings);
+            m_form.Show();
+            Start();
+            try
+            {
+                Assert.True(show.Execute(m_display, button, m_form, new Point(15, 15)));
+                Tick();
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            return Application.OpenForms.OfType<aaShowSymbolAnimationDialog>().Last();
         }
     }
 }

@@ -154,6 +154,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             aaShowPopupInfo info = CopySettings();
             info.UniqueSymbolMoniker = (element != null ? element.HierarchicalName : string.Empty) + "." + Symbol;
+            // The popup loads the symbol by this reference.
+            info.AbsoluteSymbolReference = Symbol;
             Control host = popupContainer.Host;
             if (host != null)
             {
