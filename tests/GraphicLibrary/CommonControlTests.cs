@@ -121,6 +121,9 @@ namespace Tests.GraphicLibrary
                 Assert.False(((aaEditBox)loaded[1]).Multiline);
                 Assert.Equal(12, ((aaEditBox)loaded[1]).MaxLength);
                 Assert.True(((aaListBox)loaded[2]).HorizontalScrollbar);
+                var items = Animation<aaListBoxAnimation>(loaded[2], aaAnimationType.ListBox);
+                Assert.Equal(aaAnimationDataType.Array, items.AnimationDataType);
+                Assert.Equal("Modes[]", items.ItemExpression.ExpressionString);
                 Assert.Equal(aaLayoutStyle.Horizontal, ((aaRadioButtonGroup)loaded[3]).Layout);
                 Assert.Equal("yyyy", ((aaDateTimePicker)loaded[4]).CustomFormat);
             }
@@ -146,6 +149,9 @@ namespace Tests.GraphicLibrary
             edit.MaxLength = 12;
             aaListBox list = container.AddListBox(10, 110, 100, 60);
             list.HorizontalScrollbar = true;
+            var items = Animation<aaListBoxAnimation>(list, aaAnimationType.ListBox);
+            items.m_animationDataType = aaAnimationDataType.Array;
+            items.ItemExpression.ExpressionString = "Modes[]";
             aaRadioButtonGroup radio = container.AddRadioButtonGroup(120, 10, 100, 60);
             radio.Layout = aaLayoutStyle.Horizontal;
             aaDateTimePicker picker = container.AddDateTimePicker(120, 80, 150, 20);
@@ -335,6 +341,30 @@ namespace Tests.GraphicLibrary
                 File.Delete(file);
             }
             return Application.OpenForms.OfType<aaShowSymbolAnimationDialog>().Last();
+        }
+
+        // Job 7: a graphic whose client control cannot be had shows the error box in its place.
+        [Fact]
+        public void AMissingClientControlShowsTheErrorBox()
+        {
+            var element = new aaEmbeddedClientControl(null) { Size = new SizeF(100, 50) };
+            var doc = new XmlDocument();
+            XmlNode root = doc.AppendChild(doc.CreateElement("Elements"));
+            element.Save(doc, root, aaXMLFormat.NonLocalizable);
+            var node = (XmlElement)root.FirstChild;
+            node.SetAttribute("ControlAssembly", typeof(CommonControlTests).Assembly.GetName().Name);
+            node.SetAttribute("ControlType", "Ns.Gone");
+            var loaded = new aaEmbeddedClientControl(null);
+            loaded.Load(node, aaGraphicVersion.LatestVersion);
+            Assert.IsType<ErrorControl>(loaded.InnerControl);
+
+            using (var image = new Bitmap(120, 70))
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                loaded.Draw(g);
+                Rectangle bounds = Rectangle.Round(loaded.Bounds);
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(bounds.X, bounds.Y + 25).ToArgb());
+            }
         }
     }
 }

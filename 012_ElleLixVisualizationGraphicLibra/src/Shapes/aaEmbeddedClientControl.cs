@@ -282,6 +282,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             catch (Exception ex)
             {
                 ElleLix.Diagnostics.Logger.LogError(GetType().FullName + ": client control '" + typeName + "' could not be created: " + ex.Message);
+                // The graphic shows the error box where the control would be.
+                m_control = new ErrorControl(null);
                 return;
             }
             foreach (PropertyDescriptor pd in SavedProperties())
