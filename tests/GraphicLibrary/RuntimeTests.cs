@@ -559,6 +559,46 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ASliderFollowsTheValue_AndADragWritesTheValueOfTheNewPlace()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 20, 20);
+            var slider = (aaSliderHorizontalAnimation)rectangle.Animations.Add(aaAnimationType.HorizontalSlider);
+            slider.Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.Equal(50f, rectangle.m_baseRectLocal.X);
+
+            slider.OnMouseDown(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 55, 20, 0));
+            slider.OnMouseMove(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 0, 75, 20, 0));
+            Assert.Equal(70f, rectangle.m_baseRectLocal.X);
+            slider.OnMouseUp(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 75, 20, 0));
+            Assert.Equal(60, m_runtime.GetAttribute("Tank1.Level").GetInteger());
+
+            SetLevel(25);
+            Assert.Equal(35f, rectangle.m_baseRectLocal.X);
+        }
+
+        [Fact]
+        public void HeightPercentFillAndOrientationFollowTheValue()
+        {
+            aaRectangle tall = m_display.AddRectangle(10, 10, 40, 50);
+            ((aaSizeHeightAnimation)tall.Animations.Add(aaAnimationType.Height)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle tank = m_display.AddRectangle(100, 10, 40, 50);
+            ((aaPercentFillVerticalAnimation)tank.Animations.Add(aaAnimationType.VerticalPercentFill)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle needle = m_display.AddRectangle(200, 10, 40, 10);
+            ((aaOrientationAnimation)needle.Animations.Add(aaAnimationType.Orientation)).Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.Equal(20f, tall.m_baseRectLocal.Height);
+            Assert.Equal(10f, tall.m_baseRectLocal.Y);
+            Assert.Equal(40.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(40.0, needle.m_angleLocal, 3);
+
+            SetLevel(60);
+            Assert.Equal(30f, tall.m_baseRectLocal.Height);
+            Assert.Equal(60.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(60.0, needle.m_angleLocal, 3);
+        }
+
+        [Fact]
         public void AReadOnlyRuntimeRefusesWrites()
         {
             using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
