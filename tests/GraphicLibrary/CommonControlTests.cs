@@ -17,8 +17,6 @@ namespace Tests.GraphicLibrary
     /// Common controls in a running graphic, their animations, the show-symbol popup, tooltips
     /// and the error display (issue 10), fed by the MX stand-in as in RuntimeTests.
     /// </summary>
-    // One at a time: the library takes its subscription manager from a static (aaGlobalGraphicData).
-    [Collection("GraphicRuntime")]
     public class CommonControlTests : IDisposable
     {
         private readonly MxRuntimeStub m_runtime = new MxRuntimeStub();
@@ -224,18 +222,23 @@ namespace Tests.GraphicLibrary
             Assert.Equal("b", radio.Value);
         }
 
-        // Job 3: the picked time is written to the reference.
+        // Job 3: the picked time (and the calendar's picked day) is written to the reference.
         [Fact]
-        public void ADateTimePickerWritesThePickedTime()
+        public void ADateTimePickerAndACalendarWriteThePickedTime()
         {
             aaDateTimePicker picker = m_display.AddDateTimePicker(10, 10, 150, 20);
             Animation<aaDateTimePickerAnimation>(picker, aaAnimationType.DateTimePicker).ValueExpression.ExpressionString = "When";
+            aaCalendarControl calendar = m_display.AddCalendarControl(10, 40, 250, 180);
+            Animation<aaCalendarAnimation>(calendar, aaAnimationType.Calendar).ValueExpression.ExpressionString = "Day";
+            Set("Day", "2021-01-02");
             Start();
             Assert.Equal(new DateTime(2021, 3, 4), ((DateTime)picker.Value).Date);
 
             ((DateTimePicker)picker.m_control).Value = new DateTime(2022, 5, 6);
+            ((MonthCalendar)calendar.m_control).SetDate(new DateTime(2023, 7, 8));
             Tick();
             Assert.Equal(new DateTime(2022, 5, 6), DateTime.Parse(Get("When"), System.Globalization.CultureInfo.InvariantCulture).Date);
+            Assert.Equal(new DateTime(2023, 7, 8), DateTime.Parse(Get("Day"), System.Globalization.CultureInfo.InvariantCulture).Date);
         }
 
         // Job 3: fixed limits in the wrong order fail the compile with the min/max error.

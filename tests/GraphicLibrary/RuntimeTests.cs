@@ -14,8 +14,6 @@ namespace Tests.GraphicLibrary
     /// subscription manager the host hands the library. ProcessData is called directly instead
     /// of waiting for its timer.
     /// </summary>
-    // One at a time: the library takes its subscription manager from a static (aaGlobalGraphicData).
-    [Collection("GraphicRuntime")]
     public class RuntimeTests : IDisposable
     {
         private readonly MxRuntimeStub m_runtime = new MxRuntimeStub();

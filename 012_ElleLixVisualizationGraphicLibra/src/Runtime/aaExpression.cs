@@ -72,7 +72,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         internal ArrayList m_dataSourceList = new ArrayList();
         private int[] m_dataSourceReferenceIDs = new int[0];
-        private aaDataValueStatus[] m_dataSourceValueStatus = new aaDataValueStatus[0];
+        private aaDataValueStatus[] m_dataSourceValueStatus = new aaDataValueStatus[1];
         private aaData[] m_dataSourceValues = new aaData[0];
 
         public aaData m_expressionValue = new aaData();
