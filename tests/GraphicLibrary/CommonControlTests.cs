@@ -24,6 +24,7 @@ namespace Tests.GraphicLibrary
         private readonly Form m_form = new Form();
         private readonly aaGraphicContainerHost m_host = new aaGraphicContainerHost(Path.GetTempPath());
         private readonly aaDisplayGraphicContainer m_display;
+        private string m_popupName;
 
         public CommonControlTests()
         {
@@ -273,7 +274,7 @@ namespace Tests.GraphicLibrary
         }
 
         // Job 5: a click opens the symbol in a popup at the place and size its settings give,
-        // titled from the title expression; the popup closes again on its close message.
+        // titled from the title expression; a hide-symbol click closes it again.
         [Fact]
         public void AShowSymbolAnimationOpensTheSymbolInAPopupAndClosesIt()
         {
@@ -299,7 +300,10 @@ namespace Tests.GraphicLibrary
             Assert.Equal(300, popup.Height);
             Assert.Equal("b", popup.Text);
 
-            popup.PostCloseMessage();
+            aaRectangle closer = m_display.AddRectangle(10, 40, 50, 20);
+            var hide = (aaHideSymbolAnimation)closer.Animations.Add(aaAnimationType.HideSymbol);
+            hide.ElementName = m_popupName;
+            Assert.True(hide.Execute(m_display, closer, m_form, new Point(15, 45)));
             Tick();
             Assert.True(popup.IsDisposed || !popup.Visible);
         }
@@ -325,7 +329,7 @@ namespace Tests.GraphicLibrary
         /// <summary>Clicks an element whose show-symbol animation shows the symbol.</summary>
         private aaShowSymbolAnimationDialog OpenPopup(aaSymbolGraphicContainer symbol, Action<aaShowPopupInfo> settings)
         {
-            string name = "Popup" + Guid.NewGuid().ToString("N");
+            string name = m_popupName = "Popup" + Guid.NewGuid().ToString("N");
             string file = Path.Combine(Path.GetTempPath(), name + ".sym");
             File.WriteAllBytes(file, symbol.Save());
             aaRectangle button = m_display.AddRectangle(10, 10, 50, 20);
