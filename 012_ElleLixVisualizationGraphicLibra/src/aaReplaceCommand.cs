@@ -43,14 +43,15 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             m_oldGraphicElement    = oldGraphicElement;
             m_newGraphicElement    = newGraphicElement;
-            // The container is read from the new element. The z-order is the old element's index
-            // within that same container.
+            // The container is read from the new element. The z-order is the new element's index:
+            // the old element takes that place back (the old one is already out of the container,
+            // as it is when Do builds the reverse command).
             m_orignalOwningContainer = m_newGraphicElement.OwningContainer;
             m_selectionService     = selectionService;
 
             if (m_orignalOwningContainer != null)
             {
-                m_zOrder = m_orignalOwningContainer.IndexOf(m_oldGraphicElement);
+                m_zOrder = m_orignalOwningContainer.IndexOf(m_newGraphicElement);
             }            
 
             m_localizedElements    = localizedElements;     

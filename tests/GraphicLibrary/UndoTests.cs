@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
+using System.Drawing;
 using System.IO;
 using ElleLix.Visualization.GraphicLibrary;
 using Xunit;
@@ -230,6 +231,112 @@ namespace Tests.GraphicLibrary
             Assert.Equal("Tank1.Level > 50", restored.Expression.ExpressionString);
             s.UndoManager.Redo();
             Assert.Equal(0, r.Animations.Count);
+        }
+
+        /// <summary>An editor's edit: it changes the graphic and returns the undo unit it records.</summary>
+        private delegate aaBaseUndoUnit Edit();
+
+        [Fact]
+        public void EachCommandsUndoRestoresTheStateAndRedoAppliesItAgain()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var r = s.AddRectangle(10, 10, 100, 50);
+            var line = s.AddLine(new PointF(10, 10), new PointF(50, 40));
+            var replaced = s.AddRectangle(0, 0, 5, 5);
+            s.AddRectangle(0, 0, 5, 5);
+            var cases = new List<KeyValuePair<Func<object>, Edit>>();
+            Action<Func<object>, Edit> add = (state, edit) => cases.Add(new KeyValuePair<Func<object>, Edit>(state, edit));
+            add(() => r.Location, () => { var c = new aaMoveCommand(r, r.Location, "Move"); r.Location = new PointF(40, 30); return c; });
+            add(() => line.Start + "" + line.End, () => { var c = new aaMoveCommand(line, line.Start, "Move"); line.SetStartPoint(new PointF(30, 40)); line.SetEndPoint(new PointF(70, 70)); return c; });
+            add(() => r.Name, () => { var c = new aaGeneralPropertiesCommand(r, r.Name, aaPropertyName.Name, "Name"); r.Name = "Other"; return c; });
+            add(() => r.Animations.Count, () =>
+            {
+                var w = new BinaryWriter(new MemoryStream());
+                w.Write(r.Animations.Count);
+                r.Animations.Save(w);
+                r.Animations.Add(aaAnimationType.Visibility);
+                return new aaGenericPropertiesCommand(r, w, "Animation", "Animations");
+            });
+            add(() => r.m_lineStyleData.LineStyle.Weight, () => { var c = new aaLineStyleCommand(r, r.m_lineStyleData.LineStyle, "Line"); r.m_lineStyleData.LineStyle = new aaLineStyle(aaLinePattern.Solid, 5); return c; });
+            add(() => r.m_lineStyleData.LineColor.Color1, () => { var c = new aaLineStyleCommand(r, r.m_lineStyleData.LineColor, "Line"); r.m_lineStyleData.LineColor.Color1 = Color.Red; return c; });
+            // The editor sets the colour and transparency first; the commands read the old values back.
+            add(() => r.m_fillStyleData.FillStyle.Color1, () => { r.m_fillStyleData.FillStyle.Color1 = Color.Lime; return new aaFillStyleColorCommand(r, null, "Color1", "FillColor", "Fill"); });
+            add(() => r.m_fillStyleData.FillStyle.Transparency, () => { r.m_fillStyleData.FillStyle.Transparency = 40; return new aaFillStyleTransparencyCommand(r, -1, "Transparency", "FillColor", "Fill"); });
+            add(() => s.RelativeAnchor + "" + s.AnchorFixedTo, () => { var c = new aaRelativeAnchorPointCommand(s, s.RelativeAnchor, s.AnchorFixedTo, "Anchor"); s.RelativeAnchor = new PointF(5, 5); return c; });
+            add(() => s.AbsoluteAnchor + "" + s.AnchorFixedTo, () => { var c = new aaAbsoluteAnchorPointCommand(s, s.AbsoluteAnchor, s.AnchorFixedTo, "Anchor"); s.AbsoluteAnchor = new PointF(7, 8); return c; });
+            add(() => s.IndexOf(replaced) + ";" + s.Count + ";" + s[2].GetType().Name, () =>
+            {
+                // The editor puts the new element where the old one stands, then takes the old one out.
+                var ellipse = s.AddEllipse(0, 0, 5, 5);
+                s.RemoveGraphicElement(ellipse);
+                s.AddGraphicElement(ellipse, s.IndexOf(replaced), false);
+                var c = new aaReplaceCommand(replaced, null, ellipse, new Selection(), "Replace");
+                s.RemoveGraphicElement(replaced);
+                return c;
+            });
+
+            foreach (var c in cases)
+            {
+                object before = c.Key();
+                s.UndoManager.Add(c.Value());
+                object after = c.Key();
+                Assert.NotEqual(before, after);
+                Assert.True(s.UndoManager.Undo());
+                Assert.Equal(before, c.Key());
+                Assert.True(s.UndoManager.Redo());
+                Assert.Equal(after, c.Key());
+                Assert.True(s.UndoManager.Undo());
+            }
+        }
+
+        [Fact]
+        public void AnExpressionThatCannotTakeTheNewNameKeepsItsTextAndIsReported()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                var visibility = (aaVisibilityAnimation)pump.AddRectangle(0, 0, 80, 20).Animations.Add(aaAnimationType.Visibility);
+                visibility.Expression.ExpressionString = "Tank1.Level > 50";
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 10, "Pump");
+                aaExpression expression = ((aaVisibilityAnimation)embedded[0].Animations[aaAnimationType.Visibility]).Expression;
+
+                bool committed;
+                string error;
+                Assert.Equal((int)aaGraphicErrorCode.eJupiterGraphicInvalidSyntax,
+                    s.SubstituteReferenceStrings(new[] { embedded }, new[] { "Tank1.Level" }, new[] { "Tank1 Level" }, out committed, out error));
+                Assert.False(committed);
+                Assert.NotEqual(string.Empty, error);
+                Assert.Equal("Tank1.Level > 50", expression.ExpressionString);
+
+                // An undo step that meets such a name reports it through the container's event.
+                var references = new aaReferenceList();
+                references.RequestType = TextSubstitutionRequestType.Tag;
+                s.GetConfiguredReferences(ref references);
+                var rename = new aaReferenceList();
+                foreach (aaReferenceStruct reference in references.Referencelist.Values)
+                {
+                    aaReferenceStruct back = reference;
+                    back.OldString = "Tank1 Level";
+                    back.NewString = "Tank1.Level";
+                    rename.Add(back);
+                }
+                string message = null;
+                int errors = 0;
+                s.TagSubstErrorEvent += (expressions, scripts, detail) => { errors = expressions; message = detail; };
+                s.UndoManager.Add(new aaTagSubstCommand(rename, s, "Rename"));
+                s.UndoManager.Undo();
+                Assert.Equal(1, errors);
+                Assert.Equal(error, message);
+                Assert.Equal("Tank1.Level > 50", expression.ExpressionString);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>A unit that toggles one flag and records its own reverse.</summary>

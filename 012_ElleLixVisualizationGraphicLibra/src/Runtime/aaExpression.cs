@@ -86,6 +86,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         private aaGraphicContainer m_parentContainer;
         private aaGraphicContainer m_owningContainer;
         private string m_owningObject = string.Empty;
+        /// <summary>The animation that named this expression when its references were gathered.</summary>
+        private string m_animationName = string.Empty;
         internal aaDataSubscriptionManager m_subscriptionManager;
         private readonly List<aaReferenceStruct> m_substitutionList = new List<aaReferenceStruct>();
 
@@ -948,6 +950,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 return;
             }
+            m_animationName = animationName ?? string.Empty;
+            if (owningElement != null)
+            {
+                m_owningElement = owningElement;
+            }
             foreach (string name in GetReferenceNames())
             {
                 referenceList.Add(name, this, type);
@@ -969,12 +976,12 @@ namespace ElleLix.Visualization.GraphicLibrary
         }
 
         /// <summary>
-        /// Replaces every staged reference in the text as a whole name (case ignored); the
-        /// expression then compiles again on next use.
+        /// Replaces every staged reference in the text as a whole name (case ignored). A text that
+        /// no longer compiles keeps its original and is reported in the error list.
         /// </summary>
         internal bool CommitReferenceSubstitution(aaTagSubstErrorList errorList)
         {
-            string text = m_expressionString;
+            string text = m_expressionString, original = m_expressionString, originalError = m_errorString, error;
             foreach (aaReferenceStruct reference in m_substitutionList)
             {
                 string pattern = @"(?<![\w.$:])" + Regex.Escape(reference.OldString) + @"(?![\w$])";
@@ -982,6 +989,18 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             m_substitutionList.Clear();
             ExpressionString = text;
+            aaScript script = this as aaScript;
+            if (text != original && !(script != null ? script.Compile(null, m_owningElement, null, null, out error)
+                : Compile(null, m_owningElement, m_compilerContext, false, null, out error)))
+            {
+                ExpressionString = original;
+                m_errorString = originalError;
+                if (errorList != null)
+                {
+                    errorList.Add(OwningElementName, m_animationName, new string[] { error });
+                }
+                return false;
+            }
             return true;
         }
 

@@ -199,7 +199,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             List<string> lines = new List<string>();
             foreach (object error in errors)
             {
-                lines.Add(Convert.ToString(error));
+                lines.Add(error is ErrorInfo ? ((ErrorInfo)error).Message : Convert.ToString(error));
             }
             return string.Join(Environment.NewLine, lines.ToArray());
         }

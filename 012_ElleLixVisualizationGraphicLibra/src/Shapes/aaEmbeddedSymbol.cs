@@ -201,6 +201,10 @@ namespace ElleLix.Visualization.GraphicLibrary
                 definition.Load(stream);
                 ArrayList elements = new ArrayList(definition.m_graphicElementList);
                 AddElementsFromOtherContainer(elements, false);
+                // The moved elements, and the elements inside them, still take the definition,
+                // disposed here, as their parent container.
+                if (m_container != null)
+                    SetParentContainer(elements, m_container);
             }
             m_loadState = m_graphicElementList.Count == 0 ? aaEmbeddedSymbolLoadState.SymbolLoadedEmpty : aaEmbeddedSymbolLoadState.SymbolLoaded;
             if (m_graphicElementList.Count > 0)
@@ -217,6 +221,17 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_baseRectLocal = m_baseRect;
             }
             m_anchorPoint = new PointF(m_baseRect.X + m_baseRect.Width / 2, m_baseRect.Y + m_baseRect.Height / 2);
+        }
+
+        private static void SetParentContainer(ICollection elements, aaGraphicContainer parent)
+        {
+            foreach (aaGraphicElement element in elements)
+            {
+                element.ParentContainer = parent;
+                aaGraphicContainer container = element as aaGraphicContainer;
+                if (container != null)
+                    SetParentContainer(container.m_graphicElementList, parent);
+            }
         }
 
         private bool IsCircular()
