@@ -170,6 +170,28 @@ namespace Tests.GraphicLibrary
             text.Rotate(90);
             s.AddTextBox(60, 180, 60, 20).Text = "Box text";
             s.AddButton(130, 180, 50, 20).Text = "Go";
+            // Gradient, pattern and texture fills, a dashed line with ends, a styled text box.
+            s.AddRectangle(10, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Red, Color.Yellow, aaGradientType.Horizontal, aaGradientVariant.CenterToEdge));
+            s.AddEllipse(60, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaGradientFill(Color.Blue, Color.White, aaGradientType.Radial, aaGradientVariant.EdgeToCenter));
+            s.AddRectangle(110, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaPatternFill(System.Drawing.Drawing2D.HatchStyle.Cross, new aaColor(Color.White), new aaColor(Color.Green), 0));
+            using (var tile = new Bitmap(8, 8))
+            {
+                using (var g = Graphics.FromImage(tile))
+                {
+                    g.Clear(Color.Orange);
+                    g.FillRectangle(Brushes.Black, 0, 0, 4, 4);
+                }
+                s.AddRectangle(160, 210, 40, 20).FillStyleData.FillStyle = new aaFillStyle(new aaTextureFill(tile, aaWrapMode.Tile, 0));
+            }
+            var dashed = s.AddLine(new PointF(10, 240), new PointF(60, 270));
+            dashed.LineStyleData.LinePattern = aaLinePattern.LongDash;
+            dashed.LineStyleData.LineWeight = 2;
+            dashed.LineStyleData.StartCap = aaLineCapType.ArrowAnchor;
+            var styled = s.AddTextBox(70, 240, 100, 40);
+            styled.Text = "Right, wrapped at the bottom";
+            styled.TextStyleData.Alignment = aaTextAlignment.BottomRight;
+            styled.TextStyleData.TextStyle = new aaFillStyle(new aaColor(Color.Red));
+            styled.TextStyleData.Font = new aaFont(new Font(FontFamily.GenericSerif, 12, FontStyle.Bold));
             byte[] thumbnail = s.GetThumbnail();
 
             var fromBinary = new aaSymbolGraphicContainer();
@@ -189,6 +211,9 @@ namespace Tests.GraphicLibrary
                 Assert.Equal(s.Count, fromXml.Count);
                 Assert.Equal(3, fromXml[0].LineStyleData.LineWeight);
                 Assert.Equal(30, fromXml[0].Angle);
+                var styledBack = Assert.IsType<aaTextBox>(fromXml[fromXml.Count - 1]);
+                Assert.Equal(aaTextAlignment.BottomRight, styledBack.TextStyleData.Alignment);
+                Assert.True(styledBack.TextStyleData.WordWrap);
                 Assert.Equal(thumbnail, fromXml.GetThumbnail());
             }
             finally
@@ -221,15 +246,99 @@ namespace Tests.GraphicLibrary
             Assert.Equal(new RectangleF(110, 10, 20, 20), (RectangleF)b.BoundingRect);
             Assert.Equal(new RectangleF(10, 40, 10, 10), (RectangleF)c.BoundingRect);
 
+            // A resized group with a text: the text's box follows its new text inside the group.
+            var text = s.AddText(0, 100, 10, 10);
+            text.Text = "Some text";
+            var withText = s.AddGroup(new object[] { text, s.AddRectangle(0, 0, 10, 10) });
+            withText.SetDimension(0, 0, 300, 420);
+            text.Text = "x";
+            RectangleF textBox = text.BoundingRect;
+
             var t = new aaSymbolGraphicContainer();
             t.Load(s.Save());
             var loaded = Assert.IsType<aaGroup>(t[0]);
             Assert.Equal(new RectangleF(10, 10, 120, 70), (RectangleF)loaded.BoundingRect);
+            Assert.Equal(textBox, (RectangleF)((aaGroup)t[1])[0].BoundingRect);
+
+            // XML keeps the same layout (the groups' own and their elements' base bounds).
+            string file = TempFile(".xml");
+            try
+            {
+                s.ExportXML(file);
+                var x = new aaSymbolGraphicContainer();
+                x.ImportXML(file);
+                for (int i = 0; i < 2; i++)
+                {
+                    var a1 = (aaGroup)t[i];
+                    var a2 = Assert.IsType<aaGroup>(x[i]);
+                    Assert.Equal((RectangleF)a1.BoundingRect, (RectangleF)a2.BoundingRect);
+                    for (int j = 0; j < a1.Count; j++)
+                        Assert.Equal((RectangleF)a1[j].BoundingRect, (RectangleF)a2[j].BoundingRect);
+                }
+                var xInner = (aaGroup)(((aaGroup)x[0])[0] is aaGroup ? ((aaGroup)x[0])[0] : ((aaGroup)x[0])[1]);
+                Assert.Equal(new RectangleF(110, 10, 20, 20), (RectangleF)xInner[1].BoundingRect);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
             // Halving the loaded outer group halves and moves every element in it.
             loaded.SetDimension(10, 10, 60, 35);
             var loadedInner = Assert.IsType<aaGroup>(loaded[0] is aaGroup ? loaded[0] : loaded[1]);
             Assert.Equal(new RectangleF(10, 35, 10, 10), (RectangleF)loadedInner[0].BoundingRect);
             Assert.Equal(new RectangleF(60, 10, 10, 10), (RectangleF)loadedInner[1].BoundingRect);
+        }
+
+        [Fact]
+        public void ARotatedOrFlippedGroupTurnsItsElementsAndKeepsThemThroughMovesAndSaves()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var a = s.AddEllipse(100, 10, 40, 40);
+            var b = s.AddRectangle(110, 40, 20, 20);
+            var group = s.AddGroup(new object[] { a, b });
+            group.SetLocation(20, 100);
+            // A mirror about the group's centre leaves this symmetric pair where it was.
+            group.Flip(aaFlipDirection.Vertical);
+            Assert.Equal(new RectangleF(20, 100, 40, 40), (RectangleF)a.BoundingRect);
+            Assert.Equal(new RectangleF(30, 130, 20, 20), (RectangleF)b.BoundingRect);
+
+            // A quarter turn about the group's centre (40, 125) turns the elements with it.
+            group.Rotate(90);
+            Assert.Equal(90, a.Angle);
+            Assert.Equal(new RectangleF(15, 105, 50, 40), Round(group.BoundingRect));
+            Assert.Equal(new RectangleF(25, 105, 40, 40), Round(a.BoundingRect));
+            Assert.Equal(new RectangleF(15, 115, 20, 20), Round(b.BoundingRect));
+            // Moving the turned group moves the elements the same way.
+            group.SetLocation(0, 0);
+            Assert.Equal(new RectangleF(10, 0, 40, 40), Round(a.BoundingRect));
+            Assert.Equal(new RectangleF(0, 10, 20, 20), Round(b.BoundingRect));
+
+            var fromBinary = new aaSymbolGraphicContainer();
+            fromBinary.Load(s.Save());
+            string file = TempFile(".xml");
+            try
+            {
+                s.ExportXML(file);
+                var fromXml = new aaSymbolGraphicContainer();
+                fromXml.ImportXML(file);
+                foreach (var loaded in new[] { fromBinary, fromXml })
+                {
+                    var g = Assert.IsType<aaGroup>(loaded[0]);
+                    Assert.Equal(Round(group.BoundingRect), Round(g.BoundingRect));
+                    Assert.Equal(Round(a.BoundingRect), Round(g[0].BoundingRect));
+                    Assert.Equal(Round(b.BoundingRect), Round(g[1].BoundingRect));
+                    Assert.Equal(s.GetThumbnail(), loaded.GetThumbnail());
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        static RectangleF Round(aaRectangleStruct r)
+        {
+            return new RectangleF((float)Math.Round(r.X, 3), (float)Math.Round(r.Y, 3), (float)Math.Round(r.Width, 3), (float)Math.Round(r.Height, 3));
         }
 
         [Fact]
