@@ -576,6 +576,61 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void HeightPercentFillAndOrientationFollowTheValue()
+        {
+            aaRectangle tall = m_display.AddRectangle(10, 10, 40, 50);
+            ((aaSizeHeightAnimation)tall.Animations.Add(aaAnimationType.Height)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle tank = m_display.AddRectangle(100, 10, 40, 50);
+            ((aaPercentFillVerticalAnimation)tank.Animations.Add(aaAnimationType.VerticalPercentFill)).Expression.ExpressionString = "Tank1.Level";
+            aaRectangle needle = m_display.AddRectangle(200, 10, 40, 10);
+            ((aaOrientationAnimation)needle.Animations.Add(aaAnimationType.Orientation)).Expression.ExpressionString = "Tank1.Level";
+            Start();
+            Assert.Equal(20f, tall.m_baseRectLocal.Height);
+            Assert.Equal(10f, tall.m_baseRectLocal.Y);
+            Assert.Equal(40.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(40.0, needle.m_angleLocal, 3);
+
+            SetLevel(60);
+            Assert.Equal(30f, tall.m_baseRectLocal.Height);
+            Assert.Equal(60.0, tank.m_fillStyleData.VerticalPercentFill, 3);
+            Assert.Equal(60.0, needle.m_angleLocal, 3);
+        }
+
+        [Fact]
+        public void ABlinkAnimationBlinksWhileItsConditionIsTrue()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 40, 50);
+            var blink = (aaBlinkAnimation)rectangle.Animations.Add(aaAnimationType.Blink);
+            blink.Expression.ExpressionString = "Tank1.Level > 50";
+            blink.BlinkSpeed = aaBlinkSpeed.Fast;
+            Start();
+            Assert.Equal(new[] { true }, Sample(() => rectangle.Visible, 800));
+
+            SetLevel(60);
+            Assert.Equal(new[] { true, false }, Sample(() => rectangle.Visible, 1500));
+
+            SetLevel(40);
+            Assert.Equal(new[] { true }, Sample(() => rectangle.Visible, 800));
+        }
+
+        /// <summary>The distinct values a state takes while the messages are pumped.</summary>
+        private bool[] Sample(Func<bool> state, int milliseconds)
+        {
+            var seen = new System.Collections.Generic.SortedSet<bool>();
+            DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (DateTime.UtcNow < end)
+            {
+                Application.DoEvents();
+                m_manager.ProcessData(null, EventArgs.Empty);
+                seen.Add(state());
+                System.Threading.Thread.Sleep(5);
+            }
+            var values = new System.Collections.Generic.List<bool>(seen);
+            values.Reverse();
+            return values.ToArray();
+        }
+
+        [Fact]
         public void AReadOnlyRuntimeRefusesWrites()
         {
             using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
