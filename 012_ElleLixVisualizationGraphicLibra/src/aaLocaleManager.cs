@@ -1514,9 +1514,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                                         string fid = ";" + locale.FriendlyName;
                                         id = id.Replace(fid, "");
 
+                                        // The phrase id keeps the locale (aaPhraseItem.LCID reads it), so
+                                        // ImportLocalizedPhraseItemList puts the value back in that locale.
                                         string lid = i.HierarchicalName;
-                                        fid = ";" + l.ToString();
-                                        lid = lid.Replace(fid, "");
 
                                         if (pvalue != string.Empty)
                                         {
@@ -2988,6 +2988,10 @@ namespace ElleLix.Visualization.GraphicLibrary
                 settings.IgnoreWhitespace = true;
 
                 reader = XmlReader.Create(strFileName, settings);
+
+                // The header row (column captions) is read past, as the stream import does.
+                Dictionary<string, string> values = new Dictionary<string, string>();
+                aaLocaleManager.ReadLocalizedItem(reader, ref values);
 
                 nCount = ImportLocalizedXML(reader);
             }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -54,6 +56,31 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ASwitchDropsTheTranslationsOfAnElementThatNoLongerExists()
+        {
+            var s = new aaSymbolGraphicContainer();
+            s.LocaleManager.PrimaryLCID = 1033;
+            s.LocaleManager.AddLocale(1033);
+            s.LocaleManager.CurrentLCID = 1033;
+            ((ITextElement)s.AddText(0, 0, 80, 20)).Text = "Start";
+            byte[] older = s.Save();
+            aaText stop = s.AddText(0, 30, 80, 20);
+            ((ITextElement)stop).Text = "Stop";
+            s.LocaleManager.AddLocale(1031);
+            var stream = new MemoryStream(s.Save());
+
+            // A running copy of the older graphic gets the newer graphic's locale data.
+            var running = new aaSymbolGraphicContainer(null, null, aaDesignMode.Runtime, null);
+            running.Load(older);
+            long localeData;
+            Assert.True(new aaSymbolGraphicContainer().LoadLocaleDataOnly(stream, out localeData));
+            stream.Position = localeData + 1;
+            running.SwitchLocale(new BinaryReader(stream), 1031);
+            Assert.True(running.LocaleManager.Contains(running[0].ElementID));
+            Assert.False(running.LocaleManager.Contains(stop.ElementID));
+        }
+
+        [Fact]
         public void AnAnimationsLocalizedTextFollowsTheLanguage()
         {
             ITextElement text;
@@ -106,26 +133,45 @@ namespace Tests.GraphicLibrary
             locales.CurrentLCID = 1033;
             var text = (ITextElement)s.AddText(0, 0, 80, 20);
             text.Text = "Start";
+            ((ITextElement)s.AddText(0, 30, 80, 20)).Text = "Stop";
             locales.AddLocale(1031);
             byte[] untranslated = s.Save();
+            // The German text is typed while German is the current language, which an LCID of 0 names.
             locales.SwitchLocales(1031, true);
             text.Text = "Starten";
-            locales.SwitchLocales(1033, true);
 
             string file = Path.GetTempFileName();
+            TextWriter log = Console.Error;
+            var errors = new StringWriter();
             try
             {
-                Assert.Equal(1, s.ExportLocalizedXML(file, 1031, false, string.Empty, "Pump", 1, string.Empty, 0));
+                // A delta export leaves out what is translated already.
+                Assert.Equal(1, s.ExportLocalizedXML(file, 0, true, string.Empty, "Pump", 1, string.Empty, 0));
+                Assert.DoesNotContain("Starten", File.ReadAllText(file));
+                Assert.Equal(2, s.ExportLocalizedXML(file, 0, false, string.Empty, "Pump", 1, string.Empty, 0));
                 var copy = new aaSymbolGraphicContainer();
                 copy.Load(untranslated);
+                Console.SetError(errors);
                 Assert.Equal(1, copy.ImportLocalizedXML(file));
+                Console.SetError(log);
+                Assert.DoesNotContain("Exception", errors.ToString());
                 copy.LocaleID = 1031;
                 Assert.Equal("Starten", ((ITextElement)copy[0]).Text);
             }
             finally
             {
+                Console.SetError(log);
                 File.Delete(file);
             }
+
+            // The same translations handed over as a phrase list.
+            var phrases = new List<aaPhraseItem>();
+            locales.GetPhraseItems(1033, 1031, ((aaGraphicElement)text).ElementID, ref phrases);
+            var other = new aaSymbolGraphicContainer();
+            other.Load(untranslated);
+            other.LocaleManager.ImportLocalizedPhraseItemList(1033, phrases);
+            other.LocaleID = 1031;
+            Assert.Equal("Starten", ((ITextElement)other[0]).Text);
         }
 
         [Fact]

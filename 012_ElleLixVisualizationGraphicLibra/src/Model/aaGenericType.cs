@@ -38,15 +38,17 @@ namespace ElleLix.Visualization.GraphicLibrary
             return m_value == null;
         }
 
+        /// <summary>Compares with another typed value of this type or with a T (what the locale setters hand in).</summary>
         public override int CompareTo(object obj)
         {
-            aaGenericType<T> other = obj as aaGenericType<T>;
-            if (other == null)
+            aaGenericType<T> typed = obj as aaGenericType<T>;
+            if (typed == null && !(obj is T))
                 return 1;
+            object other = typed != null ? (object)typed.m_value : obj;
             if (m_value == null)
-                return other.m_value == null ? 0 : -1;
+                return other == null ? 0 : -1;
             IComparable comparable = m_value as IComparable;
-            return comparable != null ? comparable.CompareTo(other.m_value) : string.CompareOrdinal(ToString(), other.ToString());
+            return comparable != null ? comparable.CompareTo(other) : string.CompareOrdinal(ToString(), Convert.ToString(other, CultureInfo.InvariantCulture));
         }
 
         public override string ToString()
