@@ -659,6 +659,25 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ADataBindingSetsTheBoundPropertyOfAClientControl()
+        {
+            var display = new aaDisplayGraphicContainer(new ButtonHost(), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+            var control = (aaEmbeddedClientControl)display.EmbedClientControl("Button", 1);
+            var binding = (aaDataBindingAnimation)control.Animations.Add(aaAnimationType.DataBinding);
+            binding.Expression.ExpressionString = "Tank1.Level";
+            binding.PropertyName = "Text";
+            display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            display.ContainerStartup();
+            display.ContainerOnShow(false);
+            Tick();
+            Assert.Equal("40", ((Control)control.InnerControl).Text);
+
+            SetLevel(65);
+            Assert.Equal("65", ((Control)control.InnerControl).Text);
+            display.ContainerShutdown();
+        }
+
+        [Fact]
         public void AReadOnlyRuntimeRefusesWrites()
         {
             using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))

@@ -17,12 +17,23 @@ namespace ElleLix.Visualization.GraphicLibrary
     {
         private readonly aaGraphicElement m_element;
         private readonly PropertyInfo m_property;
+        private readonly object m_target;
         internal readonly List<int> m_dataSourceIDs = new List<int>();
 
         internal aaRuntimeProperty(aaGraphicElement element, PropertyInfo property)
+            : this(element, property, element)
+        {
+        }
+
+        /// <summary>
+        /// A property of the object the element stands for: the element itself, or the control a
+        /// client-control element hosts.
+        /// </summary>
+        internal aaRuntimeProperty(aaGraphicElement element, PropertyInfo property, object target)
         {
             m_element = element;
             m_property = property;
+            m_target = target ?? element;
         }
 
         public string Name
@@ -60,7 +71,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         internal aaData GetValue()
         {
-            return new aaData(m_property.GetValue(m_element, null));
+            return new aaData(m_property.GetValue(m_target, null));
         }
 
         /// <summary>Sets the property from a value, converted to the property's type.</summary>
@@ -87,7 +98,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     ? converter.ConvertFromString(null, aaData.UserDefaultCultureInfo, (string)value.Value)
                     : Convert.ChangeType(value.Value, type, aaData.UserDefaultCultureInfo);
             }
-            m_property.SetValue(m_element, converted, null);
+            m_property.SetValue(m_target, converted, null);
             return true;
         }
     }
@@ -105,21 +116,26 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_element = element;
         }
 
-        /// <summary>True for a readable public property of the element.</summary>
+        /// <summary>True for a readable public property of the element or of the control it hosts.</summary>
         public bool IsProperty(string name)
         {
-            return GetPropertyInfo(name) != null;
+            return GetPropertyInfo(name) != null || (m_element != null && GetPropertyInfo(m_element.InnerControl, name) != null);
         }
 
         private PropertyInfo GetPropertyInfo(string name)
         {
-            if (m_element == null || string.IsNullOrEmpty(name))
+            return GetPropertyInfo(m_element, name);
+        }
+
+        private static PropertyInfo GetPropertyInfo(object target, string name)
+        {
+            if (target == null || string.IsNullOrEmpty(name))
             {
                 return null;
             }
             try
             {
-                PropertyInfo property = m_element.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                PropertyInfo property = target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                 return property != null && property.CanRead && property.GetIndexParameters().Length == 0 ? property : null;
             }
             catch (AmbiguousMatchException)
@@ -136,12 +152,19 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 return property;
             }
+            object target = m_element;
             PropertyInfo info = GetPropertyInfo(name);
             if (info == null)
             {
-                return null;
+                // A client-control element also offers the properties of the control it hosts.
+                target = m_element != null ? m_element.InnerControl : null;
+                info = GetPropertyInfo(target, name);
+                if (info == null)
+                {
+                    return null;
+                }
             }
-            property = new aaRuntimeProperty(m_element, info);
+            property = new aaRuntimeProperty(m_element, info, target);
             m_mapPropertyNameToData[name] = property;
             return property;
         }
