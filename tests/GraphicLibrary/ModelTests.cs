@@ -443,6 +443,28 @@ namespace Tests.GraphicLibrary
             return bmp;
         }
 
+        [Fact]
+        public void ATextsBoxFollowsItsTextKeepingTheSideItIsAlignedTo()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var text = s.AddText(100, 100, 40, 20);
+            text.Text = "abc";
+            RectangleF left = (RectangleF)text.BoundingRect;
+            Assert.Equal(new PointF(100, 100), left.Location);
+
+            text.TextStyleData.Alignment = aaTextAlignment.MiddleRight;
+            text.Text = "abcdefgh";
+            RectangleF right = (RectangleF)text.BoundingRect;
+            Assert.True(right.Width > left.Width);
+            Assert.Equal(left.Right, right.Right, 3);
+
+            text.TextStyleData.Alignment = aaTextAlignment.Centers;
+            text.Text = "ab";
+            RectangleF centre = (RectangleF)text.BoundingRect;
+            Assert.Equal(right.X + right.Width / 2, centre.X + centre.Width / 2, 3);
+            Assert.Equal(100f, centre.Y);
+        }
+
         static RectangleF Round(aaRectangleStruct r)
         {
             return new RectangleF((float)Math.Round(r.X, 3), (float)Math.Round(r.Y, 3), (float)Math.Round(r.Width, 3), (float)Math.Round(r.Height, 3));
