@@ -118,6 +118,21 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
             }
         }
 
+        /// <summary>
+        /// Sets one of the calendar's settings when it differs: reports it for undo, applies it
+        /// and redraws.
+        /// </summary>
+        private void SetCalendar<T>(aaPropertyName name, T value, Func<MonthCalendar, T> get, Action<MonthCalendar, T> set)
+        {
+            MonthCalendar control = ThisControl;
+            if (control != null && !get(control).Equals(value))
+            {
+                Record(name, value, get(control));
+                set(control, value);
+                OnPropsChanged();
+            }
+        }
+
         [aaLocalizedCategory("Category.Appearance")]
         public DateTime DefaultValue
         {
@@ -187,13 +202,8 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
             get { return ThisControl == null ? 1 : ThisControl.CalendarDimensions.Height; }
             set
             {
-                MonthCalendar control = ThisControl;
-                if (control != null && value > 0 && control.CalendarDimensions.Height != value)
-                {
-                    Record(aaPropertyName.CalendarRows, value, control.CalendarDimensions.Height);
-                    control.CalendarDimensions = new Size(control.CalendarDimensions.Width, value);
-                    OnPropsChanged();
-                }
+                if (value > 0)
+                    SetCalendar(aaPropertyName.CalendarRows, value, c => c.CalendarDimensions.Height, (c, v) => c.CalendarDimensions = new Size(c.CalendarDimensions.Width, v));
             }
         }
 
@@ -203,13 +213,8 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
             get { return ThisControl == null ? 1 : ThisControl.CalendarDimensions.Width; }
             set
             {
-                MonthCalendar control = ThisControl;
-                if (control != null && value > 0 && control.CalendarDimensions.Width != value)
-                {
-                    Record(aaPropertyName.CalendarColumns, value, control.CalendarDimensions.Width);
-                    control.CalendarDimensions = new Size(value, control.CalendarDimensions.Height);
-                    OnPropsChanged();
-                }
+                if (value > 0)
+                    SetCalendar(aaPropertyName.CalendarColumns, value, c => c.CalendarDimensions.Width, (c, v) => c.CalendarDimensions = new Size(v, c.CalendarDimensions.Height));
             }
         }
 
@@ -217,80 +222,35 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
         public bool ShowToday
         {
             get { return ThisControl == null ? true : ThisControl.ShowToday; }
-            set
-            {
-                MonthCalendar control = ThisControl;
-                if (control != null && control.ShowToday != value)
-                {
-                    Record(aaPropertyName.ShowToday, value, control.ShowToday);
-                    control.ShowToday = value;
-                    OnPropsChanged();
-                }
-            }
+            set { SetCalendar(aaPropertyName.ShowToday, value, c => c.ShowToday, (c, v) => c.ShowToday = v); }
         }
 
         [aaLocalizedCategory("Category.Appearance")]
         public Day FirstDayOfWeek
         {
             get { return ThisControl == null ? Day.Default : ThisControl.FirstDayOfWeek; }
-            set
-            {
-                MonthCalendar control = ThisControl;
-                if (control != null && control.FirstDayOfWeek != value)
-                {
-                    Record(aaPropertyName.FirstDayOfWeek, value, control.FirstDayOfWeek);
-                    control.FirstDayOfWeek = value;
-                    OnPropsChanged();
-                }
-            }
+            set { SetCalendar(aaPropertyName.FirstDayOfWeek, value, c => c.FirstDayOfWeek, (c, v) => c.FirstDayOfWeek = v); }
         }
 
         [aaLocalizedCategory("Category.Appearance")]
         public Color TitleFillColor
         {
             get { return ThisControl == null ? SystemColors.ActiveCaption : ThisControl.TitleBackColor; }
-            set
-            {
-                MonthCalendar control = ThisControl;
-                if (control != null && control.TitleBackColor != value)
-                {
-                    Record(aaPropertyName.TitleBackColor, value, control.TitleBackColor);
-                    control.TitleBackColor = value;
-                    OnPropsChanged();
-                }
-            }
+            set { SetCalendar(aaPropertyName.TitleBackColor, value, c => c.TitleBackColor, (c, v) => c.TitleBackColor = v); }
         }
 
         [aaLocalizedCategory("Category.Appearance")]
         public Color TitleTextColor
         {
             get { return ThisControl == null ? SystemColors.ActiveCaptionText : ThisControl.TitleForeColor; }
-            set
-            {
-                MonthCalendar control = ThisControl;
-                if (control != null && control.TitleForeColor != value)
-                {
-                    Record(aaPropertyName.TitleForeColor, value, control.TitleForeColor);
-                    control.TitleForeColor = value;
-                    OnPropsChanged();
-                }
-            }
+            set { SetCalendar(aaPropertyName.TitleForeColor, value, c => c.TitleForeColor, (c, v) => c.TitleForeColor = v); }
         }
 
         [aaLocalizedCategory("Category.Appearance")]
         public Color TrailingTextColor
         {
             get { return ThisControl == null ? SystemColors.GrayText : ThisControl.TrailingForeColor; }
-            set
-            {
-                MonthCalendar control = ThisControl;
-                if (control != null && control.TrailingForeColor != value)
-                {
-                    Record(aaPropertyName.TrailingForeColor, value, control.TrailingForeColor);
-                    control.TrailingForeColor = value;
-                    OnPropsChanged();
-                }
-            }
+            set { SetCalendar(aaPropertyName.TrailingForeColor, value, c => c.TrailingForeColor, (c, v) => c.TrailingForeColor = v); }
         }
 
         /// <summary>

@@ -158,11 +158,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         public static bool operator ==(aaFont x, aaFont y)
         {
-            if ((object)x == (object)y)
-                return true;
-            if ((object)x == null || (object)y == null)
-                return false;
-            return x.Equals(y);
+            return object.Equals(x, y);
         }
 
         public static bool operator !=(aaFont x, aaFont y)

@@ -111,53 +111,25 @@ namespace ElleLix.Visualization.GraphicLibrary
         public aaLineCapType StartCap
         {
             get { return m_startCap; }
-            set
-            {
-                if (m_startCap == value)
-                    return;
-                RecordChange(aaPropertyName.StartCap, value, m_startCap);
-                m_startCap = value;
-                StyleChanged();
-            }
+            set { SetLineEnd(ref m_startCap, value, aaPropertyName.StartCap); }
         }
 
         public aaLineCapType EndCap
         {
             get { return m_endCap; }
-            set
-            {
-                if (m_endCap == value)
-                    return;
-                RecordChange(aaPropertyName.EndCap, value, m_endCap);
-                m_endCap = value;
-                StyleChanged();
-            }
+            set { SetLineEnd(ref m_endCap, value, aaPropertyName.EndCap); }
         }
 
         public aaLineCapSize StartCapSize
         {
             get { return m_startCapSize; }
-            set
-            {
-                if (m_startCapSize == value)
-                    return;
-                RecordChange(aaPropertyName.StartCapSize, value, m_startCapSize);
-                m_startCapSize = value;
-                StyleChanged();
-            }
+            set { SetLineEnd(ref m_startCapSize, value, aaPropertyName.StartCapSize); }
         }
 
         public aaLineCapSize EndCapSize
         {
             get { return m_endCapSize; }
-            set
-            {
-                if (m_endCapSize == value)
-                    return;
-                RecordChange(aaPropertyName.EndCapSize, value, m_endCapSize);
-                m_endCapSize = value;
-                StyleChanged();
-            }
+            set { SetLineEnd(ref m_endCapSize, value, aaPropertyName.EndCapSize); }
         }
 
         public bool BlinkLineEnable
@@ -285,6 +257,16 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             if (m_graphicElement != null && m_graphicElement.m_container != null && m_graphicElement.m_container.DesignMode == aaDesignMode.Design)
                 m_graphicElement.m_container.OnGraphicElementPropertyValueChanged(m_graphicElement, property, newValue, oldValue);
+        }
+
+        /// <summary>Sets a line end (cap or cap size), records it for undo and renews the pens.</summary>
+        private void SetLineEnd<T>(ref T field, T value, aaPropertyName property) where T : struct
+        {
+            if (field.Equals(value))
+                return;
+            RecordChange(property, value, field);
+            field = value;
+            StyleChanged();
         }
 
         private void StyleChanged()

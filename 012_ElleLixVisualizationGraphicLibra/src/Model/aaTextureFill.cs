@@ -89,11 +89,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         public static bool operator ==(aaTextureFill x, aaTextureFill y)
         {
-            if ((object)x == (object)y)
-                return true;
-            if ((object)x == null)
-                return false;
-            return x.Equals(y);
+            return object.Equals(x, y);
         }
 
         public static bool operator !=(aaTextureFill x, aaTextureFill y)

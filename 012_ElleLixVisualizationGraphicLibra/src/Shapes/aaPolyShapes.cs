@@ -207,7 +207,57 @@ namespace ElleLix.Visualization.GraphicLibrary
         protected override void AddFigure(GraphicsPath path, PointF[] points) { path.AddPolygon(points); }
     }
 
-    public class aaCurve : aaControlPointShape
+    /// <summary>A curve through its control points, bent by a tension that both open and closed curves save.</summary>
+    public abstract class aaTensionShape : aaControlPointShape
+    {
+        protected float m_tension = 0.5f;
+
+        /// <summary>How strongly the curve bends between its points (0 gives straight lines).</summary>
+        public float Tension
+        {
+            get { return m_tension; }
+            set
+            {
+                if (value < 0)
+                    throw new ArgumentOutOfRangeException("Tension", value, "The tension must not be negative");
+                if (m_container != null && m_container.DesignMode == aaDesignMode.Design)
+                    m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.Tension, value, m_tension);
+                m_tension = value;
+                RecalculateBounds(false, false);
+            }
+        }
+
+        public override void Save(System.IO.BinaryWriter w)
+        {
+            base.Save(w);
+            w.Write(m_tension);
+        }
+
+        internal override void Load(System.IO.BinaryReader r, uint graphicVersion)
+        {
+            base.Load(r, graphicVersion);
+            m_tension = r.ReadSingle();
+        }
+
+        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
+        {
+            if (doc == null || nodeIn == null)
+                return;
+            XmlNode node = nodeIn.Name == RealNodeName ? nodeIn : nodeIn.AppendChild(doc.CreateElement(RealNodeName));
+            base.Save(doc, node, eFormat);
+            SetXmlAttribute(doc, node, "Tension", FloatsToString(new float[] { m_tension }));
+        }
+
+        public override void Load(XmlNode node, uint graphicVersion)
+        {
+            base.Load(node, graphicVersion);
+            string value = node == null ? null : GetXmlAttribute(node, "Tension");
+            if (value != null)
+                m_tension = StringToFloats(value)[0];
+        }
+    }
+
+    public class aaCurve : aaTensionShape
     {
         public aaCurve() { m_type = aaGraphicElementType.Curve; }
 
@@ -215,110 +265,18 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         protected override aaGraphicElement CreateElement() { return new aaCurve(); }
 
-        private float m_tension = 0.5f;
-
-        /// <summary>How strongly the curve bends between its points (0 gives straight lines).</summary>
-        public float Tension
-        {
-            get { return m_tension; }
-            set
-            {
-                if (value < 0)
-                    throw new ArgumentOutOfRangeException("Tension", value, "The tension must not be negative");
-                if (m_container != null && m_container.DesignMode == aaDesignMode.Design)
-                    m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.Tension, value, m_tension);
-                m_tension = value;
-                RecalculateBounds(false, false);
-            }
-        }
-
-        public override void Save(System.IO.BinaryWriter w)
-        {
-            base.Save(w);
-            w.Write(m_tension);
-        }
-
-        internal override void Load(System.IO.BinaryReader r, uint graphicVersion)
-        {
-            base.Load(r, graphicVersion);
-            m_tension = r.ReadSingle();
-        }
-
-        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
-        {
-            if (doc == null || nodeIn == null)
-                return;
-            XmlNode node = nodeIn.Name == RealNodeName ? nodeIn : nodeIn.AppendChild(doc.CreateElement(RealNodeName));
-            base.Save(doc, node, eFormat);
-            SetXmlAttribute(doc, node, "Tension", FloatsToString(new float[] { m_tension }));
-        }
-
-        public override void Load(XmlNode node, uint graphicVersion)
-        {
-            base.Load(node, graphicVersion);
-            string value = node == null ? null : GetXmlAttribute(node, "Tension");
-            if (value != null)
-                m_tension = StringToFloats(value)[0];
-        }
-
         protected override bool IsClosed { get { return false; } }
 
         protected override void AddFigure(GraphicsPath path, PointF[] points) { path.AddCurve(points, m_tension); }
     }
 
-    public class aaClosedCurve : aaControlPointShape
+    public class aaClosedCurve : aaTensionShape
     {
         public aaClosedCurve() { m_type = aaGraphicElementType.ClosedCurve; }
 
         public override aaGraphicElementType Type { get { return aaGraphicElementType.ClosedCurve; } }
 
         protected override aaGraphicElement CreateElement() { return new aaClosedCurve(); }
-
-        private float m_tension = 0.5f;
-
-        /// <summary>How strongly the curve bends between its points (0 gives straight lines).</summary>
-        public float Tension
-        {
-            get { return m_tension; }
-            set
-            {
-                if (value < 0)
-                    throw new ArgumentOutOfRangeException("Tension", value, "The tension must not be negative");
-                if (m_container != null && m_container.DesignMode == aaDesignMode.Design)
-                    m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.Tension, value, m_tension);
-                m_tension = value;
-                RecalculateBounds(false, false);
-            }
-        }
-
-        public override void Save(System.IO.BinaryWriter w)
-        {
-            base.Save(w);
-            w.Write(m_tension);
-        }
-
-        internal override void Load(System.IO.BinaryReader r, uint graphicVersion)
-        {
-            base.Load(r, graphicVersion);
-            m_tension = r.ReadSingle();
-        }
-
-        public override void Save(XmlDocument doc, XmlNode nodeIn, aaXMLFormat eFormat)
-        {
-            if (doc == null || nodeIn == null)
-                return;
-            XmlNode node = nodeIn.Name == RealNodeName ? nodeIn : nodeIn.AppendChild(doc.CreateElement(RealNodeName));
-            base.Save(doc, node, eFormat);
-            SetXmlAttribute(doc, node, "Tension", FloatsToString(new float[] { m_tension }));
-        }
-
-        public override void Load(XmlNode node, uint graphicVersion)
-        {
-            base.Load(node, graphicVersion);
-            string value = node == null ? null : GetXmlAttribute(node, "Tension");
-            if (value != null)
-                m_tension = StringToFloats(value)[0];
-        }
 
         protected override bool IsClosed { get { return true; } }
 

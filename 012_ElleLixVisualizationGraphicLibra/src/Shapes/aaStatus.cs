@@ -64,26 +64,22 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>The worst error state among the watched elements.</summary>
         public aaErrorState ErrorState
         {
-            get
-            {
-                aaErrorState worst = aaErrorState.None;
-                foreach (aaErrorState state in m_errorStates.Values)
-                    if (state > worst)
-                        worst = state;
-                return worst;
-            }
+            get { return Worst(m_errorStates.Values); }
         }
 
         public aaTransitoryErrorState TransitoryErrorState
         {
-            get
-            {
-                aaTransitoryErrorState worst = aaTransitoryErrorState.None;
-                foreach (aaTransitoryErrorState state in m_transErrorStates.Values)
-                    if (state > worst)
-                        worst = state;
-                return worst;
-            }
+            get { return Worst(m_transErrorStates.Values); }
+        }
+
+        /// <summary>The highest of the states; None (0) when there are none.</summary>
+        private static T Worst<T>(IEnumerable<T> states)
+        {
+            T worst = default(T);
+            foreach (T state in states)
+                if (Comparer<T>.Default.Compare(state, worst) > 0)
+                    worst = state;
+            return worst;
         }
 
         public bool PendingState
