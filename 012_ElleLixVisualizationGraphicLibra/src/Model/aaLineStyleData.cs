@@ -13,7 +13,6 @@ namespace ElleLix.Visualization.GraphicLibrary
     /// </summary>
     public class aaLineStyleData : IDisposable
     {
-        private const string m_xmlElement_LineStyle = "LineStyle";
         private const string m_xmlAttr_StartCap = "StartCap";
         private const string m_xmlAttr_EndCap = "EndCap";
         private const string m_xmlAttr_StartCapSize = "StartCapSize";
