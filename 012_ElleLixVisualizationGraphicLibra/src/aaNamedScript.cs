@@ -437,7 +437,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 error = m_ErrorString;
             }
 
-            return m_hasErrors;
+            return m_Script != null && !m_hasErrors;
         }
 
         /// <summary>

@@ -85,7 +85,13 @@ namespace Tests.GraphicLibrary
 
             SetLevel(60);
             Assert.True(rectangle.Visible);
-            SetLevel(45);
+            m_runtime.SetAttribute("Tank1.Level", Int(45), MxRuntimeStub.QualityGood);
+            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            while (rectangle.Visible && DateTime.UtcNow < end)
+            {
+                Application.DoEvents(); // the manager's own timer processes the data
+                System.Threading.Thread.Sleep(10);
+            }
             Assert.False(rectangle.Visible);
         }
 
@@ -182,6 +188,11 @@ namespace Tests.GraphicLibrary
             var subscription = new aaExpressionSubscription(rectangle);
             subscription.Subscribe(expression, changes, 1, out handle);
             subscription.Activate(handle);
+            var other = new aaExpression { ExpressionString = "Tank1.Level" };
+            Assert.True(other.Compile(null, rectangle, aaCompileContext.ClientScriptExpresssion, false, null, out error));
+            int otherHandle;
+            subscription.Subscribe(other, new Changes(), 1, out otherHandle);
+            subscription.Unsubscribe(otherHandle);
             Tick();
             SetLevel(45);
             Assert.Equal(90, expression.m_expressionValue.Integer);
@@ -371,6 +382,37 @@ namespace Tests.GraphicLibrary
         /// <summary>A client control from an assembly of its own (WinForms' own is the runtime's).</summary>
         public class TestButton : Button
         {
+            public static aaAnimationType[] CustomAnimationTypes { get { return new[] { aaCustomAnimation.AnimationTypeFromIndex(0) }; } }
+            public ICustomConfigurationData[] CustomConfigurations { get { return new ICustomConfigurationData[] { new Scaling() }; } }
+        }
+
+        /// <summary>A configuration the button offers for its custom animation.</summary>
+        public class Scaling : ICustomConfigurationData
+        {
+            public string DisplayName { get { return "Scaling"; } }
+            public string Description { get { return "Scales the button"; } }
+            public bool HasErrors { get { return true; } }
+            public System.Drawing.Image SmallIcon { get { return null; } }
+            public System.Drawing.Image SmallIcon_Error { get { return null; } }
+            public System.Drawing.Image LargeIcon { get { return null; } }
+            public System.Drawing.Image LargeIcon_Error { get { return null; } }
+            public ICustomConfigurationControl Control { get { return null; } }
+        }
+
+        [Fact]
+        public void AClientControlsOwnConfigurationIsACustomAnimationOfItsElement()
+        {
+            var display = new aaDisplayGraphicContainer(new ButtonHost(), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+            var control = (aaEmbeddedClientControl)display.EmbedClientControl("Button", 1);
+            var custom = (aaCustomAnimation)control.Animations.Add(aaCustomAnimation.AnimationTypeFromIndex(0));
+            Assert.Equal(new[] { "Scaling", "Scales the button" }, new[] { custom.DisplayName, custom.DescriptionText });
+            Assert.True(custom.HasErrors);
+            display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            display.ContainerStartup();
+            display.ContainerOnShow(false);
+            Tick();
+            Assert.True(control.Visible);
+            display.ContainerShutdown();
         }
 
         /// <summary>A host whose one client control is a button.</summary>
@@ -698,6 +740,31 @@ namespace Tests.GraphicLibrary
                 Assert.False(rectangle.m_userInputWritePending);
                 display.ContainerShutdown();
             }
+        }
+
+        [Fact]
+        public void AContainerWithoutAManagerFromItsHostMakesAReadOnlyOne()
+        {
+            aaGlobalGraphicData.m_subscriptionManager = null;
+            var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+            display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            display.ContainerStartup();
+            Assert.True(display.m_aaSubscriptionManager.m_readOnlyLicense);
+            display.ContainerShutdown();
+            display.m_aaSubscriptionManager.Dispose();
+        }
+
+        [Fact]
+        public void ANamedScriptReportsWhetherItsScriptCompiled()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
+            var good = new aaNamedScript("Good", trigger, new aaScript(aaScriptType.OnTrue) { ScriptText = "Counter = 1;" }, 0);
+            var bad = new aaNamedScript("Bad", trigger, new aaScript(aaScriptType.OnTrue) { ScriptText = "Counter = ;" }, 0);
+            string error;
+            Assert.True(good.CompileClientScripts(null, rectangle, new aaCompiledData(false), out error), error);
+            Assert.False(bad.CompileClientScripts(null, rectangle, new aaCompiledData(false), out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace Tests.Viewer
             string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample.xml");
             aaContainerState state = aaContainerState.None;
             string[] subscribed = null;
-            bool visible = false;
+            bool visible = false, readOnly = false;
             string text = null;
             Timer timer = new Timer { Interval = 300 };
             timer.Tick += delegate
@@ -29,6 +29,7 @@ namespace Tests.Viewer
                 subscribed = form.m_subscriptionManager.m_subscriptionsByName.Values
                     .Where(s => s.m_subscriptionHandle != -1).Select(s => s.DataSourceTag.ToLowerInvariant()).ToArray();
                 visible = form.m_display[0].Visible;
+                readOnly = form.m_subscriptionManager.m_readOnlyLicense;
                 text = form.m_display[1].TextStyleData.Text;
                 form.Close();
             };
@@ -40,6 +41,7 @@ namespace Tests.Viewer
             Assert.Contains("tank1.level", subscribed);
             Assert.Contains("intouch:pump1", subscribed);
             Assert.True(visible);
+            Assert.True(readOnly);
             Assert.Equal("60", text);
         }
     }
