@@ -342,30 +342,30 @@ namespace Tests.GraphicLibrary
             Assert.Equal("Counter = Counter + 1;", ((aaActionScript)element.Animations[aaAnimationType.ActionScript]).GetScriptText(aaScriptType.OnPrimaryDown));
         }
 
-        private class Monitor : IDataChangeCallback
-        {
-            public readonly System.Collections.Generic.List<bool> Values = new System.Collections.Generic.List<bool>();
-            public void OnDataChange(int userData, aaVTQ vtq, ref aaDataStatus status, string description)
-            {
-                Values.Add(((aaData)vtq.m_value).Boolean);
-            }
-        }
-
         [Fact]
-        public void AFailOverExpressionTellsItsMonitorEachChangeOfItsInTouchTags()
+        public void AFailOverExpressionSwitchesItsAccessNameToTheSecondarySource()
         {
             UseInTouchApplication();
-            TagServer.SetTag("Fail1", TagServer.Integer, "0");
-            var monitor = new Monitor();
-            var failOver = new aaIntouchFailOverExpressionMgr(m_manager);
-            bool constant;
-            failOver.AddExpression("Fail1 == 1", monitor, out constant);
-            failOver.SubscribeExpression(monitor);
-            Assert.True(WaitFor(() => monitor.Values.Count > 0 && !monitor.Values[monitor.Values.Count - 1]));
+            string config = Path.Combine(Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory"), "dde.cfg");
+            string fo3 = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: FO3\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: FO3P\r\nSUITELINK: 1\r\n"
+                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: FO3S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO3\r\nEXPRESSION: Fail3 == 1\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
+            if (!File.Exists(config) || !File.ReadAllText(config).Contains(fo3))
+            {
+                File.AppendAllText(config, fo3); // beside the access names of the provider's own tests
+            }
+            TagServer.SetTag("Fail3", TagServer.Integer, "0");
+            TagServer.SetTag("X3", TagServer.Integer, "1");
+            // An access-name reference (intouch:FO3:X3) as the manager routes it; the script scanner takes one prefix only.
+            int handle;
+            IDataProvider provider;
+            m_manager.m_dataProviderManager.Subscribe("intouch:fo3:x3", string.Empty, 99, out handle, out provider);
+            provider.Activate(handle);
+            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO3P") == 1));
 
-            TagServer.SetTag("Fail1", TagServer.Integer, "1");
-            Assert.True(WaitFor(() => monitor.Values[monitor.Values.Count - 1]));
-            failOver.Dispose();
+            TagServer.SetTag("Fail3", TagServer.Integer, "1");
+            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO3S") == 1 && TagServer.tsConnections(null, null, "FO3P") == 0));
+            provider.Unsubscribe(handle);
         }
 
         private bool WaitFor(Func<bool> condition)
