@@ -1063,6 +1063,14 @@ namespace ElleLix.Visualization.GraphicLibrary
                 if (runOnShowScript)
                 {
                     m_aaSubscriptionManager.ForceDataUpdate();
+                    // The OnShow script runs on the trigger timer once its data has come.
+                    aaScript onShow = m_scripttable[aaScriptType.OnShow] as aaScript;
+                    if (onShow != null && onShow.IsScriptConfigured && m_TriggerTimer != null)
+                    {
+                        m_CurrentScriptTriggerType = onShow;
+                        m_TriggerTimer.Interval = 50;
+                        m_TriggerTimer.Start();
+                    }
                 }
             }
         }
@@ -1230,10 +1238,16 @@ namespace ElleLix.Visualization.GraphicLibrary
         #region Timer Event handler
         internal void TimerEventHandler(object sender, EventArgs e)
         {
-            // Only a WhileShowing script is run on each tick. Any other trigger script is ignored.
-            if (m_CurrentScriptTriggerType != null && m_CurrentScriptTriggerType.ScriptType == aaScriptType.WhileShowing)
+            // A WhileShowing script is run on each tick; an OnShow script once, when its data has come.
+            aaScript script = m_CurrentScriptTriggerType;
+            if (script != null && script.ScriptType == aaScriptType.WhileShowing)
             {
-                m_CurrentScriptTriggerType.execute();
+                script.execute();
+            }
+            else if (script != null && script.ScriptType == aaScriptType.OnShow && script.isAllReferencesUpdated())
+            {
+                StopWhileShowTimer(aaScriptType.OnShow);
+                script.execute();
             }
         }
 

@@ -510,6 +510,17 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void TheDisplaysOnShowScriptRunsWhenItIsShown()
+        {
+            m_display.SetScriptText(aaScriptType.OnShow, "Counter = Tank1.Level + 2;");
+            m_display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            m_display.ContainerStartup();
+            m_display.ContainerOnShow(true);
+            Pump(1000);
+            Assert.Equal(42, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
         public void AnOnTrueNamedScriptRunsOnceEachTimeItsConditionBecomesTrue()
         {
             var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
