@@ -1063,7 +1063,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                 if (runOnShowScript)
                 {
                     m_aaSubscriptionManager.ForceDataUpdate();
-                    // The OnShow script runs on the trigger timer once its data has come.
+                    // The OnShow script runs on the trigger timer once its data has come, and the
+                    // WhileShowing script starts after it.
                     aaScript onShow = m_scripttable[aaScriptType.OnShow] as aaScript;
                     if (onShow != null && onShow.IsScriptConfigured && m_TriggerTimer != null)
                     {
@@ -1071,6 +1072,10 @@ namespace ElleLix.Visualization.GraphicLibrary
                         m_TriggerTimer.Interval = 50;
                         m_TriggerTimer.Start();
                     }
+                }
+                if (m_CurrentScriptTriggerType == null)
+                {
+                    CheckAndStartWhileShowTimer();
                 }
             }
         }
@@ -1248,6 +1253,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 StopWhileShowTimer(aaScriptType.OnShow);
                 script.execute();
+                CheckAndStartWhileShowTimer();
             }
         }
 

@@ -521,6 +521,20 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void TheDisplaysWhileShowingScriptRepeatsUntilItIsHidden()
+        {
+            m_display.SetScriptText(aaScriptType.WhileShowing, "Counter = Counter + 1;", 20);
+            Start();
+            Pump(400);
+            Assert.True(m_runtime.GetAttribute("Counter").GetInteger() >= 2);
+
+            m_display.ContainerOnHide(true);
+            m_runtime.SetAttribute("Counter", Int(100), MxRuntimeStub.QualityGood);
+            Pump(300);
+            Assert.Equal(100, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
         public void AnOnTrueNamedScriptRunsOnceEachTimeItsConditionBecomesTrue()
         {
             var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
