@@ -85,7 +85,13 @@ namespace Tests.GraphicLibrary
 
             SetLevel(60);
             Assert.True(rectangle.Visible);
-            SetLevel(45);
+            m_runtime.SetAttribute("Tank1.Level", Int(45), MxRuntimeStub.QualityGood);
+            DateTime end = DateTime.UtcNow.AddSeconds(5);
+            while (rectangle.Visible && DateTime.UtcNow < end)
+            {
+                Application.DoEvents(); // the manager's own timer processes the data
+                System.Threading.Thread.Sleep(10);
+            }
             Assert.False(rectangle.Visible);
         }
 
@@ -182,6 +188,11 @@ namespace Tests.GraphicLibrary
             var subscription = new aaExpressionSubscription(rectangle);
             subscription.Subscribe(expression, changes, 1, out handle);
             subscription.Activate(handle);
+            var other = new aaExpression { ExpressionString = "Tank1.Level" };
+            Assert.True(other.Compile(null, rectangle, aaCompileContext.ClientScriptExpresssion, false, null, out error));
+            int otherHandle;
+            subscription.Subscribe(other, new Changes(), 1, out otherHandle);
+            subscription.Unsubscribe(otherHandle);
             Tick();
             SetLevel(45);
             Assert.Equal(90, expression.m_expressionValue.Integer);
@@ -331,30 +342,30 @@ namespace Tests.GraphicLibrary
             Assert.Equal("Counter = Counter + 1;", ((aaActionScript)element.Animations[aaAnimationType.ActionScript]).GetScriptText(aaScriptType.OnPrimaryDown));
         }
 
-        private class Monitor : IDataChangeCallback
-        {
-            public readonly System.Collections.Generic.List<bool> Values = new System.Collections.Generic.List<bool>();
-            public void OnDataChange(int userData, aaVTQ vtq, ref aaDataStatus status, string description)
-            {
-                Values.Add(((aaData)vtq.m_value).Boolean);
-            }
-        }
-
         [Fact]
-        public void AFailOverExpressionTellsItsMonitorEachChangeOfItsInTouchTags()
+        public void AFailOverExpressionSwitchesItsAccessNameToTheSecondarySource()
         {
             UseInTouchApplication();
-            TagServer.SetTag("Fail1", TagServer.Integer, "0");
-            var monitor = new Monitor();
-            var failOver = new aaIntouchFailOverExpressionMgr(m_manager);
-            bool constant;
-            failOver.AddExpression("Fail1 == 1", monitor, out constant);
-            failOver.SubscribeExpression(monitor);
-            Assert.True(WaitFor(() => monitor.Values.Count > 0 && !monitor.Values[monitor.Values.Count - 1]));
+            string config = Path.Combine(Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory"), "dde.cfg");
+            string fo3 = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: FO3\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: FO3P\r\nSUITELINK: 1\r\n"
+                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: FO3S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO3\r\nEXPRESSION: Fail3 == 1\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
+            if (!File.Exists(config) || !File.ReadAllText(config).Contains(fo3))
+            {
+                File.AppendAllText(config, fo3); // beside the access names of the provider's own tests
+            }
+            TagServer.SetTag("Fail3", TagServer.Integer, "0");
+            TagServer.SetTag("X3", TagServer.Integer, "1");
+            // An access-name reference (intouch:FO3:X3) as the manager routes it; the script scanner takes one prefix only.
+            int handle;
+            IDataProvider provider;
+            m_manager.m_dataProviderManager.Subscribe("intouch:fo3:x3", string.Empty, 99, out handle, out provider);
+            provider.Activate(handle);
+            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO3P") == 1));
 
-            TagServer.SetTag("Fail1", TagServer.Integer, "1");
-            Assert.True(WaitFor(() => monitor.Values[monitor.Values.Count - 1]));
-            failOver.Dispose();
+            TagServer.SetTag("Fail3", TagServer.Integer, "1");
+            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO3S") == 1 && TagServer.tsConnections(null, null, "FO3P") == 0));
+            provider.Unsubscribe(handle);
         }
 
         private bool WaitFor(Func<bool> condition)
@@ -371,6 +382,37 @@ namespace Tests.GraphicLibrary
         /// <summary>A client control from an assembly of its own (WinForms' own is the runtime's).</summary>
         public class TestButton : Button
         {
+            public static aaAnimationType[] CustomAnimationTypes { get { return new[] { aaCustomAnimation.AnimationTypeFromIndex(0) }; } }
+            public ICustomConfigurationData[] CustomConfigurations { get { return new ICustomConfigurationData[] { new Scaling() }; } }
+        }
+
+        /// <summary>A configuration the button offers for its custom animation.</summary>
+        public class Scaling : ICustomConfigurationData
+        {
+            public string DisplayName { get { return "Scaling"; } }
+            public string Description { get { return "Scales the button"; } }
+            public bool HasErrors { get { return true; } }
+            public System.Drawing.Image SmallIcon { get { return null; } }
+            public System.Drawing.Image SmallIcon_Error { get { return null; } }
+            public System.Drawing.Image LargeIcon { get { return null; } }
+            public System.Drawing.Image LargeIcon_Error { get { return null; } }
+            public ICustomConfigurationControl Control { get { return null; } }
+        }
+
+        [Fact]
+        public void AClientControlsOwnConfigurationIsACustomAnimationOfItsElement()
+        {
+            var display = new aaDisplayGraphicContainer(new ButtonHost(), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+            var control = (aaEmbeddedClientControl)display.EmbedClientControl("Button", 1);
+            var custom = (aaCustomAnimation)control.Animations.Add(aaCustomAnimation.AnimationTypeFromIndex(0));
+            Assert.Equal(new[] { "Scaling", "Scales the button" }, new[] { custom.DisplayName, custom.DescriptionText });
+            Assert.True(custom.HasErrors);
+            display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            display.ContainerStartup();
+            display.ContainerOnShow(false);
+            Tick();
+            Assert.True(control.Visible);
+            display.ContainerShutdown();
         }
 
         /// <summary>A host whose one client control is a button.</summary>
@@ -465,6 +507,31 @@ namespace Tests.GraphicLibrary
             Assert.Equal(41, m_runtime.GetAttribute("Tank1.Level").GetInteger());
             Pump(700);
             Assert.Equal(80, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
+        public void TheDisplaysOnShowScriptRunsWhenItIsShown()
+        {
+            m_display.SetScriptText(aaScriptType.OnShow, "Counter = Tank1.Level + 2;");
+            m_display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            m_display.ContainerStartup();
+            m_display.ContainerOnShow(true);
+            Pump(1000);
+            Assert.Equal(42, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
+        public void TheDisplaysWhileShowingScriptRepeatsUntilItIsHidden()
+        {
+            m_display.SetScriptText(aaScriptType.WhileShowing, "Counter = Counter + 1;", 20);
+            Start();
+            Pump(400);
+            Assert.True(m_runtime.GetAttribute("Counter").GetInteger() >= 2);
+
+            m_display.ContainerOnHide(true);
+            m_runtime.SetAttribute("Counter", Int(100), MxRuntimeStub.QualityGood);
+            Pump(300);
+            Assert.Equal(100, m_runtime.GetAttribute("Counter").GetInteger());
         }
 
         [Fact]
@@ -698,6 +765,31 @@ namespace Tests.GraphicLibrary
                 Assert.False(rectangle.m_userInputWritePending);
                 display.ContainerShutdown();
             }
+        }
+
+        [Fact]
+        public void AContainerWithoutAManagerFromItsHostMakesAReadOnlyOne()
+        {
+            aaGlobalGraphicData.m_subscriptionManager = null;
+            var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+            display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+            display.ContainerStartup();
+            Assert.True(display.m_aaSubscriptionManager.m_readOnlyLicense);
+            display.ContainerShutdown();
+            display.m_aaSubscriptionManager.Dispose();
+        }
+
+        [Fact]
+        public void ANamedScriptReportsWhetherItsScriptCompiled()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var trigger = new aaExpression { ExpressionString = "Tank1.Level > 50" };
+            var good = new aaNamedScript("Good", trigger, new aaScript(aaScriptType.OnTrue) { ScriptText = "Counter = 1;" }, 0);
+            var bad = new aaNamedScript("Bad", trigger, new aaScript(aaScriptType.OnTrue) { ScriptText = "Counter = ;" }, 0);
+            string error;
+            Assert.True(good.CompileClientScripts(null, rectangle, new aaCompiledData(false), out error), error);
+            Assert.False(bad.CompileClientScripts(null, rectangle, new aaCompiledData(false), out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]
