@@ -132,6 +132,29 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_direction = direction;
         }
 
+        /// <summary>Where the new size starts on one axis: the side Direction names stays in place.</summary>
+        protected float AnchoredStart(float start, float size, float newSize, aaSizeDirectionType farSide)
+        {
+            switch (m_direction)
+            {
+                case aaSizeDirectionType.Middle:
+                case aaSizeDirectionType.Center:
+                    return start + (size - newSize) / 2f;
+                default:
+                    return m_direction == farSide ? start + size - newSize : start;
+            }
+        }
+
+        /// <summary>Sets the element's rectangle and tells the runtime properties of the change.</summary>
+        protected void SetRect(aaRectangleStruct rect, string propertyName)
+        {
+            m_graphicElement.SetBaseRect_Local(rect, m_direction);
+            if (m_graphicElement.HasRuntimePropertyMgr)
+            {
+                m_graphicElement.RuntimePropertyMgr.OnPropertyValueChanged(propertyName);
+            }
+        }
+
         /// <summary>The side that stays in place while the size changes.</summary>
         internal aaSizeDirectionType Direction
         {
@@ -184,25 +207,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             aaRectangleStruct rect = m_graphicElement.m_baseRectLocal;
             float height = Math.Max(m_initialRect.Height * percent / 100f, 1f);
-            switch (m_direction)
-            {
-                case aaSizeDirectionType.Bottom:
-                    rect.Y = m_initialRect.Y + m_initialRect.Height - height;
-                    break;
-                case aaSizeDirectionType.Middle:
-                case aaSizeDirectionType.Center:
-                    rect.Y = m_initialRect.Y + (m_initialRect.Height - height) / 2f;
-                    break;
-                default:
-                    rect.Y = m_initialRect.Y;
-                    break;
-            }
+            rect.Y = AnchoredStart(m_initialRect.Y, m_initialRect.Height, height, aaSizeDirectionType.Bottom);
             rect.Height = height;
-            m_graphicElement.SetBaseRect_Local(rect, m_direction);
-            if (m_graphicElement.HasRuntimePropertyMgr)
-            {
-                m_graphicElement.RuntimePropertyMgr.OnPropertyValueChanged("Height");
-            }
+            SetRect(rect, "Height");
         }
     }
 
@@ -227,25 +234,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         {
             aaRectangleStruct rect = m_graphicElement.m_baseRectLocal;
             float width = Math.Max(m_initialRect.Width * percent / 100f, 1f);
-            switch (m_direction)
-            {
-                case aaSizeDirectionType.Right:
-                    rect.X = m_initialRect.X + m_initialRect.Width - width;
-                    break;
-                case aaSizeDirectionType.Middle:
-                case aaSizeDirectionType.Center:
-                    rect.X = m_initialRect.X + (m_initialRect.Width - width) / 2f;
-                    break;
-                default:
-                    rect.X = m_initialRect.X;
-                    break;
-            }
+            rect.X = AnchoredStart(m_initialRect.X, m_initialRect.Width, width, aaSizeDirectionType.Right);
             rect.Width = width;
-            m_graphicElement.SetBaseRect_Local(rect, m_direction);
-            if (m_graphicElement.HasRuntimePropertyMgr)
-            {
-                m_graphicElement.RuntimePropertyMgr.OnPropertyValueChanged("Width");
-            }
+            SetRect(rect, "Width");
         }
     }
 
