@@ -525,6 +525,26 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         #region Helpers
         /// <summary>
+        /// Writes data to the one reference of the expression; false when the expression has not
+        /// exactly one data source, that source is not subscribed, or there is no element.
+        /// </summary>
+        protected bool WriteToReference(aaExpression expression, aaData data)
+        {
+            if (expression.m_dataSourceList.Count != 1 || m_graphicElement == null)
+            {
+                return false;
+            }
+            aaDataSource source = (aaDataSource)expression.m_dataSourceList[0];
+            if (source.m_dataSourceID < 0)
+            {
+                return false;
+            }
+            aaQuality quality = new aaQuality(OpcQualityMask.QualityGood);
+            DateTime time = DateTime.Now;
+            return m_graphicElement.WriteData(source.m_dataSourceID, data, ref quality, ref time, m_graphicElement, 0, null);
+        }
+
+        /// <summary>
         /// Maps value from [valueLow, valueHigh] onto [outLow, outHigh], clamped to the output
         /// range. A zero-width input range gives outLow.
         /// </summary>

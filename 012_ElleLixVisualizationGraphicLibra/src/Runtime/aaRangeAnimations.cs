@@ -463,18 +463,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>Writes a value to the slider's reference.</summary>
         internal bool WriteValue(double value)
         {
-            if (m_expression == null || m_expression.m_dataSourceList.Count != 1 || m_graphicElement == null)
-            {
-                return false;
-            }
-            aaDataSource source = (aaDataSource)m_expression.m_dataSourceList[0];
-            if (source.m_dataSourceID < 0)
-            {
-                return false;
-            }
-            aaQuality quality = new aaQuality(OpcQualityMask.QualityGood);
-            DateTime time = DateTime.Now;
-            return m_graphicElement.WriteData(source.m_dataSourceID, new aaData(value), ref quality, ref time, m_graphicElement, 0, null);
+            return m_expression != null && WriteToReference(m_expression, new aaData(value));
         }
     }
 
