@@ -524,6 +524,16 @@ namespace ElleLix.Visualization.GraphicLibrary
         #endregion
 
         #region Helpers
+        /// <summary>The text followed by the expression the animation is configured for, or by the note that it has none.</summary>
+        protected static string DescribeExpression(string text, aaExpression expression)
+        {
+            if (expression == null || expression.ExpressionString.Length == 0)
+            {
+                return text + aaGraphicLibraryResource.GetString("Animation.NoExpression") + ". ";
+            }
+            return text + aaGraphicLibraryResource.GetString("Animation.ConfgFor") + " \"" + expression.ExpressionString + "\". ";
+        }
+
         /// <summary>
         /// Writes data to the one reference of the expression; false when the expression has not
         /// exactly one data source, that source is not subscribed, or there is no element.

@@ -181,15 +181,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         public override string DescriptionText
         {
-            get
-            {
-                string text = base.DescriptionText + " ";
-                if (m_expression == null || m_expression.ExpressionString.Length == 0)
-                {
-                    return text + aaGraphicLibraryResource.GetString("Animation.NoExpression") + ". ";
-                }
-                return text + aaGraphicLibraryResource.GetString("Animation.ConfgFor") + " \"" + m_expression.ExpressionString + "\". ";
-            }
+            get { return DescribeExpression(base.DescriptionText + " ", m_expression); }
         }
 
         public override void ClearConfigurationAndResetDefaultValues()
