@@ -524,6 +524,36 @@ namespace ElleLix.Visualization.GraphicLibrary
         #endregion
 
         #region Helpers
+        /// <summary>The text followed by the expression the animation is configured for, or by the note that it has none.</summary>
+        protected static string DescribeExpression(string text, aaExpression expression)
+        {
+            if (expression == null || expression.ExpressionString.Length == 0)
+            {
+                return text + aaGraphicLibraryResource.GetString("Animation.NoExpression") + ". ";
+            }
+            return text + aaGraphicLibraryResource.GetString("Animation.ConfgFor") + " \"" + expression.ExpressionString + "\". ";
+        }
+
+        /// <summary>
+        /// Writes data to the one reference of the expression; false when the expression has not
+        /// exactly one data source, that source is not subscribed, or there is no element.
+        /// </summary>
+        protected bool WriteToReference(aaExpression expression, aaData data)
+        {
+            if (expression.m_dataSourceList.Count != 1 || m_graphicElement == null)
+            {
+                return false;
+            }
+            aaDataSource source = (aaDataSource)expression.m_dataSourceList[0];
+            if (source.m_dataSourceID < 0)
+            {
+                return false;
+            }
+            aaQuality quality = new aaQuality(OpcQualityMask.QualityGood);
+            DateTime time = DateTime.Now;
+            return m_graphicElement.WriteData(source.m_dataSourceID, data, ref quality, ref time, m_graphicElement, 0, null);
+        }
+
         /// <summary>
         /// Maps value from [valueLow, valueHigh] onto [outLow, outHigh], clamped to the output
         /// range. A zero-width input range gives outLow.
