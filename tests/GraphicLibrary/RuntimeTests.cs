@@ -768,6 +768,31 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AScriptKeepsItsValueWhenTheReadOnlyRuntimeRefusesItsWrite_AndReportsTheWriteError()
+        {
+            UseInTouchApplication();
+            TagServer.SetTag("Speed1", TagServer.Integer, "0");
+            using (var readOnly = new aaDataSubscriptionManager(50, true, new object(), m_runtime, string.Empty))
+            {
+                aaGlobalGraphicData.m_subscriptionManager = readOnly;
+                var display = new aaDisplayGraphicContainer(new aaGraphicContainerHost(Path.GetTempPath()), m_form, aaDesignMode.Runtime, new aaSharedAmbientData());
+                aaRectangle rectangle = display.AddRectangle(10, 10, 100, 50);
+                ((aaVisibilityAnimation)rectangle.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "intouch:Speed1 <> 0";
+                var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+                script.SetScriptText(aaScriptType.OnPrimaryDown, "Tank1.Level = Tank1.Level + 10; intouch:Speed1 = Tank1.Level;");
+                display.ContainerInitialize(null, Guid.Empty, string.Empty, 1000, true);
+                display.ContainerStartup();
+                display.ContainerOnShow(false);
+                Assert.True(WaitFor(() => !rectangle.Visible)); // the tag server's connection is up
+
+                script.OnMouseDown(display, rectangle, m_form, new MouseEventArgs(MouseButtons.Left, 1, 20, 20, 0));
+                Assert.Equal(new[] { "40", "40" }, new[] { m_runtime.GetAttribute("Tank1.Level").GetInteger().ToString(), TagServer.GetTag("Speed1") });
+                Assert.Equal(ElleLix.Scripting.MxStatus.MxStatusOperationalError, script[aaScriptType.OnPrimaryDown].GetWriteStatus(0));
+                display.ContainerShutdown();
+            }
+        }
+
+        [Fact]
         public void AContainerWithoutAManagerFromItsHostMakesAReadOnlyOne()
         {
             aaGlobalGraphicData.m_subscriptionManager = null;

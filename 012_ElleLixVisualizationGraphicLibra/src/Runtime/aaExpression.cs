@@ -847,24 +847,29 @@ namespace ElleLix.Visualization.GraphicLibrary
             aaData data = new aaData(value);
             aaQuality writeQuality = FromDataQuality(quality);
             DateTime time = DateTime.Now;
+            bool written = false;
             if (m_owningElement != null)
             {
-                m_owningElement.WriteData(source.m_dataSourceID, data, ref writeQuality, ref time, m_owningElement, elementIndex, null);
+                written = m_owningElement.WriteData(source.m_dataSourceID, data, ref writeQuality, ref time, m_owningElement, elementIndex, null);
             }
             else if (m_subscriptionManager != null)
             {
                 bool readOnlyFailed;
-                m_subscriptionManager.WriteData(Guid.Empty, source.m_dataSourceID, data, ref writeQuality, ref time, null, elementIndex, null, out readOnlyFailed);
+                written = m_subscriptionManager.WriteData(Guid.Empty, source.m_dataSourceID, data, ref writeQuality, ref time, null, elementIndex, null, out readOnlyFailed);
             }
-            // The script reads its own write back at once.
+            // The script reads a write that was taken back at once; a refused write is a write error.
             if (index < m_dataSourceValues.Length)
             {
-                m_dataSourceValues[index] = data;
                 if (m_dataSourceValueStatus[index] == null)
                 {
                     m_dataSourceValueStatus[index] = new aaDataValueStatus();
                 }
-                m_dataSourceValueStatus[index].Quality = writeQuality;
+                m_dataSourceValueStatus[index].m_extendedErrors = written ? aaDataValueExtendedErrors.None : aaDataValueExtendedErrors.WriteError;
+                if (written)
+                {
+                    m_dataSourceValues[index] = data;
+                    m_dataSourceValueStatus[index].Quality = writeQuality;
+                }
             }
         }
 
