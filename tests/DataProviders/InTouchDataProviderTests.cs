@@ -138,6 +138,17 @@ namespace Tests.DataProviders
         }
 
         [Fact]
+        public void SetValue_UnderReadOnlyLicence_RefusesAnIOTagSubscribedBeforeTheConnectionIsUp()
+        {
+            TagServer.SetTag("Pump11", TagServer.Integer, "0", kind: TagServer.IOTag);
+            NewProvider(readOnly: true);
+            int io = Advise("intouch:Pump11", 11); // the first reference: advised again on CAL_CONNECT
+
+            Assert.Equal(aaSetDataResult.SecurityViolationTag, Write(io, 1));
+            Assert.Equal("0", TagServer.GetTag("Pump11"));
+        }
+
+        [Fact]
         public void ForceFailover_TogglesSources_SetAccessName_RedirectsTheConnection()
         {
             TagServer.SetTag("X9", TagServer.Integer, "1");

@@ -1061,6 +1061,18 @@ namespace ElleLix.Visualization.DataProviders
                                         {
                                             // remove quotations
                                             string refName = lptemp.ReferenceName.Trim("\"".ToCharArray());
+                                            // the tag type, as SubscribeReference finds it for a reference subscribed while connected
+                                            if (m_CalManager.m_readOnlyLicense && m_isLocalConnection)
+                                            {
+                                                try
+                                                {
+                                                    lptemp.TagType = (rdbTagType)RDBIsIOTag(refName.Split(new char[] { '.' })[0]);
+                                                }
+                                                catch (Exception ex)
+                                                {
+                                                    Logger.LogWarning(string.Format("RDBIsIOTag failed for reference {0}. Error: {1}", refName, ex.ToString()));
+                                                }
+                                            }
                                             CliAdviseEx(m_ConnectionHandle, refName, lptemp.ReferenceOrdinal);
                                         }
                                     }
