@@ -145,6 +145,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                     // monitor has no compiled expression.
                     m_DataSubscriptionMgr.SubscribeExpression((aaExpression)internalObject, dummyelement, (aaExpression)internalObject, (aaExpression)internalObject, "");
                     m_DataSubscriptionMgr.RegisterExpression(internalObject);
+                    // A constant has no data source that would bring its value: it reaches the monitor once here.
+                    if (internalObject.IsConstant)
+                    {
+                        aaDataStatus status = new aaDataStatus();
+                        monitor.OnDataChange(internalObject.ID, new aaVTQ(internalObject.m_expressionValue, new aaQuality(OpcQualityMask.QualityGood)), ref status, string.Empty);
+                    }
                 }
             }
         }

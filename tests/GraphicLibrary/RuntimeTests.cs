@@ -368,6 +368,28 @@ namespace Tests.GraphicLibrary
             provider.Unsubscribe(handle);
         }
 
+        [Fact]
+        public void AConstantFailOverExpressionSwitchesItsAccessNameToTheSecondarySource()
+        {
+            UseInTouchApplication();
+            string config = Path.Combine(Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory"), "dde.cfg");
+            string fo4 = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: FO4\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: FO4P\r\nSUITELINK: 1\r\n"
+                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: FO4S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO4\r\nEXPRESSION: 1\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
+            if (!File.Exists(config) || !File.ReadAllText(config).Contains(fo4))
+            {
+                File.AppendAllText(config, fo4);
+            }
+            TagServer.SetTag("X4", TagServer.Integer, "1");
+            int handle;
+            IDataProvider provider;
+            m_manager.m_dataProviderManager.Subscribe("intouch:fo4:x4", string.Empty, 98, out handle, out provider);
+            provider.Activate(handle);
+
+            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO4S") == 1 && TagServer.tsConnections(null, null, "FO4P") == 0));
+            provider.Unsubscribe(handle);
+        }
+
         private bool WaitFor(Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddSeconds(10);
