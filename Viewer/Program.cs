@@ -39,6 +39,7 @@ namespace Viewer
         internal readonly MxRuntimeStub m_mxRuntime = new MxRuntimeStub();
         internal readonly aaDataSubscriptionManager m_subscriptionManager;
         internal readonly aaDisplayGraphicContainer m_display;
+        internal readonly ToolTip m_toolTip = new ToolTip();
 
         public ViewerForm(string file, string[] values)
         {
@@ -150,7 +151,9 @@ namespace Viewer
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            m_display.ContainerOnMouseMove(this, e);
+            string tooltip = m_display.ContainerOnMouseMove(this, e);
+            if (tooltip != m_toolTip.GetToolTip(this))
+                m_toolTip.SetToolTip(this, tooltip);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

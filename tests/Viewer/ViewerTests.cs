@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ElleLix.Visualization.GraphicLibrary;
 using Viewer;
@@ -43,6 +44,41 @@ namespace Tests.Viewer
             Assert.True(visible);
             Assert.True(readOnly);
             Assert.Equal("60", text);
+        }
+
+        [Fact]
+        public void TheViewerShowsTheTooltipOfTheElementUnderTheMouse()
+        {
+            var graphic = new aaDisplayGraphicContainer();
+            ((aaTooltipAnimation)graphic.AddRectangle(0, 0, 80, 40).Animations.Add(aaAnimationType.Tooltip)).Expression.ExpressionString = "\"Pump 1\"";
+            string file = Path.Combine(Path.GetTempPath(), "Tooltip" + Guid.NewGuid().ToString("N") + ".xml");
+            graphic.ExportXML(file);
+            MethodInfo mouseMove = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
+            string tooltip = null;
+            DateTime end = DateTime.Now.AddSeconds(10);
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                ViewerForm form = Application.OpenForms.OfType<ViewerForm>().First();
+                mouseMove.Invoke(form, new object[] { new MouseEventArgs(MouseButtons.None, 0, 20, 20, 0) });
+                tooltip = form.m_toolTip.GetToolTip(form);
+                if (tooltip == "Pump 1" || DateTime.Now > end)
+                {
+                    timer.Stop();
+                    form.Close();
+                }
+            };
+            timer.Start();
+            try
+            {
+                Program.Main(new[] { file });
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            Assert.Equal("Pump 1", tooltip);
         }
     }
 }
