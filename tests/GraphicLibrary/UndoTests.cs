@@ -147,6 +147,46 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void StringSubstitutionKeepsToTheSymbolsItIsGiven()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var pump = new aaSymbolGraphicContainer();
+                ((ITextElement)pump.AddText(0, 0, 80, 20)).Text = "Start";
+                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
+                var valve = new aaSymbolGraphicContainer();
+                ((ITextElement)valve.AddText(0, 0, 80, 20)).Text = "Open";
+                File.WriteAllBytes(Path.Combine(folder, "Valve"), valve.Save());
+
+                // Every symbol's text has the same element id in its definition.
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol first = s.AddEmbeddedSymbol(10, 10, "Pump");
+                aaEmbeddedSymbol second = s.AddEmbeddedSymbol(10, 40, "Pump");
+                aaEmbeddedSymbol open = s.AddEmbeddedSymbol(10, 70, "Valve");
+                Assert.Equal(new[] { "Open" }, s.GetSubstitutableStrings(new[] { open }));
+                Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { second }));
+
+                bool committed;
+                string error;
+                Assert.Equal(0, s.SubstituteStrings(new[] { second }, new[] { "Start" }, new[] { "Idle" }, out committed, out error));
+                Assert.Equal("Idle", ((ITextElement)second[0]).Text);
+                Assert.Equal("Start", ((ITextElement)first[0]).Text);
+                Assert.Equal(new[] { "Idle" }, s.GetSubstitutableStrings(new[] { second }));
+                Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { first }));
+
+                var copy = new aaSymbolGraphicContainer();
+                copy.Load(s.Save());
+                Assert.Equal(new[] { "Idle" }, copy.GetSubstitutableStrings(new[] { (aaEmbeddedSymbol)copy[1] }));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void TagSubstitutionRenamesAReferenceInAnEmbeddedSymbolAndUndoes()
         {
             string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));

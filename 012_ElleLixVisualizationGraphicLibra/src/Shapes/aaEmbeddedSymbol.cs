@@ -55,6 +55,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                 DesignMode = container.DesignMode;
                 m_hostingAssembly = container.HostingAssembly;
             }
+            // Element ids repeat from symbol to symbol, so each symbol keeps its elements' texts.
+            m_localeManager = new aaLocaleManager(this);
         }
 
         /// <summary>Places the symbol with the given reference with its top-left corner at (x, y).</summary>
@@ -79,6 +81,12 @@ namespace ElleLix.Visualization.GraphicLibrary
         public override aaGraphicElementType Type
         {
             get { return aaGraphicElementType.EmbeddedSymbol; }
+        }
+
+        /// <summary>The symbol's own manager, which its elements use too.</summary>
+        public override aaLocaleManager LocaleManager
+        {
+            get { return m_localeManager; }
         }
 
         public override string RealNodeName
@@ -280,6 +288,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_touchLinkConfigured = r.ReadBoolean();
                 m_childBaseBounds = new aaRectangleStruct(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
                 LoadChildElements(r, graphicVersion);
+                m_localeManager.MapElementsToTranslations();
                 m_loadState = m_graphicElementList.Count == 0 ? aaEmbeddedSymbolLoadState.SymbolLoadedEmpty : aaEmbeddedSymbolLoadState.SymbolLoaded;
             }
             finally
@@ -326,6 +335,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             else
                 m_childBaseBounds = ChildBoundingRect;
+            m_localeManager.MapElementsToTranslations();
             m_loadState = m_graphicElementList.Count == 0 ? aaEmbeddedSymbolLoadState.SymbolLoadedEmpty : aaEmbeddedSymbolLoadState.SymbolLoaded;
         }
 
