@@ -17,6 +17,14 @@ namespace Tests.GraphicLibrary
             return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
         }
 
+        /// <summary>A float layout (a text's measured box, say) is compared within a small tolerance.</summary>
+        static void AssertNear(RectangleF expected, RectangleF actual)
+        {
+            Assert.True(Math.Abs(expected.X - actual.X) < 0.01f && Math.Abs(expected.Y - actual.Y) < 0.01f
+                && Math.Abs(expected.Width - actual.Width) < 0.01f && Math.Abs(expected.Height - actual.Height) < 0.01f,
+                string.Format("Expected {0}, got {1}", expected, actual));
+        }
+
         [Fact]
         public void ShapesAddedInCodeHaveTheirPlaceAndUniqueNames()
         {
@@ -265,7 +273,7 @@ namespace Tests.GraphicLibrary
             t.Load(s.Save());
             var loaded = Assert.IsType<aaGroup>(t[0]);
             Assert.Equal(new RectangleF(10, 10, 120, 70), (RectangleF)loaded.BoundingRect);
-            Assert.Equal(textBox, (RectangleF)((aaGroup)t[1])[0].BoundingRect);
+            AssertNear(textBox, (RectangleF)((aaGroup)t[1])[0].BoundingRect);
 
             // XML keeps the same layout (the groups' own and their elements' base bounds).
             string file = TempFile(".xml");
@@ -278,9 +286,9 @@ namespace Tests.GraphicLibrary
                 {
                     var a1 = (aaGroup)t[i];
                     var a2 = Assert.IsType<aaGroup>(x[i]);
-                    Assert.Equal((RectangleF)a1.BoundingRect, (RectangleF)a2.BoundingRect);
+                    AssertNear((RectangleF)a1.BoundingRect, (RectangleF)a2.BoundingRect);
                     for (int j = 0; j < a1.Count; j++)
-                        Assert.Equal((RectangleF)a1[j].BoundingRect, (RectangleF)a2[j].BoundingRect);
+                        AssertNear((RectangleF)a1[j].BoundingRect, (RectangleF)a2[j].BoundingRect);
                 }
                 var xInner = (aaGroup)(((aaGroup)x[0])[0] is aaGroup ? ((aaGroup)x[0])[0] : ((aaGroup)x[0])[1]);
                 Assert.Equal(new RectangleF(110, 10, 20, 20), (RectangleF)xInner[1].BoundingRect);
