@@ -57,6 +57,15 @@ namespace ElleLix.Core
             element.m_type = m_type;
         }
 
+        /// <summary>Puts element into element <paramref name="index"/> (1-based) of an array value of its type, growing it to hold the index.</summary>
+        public void PutElement(int index, MxValueClass element)
+        {
+            object[] array = m_value as object[] ?? new object[0];
+            if (array.Length < index) Array.Resize(ref array, index);
+            array[index - 1] = element.m_value;
+            Put(array, element.m_type);
+        }
+
         /// <summary>An enumeration value: the object and attribute that hold its strings, and its ordinal.</summary>
         public void PutCustomEnum(string objectName, short enumAttributeId, short primitiveId, short attributeId, short ordinal)
         {

@@ -203,7 +203,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal(1, animation.AddItem("c"));
         }
 
-        // Job 2: a radio group filled from an array reference.
+        // Job 2: a radio group filled from an array attribute of the MX stand-in (issue 15, item 5).
         [Fact]
         public void ARadioGroupTakesItsItemsFromAnArrayReference()
         {
@@ -212,13 +212,16 @@ namespace Tests.GraphicLibrary
             animation.m_animationDataType = aaAnimationDataType.Array;
             animation.ItemExpression.ExpressionString = "Modes[]";
             animation.ValueExpression.ExpressionString = "Mode";
-            Set("Modes[]", "a");
+            var modes = new MxValueClass();
+            string[] names = { "a", "b" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                var element = new MxValueClass();
+                element.PutString(names[i]);
+                modes.PutElement(i + 1, element);
+            }
+            m_runtime.SetAttribute("Modes[]", modes, MxRuntimeStub.QualityGood);
             Start();
-            // The MX stand-in holds single values only: the array arrives as the provider would hand it on.
-            animation.ItemExpression.m_expressionValue = new aaData(new object[] { "a", "b" });
-            animation.ItemExpression.m_expressionValueChanged = true;
-            animation.Evaluate();
-            animation.Apply();
             Assert.Equal(2, radio.Count);
             Assert.Equal("b", radio.Value);
         }

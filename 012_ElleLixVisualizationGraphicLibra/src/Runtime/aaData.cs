@@ -60,6 +60,22 @@ namespace ElleLix.Visualization.GraphicLibrary
                 Set(null, aaDataType.None);
                 return;
             }
+            ElleLix.Core.MxValueClass array = value as ElleLix.Core.MxValueClass;
+            int size = 0;
+            if (array != null) array.GetDimensionSize(out size);
+            if (size > 0)
+            {
+                // An array attribute stays an array of its elements' values (1-based in MX).
+                object[] elements = new object[size];
+                for (int i = 0; i < size; i++)
+                {
+                    ElleLix.Core.MxValueClass element = new ElleLix.Core.MxValueClass();
+                    array.GetElement(i + 1, element);
+                    elements[i] = new aaData(element).Value;
+                }
+                Set(elements, aaDataType.DINTArray);
+                return;
+            }
             switch (value.GetDataType())
             {
                 case ElleLix.Core.MxDataType.MxBoolean: Set(value.GetBoolean(), aaDataType.Boolean); break;

@@ -818,7 +818,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         #endregion
 
         #region IReferenceManagerRuntime
-        /// <summary>The value of data source <paramref name="index"/> for the compiled expression.</summary>
+        /// <summary>The value of data source <paramref name="index"/> for the compiled expression: the whole value, or element <paramref name="elementIndex"/> (1-based) of an array.</summary>
         public virtual ValueAndQuality GetValueAndQuality(int index, int elementIndex)
         {
             if (index < 0 || index >= m_dataSourceValues.Length || m_dataSourceValues[index] == null)
@@ -826,7 +826,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return new ValueAndQuality(null, DataQuality.Initializing);
             }
             aaData data = m_dataSourceValues[index];
-            object value = data.Array != null ? data.GetArrayElement(Math.Max(elementIndex - 1, 0)) : data.Value;
+            object value = data.Array != null && elementIndex > 0 ? data.GetArrayElement(elementIndex - 1) : data.Value;
             aaDataValueStatus status = m_dataSourceValueStatus[index];
             return new ValueAndQuality(value, status != null ? ToDataQuality(status.Quality) : DataQuality.Good);
         }
