@@ -311,6 +311,31 @@ namespace Tests.GraphicLibrary
             Assert.True(popup.IsDisposed || !popup.Visible);
         }
 
+        // Issue 15, item 6: the place, size and stretch settings of a show-symbol animation
+        // come back from the XML form, as the viewer loads a graphic.
+        [Fact]
+        public void AShowSymbolAnimationKeepsItsPlaceAndSizeInXml()
+        {
+            var graphic = new aaSymbolGraphicContainer();
+            var show = (aaShowSymbolAnimation)graphic.AddRectangle(10, 10, 50, 20).Animations.Add(aaAnimationType.ShowSymbol);
+            show.Symbol = "Pump";
+            show.Settings.StretchSymbol = true;
+            show.Settings.RelativeToX = 100;
+            show.Settings.RelativeToY = 120;
+            show.Settings.StartSizePercentage = 50;
+            show.Settings.StartWidth = 500;
+            show.Settings.StartHeight = 300;
+            string file = Path.GetTempFileName();
+            graphic.ExportXML(file);
+            var loaded = new aaSymbolGraphicContainer();
+            loaded.ImportXML(file);
+            File.Delete(file);
+            aaShowPopupInfo settings = Animation<aaShowSymbolAnimation>(loaded[0], aaAnimationType.ShowSymbol).Settings;
+            Assert.True(settings.StretchSymbol);
+            Assert.Equal(new[] { 100, 120, 50, 500, 300 },
+                new[] { settings.RelativeToX, settings.RelativeToY, settings.StartSizePercentage, settings.StartWidth, settings.StartHeight });
+        }
+
         // Job 6: moving the mouse over an element of the popup shows its tooltip, static or from
         // a reference.
         [Fact]

@@ -251,9 +251,15 @@ namespace ElleLix.Visualization.GraphicLibrary
                 node.SetAttribute("CloseButton", m_settings.CloseButton.ToString());
                 node.SetAttribute("AllowResize", m_settings.AllowResize.ToString());
                 node.SetAttribute("Modal", m_settings.Modal.ToString());
+                node.SetAttribute("StretchSymbol", m_settings.StretchSymbol.ToString());
                 node.SetAttribute("StartLocation", m_settings.StartLocation.ToString());
                 node.SetAttribute("RelativeTo", m_settings.RelativeTo.ToString());
+                node.SetAttribute("RelativeToX", XmlConvert.ToString(m_settings.RelativeToX));
+                node.SetAttribute("RelativeToY", XmlConvert.ToString(m_settings.RelativeToY));
                 node.SetAttribute("StartSize", m_settings.StartSize.ToString());
+                node.SetAttribute("StartSizePercentage", XmlConvert.ToString(m_settings.StartSizePercentage));
+                node.SetAttribute("StartWidth", XmlConvert.ToString(m_settings.StartWidth));
+                node.SetAttribute("StartHeight", XmlConvert.ToString(m_settings.StartHeight));
             }
             if ((eFormat & (aaXMLFormat.LocalizableText | aaXMLFormat.NonLocalizable)) != 0)
             {
@@ -278,9 +284,15 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (bool.TryParse(element.GetAttribute("CloseButton"), out flag)) m_settings.CloseButton = flag;
             if (bool.TryParse(element.GetAttribute("AllowResize"), out flag)) m_settings.AllowResize = flag;
             if (bool.TryParse(element.GetAttribute("Modal"), out flag)) m_settings.Modal = flag;
+            if (bool.TryParse(element.GetAttribute("StretchSymbol"), out flag)) m_settings.StretchSymbol = flag;
             if (element.HasAttribute("StartLocation")) m_settings.StartLocation = (aaSymbolStartLocation)Enum.Parse(typeof(aaSymbolStartLocation), element.GetAttribute("StartLocation"), true);
             if (element.HasAttribute("RelativeTo")) m_settings.RelativeTo = (aaSymbolRelativeTo)Enum.Parse(typeof(aaSymbolRelativeTo), element.GetAttribute("RelativeTo"), true);
+            if (element.HasAttribute("RelativeToX")) m_settings.RelativeToX = XmlConvert.ToInt32(element.GetAttribute("RelativeToX"));
+            if (element.HasAttribute("RelativeToY")) m_settings.RelativeToY = XmlConvert.ToInt32(element.GetAttribute("RelativeToY"));
             if (element.HasAttribute("StartSize")) m_settings.StartSize = (aaSymbolWindowSize)Enum.Parse(typeof(aaSymbolWindowSize), element.GetAttribute("StartSize"), true);
+            if (element.HasAttribute("StartSizePercentage")) m_settings.StartSizePercentage = XmlConvert.ToInt32(element.GetAttribute("StartSizePercentage"));
+            if (element.HasAttribute("StartWidth")) m_settings.StartWidth = XmlConvert.ToInt32(element.GetAttribute("StartWidth"));
+            if (element.HasAttribute("StartHeight")) m_settings.StartHeight = XmlConvert.ToInt32(element.GetAttribute("StartHeight"));
             XmlNode title = node.SelectSingleNode("TitleText");
             if (title != null)
             {
