@@ -173,14 +173,14 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// Not initialized
         /// </summary>
         Uninitialized = 1,
-        // How a container is set up when it is made: a new graphic (a display gets its default
-        // background), with the default size and font (also after the element state was loaded),
-        // or as a run-time popup whose content comes from a load.
+        // How a container is set up when it is made: a new graphic or a run-time popup, which
+        // holds a symbol and loads no background of its own (a display gets its default
+        // background), or with the default size and font (also after the element state was loaded).
         New = 2,
         Normal = New,
         CreateDefault = 3,
         After_LoadElementState = CreateDefault,
-        Runtime = 4,
+        Runtime = New,
     }
 
     /// <summary>

@@ -336,6 +336,28 @@ namespace Tests.GraphicLibrary
                 new[] { settings.RelativeToX, settings.RelativeToY, settings.StartSizePercentage, settings.StartWidth, settings.StartHeight });
         }
 
+        // Issue 15, item 7: the popup paints the symbol on its background, as the main window
+        // paints its graphic, not black around and between the elements.
+        [Fact]
+        public void AShowSymbolPopupPaintsItsBackground()
+        {
+            var pump = new aaSymbolGraphicContainer();
+            pump.AddRectangle(0, 0, 20, 20);
+            pump.AddRectangle(60, 0, 20, 20);
+            aaShowSymbolAnimationDialog popup = OpenPopup(pump, settings => settings.HasCaption = false);
+            MethodInfo paint = typeof(aaShowSymbolAnimationDialog).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (var image = new Bitmap(popup.ClientSize.Width, popup.ClientSize.Height))
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.Black);
+                paint.Invoke(popup, new object[] { new PaintEventArgs(g, popup.ClientRectangle) });
+                // A new display's default background is white; the symbol sits centred, its two
+                // rectangles left and right of the middle.
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(image.Width / 2, image.Height / 2).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(image.Width - 2, image.Height - 2).ToArgb());
+            }
+        }
+
         // Job 6: moving the mouse over an element of the popup shows its tooltip, static or from
         // a reference.
         [Fact]
