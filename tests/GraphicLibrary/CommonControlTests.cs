@@ -203,7 +203,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal(1, animation.AddItem("c"));
         }
 
-        // Job 2: a radio group filled from an array reference.
+        // Job 2: a radio group filled from an array attribute of the MX stand-in (issue 15, item 5).
         [Fact]
         public void ARadioGroupTakesItsItemsFromAnArrayReference()
         {
@@ -212,13 +212,16 @@ namespace Tests.GraphicLibrary
             animation.m_animationDataType = aaAnimationDataType.Array;
             animation.ItemExpression.ExpressionString = "Modes[]";
             animation.ValueExpression.ExpressionString = "Mode";
-            Set("Modes[]", "a");
+            var modes = new MxValueClass();
+            string[] names = { "a", "b" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                var element = new MxValueClass();
+                element.PutString(names[i]);
+                modes.PutElement(i + 1, element);
+            }
+            m_runtime.SetAttribute("Modes[]", modes, MxRuntimeStub.QualityGood);
             Start();
-            // The MX stand-in holds single values only: the array arrives as the provider would hand it on.
-            animation.ItemExpression.m_expressionValue = new aaData(new object[] { "a", "b" });
-            animation.ItemExpression.m_expressionValueChanged = true;
-            animation.Evaluate();
-            animation.Apply();
             Assert.Equal(2, radio.Count);
             Assert.Equal("b", radio.Value);
         }
@@ -306,6 +309,53 @@ namespace Tests.GraphicLibrary
             Assert.True(hide.Execute(m_display, closer, m_form, new Point(15, 45)));
             Tick();
             Assert.True(popup.IsDisposed || !popup.Visible);
+        }
+
+        // Issue 15, item 6: the place, size and stretch settings of a show-symbol animation
+        // come back from the XML form, as the viewer loads a graphic.
+        [Fact]
+        public void AShowSymbolAnimationKeepsItsPlaceAndSizeInXml()
+        {
+            var graphic = new aaSymbolGraphicContainer();
+            var show = (aaShowSymbolAnimation)graphic.AddRectangle(10, 10, 50, 20).Animations.Add(aaAnimationType.ShowSymbol);
+            show.Symbol = "Pump";
+            show.Settings.StretchSymbol = true;
+            show.Settings.RelativeToX = 100;
+            show.Settings.RelativeToY = 120;
+            show.Settings.StartSizePercentage = 50;
+            show.Settings.StartWidth = 500;
+            show.Settings.StartHeight = 300;
+            string file = Path.GetTempFileName();
+            graphic.ExportXML(file);
+            var loaded = new aaSymbolGraphicContainer();
+            loaded.ImportXML(file);
+            File.Delete(file);
+            aaShowPopupInfo settings = Animation<aaShowSymbolAnimation>(loaded[0], aaAnimationType.ShowSymbol).Settings;
+            Assert.True(settings.StretchSymbol);
+            Assert.Equal(new[] { 100, 120, 50, 500, 300 },
+                new[] { settings.RelativeToX, settings.RelativeToY, settings.StartSizePercentage, settings.StartWidth, settings.StartHeight });
+        }
+
+        // Issue 15, item 7: the popup paints the symbol on its background, as the main window
+        // paints its graphic, not black around and between the elements.
+        [Fact]
+        public void AShowSymbolPopupPaintsItsBackground()
+        {
+            var pump = new aaSymbolGraphicContainer();
+            pump.AddRectangle(0, 0, 20, 20);
+            pump.AddRectangle(60, 0, 20, 20);
+            aaShowSymbolAnimationDialog popup = OpenPopup(pump, settings => settings.HasCaption = false);
+            MethodInfo paint = typeof(aaShowSymbolAnimationDialog).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (var image = new Bitmap(popup.ClientSize.Width, popup.ClientSize.Height))
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.Black);
+                paint.Invoke(popup, new object[] { new PaintEventArgs(g, popup.ClientRectangle) });
+                // A new display's default background is white; the symbol sits centred, its two
+                // rectangles left and right of the middle.
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(image.Width / 2, image.Height / 2).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(image.Width - 2, image.Height - 2).ToArgb());
+            }
         }
 
         // Job 6: moving the mouse over an element of the popup shows its tooltip, static or from
