@@ -23,6 +23,8 @@ namespace Viewer
         public static void Main(string[] args)
         {
             string[] values = args.Length > 1 ? args.Skip(1).ToArray() : new string[0];
+            // The tag server's callbacks come from this thread's message loop.
+            TagServer.StartDelivery();
             using (ViewerForm form = new ViewerForm(args.Length > 0 ? args[0] : string.Empty, values))
             {
                 Application.Run(form);

@@ -5,11 +5,13 @@
  * tag table for every node, application and topic. Mapped in by <dllmap> entries; the ts*
  * functions let a test or a host change the table as the server's own clients would.
  *
- * Rules the data provider expects: CAL_CONNECT comes from another thread after wwCliConnect
- * has returned; an advise sends the current value; a poke stores the value, sends the write
- * result, then the change to every advised item of that tag; a disconnect the client asked for
- * sends nothing. A string value travels as a 32-bit address, so it is passed in memory below
- * 2 GB.
+ * As the client library does, every callback reaches a connection on the thread that opened it,
+ * from that thread's message loop: events are queued here and tsDeliver, which a Windows Forms
+ * timer of that thread calls (TagServer.StartDelivery), hands them on. Rules the data provider
+ * expects: CAL_CONNECT comes after wwCliConnect has returned; an advise sends the current value;
+ * a poke stores the value, sends the write result, then the change to every advised item of that
+ * tag; a disconnect the client asked for sends nothing, and drops what was still queued for it.
+ * A string value travels as a 32-bit address, so it is passed in memory below 2 GB.
  */
 #define _GNU_SOURCE
 #include <pthread.h>
@@ -41,14 +43,20 @@ typedef struct {            /* layout of the provider's DataInfo */
 typedef struct { int ItemHandle; } AckNakInfo;
 
 typedef struct { char name[NAME]; int type, kind; char text[TEXT]; short quality; uint64_t filetime; } Tag;
-typedef struct { int used, handle; char node[NAME], app[NAME], topic[NAME]; CallBackProc cb; void *appData; } Conn;
+typedef struct { int used, handle, thread; char node[NAME], app[NAME], topic[NAME]; CallBackProc cb; void *appData; } Conn;
 typedef struct { int used, hConn, hItem, advised; char name[NAME]; } Item;
+
+/* A callback waiting for its connection's thread; a string value waits in text. */
+typedef struct Event { struct Event *next; int hConn, event, thread; CallBackProc cb; void *appData;
+                       DataInfo data; AckNakInfo ack; char text[TEXT]; } Event;
 
 static Tag tags[MAX_TAGS];
 static Conn conns[MAX_CONNS];
 static Item items[MAX_ITEMS];
 static char *lowText;
 static int nextHandle = 1;   /* never reused, so a closed handle reaches no new connection */
+static Event *queue;
+static pthread_mutex_t queueLock = PTHREAD_MUTEX_INITIALIZER;
 
 static void copy(char *to, const char *from, size_t size)
 {
@@ -100,15 +108,31 @@ static char *low_text(void)
     return lowText;
 }
 
+/* Queues the event for the thread that opened the connection; returns it to fill in its data. */
+static Event *post(Conn *c, int event)
+{
+    Event *e = calloc(1, sizeof *e), **last;
+    e->hConn = c->handle;
+    e->event = event;
+    e->thread = c->thread;
+    e->cb = c->cb;
+    e->appData = c->appData;
+    pthread_mutex_lock(&queueLock);
+    for (last = &queue; *last; last = &(*last)->next)
+        ;
+    *last = e;
+    pthread_mutex_unlock(&queueLock);
+    return e;
+}
+
 static void ack(Conn *c, int hConn, int event, int hItem)
 {
-    AckNakInfo info = { hItem };
-    c->cb(hConn, event, &info, c->appData);
+    post(c, event)->ack.ItemHandle = hItem;
 }
 
 static void send_value(Item *it, Tag *t)
 {
-    Conn *c = conn(it->hConn);
+    Event *e = post(conn(it->hConn), CAL_DATACHANGE);
     DataInfo d = { 0 };
     d.ptType = (short)t->type;
     d.hItem = it->hItem;
@@ -119,12 +143,11 @@ static void send_value(Item *it, Tag *t)
         float f = strtof(t->text, NULL);
         memcpy(&d.value, &f, sizeof f);
     } else if (t->type == PT_STRING) {
-        copy(low_text(), t->text, TEXT);
-        d.value = (int)(intptr_t)lowText;
+        copy(e->text, t->text, TEXT);
     } else {
         d.value = (int)strtol(t->text, NULL, 10);
     }
-    c->cb(it->hConn, CAL_DATACHANGE, &d, c->appData);
+    e->data = d;
 }
 
 static void send_change(Tag *t)
@@ -143,19 +166,10 @@ static void drop_items(int hConn)
 
 /* ---- wwclintf.dll ---- */
 
-static void *connected(void *arg)
-{
-    int hConn = (int)(intptr_t)arg;
-    usleep(10000);          /* lets wwCliConnect return and the caller store the handle first */
-    Conn *c = conn(hConn);
-    if (c)
-        c->cb(hConn, CAL_CONNECT, NULL, c->appData);
-    return NULL;
-}
+int GetCurrentThreadId(void);
 
 int wwCliConnect(int type, const char *node, const char *app, const char *topic, void *appData, CallBackProc cb)
 {
-    pthread_t thread;
     for (int i = 0; i < MAX_CONNS; i++) {
         if (!conns[i].used) {
             Conn *c = &conns[i];
@@ -166,8 +180,8 @@ int wwCliConnect(int type, const char *node, const char *app, const char *topic,
             c->cb = cb;
             c->appData = appData;
             c->handle = nextHandle++;
-            if (pthread_create(&thread, NULL, connected, (void *)(intptr_t)c->handle) == 0)
-                pthread_detach(thread);
+            c->thread = GetCurrentThreadId();
+            post(c, CAL_CONNECT);
             return c->handle;
         }
     }
@@ -177,6 +191,15 @@ int wwCliConnect(int type, const char *node, const char *app, const char *topic,
 int wwCliDisconnect(int hConn)
 {
     Conn *c = conn(hConn);
+    pthread_mutex_lock(&queueLock);
+    for (Event **e = &queue, *gone; *e; )
+        if ((*e)->hConn == hConn) {
+            gone = *e;
+            *e = gone->next;
+            free(gone);
+        } else
+            e = &(*e)->next;
+    pthread_mutex_unlock(&queueLock);
     if (!c)
         return 0;
     c->used = 0;
@@ -363,7 +386,34 @@ void tsDropConnections(void)
         if (conns[i].used) {
             conns[i].used = 0;
             drop_items(conns[i].handle);
-            conns[i].cb(conns[i].handle, CAL_DISCONNECT, NULL, conns[i].appData);
+            post(&conns[i], CAL_DISCONNECT);
         }
+    }
+}
+
+/* The calling thread's message loop: hands on, in order, the events queued for the connections
+   this thread opened, including those that the callbacks queue; returns how many. */
+int tsDeliver(void)
+{
+    int thread = GetCurrentThreadId(), n = 0;
+    for (;;) {
+        Event *e, **at;
+        pthread_mutex_lock(&queueLock);
+        for (at = &queue; *at && (*at)->thread != thread; at = &(*at)->next)
+            ;
+        e = *at;
+        if (e)
+            *at = e->next;
+        pthread_mutex_unlock(&queueLock);
+        if (!e)
+            return n;
+        if (e->event == CAL_DATACHANGE && e->data.ptType == PT_STRING) {
+            copy(low_text(), e->text, TEXT);
+            e->data.value = (int)(intptr_t)lowText;
+        }
+        e->cb(e->hConn, e->event, e->event == CAL_DATACHANGE ? (void *)&e->data
+              : e->event == CAL_CONNECT || e->event == CAL_DISCONNECT ? NULL : (void *)&e->ack, e->appData);
+        free(e);
+        n++;
     }
 }

@@ -19,9 +19,10 @@ namespace Tests.DataProviders
             Directory.CreateDirectory(s_appDir);
             File.WriteAllText(Path.Combine(s_appDir, "dde.cfg"),
                 Source("PLC1", @"\\node1\app1", "T1", null, null) + Source("FO1", @"\\n1\a1", "FO1P", @"\\n2\a2", "FO1S")
-                + Source("FO2", @"\\n1\a1", "FO2P", @"\\n2\a2", "FO2S")
+                + Source("FO2", @"\\n1\a1", "FO2P", @"\\n2\a2", "FO2S") + Source("FO4", @"\\n1\a1", "FO4P", @"\\n2\a2", "FO4S")
                 + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO1\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n"
-                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO2\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n");
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO2\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n"
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO4\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 1\r\nFAILBACK DELAY: 3\r\n");
             Environment.SetEnvironmentVariable("Intouch_ApplicationDirectory", s_appDir);
         }
 
@@ -41,6 +42,7 @@ namespace Tests.DataProviders
 
         private IDataProvider NewProvider(bool readOnly = false)
         {
+            TagServer.StartDelivery();
             m_provider = ProviderHost.Load("ElleLix.Visualization.InTouchDataProvider", "ElleLix.Visualization.DataProviders.aaInTouchDataProvider");
             m_provider.Initialize(m_host, m_host, readOnly);
             return m_provider;
@@ -93,6 +95,7 @@ namespace Tests.DataProviders
             Assert.Equal("AB", m_host.Changes.Last(c => c.Key == 16).Value.m_value.String);
 
             TagServer.SetTag("Level6", TagServer.Integer, "11");
+            Assert.True(ProviderHost.Pump(() => m_host.Changes.Last(c => c.Key == 6).Value.m_value.Integer == 11));
             aaVTQ vtq; aaDataStatus status; string description;
             m_provider.GetValue(level, out vtq, out status, out description);
             Assert.Equal(11, vtq.m_value.Integer);
@@ -101,6 +104,7 @@ namespace Tests.DataProviders
             m_host.Changes.Clear();
             m_host.Statuses.Clear();
             TagServer.tsDropConnections();
+            Assert.True(ProviderHost.Pump(() => m_host.Changes.Count == 2));
             Assert.Equal(new[] { 6, 16 }, m_host.Changes.Select(c => c.Key).OrderBy(k => k));
             Assert.All(m_host.Statuses, s => Assert.Equal(aaDataStatusCategory.aaCATEGORY_NO_GOOD, s.Category));
             Assert.True(ProviderHost.Pump(() => m_host.Changes.Any(c => c.Key == 6 && c.Value.m_quality.IsGood)));
@@ -118,7 +122,7 @@ namespace Tests.DataProviders
             Assert.Equal(aaSetDataResult.Succeeded, Write(level, 50));
             Assert.Equal(aaSetDataResult.Succeeded, Write(real, 2.5f));
             Assert.Equal(new[] { "50", "2.5" }, new[] { TagServer.GetTag("Level7"), TagServer.GetTag("Real7") });
-            Assert.Equal(2, m_host.Results.Count(r => r.Category == aaDataStatusCategory.aaCATEGORY_COMM_OK));
+            Assert.True(ProviderHost.Pump(() => m_host.Results.Count(r => r.Category == aaDataStatusCategory.aaCATEGORY_COMM_OK) == 2));
             Assert.Equal(50, m_host.Changes.Last(c => c.Key == 7).Value.m_value.Integer);
         }
 
@@ -176,6 +180,20 @@ namespace Tests.DataProviders
             TagServer.tsDropConnections();
             Assert.True(ProviderHost.Pump(() => Connections("FO2S") == 1));
             Assert.Equal(0, Connections("FO2P"));
+        }
+
+        [Fact]
+        public void LostPrimary_FailsOverToSecondary_ThenBackWhenItsProbeReachesThePrimary()
+        {
+            TagServer.SetTag("X11", TagServer.Integer, "1");
+            NewProvider();
+            Advise("intouch:FO4:X11", 11);
+
+            // The stand-in takes connections again at once: the fail-over monitor's probe finds the
+            // primary back, and the fail-back delay (3 s) lets the reconnect (2 s) reach the secondary first.
+            TagServer.tsDropConnections();
+            Assert.True(ProviderHost.Pump(() => Connections("FO4S") == 1));
+            Assert.True(ProviderHost.Pump(() => Connections("FO4P") == 1 && Connections("FO4S") == 0));
         }
     }
 }

@@ -111,6 +111,7 @@ namespace Tests.GraphicLibrary
 
         private static void UseInTouchApplication()
         {
+            TagServer.StartDelivery();
             if (Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory") == null)
             {
                 Environment.SetEnvironmentVariable("Intouch_ApplicationDirectory", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "intouch-app")).FullName);
