@@ -79,6 +79,29 @@ namespace Tests.QuickScript
             Assert.Throws<ScriptTimeoutException>(() => host.Script("while true endwhile;").Run(host, 50));
         }
 
+        [Theory]
+        [InlineData("A * B")]
+        [InlineData("A / B")]
+        [InlineData("A mod B")]
+        [InlineData("A ** B")]
+        [InlineData("-B")]
+        [InlineData("A & B")]
+        [InlineData("A | B")]
+        [InlineData("A ^ B")]
+        [InlineData("~B")]
+        [InlineData("A shl B")]
+        [InlineData("A shr B")]
+        [InlineData("~(B + 1) * 2")]
+        public void ArithmeticAndBitwiseOperatorsTakeTheWorseQuality(string text)
+        {
+            var host = new Host();
+            host.Tags["A"] = new ValueAndQuality(5, DataQuality.Uncertain);
+            host.Tags["B"] = new ValueAndQuality(1, DataQuality.Bad);
+            IList errors;
+            Assert.Equal(DataQuality.Bad, Host.Expression(text, host, out errors).Evaluate(host).Quality);
+            Assert.Equal(DataQuality.Uncertain, Host.Expression(text.Replace("B", "A"), host, out errors).Evaluate(host).Quality);
+        }
+
         [Fact]
         public void SavedTreesLoadAndRunTheSame()
         {

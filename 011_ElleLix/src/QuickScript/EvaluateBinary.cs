@@ -113,6 +113,43 @@ namespace ElleLix.QuickScript
 
 
     /// <summary>
+    /// An arithmetic or bitwise operator (* / MOD ** &amp; | ^ SHL SHR) through its model delegate, whose
+    /// operands are converted to double or int at call time.
+    /// </summary>
+    [Serializable()]
+    sealed class EvaluateOperator : EvaluateBinary
+    {
+        readonly DelegateSeed DelegateSeed;
+
+        public EvaluateOperator(BinaryReader br)
+            : base(br)
+        {
+            DelegateSeed = new DelegateSeed(br);
+        }
+
+        protected override void SaveFields(BinaryWriter bw)
+        {
+            base.SaveFields(bw);
+            DelegateSeed.Save(bw);
+        }
+
+        public EvaluateOperator(Delegate function, IScriptExpression left, IScriptExpression right)
+            : base(left, right)
+        {
+            DelegateSeed = new DelegateSeed(function.GetType(), function.Method);
+        }
+
+        protected override object Evaluate(object left, object right)
+        {
+            Delegate function = DelegateSeed.Delegate;
+            if (function is Model.MathOperation.MathFunction)
+                return ((Model.MathOperation.MathFunction)function)(QuickConvert.ToDouble(left), QuickConvert.ToDouble(right));
+            return ((Model.Bitwise.BitwiseFunction)function)(QuickConvert.ToInt32(left), QuickConvert.ToInt32(right));
+        }
+    }
+
+
+    /// <summary>
     /// A comparison gives false unless both qualities are acceptable, so a bad input can never make
     /// a condition true. The reported quality is still the worse of the two.
     /// </summary>

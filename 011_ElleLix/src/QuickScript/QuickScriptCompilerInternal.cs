@@ -263,14 +263,13 @@ namespace ElleLix.QuickScript
             if (expression is LogicalNot)
                 return new EvaluateNot(Translate(((Unary)expression).Expression));
             if (expression is Complement)
-                return new EvaluateComplement(Convert(((Unary)expression).Expression, typeof(int)));
+                return new EvaluateOperator(new Bitwise.BitwiseFunction(QuickBits.ExclusiveOr), new EvaluateConstant(-1), Translate(((Unary)expression).Expression));
             if (expression is Negative)
-                return EvaluateFunction.Create(typeof(QuickMath).GetMethod("Multiply"), null,
-                    new IScriptExpression[] { new EvaluateConstant(-1.0), Translate(((Unary)expression).Expression) });
+                return new EvaluateOperator(new MathOperation.MathFunction(QuickMath.Multiply), new EvaluateConstant(-1.0), Translate(((Unary)expression).Expression));
             if (expression is MathOperation)
-                return Function(((MathOperation)expression).Function.Method, (Binary)expression);
+                return new EvaluateOperator(((MathOperation)expression).Function, Translate(((Binary)expression).LeftOperand), Translate(((Binary)expression).RightOperand));
             if (expression is Bitwise)
-                return Function(((Bitwise)expression).Function.Method, (Binary)expression);
+                return new EvaluateOperator(((Bitwise)expression).Function, Translate(((Binary)expression).LeftOperand), Translate(((Binary)expression).RightOperand));
             if (expression is Method)
             {
                 Method method = (Method)expression;
@@ -340,13 +339,6 @@ namespace ElleLix.QuickScript
             if (expression is Box)
                 return Translate(((Unary)expression).Expression);
             return new EvaluateNull();
-        }
-
-        private static IScriptExpression Function(MethodInfo mi, Binary binary)
-        {
-            ParameterInfo[] parameters = mi.GetParameters();
-            return EvaluateFunction.Create(mi, null, new IScriptExpression[] {
-                Convert(binary.LeftOperand, parameters[0].ParameterType), Convert(binary.RightOperand, parameters[1].ParameterType) });
         }
 
         /// <summary>Arguments converted to the parameter types; a params array is gathered.</summary>

@@ -126,6 +126,7 @@ namespace ElleLix.Scripting
         case Id.EvaluateConstructor: exp = new QuickScript.EvaluateConstructor(br); break;
         case Id.EvaluateQuality: exp = new QuickScript.EvaluateQuality(br); break;
         case Id.EvaluateUsable: exp = new QuickScript.EvaluateUsable(br); break;
+        case Id.EvaluateOperator: exp = new QuickScript.EvaluateOperator(br); break;
         default: exp = null; break;
         }
 
@@ -183,7 +184,8 @@ namespace ElleLix.Scripting
       EvaluateField,
       EvaluateConstructor,
       EvaluateQuality,
-      EvaluateUsable
+      EvaluateUsable,
+      EvaluateOperator
     }
   }
 
