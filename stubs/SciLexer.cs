@@ -70,13 +70,13 @@ public static class SciLexer
                 document.StyleColors[wParam] = lParam;
                 return 0;
             case 2129: // SCI_GETCOLUMN
-                return wParam - box.GetFirstCharIndexFromLine(box.GetLineFromCharIndex(wParam));
+                return wParam - box.Text.Substring(0, wParam).LastIndexOf('\n') - 1;
             case 2164: // SCI_POINTXFROMPOSITION
                 return box.GetPositionFromCharIndex(lParam).X;
             case 2165: // SCI_POINTYFROMPOSITION
                 return box.GetPositionFromCharIndex(lParam).Y;
             case 2166: // SCI_LINEFROMPOSITION
-                return box.GetLineFromCharIndex(wParam);
+                return box.Text.Substring(0, wParam).Split('\n').Length - 1;
             case 2167: // SCI_POSITIONFROMLINE
                 return Math.Max(0, box.GetFirstCharIndexFromLine(wParam));
             case 2242: // SCI_SETMARGINWIDTHN

@@ -60,5 +60,37 @@ namespace Tests.QuickScript
                 Assert.Contains(form.Controls.OfType<ListBox>(), list => list.Visible && list.Items.Contains("Length"));
             }
         }
+
+        [Fact]
+        public void EditBoxShowsTheMethodHelpBoxAfterAComma()
+        {
+            using (var form = new Form())
+            {
+                var box = new QuickEditBox { Dock = DockStyle.Fill };
+                form.Controls.Add(box);
+                form.Show();
+                box.Text = "Math.Max(1";
+                box.SelectionStart = box.TextLength;
+                box.SelectedText = ",";
+                Assert.Contains(form.Controls.OfType<ParamsHelperBox>(), helper => helper.Visible);
+            }
+        }
+
+        [Fact]
+        public void EditBoxShowsAnErrorsMessageUnderTheMouse()
+        {
+            using (var form = new Form())
+            {
+                var box = new QuickEditBox { Dock = DockStyle.Fill };
+                form.Controls.Add(box);
+                form.Show();
+                box.Text = "x = 1;\ny = 2 2;";
+                Application.DoEvents();
+                var at = box.GetPositionFromCharIndex(box.Text.LastIndexOf('2'));
+                typeof(Control).GetMethod("OnMouseMove", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(box, new object[] { new MouseEventArgs(MouseButtons.None, 0, at.X + 1, at.Y + 2, 0) });
+                Assert.Contains(form.Controls.OfType<IntelliTip>(), tip => tip.Visible && tip.Text == "Not expecting '2'");
+            }
+        }
     }
 }

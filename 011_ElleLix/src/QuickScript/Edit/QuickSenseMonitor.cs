@@ -205,8 +205,8 @@ namespace ElleLix.QuickScript.Edit
             }
             if (ParamsHelperBox == null)
                 ParamsHelperBox = new ParamsHelperBox();
-            ParamsHelperBox.Initialize(info.MethodName, info.Overloads, info.ParameterIndex, info.HelpFilePath, info.XpathNames);
             Place(ParamsHelperBox, text.Length);
+            ParamsHelperBox.Initialize(info.MethodName, info.Overloads, info.ParameterIndex, info.HelpFilePath, info.XpathNames);
         }
     }
 }
