@@ -5,7 +5,7 @@ using ElleLix.QuickScript;
 
 class QuickSense : MarshalByRefObject
 {
-  protected Parser Parser = new Parser();
+  protected Parser Parser = new Parser { IsScript = true };
 
   /// <summary>
   /// Parses the declarations.

@@ -29,6 +29,21 @@ namespace Tests.QuickScript
         }
 
         [Fact]
+        public void AutoCompleteOffersWhatMayFollowALoopBoundAConditionOrAFirstStatement()
+        {
+            Assert.Contains("Step", Words("for n = 1 to 5 "));
+            Assert.Contains("And", Words("while n < 3 "));
+            Assert.Contains("And", Words("x = s "));
+            Assert.DoesNotContain("If", Words("x = s "));
+        }
+
+        [Fact]
+        public void AutoCompleteListsTheMembersOfASystemTypeByItsShortName()
+        {
+            Assert.Contains("Max", Words("x = Math."));
+        }
+
+        [Fact]
         public void MethodHelpNamesTheMethodItsOverloadsAndTheParameter()
         {
             MethodHelpInfo info = new Parser().GetMethodHelpInfo("x = Math.Max(1, ");

@@ -22,6 +22,8 @@ namespace ElleLix.QuickScript
         private Text Value;
         private readonly ArrayList Stack = new ArrayList();
         private Expression Seed;
+        /// <summary>Set by the editor services: the text is a script's statements, with or without ';'.</summary>
+        public bool IsScript;
 
         public object yyparse(yyInput input)
         {
@@ -29,7 +31,7 @@ namespace ElleLix.QuickScript
             Stack.Clear();
             Seed = null;
             WantExpression = false;
-            bool expressionForm = !HasSemicolon();
+            bool expressionForm = !IsScript && !HasSemicolon();
             Next();
             if (expressionForm && Tok != Token.Eof && Tok != Token.Dim && Tok != Token.If && Tok != Token.For
                 && Tok != Token.While && Tok != Token.Exit)
@@ -114,6 +116,8 @@ namespace ElleLix.QuickScript
 
         private void ParseStatements(IList list, params int[] ends)
         {
+            if (Tok == Token.Eof && Array.IndexOf(ends, Tok) < 0)
+                Fail();
             Push(list);
             while (Array.IndexOf(ends, Tok) < 0)
             {

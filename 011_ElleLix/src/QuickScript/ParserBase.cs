@@ -2219,6 +2219,7 @@ namespace ElleLix.QuickScript
 					return AutoCompleteHash.Values;
 				}
 
+				Type named = Types.GetType(s);
 				foreach (Assembly a in Types.Assemblies)
 				{
 					foreach (Type t in a.GetTypes())
@@ -2227,7 +2228,7 @@ namespace ElleLix.QuickScript
 						{
 							string s3 = t.FullName.ToLower();
 
-							if (s == s3)
+							if (t == named)
 							{
 								type = t;
 								btStatic = true;

@@ -17,7 +17,7 @@ namespace ElleLix.QuickScript.Edit
         public const int KeyWordStyle = 1, StringStyle = 2, NumberStyle = 3, CommentStyle = 4;
 
         private readonly QuickEditBox EditBox;
-        private readonly Parser Parser = new Parser();
+        private readonly Parser Parser = new Parser { IsScript = true };
         private ParamsHelperBox ParamsHelperBox;
         private readonly ListBox AutoCompleteList = new ListBox { Visible = false, Height = 120, Width = 180 };
         private readonly IntelliTip IntelliTip = new IntelliTip { Visible = false, AutoSize = true };
@@ -196,7 +196,7 @@ namespace ElleLix.QuickScript.Edit
         private void ShowMethodHelp()
         {
             string text = EditBox.Text.Substring(0, Math.Min(EditBox.SelectionStart, EditBox.TextLength));
-            MethodHelpInfo info = text.EndsWith("(") || text.EndsWith(",") ? new Parser().GetMethodHelpInfo(text) : null;
+            MethodHelpInfo info = text.EndsWith("(") || text.EndsWith(",") ? new Parser { IsScript = true }.GetMethodHelpInfo(text) : null;
             if (info == null)
             {
                 if (ParamsHelperBox != null)
