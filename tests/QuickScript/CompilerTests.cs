@@ -34,6 +34,16 @@ namespace Tests.QuickScript
         }
 
         [Fact]
+        public void AnAccessNameReferenceIsReadInAnExpression()
+        {
+            var host = new Host();
+            host.Tags["intouch:PRESS:Level"] = new ValueAndQuality(12);
+            IList errors;
+            Assert.Equal(true, Host.Expression("intouch:PRESS:Level > 10", host, out errors).Evaluate(host).Value);
+            Assert.Equal(new[] { "intouch:PRESS:Level" }, host.Names);
+        }
+
+        [Fact]
         public void ScriptWritesTheSumOfAForLoop()
         {
             var host = new Host();

@@ -181,9 +181,11 @@ namespace ElleLix.QuickScript
             return true;
         }
 
+        /// <summary>A word that a ':' continues: galaxy or intouch, and intouch:node (an access name).</summary>
         private static bool IsPrefix(string word)
         {
-            return string.Compare(word, "galaxy", true) == 0 || string.Compare(word, "intouch", true) == 0;
+            return string.Compare(word, "galaxy", true) == 0 || string.Compare(word, "intouch", true) == 0
+                || word.Length > 8 && word.StartsWith("intouch:", StringComparison.OrdinalIgnoreCase) && word.IndexOf(':', 8) < 0;
         }
     }
 
