@@ -356,16 +356,13 @@ namespace Tests.GraphicLibrary
             }
             TagServer.SetTag("Fail3", TagServer.Integer, "0");
             TagServer.SetTag("X3", TagServer.Integer, "1");
-            // An access-name reference (intouch:FO3:X3) as the manager routes it; the script scanner takes one prefix only.
-            int handle;
-            IDataProvider provider;
-            m_manager.m_dataProviderManager.Subscribe("intouch:fo3:x3", string.Empty, 99, out handle, out provider);
-            provider.Activate(handle);
-            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO3P") == 1));
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            ((aaVisibilityAnimation)rectangle.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "intouch:FO3:X3 == 1";
+            Start();
+            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO3P") == 1 && rectangle.Visible));
 
             TagServer.SetTag("Fail3", TagServer.Integer, "1");
             Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO3S") == 1 && TagServer.tsConnections(null, null, "FO3P") == 0));
-            provider.Unsubscribe(handle);
         }
 
         private bool WaitFor(Func<bool> condition)
