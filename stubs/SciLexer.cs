@@ -2,7 +2,7 @@
 // which has no Linux build that can live in a Mono WinForms window. The window stays the plain
 // text box; this class keeps, per window handle, what Scintilla would keep: the style byte of each
 // character (lexer bits and indicator bits), the style definitions, margins and zoom, and answers
-// position questions from the text box's own line and character APIs.
+// position questions from the text box's character APIs, lines (from 0) and columns from its text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
