@@ -2,7 +2,7 @@
 // which has no Linux build that can live in a Mono WinForms window. The window stays the plain
 // text box; this class keeps, per window handle, what Scintilla would keep: the style byte of each
 // character (lexer bits and indicator bits), the style definitions, margins and zoom, and answers
-// position questions from the text box's own line and character APIs.
+// position questions from the text box's character APIs, lines (from 0) and columns from its text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -70,13 +70,13 @@ public static class SciLexer
                 document.StyleColors[wParam] = lParam;
                 return 0;
             case 2129: // SCI_GETCOLUMN
-                return wParam - box.GetFirstCharIndexFromLine(box.GetLineFromCharIndex(wParam));
+                return wParam - box.Text.Substring(0, wParam).LastIndexOf('\n') - 1;
             case 2164: // SCI_POINTXFROMPOSITION
                 return box.GetPositionFromCharIndex(lParam).X;
             case 2165: // SCI_POINTYFROMPOSITION
                 return box.GetPositionFromCharIndex(lParam).Y;
             case 2166: // SCI_LINEFROMPOSITION
-                return box.GetLineFromCharIndex(wParam);
+                return box.Text.Substring(0, wParam).Split('\n').Length - 1;
             case 2167: // SCI_POSITIONFROMLINE
                 return Math.Max(0, box.GetFirstCharIndexFromLine(wParam));
             case 2242: // SCI_SETMARGINWIDTHN

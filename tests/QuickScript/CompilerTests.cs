@@ -34,6 +34,16 @@ namespace Tests.QuickScript
         }
 
         [Fact]
+        public void AnAccessNameReferenceIsReadInAnExpression()
+        {
+            var host = new Host();
+            host.Tags["intouch:PRESS:Level"] = new ValueAndQuality(12);
+            IList errors;
+            Assert.Equal(true, Host.Expression("intouch:PRESS:Level > 10", host, out errors).Evaluate(host).Value);
+            Assert.Equal(new[] { "intouch:PRESS:Level" }, host.Names);
+        }
+
+        [Fact]
         public void ScriptWritesTheSumOfAForLoop()
         {
             var host = new Host();
@@ -77,6 +87,29 @@ namespace Tests.QuickScript
             host.Script("if B then Out.X = 1; endif;").Run(host, 0);
             Assert.Empty(host.Writes);
             Assert.Throws<ScriptTimeoutException>(() => host.Script("while true endwhile;").Run(host, 50));
+        }
+
+        [Theory]
+        [InlineData("A * B")]
+        [InlineData("A / B")]
+        [InlineData("A mod B")]
+        [InlineData("A ** B")]
+        [InlineData("-B")]
+        [InlineData("A & B")]
+        [InlineData("A | B")]
+        [InlineData("A ^ B")]
+        [InlineData("~B")]
+        [InlineData("A shl B")]
+        [InlineData("A shr B")]
+        [InlineData("~(B + 1) * 2")]
+        public void ArithmeticAndBitwiseOperatorsTakeTheWorseQuality(string text)
+        {
+            var host = new Host();
+            host.Tags["A"] = new ValueAndQuality(5, DataQuality.Uncertain);
+            host.Tags["B"] = new ValueAndQuality(1, DataQuality.Bad);
+            IList errors;
+            Assert.Equal(DataQuality.Bad, Host.Expression(text, host, out errors).Evaluate(host).Quality);
+            Assert.Equal(DataQuality.Uncertain, Host.Expression(text.Replace("B", "A"), host, out errors).Evaluate(host).Quality);
         }
 
         [Fact]
