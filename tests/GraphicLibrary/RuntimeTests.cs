@@ -371,20 +371,20 @@ namespace Tests.GraphicLibrary
         {
             UseInTouchApplication();
             string config = Path.Combine(Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory"), "dde.cfg");
-            string fo4 = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: FO4\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: FO4P\r\nSUITELINK: 1\r\n"
-                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: FO4S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
-                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO4\r\nEXPRESSION: 1\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
-            if (!File.Exists(config) || !File.ReadAllText(config).Contains(fo4))
+            string fo5 = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: FO5\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: FO5P\r\nSUITELINK: 1\r\n"
+                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: FO5S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO5\r\nEXPRESSION: 1\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
+            if (!File.Exists(config) || !File.ReadAllText(config).Contains(fo5))
             {
-                File.AppendAllText(config, fo4);
+                File.AppendAllText(config, fo5);
             }
-            TagServer.SetTag("X4", TagServer.Integer, "1");
+            TagServer.SetTag("X5", TagServer.Integer, "1");
             int handle;
             IDataProvider provider;
-            m_manager.m_dataProviderManager.Subscribe("intouch:fo4:x4", string.Empty, 98, out handle, out provider);
+            m_manager.m_dataProviderManager.Subscribe("intouch:fo5:x5", string.Empty, 98, out handle, out provider);
             provider.Activate(handle);
 
-            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO4S") == 1 && TagServer.tsConnections(null, null, "FO4P") == 0));
+            Assert.True(WaitFor(() => TagServer.tsConnections(null, null, "FO5S") == 1 && TagServer.tsConnections(null, null, "FO5P") == 0));
             provider.Unsubscribe(handle);
         }
 

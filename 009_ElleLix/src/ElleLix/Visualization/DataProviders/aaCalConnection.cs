@@ -351,24 +351,7 @@ namespace ElleLix.Visualization.DataProviders
                         // remove quotations
                         string refName = ReferenceName.Trim("\"".ToCharArray());
 
-                        // if it is local connection, then we need find out the tag type to see if it is a modifiable tag with readonly license
-                        if (m_CalManager.m_readOnlyLicense && m_isLocalConnection)
-                        {
-                            try
-                            {
-                                // Only the part before the first '.' is the tag name passed to
-                                // RDBIsIOTag. For "Pump1.Name" that is "Pump1".
-                                string[] pieces = refName.Split(new char[] { '.' });
-                                if (pieces != null && pieces.Length > 0)
-                                {
-                                    sCache.TagType = (rdbTagType)RDBIsIOTag(pieces[0]);
-                                }
-                            }
-                            catch (Exception ex)
-                            {
-                                Logger.LogWarning(string.Format("RDBIsIOTag failed for reference {0}. Error: {1}", refName, ex.ToString()));
-                            }
-                        }
+                        LookUpTagType(sCache, refName);
 
                         // When connected, the reference is only registered here. Values start
                         // flowing after RegisterReference advises it.
@@ -382,6 +365,28 @@ namespace ElleLix.Visualization.DataProviders
             {
                 Logger.LogError(string.Format("Error: '{0}' failed for the following reason: '{1}'", this.GetType().FullName, ex.ToString()));
                 return false;
+            }
+        }
+
+        // if it is local connection, then we need find out the tag type to see if it is a modifiable tag with readonly license
+        private void LookUpTagType(aaSubscriptionCache sCache, string refName)
+        {
+            if (m_CalManager.m_readOnlyLicense && m_isLocalConnection)
+            {
+                try
+                {
+                    // Only the part before the first '.' is the tag name passed to
+                    // RDBIsIOTag. For "Pump1.Name" that is "Pump1".
+                    string[] pieces = refName.Split(new char[] { '.' });
+                    if (pieces != null && pieces.Length > 0)
+                    {
+                        sCache.TagType = (rdbTagType)RDBIsIOTag(pieces[0]);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger.LogWarning(string.Format("RDBIsIOTag failed for reference {0}. Error: {1}", refName, ex.ToString()));
+                }
             }
         }
 
@@ -1061,18 +1066,7 @@ namespace ElleLix.Visualization.DataProviders
                                         {
                                             // remove quotations
                                             string refName = lptemp.ReferenceName.Trim("\"".ToCharArray());
-                                            // the tag type, as SubscribeReference finds it for a reference subscribed while connected
-                                            if (m_CalManager.m_readOnlyLicense && m_isLocalConnection)
-                                            {
-                                                try
-                                                {
-                                                    lptemp.TagType = (rdbTagType)RDBIsIOTag(refName.Split(new char[] { '.' })[0]);
-                                                }
-                                                catch (Exception ex)
-                                                {
-                                                    Logger.LogWarning(string.Format("RDBIsIOTag failed for reference {0}. Error: {1}", refName, ex.ToString()));
-                                                }
-                                            }
+                                            LookUpTagType(lptemp, refName);
                                             CliAdviseEx(m_ConnectionHandle, refName, lptemp.ReferenceOrdinal);
                                         }
                                     }
