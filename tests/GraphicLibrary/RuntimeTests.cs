@@ -118,6 +118,20 @@ namespace Tests.GraphicLibrary
             }
         }
 
+        /// <summary>An access name with a primary and a secondary source that fails over on the expression.</summary>
+        private static void UseFailOverAccessName(string name, string expression)
+        {
+            UseInTouchApplication();
+            string config = Path.Combine(Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory"), "dde.cfg");
+            string source = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: " + name + "\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: " + name + "P\r\nSUITELINK: 1\r\n"
+                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: " + name + "S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: " + name + "\r\nEXPRESSION: " + expression + "\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
+            if (!File.Exists(config) || !File.ReadAllText(config).Contains(source))
+            {
+                File.AppendAllText(config, source); // beside the access names of the provider's own tests
+            }
+        }
+
         [Fact]
         public void AFillColourFollowsTheBreakpoints_AndBadQualityLeavesItAsItIs()
         {
@@ -346,15 +360,7 @@ namespace Tests.GraphicLibrary
         [Fact]
         public void AFailOverExpressionSwitchesItsAccessNameToTheSecondarySource()
         {
-            UseInTouchApplication();
-            string config = Path.Combine(Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory"), "dde.cfg");
-            string fo3 = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: FO3\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: FO3P\r\nSUITELINK: 1\r\n"
-                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: FO3S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
-                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO3\r\nEXPRESSION: Fail3 == 1\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
-            if (!File.Exists(config) || !File.ReadAllText(config).Contains(fo3))
-            {
-                File.AppendAllText(config, fo3); // beside the access names of the provider's own tests
-            }
+            UseFailOverAccessName("FO3", "Fail3 == 1");
             TagServer.SetTag("Fail3", TagServer.Integer, "0");
             TagServer.SetTag("X3", TagServer.Integer, "1");
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
@@ -369,15 +375,7 @@ namespace Tests.GraphicLibrary
         [Fact]
         public void AConstantFailOverExpressionSwitchesItsAccessNameToTheSecondarySource()
         {
-            UseInTouchApplication();
-            string config = Path.Combine(Environment.GetEnvironmentVariable("Intouch_ApplicationDirectory"), "dde.cfg");
-            string fo5 = "BEGIN DDE SOURCE DEFINITION\r\nSOURCE NAME: FO5\r\nPRIMARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n1\\a1\r\nTOPIC NAME: FO5P\r\nSUITELINK: 1\r\n"
-                + "SECONDARY DATA SOURCE\r\nAPPLICATION NAME: \\\\n2\\a2\r\nTOPIC NAME: FO5S\r\nSUITELINK: 1\r\nEND DDE SOURCE DEFINITION\r\n"
-                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO5\r\nEXPRESSION: 1\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n";
-            if (!File.Exists(config) || !File.ReadAllText(config).Contains(fo5))
-            {
-                File.AppendAllText(config, fo5);
-            }
+            UseFailOverAccessName("FO5", "1");
             TagServer.SetTag("X5", TagServer.Integer, "1");
             int handle;
             IDataProvider provider;
