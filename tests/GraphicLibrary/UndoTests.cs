@@ -114,40 +114,7 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
-        public void StringSubstitutionReplacesATextInAnEmbeddedSymbolAndUndoes()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            try
-            {
-                var pump = new aaSymbolGraphicContainer();
-                ((ITextElement)pump.AddText(0, 0, 80, 20)).Text = "Start";
-                File.WriteAllBytes(Path.Combine(folder, "Pump"), pump.Save());
-
-                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
-                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 10, "Pump");
-                var text = (ITextElement)embedded[0];
-                Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { embedded }));
-
-                bool committed;
-                string error;
-                Assert.Equal(0, s.SubstituteStrings(new[] { embedded }, new[] { "Start" }, new[] { "Go" }, out committed, out error));
-                Assert.True(committed);
-                Assert.Equal("Go", text.Text);
-
-                s.UndoManager.Undo();
-                Assert.Equal("Start", text.Text);
-                s.UndoManager.Redo();
-                Assert.Equal("Go", text.Text);
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
-        }
-
-        [Fact]
-        public void StringSubstitutionKeepsToTheSymbolsItIsGiven()
+        public void StringSubstitutionReplacesATextInTheEmbeddedSymbolItIsGivenAndUndoes()
         {
             string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -163,22 +130,28 @@ namespace Tests.GraphicLibrary
                 // Every symbol's text has the same element id in its definition.
                 var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
                 aaEmbeddedSymbol first = s.AddEmbeddedSymbol(10, 10, "Pump");
-                aaEmbeddedSymbol second = s.AddEmbeddedSymbol(10, 40, "Pump");
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 40, "Pump");
                 aaEmbeddedSymbol open = s.AddEmbeddedSymbol(10, 70, "Valve");
+                var text = (ITextElement)embedded[0];
                 Assert.Equal(new[] { "Open" }, s.GetSubstitutableStrings(new[] { open }));
-                Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { second }));
+                Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { embedded }));
 
                 bool committed;
                 string error;
-                Assert.Equal(0, s.SubstituteStrings(new[] { second }, new[] { "Start" }, new[] { "Idle" }, out committed, out error));
-                Assert.Equal("Idle", ((ITextElement)second[0]).Text);
+                Assert.Equal(0, s.SubstituteStrings(new[] { embedded }, new[] { "Start" }, new[] { "Go" }, out committed, out error));
+                Assert.True(committed);
+                Assert.Equal("Go", text.Text);
                 Assert.Equal("Start", ((ITextElement)first[0]).Text);
-                Assert.Equal(new[] { "Idle" }, s.GetSubstitutableStrings(new[] { second }));
+                Assert.Equal(new[] { "Go" }, s.GetSubstitutableStrings(new[] { embedded }));
                 Assert.Equal(new[] { "Start" }, s.GetSubstitutableStrings(new[] { first }));
-
                 var copy = new aaSymbolGraphicContainer();
                 copy.Load(s.Save());
-                Assert.Equal(new[] { "Idle" }, copy.GetSubstitutableStrings(new[] { (aaEmbeddedSymbol)copy[1] }));
+                Assert.Equal(new[] { "Go" }, copy.GetSubstitutableStrings(new[] { (aaEmbeddedSymbol)copy[1] }));
+
+                s.UndoManager.Undo();
+                Assert.Equal("Start", text.Text);
+                s.UndoManager.Redo();
+                Assert.Equal("Go", text.Text);
             }
             finally
             {
