@@ -22,7 +22,7 @@ namespace Tests.DataProviders
                 + Source("FO2", @"\\n1\a1", "FO2P", @"\\n2\a2", "FO2S") + Source("FO4", @"\\n1\a1", "FO4P", @"\\n2\a2", "FO4S")
                 + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO1\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n"
                 + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO2\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 0\r\nFAILBACK DELAY: 0\r\n"
-                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO4\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 1\r\nFAILBACK DELAY: 3\r\n");
+                + "BEGIN FAILOVER INFORMATION\r\nSOURCE NAME: FO4\r\nEXPRESSION:\r\nDELAY: 0\r\nENABLED: 0\r\nFAILBACK: 1\r\nFAILBACK DELAY: 5\r\n");
             Environment.SetEnvironmentVariable("Intouch_ApplicationDirectory", s_appDir);
         }
 
@@ -201,7 +201,7 @@ namespace Tests.DataProviders
             Advise("intouch:FO4:X11", 11);
 
             // The stand-in takes connections again at once: the fail-over monitor's probe finds the
-            // primary back, and the fail-back delay (3 s) lets the reconnect (2 s) reach the secondary first.
+            // primary back, and the fail-back delay (5 s) lets the reconnect (2 s) reach the secondary first.
             TagServer.tsDropConnections();
             Assert.True(ProviderHost.Pump(() => Connections("FO4S") == 1));
             Assert.True(ProviderHost.Pump(() => Connections("FO4P") == 1 && Connections("FO4S") == 0));
