@@ -175,6 +175,41 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ADeltaExportKeepsAnUntranslatedTextOnceItsElementHasAnimationTexts()
+        {
+            var s = new aaSymbolGraphicContainer();
+            aaLocaleManager locales = s.LocaleManager;
+            locales.PrimaryLCID = 1033;
+            locales.AddLocale(1033);
+            locales.CurrentLCID = 1033;
+            var valve = (ITextElement)s.AddText(0, 0, 80, 20);
+            valve.Text = "Open valve";
+            aaText flow = s.AddText(0, 30, 80, 20);
+            ((ITextElement)flow).Text = "Flow";
+            locales.AddLocale(1036);
+            locales.SwitchLocales(1036, true);
+            valve.Text = "Ouvrir la vanne";
+            locales.SwitchLocales(1033, true);
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                Assert.Equal(1, s.ExportLocalizedXML(file, 1036, true, string.Empty, "Pump", 1, string.Empty, 0));
+                var display = (aaValueDisplayAnimation)((aaGraphicElement)flow).Animations.Add(aaAnimationType.ValueDisplay);
+                display.DataType = aaAnimationDataType.Discrete;
+                display.TrueMessage = "Running";
+                display.FalseMessage = "Stopped";
+                // The text and both messages still wait for their French.
+                Assert.Equal(3, s.ExportLocalizedXML(file, 1036, true, string.Empty, "Pump", 1, string.Empty, 0));
+                Assert.Contains("Flow", File.ReadAllText(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void LanguageNamesAndIdsRoundTripAndAnUnknownIdFallsBackToTheCurrentCulture()
         {
             Assert.Equal("en-US", aaLocaleManager.GetShortLanguageNameFromID(1033));

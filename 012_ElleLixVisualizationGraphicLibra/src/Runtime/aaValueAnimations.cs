@@ -402,6 +402,9 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 texts.SetValue(aaValueDisplayAnimationLocalizedTypes.TrueMessage, m_trueMessage);
                 texts.SetValue(aaValueDisplayAnimationLocalizedTypes.FalseMessage, m_falseMessage);
+                // The other locales get the messages too (as the list animations' texts), so
+                // GetLocalizedElementLocale finds no type missing and copies no primary items over theirs.
+                texts.ConsolidateListItems();
             }
         }
 
