@@ -97,6 +97,25 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AUserInputsMessagesFollowTheLanguage()
+        {
+            ITextElement text;
+            aaSymbolGraphicContainer s = Translated(out text);
+            s.LocaleManager.AddLocale(1036);
+            var input = (aaUserInputAnimation)((aaGraphicElement)text).Animations.Add(aaAnimationType.UserInput);
+            input.DataType = aaAnimationDataType.Discrete;
+            input.Message = "Enter level";
+            input.TrueMessage = "Open";
+            s.LocaleID = 1036;
+            input.Message = "Saisir le niveau";
+            input.TrueMessage = "Ouvert";
+            s.LocaleID = 1033;
+            Assert.Equal("Enter level/Open", input.Message + "/" + input.TrueMessage);
+            s.LocaleID = 1036;
+            Assert.Equal("Saisir le niveau/Ouvert", input.Message + "/" + input.TrueMessage);
+        }
+
+        [Fact]
         public void LocaleSwitchesAndConfiguredLocalesUndoThroughTheUndoManager()
         {
             ITextElement text;

@@ -636,5 +636,36 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_minimum = double.Parse(ReadText(node, "Minimum", m_minimum.ToString("R", CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
             m_maximum = double.Parse(ReadText(node, "Maximum", m_maximum.ToString("R", CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
         }
+
+        /// <summary>The messages and the prompt, under the user input's own keys.</summary>
+        internal override void GetLocalizedText(aaLocalizedElementLocale translationItem)
+        {
+            aaUserInputAnimationLocalizations texts = translationItem != null ? translationItem[LocalizedType] as aaUserInputAnimationLocalizations : null;
+            if (texts != null && HasLocalizableText)
+            {
+                texts.SetValue(aaUserInputAnimationLocalizedTypes.TrueMessage, m_trueMessage);
+                texts.SetValue(aaUserInputAnimationLocalizedTypes.FalseMessage, m_falseMessage);
+                texts.SetValue(aaUserInputAnimationLocalizedTypes.Message, m_message);
+                texts.ConsolidateListItems();
+            }
+        }
+
+        internal override void SetLocalizedText(aaLocalizedElementLocale translationItem)
+        {
+            aaUserInputAnimationLocalizations texts = translationItem != null ? translationItem[LocalizedType] as aaUserInputAnimationLocalizations : null;
+            if (texts != null)
+            {
+                m_trueMessage = LocalizedText(texts, aaUserInputAnimationLocalizedTypes.TrueMessage, m_trueMessage);
+                m_falseMessage = LocalizedText(texts, aaUserInputAnimationLocalizedTypes.FalseMessage, m_falseMessage);
+                m_message = LocalizedText(texts, aaUserInputAnimationLocalizedTypes.Message, m_message);
+                UpdateText();
+            }
+        }
+
+        private static string LocalizedText(aaUserInputAnimationLocalizations texts, aaUserInputAnimationLocalizedTypes key, string current)
+        {
+            aaStringType text = texts.GetValue(key) as aaStringType;
+            return text != null ? text.Value : current;
+        }
     }
 }
