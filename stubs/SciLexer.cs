@@ -52,8 +52,8 @@ public static class SciLexer
         {
             case 2010: // SCI_GETSTYLEAT
                 return wParam >= 0 && wParam < document.Styles.Length ? document.Styles[wParam] : 0;
-            case 2022: // SCI_POSITIONFROMPOINT
-                return box.GetCharIndexFromPosition(new Point(wParam, lParam));
+            case 2022: // SCI_POSITIONFROMPOINT (Mono answers -1 in an empty box; Scintilla, 0)
+                return Math.Max(0, box.GetCharIndexFromPosition(new Point(wParam, lParam)));
             case 2032: // SCI_STARTSTYLING
                 document.StylingPosition = wParam;
                 document.StylingMask = lParam;

@@ -92,5 +92,19 @@ namespace Tests.QuickScript
                 Assert.Contains(form.Controls.OfType<IntelliTip>(), tip => tip.Visible && tip.Text == "Not expecting '2'");
             }
         }
+
+        [Fact]
+        public void EditBoxTakesTheMouseWhileEmpty()
+        {
+            using (var form = new Form())
+            {
+                var box = new QuickEditBox { Dock = DockStyle.Fill };
+                form.Controls.Add(box);
+                form.Show();
+                typeof(Control).GetMethod("OnMouseMove", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(box, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, 0) });
+                Assert.DoesNotContain(form.Controls.OfType<IntelliTip>(), tip => tip.Visible);
+            }
+        }
     }
 }
