@@ -41,7 +41,7 @@ namespace Viewer
         internal readonly MxRuntimeStub m_mxRuntime = new MxRuntimeStub();
         internal readonly aaDataSubscriptionManager m_subscriptionManager;
         internal readonly aaDisplayGraphicContainer m_display;
-        internal readonly ToolTip m_toolTip = new ToolTip();
+        internal readonly ToolTip m_toolTip = new ToolTip { ShowAlways = true };
 
         public ViewerForm(string file, string[] values)
         {

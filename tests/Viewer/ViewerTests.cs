@@ -55,6 +55,7 @@ namespace Tests.Viewer
             graphic.ExportXML(file);
             MethodInfo mouseMove = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
             string tooltip = null;
+            bool showAlways = false;
             DateTime end = DateTime.Now.AddSeconds(10);
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += delegate
@@ -62,6 +63,7 @@ namespace Tests.Viewer
                 ViewerForm form = Application.OpenForms.OfType<ViewerForm>().First();
                 mouseMove.Invoke(form, new object[] { new MouseEventArgs(MouseButtons.None, 0, 20, 20, 0) });
                 tooltip = form.m_toolTip.GetToolTip(form);
+                showAlways = form.m_toolTip.ShowAlways; // the viewer's window is not the active one under Xvfb
                 if (tooltip == "Pump 1" || DateTime.Now > end)
                 {
                     timer.Stop();
@@ -79,6 +81,7 @@ namespace Tests.Viewer
             }
 
             Assert.Equal("Pump 1", tooltip);
+            Assert.True(showAlways);
         }
     }
 }
