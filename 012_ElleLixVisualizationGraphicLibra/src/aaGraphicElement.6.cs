@@ -109,7 +109,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (this is IFontElement)
             {
                 IFontElement iFontElement = this as IFontElement;
-                aaLocaleManager localeManager = rootContainer.LocaleManager;
+                aaLocaleManager localeManager = LocaleManager;
 
                 if (localeManager != null)
                 {

@@ -8,7 +8,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         private aaGraphicVersion() { }
 
         //Increment this value every time the graphic file format changes!
-        public static readonly uint LatestVersion = 203;
+        public static readonly uint LatestVersion = 204;
 
         // Versions at which a format change happened, named by their number; loaders compare the
         // stored version against them.

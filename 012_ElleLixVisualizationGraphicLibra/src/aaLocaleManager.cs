@@ -778,7 +778,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                         elemId = graphicElement.m_duplicateIDFixup_NEW_ElementID;
                     }
 
-                    if ((m_parentContainer != graphicElement) || (elemId == BASE_CONTAINER_ELEMENT_ID))
+                    // The elements inside a symbol are in the symbol's own manager.
+                    if (((m_parentContainer != graphicElement) || (elemId == BASE_CONTAINER_ELEMENT_ID))
+                        && graphicElement.ParentSymbolContainer == m_parentContainer as aaEmbeddedSymbol)
                     {
                         if (graphicElement.HasLocalizableText)
                         {

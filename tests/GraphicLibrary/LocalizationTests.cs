@@ -97,6 +97,68 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void EmbeddedSymbolsShowTheirTextsInTheGraphicsLanguageAlsoAfterASaveAndLoad()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string mono = System.Drawing.FontFamily.GenericMonospace.Name;
+            try
+            {
+                // "Open" is translated into French, "Shut" is not.
+                var valve = new aaSymbolGraphicContainer();
+                valve.LocaleManager.PrimaryLCID = 1033;
+                valve.LocaleManager.AddLocale(1033);
+                valve.LocaleManager.CurrentLCID = 1033;
+                ITextElement open = valve.AddText(0, 0, 80, 20);
+                open.Text = "Open";
+                ((ITextElement)valve.AddText(0, 30, 80, 20)).Text = "Shut";
+                valve.LocaleManager.AddLocale(1036);
+                valve.LocaleManager.SetDefaultFont(1036, mono);
+                valve.LocaleManager.SwitchLocales(1036, true);
+                open.Text = "Ouvrir";
+                valve.LocaleManager.SwitchLocales(1033, true);
+                File.WriteAllBytes(Path.Combine(folder, "Valve"), valve.Save());
+
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                s.LocaleManager.PrimaryLCID = 1033;
+                s.LocaleManager.AddLocale(1033);
+                s.LocaleManager.CurrentLCID = 1033;
+                s.LocaleManager.AddLocale(1036);
+                s.LocaleManager.SetDefaultFont(1036, mono);
+                aaEmbeddedSymbol first = s.AddEmbeddedSymbol(10, 10, "Valve");
+                aaEmbeddedSymbol second = s.AddEmbeddedSymbol(10, 70, "Valve");
+                s.LocaleID = 1036;
+                Assert.Equal("Ouvrir", ((ITextElement)first[0]).Text);
+                Assert.Equal("Ouvrir", ((ITextElement)second[0]).Text);
+                // Translated by a substitution, "Shut" takes the locale's default font.
+                bool committed;
+                string error;
+                Assert.Equal(0, s.SubstituteStrings(new[] { first }, new[] { "Shut" }, new[] { "Fermer" }, out committed, out error));
+                Assert.Equal(mono, ((IFontElement)first[1]).Font.Name);
+                s.LocaleID = 1033;
+                Assert.Equal("Open", ((ITextElement)second[0]).Text);
+
+                var running = new aaSymbolGraphicContainer(null, null, aaDesignMode.Runtime, null);
+                running.Load(s.Save());
+                running.LocaleID = 1036;
+                var loaded = (aaText)((aaEmbeddedSymbol)running[1])[0];
+                Assert.Equal("Ouvrir", loaded.Text);
+                Assert.Equal(mono, loaded.Font.Name);
+
+                string file = Path.Combine(folder, "Graphic.xml");
+                s.ExportXML(file);
+                var imported = new aaSymbolGraphicContainer();
+                imported.ImportXML(file);
+                imported.LocaleID = 1036;
+                Assert.Equal("Ouvrir", ((ITextElement)((aaEmbeddedSymbol)imported[1])[0]).Text);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void LocaleSwitchesAndConfiguredLocalesUndoThroughTheUndoManager()
         {
             ITextElement text;

@@ -72,7 +72,7 @@ namespace Tests.GraphicLibrary
             s.AddCurve(new[] { new PointF(0, 0), new PointF(20, 10), new PointF(40, 0) });
             byte[] bytes = s.Save();
             Assert.Equal(0x32, bytes[0]);
-            Assert.Equal(203u, BitConverter.ToUInt32(bytes, 1));
+            Assert.Equal(204u, BitConverter.ToUInt32(bytes, 1));
 
             var t = new aaSymbolGraphicContainer();
             t.Load(bytes);
@@ -86,7 +86,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal(r.BoundingRect, clone.BoundingRect);
 
             byte[] newer = (byte[])bytes.Clone();
-            BitConverter.GetBytes(204u).CopyTo(newer, 1);
+            BitConverter.GetBytes(205u).CopyTo(newer, 1);
             var u = new aaSymbolGraphicContainer();
             u.Load(newer);
             Assert.Equal(0, u.Count);
@@ -109,7 +109,7 @@ namespace Tests.GraphicLibrary
                 var doc = new XmlDocument();
                 doc.Load(file);
                 Assert.Equal("aa:Symbol", doc.DocumentElement.Name);
-                Assert.Equal("203", doc.DocumentElement.GetAttribute("GraphicVersion"));
+                Assert.Equal("204", doc.DocumentElement.GetAttribute("GraphicVersion"));
                 Assert.Equal(2, doc.DocumentElement["GraphicElements"].ChildNodes.Count);
                 using (var validator = new aaXmlValidator())
                     Assert.Equal(0, validator.Validate(file));

@@ -213,6 +213,19 @@ namespace ElleLix.Visualization.GraphicLibrary
                 // disposed here, as their parent container.
                 if (m_container != null)
                     SetParentContainer(elements, m_container);
+                // The symbol keeps the definition's locale data, every locale of it (a definition
+                // loaded for design reads only one): the locale section that Save(Stream) writes.
+                stream.Position = 0;
+                BinaryReader r = new BinaryReader(stream);
+                uint version = aaGraphicVersion.Load(r);
+                if (version >= 130u)
+                    r.ReadBoolean();
+                if (version >= 121u && version <= aaGraphicVersion.LatestVersion)
+                {
+                    stream.Position = r.ReadInt64();
+                    if (r.ReadBoolean())
+                        LoadLocales(r, version);
+                }
             }
             m_loadState = m_graphicElementList.Count == 0 ? aaEmbeddedSymbolLoadState.SymbolLoadedEmpty : aaEmbeddedSymbolLoadState.SymbolLoaded;
             if (m_graphicElementList.Count > 0)
@@ -255,9 +268,18 @@ namespace ElleLix.Visualization.GraphicLibrary
             return false;
         }
 
+        /// <summary>Takes the symbol's locale data in place of what its manager holds.</summary>
+        private void LoadLocales(BinaryReader r, uint graphicVersion)
+        {
+            m_localeManager.Clear();
+            m_localeManager.m_mapElementsToTranslationsComplete = false;
+            m_localeManager.Load(r, graphicVersion);
+            m_localeManager.MapElementsToTranslations();
+        }
+
         /// <summary>
         /// Binary layout after the element data: reference, location, anchor, the flags, the
-        /// children's base bounds, then the children.
+        /// children's base bounds, the children, then (from version 204) the symbol's locale data.
         /// </summary>
         public override void Save(BinaryWriter w)
         {
@@ -273,6 +295,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             w.Write(m_childBaseBounds.Width);
             w.Write(m_childBaseBounds.Height);
             SaveChildElements(w);
+            m_localeManager.Save(w);
         }
 
         internal override void Load(BinaryReader r, uint graphicVersion)
@@ -288,6 +311,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_touchLinkConfigured = r.ReadBoolean();
                 m_childBaseBounds = new aaRectangleStruct(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
                 LoadChildElements(r, graphicVersion);
+                if (graphicVersion >= 204u)
+                    LoadLocales(r, graphicVersion);
                 m_localeManager.MapElementsToTranslations();
                 m_loadState = m_graphicElementList.Count == 0 ? aaEmbeddedSymbolLoadState.SymbolLoadedEmpty : aaEmbeddedSymbolLoadState.SymbolLoaded;
             }
@@ -309,9 +334,16 @@ namespace ElleLix.Visualization.GraphicLibrary
             SetXmlAttribute(doc, node, m_xmlAttr_TouchLink, m_touchLinkConfigured.ToString());
             base.Save(doc, node, eFormat);
             SetXmlAttribute(doc, node, m_xmlAttr_ChildBaseBounds, FloatsToString(new float[] { m_childBaseBounds.X, m_childBaseBounds.Y, m_childBaseBounds.Width, m_childBaseBounds.Height }));
+            // The locale data in its binary form.
+            using (MemoryStream ms = new MemoryStream())
+            {
+                m_localeManager.Save(new BinaryWriter(ms));
+                node.AppendChild(doc.CreateElement(m_xmlElement_Locales)).InnerText = Convert.ToBase64String(ms.ToArray());
+            }
         }
 
         private const string m_xmlAttr_ChildBaseBounds = "ChildBaseBounds";
+        private const string m_xmlElement_Locales = "Locales";
 
         public override void Load(XmlNode node, uint graphicVersion)
         {
@@ -335,6 +367,9 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             else
                 m_childBaseBounds = ChildBoundingRect;
+            XmlNode locales = node.SelectSingleNode(m_xmlElement_Locales);
+            if (locales != null)
+                LoadLocales(new BinaryReader(new MemoryStream(Convert.FromBase64String(locales.InnerText))), graphicVersion);
             m_localeManager.MapElementsToTranslations();
             m_loadState = m_graphicElementList.Count == 0 ? aaEmbeddedSymbolLoadState.SymbolLoadedEmpty : aaEmbeddedSymbolLoadState.SymbolLoaded;
         }
