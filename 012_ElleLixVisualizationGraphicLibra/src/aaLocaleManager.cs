@@ -1650,7 +1650,8 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                 foreach (aaGraphicElement element in graphicElementList)
                 {
-                    if (graphicElement != null)
+                    // The elements inside a symbol are in the symbol's own manager, asked below.
+                    if (element.ParentSymbolContainer == m_parentContainer as aaEmbeddedSymbol)
                     {
                         localizedElement = this[element.ElementID] as aaLocalizedElement;
                         if (localizedElement != null)
@@ -1680,6 +1681,11 @@ namespace ElleLix.Visualization.GraphicLibrary
                             {
                                 symbolLM.GetSubstitutableStrings(localizedElementLocale, localeID, stringList);
                             }
+                        }
+
+                        if (element is aaEmbeddedSymbol)
+                        {
+                            element.LocaleManager.GetSubstitutableStrings(element, localeID, stringList);
                         }
                     }
                 }

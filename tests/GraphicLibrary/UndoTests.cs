@@ -160,6 +160,36 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void StringSubstitutionReachesASymbolInsideTheSymbolItIsGiven()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var lamp = new aaSymbolGraphicContainer();
+                ((ITextElement)lamp.AddText(0, 0, 80, 20)).Text = "Idle";
+                File.WriteAllBytes(Path.Combine(folder, "Lamp"), lamp.Save());
+                var face = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                ((ITextElement)face.AddText(0, 0, 80, 20)).Text = "Pump";
+                face.AddEmbeddedSymbol(0, 30, "Lamp");
+                File.WriteAllBytes(Path.Combine(folder, "PumpFace"), face.Save());
+
+                // "Pump" and "Idle" have the same element id, each in its own symbol.
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                aaEmbeddedSymbol pumpFace = s.AddEmbeddedSymbol(10, 10, "PumpFace");
+                bool committed;
+                string error;
+                Assert.Equal(0, s.SubstituteStrings(new[] { pumpFace }, new[] { "idle", "pump" }, new[] { "Running", "Feed pump" }, out committed, out error));
+                Assert.Equal("Feed pump", ((ITextElement)pumpFace[0]).Text);
+                Assert.Equal("Running", ((ITextElement)((aaEmbeddedSymbol)pumpFace[1])[0]).Text);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void TagSubstitutionRenamesAReferenceInAnEmbeddedSymbolAndUndoes()
         {
             string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
