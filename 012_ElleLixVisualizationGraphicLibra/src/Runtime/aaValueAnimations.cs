@@ -416,17 +416,16 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 return;
             }
-            aaStringType trueText = texts.GetValue(aaValueDisplayAnimationLocalizedTypes.TrueMessage) as aaStringType;
-            aaStringType falseText = texts.GetValue(aaValueDisplayAnimationLocalizedTypes.FalseMessage) as aaStringType;
-            if (trueText != null)
-            {
-                m_trueMessage = trueText.Value;
-            }
-            if (falseText != null)
-            {
-                m_falseMessage = falseText.Value;
-            }
+            m_trueMessage = LocalizedText(texts, aaValueDisplayAnimationLocalizedTypes.TrueMessage, m_trueMessage);
+            m_falseMessage = LocalizedText(texts, aaValueDisplayAnimationLocalizedTypes.FalseMessage, m_falseMessage);
             UpdateText();
+        }
+
+        /// <summary>The text stored under the key, or the current text when none is.</summary>
+        internal static string LocalizedText<K>(aaLocaleItemMultiValue<K, byte, aaByteType> texts, K key, string current)
+        {
+            aaStringType text = texts.GetValue(key) as aaStringType;
+            return text != null ? text.Value : current;
         }
         #endregion
     }
@@ -660,12 +659,6 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_message = LocalizedText(texts, aaUserInputAnimationLocalizedTypes.Message, m_message);
                 UpdateText();
             }
-        }
-
-        private static string LocalizedText(aaUserInputAnimationLocalizations texts, aaUserInputAnimationLocalizedTypes key, string current)
-        {
-            aaStringType text = texts.GetValue(key) as aaStringType;
-            return text != null ? text.Value : current;
         }
     }
 }
