@@ -224,38 +224,57 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
-        public void ALocaleFontThatATextTakesDuringASubstitutionIsRecordedAndUndone()
+        public void UndoingASubstitutionThatGaveATextItsLocaleFontBringsBackTheTextAndFont()
         {
-            var s = new aaSymbolGraphicContainer();
-            aaLocaleManager locales = s.LocaleManager;
-            locales.PrimaryLCID = 1033;
-            locales.AddLocale(1033);
-            locales.CurrentLCID = 1033;
-            locales.SetDefaultFont(1033, "DejaVu Sans");
-            aaText text = s.AddText(0, 0, 80, 20);
-            ((ITextElement)text).Text = "Start";
-            locales.AddLocale(1031);
-            locales.SetDefaultFont(1031, "DejaVu Serif");
-            s.LocaleID = 1031;
-            string before = ((IFontElement)text).Font.Name;
+            string folder = Path.Combine(Path.GetTempPath(), "glc-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                Action<aaLocaleManager> locales = m =>
+                {
+                    m.PrimaryLCID = 1033;
+                    m.AddLocale(1033);
+                    m.CurrentLCID = 1033;
+                    m.SetDefaultFont(1033, "DejaVu Sans");
+                    m.AddLocale(1036);
+                    m.SetDefaultFont(1036, "DejaVu Serif Condensed");
+                };
+                var label = new aaSymbolGraphicContainer();
+                locales(label.LocaleManager);
+                ((ITextElement)label.AddText(0, 0, 80, 20)).Text = "Filling";
+                File.WriteAllBytes(Path.Combine(folder, "Label"), label.Save());
 
-            // What a string substitution does to the element: the text takes the locale's font,
-            // and the element records the primary-translation, position and text style changes.
-            text.m_applyingSS = true;
-            s.SuspendPropertyChangeEvents();
-            text.UpdateDefaultFont(text.BaseRect);
-            s.ResumePropertyChangeEvents();
-            text.m_applyingSS = false;
-            string german = ((IFontElement)text).Font.Name;
-            Assert.NotEqual(before, german);
-            Assert.Equal(3, s.UndoManager.UndoCount);
+                var s = new aaSymbolGraphicContainer(new aaGraphicContainerHost(folder), null, aaDesignMode.Design, null);
+                locales(s.LocaleManager);
+                aaEmbeddedSymbol embedded = s.AddEmbeddedSymbol(10, 10, "Label");
+                s.LocaleID = 1036;
+                aaGraphicElement text = embedded[0];
+                string before = ((IFontElement)text).Font.Name;
+                int start = s.UndoManager.UndoCount;
 
-            while (s.UndoManager.CanUndo)
-                s.UndoManager.Undo();
-            Assert.Equal(before, ((IFontElement)text).Font.Name);
-            while (s.UndoManager.CanRedo)
-                s.UndoManager.Redo();
-            Assert.Equal(german, ((IFontElement)text).Font.Name);
+                // An editor suspends property-change events around a bulk edit.
+                bool committed;
+                string error;
+                s.SuspendPropertyChangeEvents();
+                Assert.Equal(0, s.SubstituteStrings(new[] { embedded }, new[] { "filling" }, new[] { "Remplissage" }, out committed, out error));
+                s.ResumePropertyChangeEvents();
+                string french = ((IFontElement)text).Font.Name;
+                Assert.NotEqual(before, french);
+                Assert.Equal(start + 4, s.UndoManager.UndoCount);
+
+                while (s.UndoManager.UndoCount > start)
+                    s.UndoManager.Undo();
+                Assert.Equal("Filling", ((ITextElement)text).Text);
+                Assert.Equal(before, ((IFontElement)text).Font.Name);
+                while (s.UndoManager.CanRedo)
+                    s.UndoManager.Redo();
+                Assert.Equal("Remplissage", ((ITextElement)text).Text);
+                Assert.Equal(french, ((IFontElement)text).Font.Name);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

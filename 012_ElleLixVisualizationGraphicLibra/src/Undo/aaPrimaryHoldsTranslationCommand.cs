@@ -4,8 +4,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 {
     /// <summary>
     /// Undo unit for a change of which locale column holds an element's translations. It keeps a
-    /// copy of the element's translations as they were; running it puts that copy back into the
-    /// locale manager, shows it again when the locale is the current one, and queues the reverse.
+    /// copy of the element's translations as they were; running it puts that copy's font back into
+    /// the locale, held by the primary column (a text changed since then is left to its own undo
+    /// unit), shows it again when the locale is the current one, and queues the reverse.
     /// </summary>
     internal class aaPrimaryHoldsTranslationCommand : aaBaseUndoUnit
     {
@@ -68,9 +69,13 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
 
             aaLocalizedElementList current = TakeSnapshot();
-            if (m_snapshot != null)
+            if (m_snapshot != null && current != null)
             {
-                m_localeManager.MergeTranslations(m_snapshot);
+                aaLocalizedElementLocale locale = m_localeManager[m_graphicElement.ElementID][m_lcid];
+                if (locale != null)
+                {
+                    locale.MergeFontTranslations(m_snapshot[0][m_lcid]);
+                }
                 m_snapshot.Clear();
                 m_snapshot.Dispose();
                 m_snapshot = null;
