@@ -58,11 +58,11 @@ namespace ElleLix.Scripting
 
     public void Dispose()
     {
-      // Releases every outstanding reference, not just one. Zeroing the pointer makes a second
+      // Releases the one reference this wrapper owns. Zeroing the pointer makes a second
       // Dispose or the finalizer do nothing.
       if (RawMxValue != IntPtr.Zero)
       {
-        while (Marshal.Release(RawMxValue) > 0) ;
+        Marshal.Release(RawMxValue);
         RawMxValue = IntPtr.Zero;
       }
 
