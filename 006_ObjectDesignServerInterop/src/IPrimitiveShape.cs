@@ -123,8 +123,8 @@ namespace ObjectDesignServerInterop
         void set_RuntimeCLSID([In] ref VBGUID pVal);
 
         /// <summary>
-        /// Reads of FullName come back as a BSTR, while writes send an LPWStr, so the two
-        /// directions use different native string types.
+        /// Reads of FullName come back as a BSTR, and writes send a BSTR, so the two
+        /// directions use the same native string type.
         /// </summary>
         [DispId(1610678287)]
         string FullName
@@ -135,7 +135,7 @@ namespace ObjectDesignServerInterop
 
             [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
             [param: In]
-            [param: MarshalAs(UnmanagedType.LPWStr)]
+            [param: MarshalAs(UnmanagedType.BStr)]
             set;
         }
 
