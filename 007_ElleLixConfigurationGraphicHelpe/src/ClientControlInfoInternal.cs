@@ -59,11 +59,11 @@ namespace ElleLix.Configuration.GraphicHelper
             {
                 // GetSatelliteAssemblies can add to asmLocations, so entries added during this
                 // loop are enumerated inside it; it ends without adding when each satellite path
-                // is already in the list. errorMessage ends up holding the result of the last call
-                // only.
+                // is already in the list. errorMessage keeps the result of the import.
                 foreach (string asmlocation in asmLocations)
                 {
-                    GetSatelliteAssemblies(asmlocation, cultureList, DependentFileSubFolder, asmLocations, out errorMessage);
+                    string satelliteError;
+                    GetSatelliteAssemblies(asmlocation, cultureList, DependentFileSubFolder, asmLocations, out satelliteError);
                 }
             }
         }
@@ -180,7 +180,8 @@ namespace ElleLix.Configuration.GraphicHelper
                 List<string> tempList = new List<string>(asmLocations);
                 foreach (string asmlocation in tempList)
                 {
-                    GetSatelliteAssemblies(asmlocation, cultureList, DependentFileSubFolder, asmLocations, out errorMessage);
+                    string satelliteError;
+                    GetSatelliteAssemblies(asmlocation, cultureList, DependentFileSubFolder, asmLocations, out satelliteError);
                 }
 
                 if (asm != null)

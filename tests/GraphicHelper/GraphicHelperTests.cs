@@ -58,6 +58,27 @@ namespace Tests.GraphicHelper
         }
 
         [Fact]
+        public void ImportOfADllWithAMissingDependencyReportsIt()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "gh-" + Guid.NewGuid().ToString("N")), error, vendor;
+            Directory.CreateDirectory(dir);
+            string dep = Path.Combine(dir, "Dep" + Guid.NewGuid().ToString("N") + ".dll"), file = Path.Combine(dir, "Meters.dll");
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(new[] { "System.dll" }, dep), "public class Base {}").Errors.HasErrors);
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(new[] { "System.dll", dep }, file), "public class Meter : Base {}").Errors.HasErrors);
+            File.Delete(dep);
+            string[] fullNames, names;
+            IMxValue[] thumbnails;
+            List<string> locations, satellites;
+            Type worker = typeof(ClientControlInfoInternal);
+            using (ClientControlInfo info = ClientControlInfo.SetupClientControlInfo(new ClientControlInfo(), "ClientControl AppDomain", file, worker, worker.Assembly.FullName, out error))
+            {
+                info.m_cc.GetClientControlInfos(file, out fullNames, out names, out thumbnails, out locations, out satellites, out vendor, out error);
+            }
+            Assert.Null(names);
+            Assert.Contains("Dependant File does not exist", error);
+        }
+
+        [Fact]
         public void ThumbnailDataIsPngOrNullWithTheError()
         {
             var cc = new ClientControlInfoInternal();
