@@ -736,10 +736,9 @@ namespace ElleLix.Visualization.DataProviders
                     m_Topic = m_accessname.PrimaryDataSource.TopicName;
 
                     m_CurrentDataSource = DATASOURCE.Primary;
-                    // This path only reconnects from the Connected state, unlike the switch to
-                    // secondary, which also accepts ConnectionInProgress. A connection still in
-                    // progress is left to the reconnect timer.
-                    if (m_ConnectionStatus == ConnectionState.Connected)
+                    // Like the switch to secondary, this path reconnects from the Connected and
+                    // ConnectionInProgress states.
+                    if (m_ConnectionStatus == ConnectionState.Connected || m_ConnectionStatus == ConnectionState.ConnectionInProgress)
                     {
                         // disconnect would trigger call back on disconnect event, so we use a m_switchdatasource to handle it
                         // to make it easy we just call internal callback, and loop back to re-connect to the primary data source
