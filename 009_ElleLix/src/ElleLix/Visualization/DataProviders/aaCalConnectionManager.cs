@@ -38,6 +38,7 @@ namespace ElleLix.Visualization.DataProviders
         /// and the timer are both created on first use.
         /// </summary>
         Queue m_IOFunctionToProcess;
+        readonly object m_IOQueueLock = new object();
         Timer m_ProcessIntouchIOFunctionTimer;
 
         // thread id of the thread, which the window is created
@@ -349,17 +350,19 @@ namespace ElleLix.Visualization.DataProviders
                 // Only queues the request and returns true. The change is applied on a later tick
                 // of a 50 ms Windows Forms timer. That tick runs on the thread that created the
                 // timer, which is the thread of the first call.
-                if (m_IOFunctionToProcess == null)
-                {
-                    m_IOFunctionToProcess = new Queue();
-                }
-
                 aaIOParam ioParam = new aaIOParam();
                 ioParam.AccessName = strAccessname;
                 ioParam.NodeName = strNode;
                 ioParam.AppName = strApp;
                 ioParam.TopicName = strTopic;
-                m_IOFunctionToProcess.Enqueue(ioParam);
+                lock (m_IOQueueLock)
+                {
+                    if (m_IOFunctionToProcess == null)
+                    {
+                        m_IOFunctionToProcess = new Queue();
+                    }
+                    m_IOFunctionToProcess.Enqueue(ioParam);
+                }
 
                 if (m_ProcessIntouchIOFunctionTimer == null)
                 {
@@ -392,7 +395,11 @@ namespace ElleLix.Visualization.DataProviders
                 {
                     while (m_IOFunctionToProcess.Count > 0)
                     {
-                        aaIOParam ioParam = m_IOFunctionToProcess.Dequeue() as aaIOParam;
+                        aaIOParam ioParam;
+                        lock (m_IOQueueLock)
+                        {
+                            ioParam = m_IOFunctionToProcess.Dequeue() as aaIOParam;
+                        }
                         if (ioParam != null)
                         {
                             IOSetAccessNameInternal(ioParam.AccessName, ioParam.NodeName, ioParam.AppName, ioParam.TopicName);
