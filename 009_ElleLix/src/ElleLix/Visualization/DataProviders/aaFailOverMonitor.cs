@@ -118,7 +118,7 @@ namespace ElleLix.Visualization.DataProviders
 
         /// <summary>
         /// Each timer is stopped before its handler is removed so no tick fires into a
-        /// half-disposed object. Native connection handles are not closed here.
+        /// half-disposed object. Open native probe connection handles are closed as well.
         /// </summary>
         public void Dispose()
         {
@@ -163,6 +163,16 @@ namespace ElleLix.Visualization.DataProviders
                 m_SwitchOverOnConstantExpression.Tick -= new EventHandler(SwitchOverOnConstantHandler);
                 m_SwitchOverOnConstantExpression.Dispose();
                 m_SwitchOverOnConstantExpression = null;
+            }
+            if (m_ConnectionHandle != 0)
+            {
+                CliDisconnect(m_ConnectionHandle);
+                m_ConnectionHandle = 0;
+            }
+            if (m_SecondaryConnectionHandle != 0)
+            {
+                CliDisconnect(m_SecondaryConnectionHandle);
+                m_SecondaryConnectionHandle = 0;
             }
             GC.SuppressFinalize(this);
         }
