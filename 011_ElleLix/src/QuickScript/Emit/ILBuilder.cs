@@ -113,7 +113,7 @@ namespace ElleLix.QuickScript.Emit
 			if (statement is ExitLoop)
 			{
 				if (LoopStack.Count > 0)
-					Jump((Label)LoopStack.Peek());
+					ILGenerator.Emit(OpCodes.Leave, (Label)LoopStack.Peek());
 			}
 			else if (statement is ElleLix.QuickScript.Digest.Return)
 				ILGenerator.Emit(OpCodes.Ret);
@@ -610,9 +610,9 @@ namespace ElleLix.QuickScript.Emit
 		void EmitInstance(Expression instance, MemberInfo mi)
 		{
 			if (instance is Field)
-				Emit(instance as Field, true);
+				Emit(instance as Field, mi.DeclaringType == instance.Type);
 			else if (instance.Type.IsValueType)
-				if (!(instance is Variable) && !(instance is TemporaryVariable) && !(instance is Property))
+				if (!(instance is Variable) && !(instance is TemporaryVariable) && !(instance is Property) && mi.DeclaringType == instance.Type)
 				{
 					TemporaryDeclaration declaration = new TemporaryDeclaration(instance.Type);
 					Emit(declaration);
