@@ -128,5 +128,20 @@ namespace Tests.QuickScript
             Assert.Equal(new[] { "Out.S=x2.5 0" }, host.Writes);
             Assert.Same(typeof(IScriptExchange).Assembly, ElleLix.QuickScript.AssemblyLoader.Load("ScriptFx, Version=2.0.0.0, Culture=neutral, PublicKeyToken=23106a86e706d0ae"));
         }
+
+        [Fact]
+        public void ASaveThatFailsLeavesTheNextSaveWhole()
+        {
+            var host = new Host();
+            host.Tags["A"] = new ValueAndQuality(2.5);
+            IList errors;
+            IScriptExpression expression = Host.Expression("A * 2 + Math.Max(1, 3)", host, out errors);
+            // A full buffer: the header fits, the node's identifier does not.
+            Assert.Throws<System.NotSupportedException>(() => expression.Save(new System.IO.BinaryWriter(new System.IO.MemoryStream(new byte[6]))));
+            var stream = new System.IO.MemoryStream();
+            expression.Save(new System.IO.BinaryWriter(stream));
+            stream.Position = 0;
+            Assert.Equal(8.0, ExpressionLoader.Load(new System.IO.BinaryReader(stream)).Evaluate(host).Value);
+        }
     }
 }

@@ -38,22 +38,26 @@ namespace ElleLix.QuickScript
             }
 
             //Write out an identifier to the base type, so we know which class was serialized            
-            string idString = this.GetType().Name;
-            // The class name must match an ExpressionLoader.Id member exactly, or Enum.Parse
-            // throws before anything is written for this node.
-            ExpressionLoader.Id idEnum = (ExpressionLoader.Id)Enum.Parse(typeof(ExpressionLoader.Id), idString);
-            bw.Write((int)idEnum);
-
-            //Now write out the actual object
-            this.SaveFields(bw);
-
-
-            // If SaveFields throws, this reset never runs and the flag stays true for later saves
-            // on this thread.
-            if (saveContext)
+            try
             {
-                MyStringWriter.Uninitialize();
-                Serialization.InProgress = false;
+                string idString = this.GetType().Name;
+                // The class name must match an ExpressionLoader.Id member exactly, or Enum.Parse
+                // throws before anything is written for this node.
+                ExpressionLoader.Id idEnum = (ExpressionLoader.Id)Enum.Parse(typeof(ExpressionLoader.Id), idString);
+                bw.Write((int)idEnum);
+
+                //Now write out the actual object
+                this.SaveFields(bw);
+            }
+            finally
+            {
+                // This reset runs even if SaveFields throws, so later saves on this thread
+                // start with the header and string setup again.
+                if (saveContext)
+                {
+                    MyStringWriter.Uninitialize();
+                    Serialization.InProgress = false;
+                }
             }
         }
     }
