@@ -40,8 +40,8 @@ namespace ElleLix.QuickScript
     private StringBuilder StringBuilder;
 
     /// <summary>
-    /// Matches "attribute" followed by optional whitespace and '(' characters. IsMatch is
-    /// unanchored, so it also hits later text in the script.
+    /// Matches "attribute" followed by optional whitespace and '(' characters. The pattern is
+    /// anchored, so on the text from the span start it only matches a span that begins with it.
     /// </summary>
     private static readonly Regex Regex = new Regex(@"^attribute\s*\(*", RegexOptions.IgnoreCase);
 
@@ -202,7 +202,7 @@ namespace ElleLix.QuickScript
       // Skips the span's final character, which the loop stops before.
       ++Column;
       ++Position;
-      // If "attribute" follows the span start but the new name lacks it, the replacement is
+      // If "attribute" begins at the span start but the new name lacks it, the replacement is
       // wrapped as attribute("name").
       if (checkAttribute && !Regex.IsMatch(replacement))
       {
