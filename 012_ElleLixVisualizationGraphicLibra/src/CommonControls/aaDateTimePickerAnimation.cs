@@ -453,7 +453,14 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
             // Comparing first avoids assigning the control an unchanged value.
             if (ctrl.MinDate != m_dateMin)
             {
+                try
+                {
                     ctrl.MinDate = m_dateMin;
+                }
+                catch (Exception e)
+                {
+                    Diagnostics.Logger.LogWarning(e.Message.ToString());
+                }
             }
         }
 
@@ -517,13 +524,14 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 
             // create new XML element
             XmlNode toplevelNode = nodeIn;
-            // The MinTime and MaxTime child elements are written only when a new DateTimePicker
-            // element is created. If the node passed in already is that element, only the base
-            // data is written into it.
+            // A new DateTimePicker element is created unless the node passed in already is that
+            // element. The MinTime and MaxTime child elements are written in either case.
             if (nodeIn.Name != NodeName)
             {
                 toplevelNode = nodeIn.AppendChild(doc.CreateElement(NodeName));
+            }
 
+            {
                 XmlElement node = doc.CreateElement(strMinTime);
                 node.InnerText = m_exprMinTime.ExpressionString;
                 toplevelNode.AppendChild(node);
