@@ -423,7 +423,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 
 			if(m_control!=null)
 			{
-				m_control.Text = r.ReadString();
+				m_control.Text = m_strText = r.ReadString();
 				((TextBoxBase)m_control).Multiline = r.ReadBoolean();
 				((TextBoxBase)m_control).ReadOnly = r.ReadBoolean();
 				((TextBoxBase)m_control).MaxLength = r.ReadInt32();
