@@ -2170,10 +2170,12 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
             // not static list, respect sort order (asc uses normal sort, while desc implies a reversed sort)
             if (m_sortOrder == System.Windows.Forms.SortOrder.Ascending)
                 return compareResult;
-            else if (compareResult != 1)
+            else if (compareResult < 0)
                 return 1;
-            else
+            else if (compareResult > 0)
                 return -1;
+            else
+                return 0;
         }
         #endregion
 
