@@ -420,8 +420,8 @@ namespace ElleLix.Visualization.GraphicLibrary
         }
         /// <summary>
         /// Takes over the source's script instead of copying it. The source's m_script is set to
-        /// null, so the source must not be used or have ScriptText read afterwards. Parameter
-        /// objects are shared, not cloned.
+        /// null, so the source must not be used or have ScriptText read afterwards. Stored
+        /// parameters are copied onto the existing ones by position; extra ones are shared.
         /// </summary>
         public void CopyFrom(ObjectEvent oe)
         {
@@ -432,10 +432,16 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_script = null;
             m_script = oe.m_script;
             oe.m_script = null;
-            m_params.Clear();
-            foreach (ObjectEventParam oep in oe.m_params)
+            while (m_params.Count > oe.m_params.Count)
             {
-                m_params.Add(oep);
+                m_params.RemoveAt(m_params.Count - 1);
+            }
+            for (int i = 0; i < oe.m_params.Count; i++)
+            {
+                if (i < m_params.Count)
+                    m_params[i].CopyFrom(oe.m_params[i]);
+                else
+                    m_params.Add(oe.m_params[i]);
             }
         }
         public override string ToString()
