@@ -645,14 +645,17 @@ namespace ElleLix.Visualization.GraphicLibrary
             aaScript value = new aaScript(aaScriptType.Unknown);
             XmlNode typeTemp = null;
             typeTemp = nodeList[k].Attributes.GetNamedItem(aaActionScript.m_xmlAttribute_Type);
-            // The Type attribute holds the script type as an integer. A missing attribute, or a
-            // type not already in the table, makes this throw.
+            // The Type attribute holds the script type as an integer. A missing attribute makes
+            // this throw.
             aaScriptType scriptType = (aaScriptType)Int32.Parse(typeTemp.Value);
             value.Load(nodeList[k], graphicVersion);
 
             //Remove old script and add the newly loaded script
             aaScript oldScript = m_scripttable[scriptType] as aaScript;
-            oldScript.Dispose();
+            if (oldScript != null)
+            {
+              oldScript.Dispose();
+            }
             m_scripttable.Remove(scriptType);
             m_scripttable.Add(scriptType, value);
           }
@@ -1200,10 +1203,10 @@ namespace ElleLix.Visualization.GraphicLibrary
 
     internal void MouseLeaveTimerEventHandler(object sender, EventArgs e)
     {
-      // A mouse-leave that fires before any hover script ran, while the stored hover period still
-      // equals this script's period, is swallowed and resets the hover bookkeeping. This keeps a
-      // leave script from running for a hover whose own timed script never fired.
-      if ((m_blnMouseOverTimerCalled == false) && (m_nMouseOverTriggerPeriod == m_CurrentMouseLeaveTrigger.TriggerPeriod))
+      // A timed mouse-leave that fires before any hover script ran, while the stored hover period
+      // still equals this script's period, is put off to the timer's next tick and resets the
+      // hover bookkeeping. A leave without a period (a direct call) is never put off.
+      if (sender != null && (m_blnMouseOverTimerCalled == false) && (m_nMouseOverTriggerPeriod == m_CurrentMouseLeaveTrigger.TriggerPeriod))
       {
         m_blnMouseOverTimerCalled = false;
         m_nMouseOverTriggerPeriod = 0;

@@ -528,6 +528,43 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AStartupScriptSurvivesXmlSaveAndLoad()
+        {
+            var symbol = new aaSymbolGraphicContainer();
+            aaRectangle rectangle = symbol.AddRectangle(10, 10, 100, 50);
+            var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+            script.SetScriptText(aaScriptType.OnStartup, "Counter = Tank1.Level * 2;");
+            string file = Path.GetTempFileName();
+            try
+            {
+                symbol.ExportXML(file);
+                var doc = new System.Xml.XmlDocument();
+                doc.Load(file);
+                var fromXml = new aaSymbolGraphicContainer();
+                fromXml.Load(doc.DocumentElement, aaGraphicVersion.LatestVersion);
+                Assert.Equal("Counter = Tank1.Level * 2;", ((aaActionScript)fromXml[0].Animations[aaAnimationType.ActionScript]).GetScriptText(aaScriptType.OnStartup));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void AMouseLeaveScriptWithoutAPeriodRunsEachTimeTheMouseLeaves()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var script = (aaActionScript)rectangle.Animations.Add(aaAnimationType.ActionScript);
+            script.SetScriptText(aaScriptType.OnMouseLeave, "Counter = Counter + 1;");
+            Start();
+            for (int i = 0; i < 3; i++)
+            {
+                script.OnMouseLeave(m_display, rectangle, m_form, new MouseEventArgs(MouseButtons.None, 0, 200, 200, 0));
+            }
+            Assert.Equal(3, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
         public void TheDisplaysOnShowScriptRunsWhenItIsShown()
         {
             m_display.SetScriptText(aaScriptType.OnShow, "Counter = Tank1.Level + 2;");
