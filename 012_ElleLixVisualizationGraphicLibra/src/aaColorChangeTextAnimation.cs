@@ -373,7 +373,7 @@ internal class aaColorChangeTextAnimation: aaColorChangeAnimation
 			w.Write(iCount);
 			for(int ii=0; ii<iCount; ii++)
 			{
-				w.Write(m_breakpointFontsUseDefault[ii]);
+				w.Write(m_breakpointFontsUseDefault != null && m_breakpointFontsUseDefault[ii]);
 			}
 		}            
     }
@@ -427,9 +427,8 @@ internal class aaColorChangeTextAnimation: aaColorChangeAnimation
 		}
 		else if (m_colorChangeType == aaColorChangeType.Analog)
 		{
-			// The analog font block is read only when the base load left m_breakpointCount above
-			// zero, so this must match Save, which writes the counts even when they are zero.
-			if (m_breakpointCount > 0)
+			// The analog font block is always read, to match Save, which writes the counts even
+			// when they are zero.
 			{
 				int iCount = 0;
 				iCount = r.ReadInt32();
@@ -535,11 +534,11 @@ internal class aaColorChangeTextAnimation: aaColorChangeAnimation
 			{
 				XmlElement eleBreakpointFontsUseDefault = doc.CreateElement(m_xmlElement_BreakPointFontsUseDefault);
 				nodeToSave.AppendChild(eleBreakpointFontsUseDefault);
-				int iMax = m_breakpointFontsUseDefault.Length;
+				int iMax = m_breakpointFontsUseDefault != null ? m_breakpointFontsUseDefault.Length : m_breakpointFonts.Length;
 				for (int ii = 0; ii < iMax; ii++)
 				{
 					XmlElement eleUseDefaultFont = doc.CreateElement(m_xmlElement_UseDefaultFont);
-					eleUseDefaultFont.InnerText = m_breakpointFontsUseDefault[ii].ToString();
+					eleUseDefaultFont.InnerText = (m_breakpointFontsUseDefault != null && m_breakpointFontsUseDefault[ii]).ToString();
 					eleBreakpointFontsUseDefault.AppendChild(eleUseDefaultFont);
 				}
 			}

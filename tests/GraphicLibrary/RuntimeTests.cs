@@ -565,6 +565,20 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AnAnalogTextColourWithoutBreakpointsKeepsTheAnimationsAfterItReadable()
+        {
+            var symbol = new aaSymbolGraphicContainer();
+            aaText text = symbol.AddText(10, 10, 100, 20);
+            ((aaColorChangeTextAnimation)text.Animations.Add(aaAnimationType.TextChangeColor)).SetBreakPointsAndColors(0,
+                new aaExpression[0], new aaFillStyle[0], new aaBreakpointOperator[0], new aaFont[0], new bool[0], new bool[0]);
+            ((aaVisibilityAnimation)text.Animations.Add(aaAnimationType.Visibility)).Expression.ExpressionString = "Tank1.Level > 50";
+
+            var loaded = new aaSymbolGraphicContainer();
+            loaded.Load(symbol.Save());
+            Assert.Equal("Tank1.Level > 50", ((aaVisibilityAnimation)loaded[0].Animations[aaAnimationType.Visibility]).Expression.ExpressionString);
+        }
+
+        [Fact]
         public void TheDisplaysOnShowScriptRunsWhenItIsShown()
         {
             m_display.SetScriptText(aaScriptType.OnShow, "Counter = Tank1.Level + 2;");
