@@ -329,7 +329,7 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
 					p_aaExpression.DataSourceValueStatus[p_ordinalPosition] = new aaDataValueStatus();
 					p_aaExpression.DataSourceValueStatus[p_ordinalPosition].Quality.OpcQuality = OpcQualityMask.QualityGood;
 				}
-				p_aaExpression.DataSourceValueStatus[p_ordinalPosition].m_extendedErrors = aaDataValueExtendedErrors.OutOfMemory;
+				p_aaExpression.DataSourceValueStatus[p_ordinalPosition].m_extendedErrors = aaDataValueExtendedErrors.Subscribing;
 			}
 			// Now add the expression as a subscriber of the data.
 			l_subscriptionClient.AddSubscriber(p_aaExpression, p_dataChangeCallback);
@@ -803,14 +803,14 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
 			}
         }
 
-        // This overwrites status slot 0 after every subscribe, including the successful path.
+        // This fills status slot 0 only when no subscribe status was set for it.
         if (p_aaExpression != null && p_aaExpression.DataSourceValueStatus != null)
         {
             if (p_aaExpression.DataSourceValueStatus[0] == null)
             {
                 p_aaExpression.DataSourceValueStatus[0] = new aaDataValueStatus();
+                p_aaExpression.DataSourceValueStatus[0].m_extendedErrors = aaDataValueExtendedErrors.NoSystemConnection;
             }
-            p_aaExpression.DataSourceValueStatus[0].m_extendedErrors = aaDataValueExtendedErrors.NoSystemConnection;
         }
 
         if (p_subscriberClient != null)
@@ -1751,7 +1751,7 @@ internal class aaDataSubscriptionManager : IDisposable, IDataChangeCallback, ILo
           dataItem.Quality = vtq.m_quality;
           dataItem.Status = mxStatus;
           dataItem.Description = description;
-          dataItem.Data.Dispose();
+          if (dataItem.Data != null) dataItem.Data.Dispose();
           dataItem.Data = vtq.m_value as aaData;
         }
         else
