@@ -98,9 +98,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                     }
                 }
                 // The old expression is disposed before the new one replaces it, so a caller must
-                // not keep using the old instance. Setting the same instance again disposes the
-                // expression that is then stored.
-                if ( this.m_expression != null )  // if another action existed, clear it out and replace it.  We loose the old one
+                // not keep using the old instance. Setting the same instance again keeps it
+                // undisposed.
+                if ( this.m_expression != null && !object.ReferenceEquals(this.m_expression, value) )  // if another action existed, clear it out and replace it.  We loose the old one
                     this.m_expression.Dispose();
                 this.m_expression = value;
             }
