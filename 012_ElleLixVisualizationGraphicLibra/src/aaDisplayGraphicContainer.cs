@@ -549,6 +549,19 @@ namespace ElleLix.Visualization.GraphicLibrary
                   // Send Graphic element property changed event
                 OnGraphicElementPropertyValueChanged(this, aaPropertyName.Image, value, m_image);
                 m_image = value;
+                if (m_updateImageStream)
+                {
+                    if (m_imageStream != null)
+                    {
+                        m_imageStream.Dispose();
+                        m_imageStream = null;
+                    }
+                    if (m_image != null)
+                    {
+                        m_imageStream = new MemoryStream();
+                        m_image.Save(m_imageStream, System.Drawing.Imaging.ImageFormat.Png);
+                    }
+                }
                 UpdateBackgroundSettings();
                 RefreshPropertyGrid();
           }   
@@ -686,9 +699,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             if(m_locked)
                 return;
 
-            // The base dimensions are set before the clamping below. Width and height are clamped
-            // to 2000 only in local variables and are not used afterwards.
-            base.SetBaseDimension(left, top, width, height, handle);
+            // Width and height are clamped to 2000 before the base dimensions are set.
 
 			//Width Validation
 			if(width > 2000f)
@@ -701,6 +712,8 @@ namespace ElleLix.Visualization.GraphicLibrary
 			{
 				height = 2000f;
 			}
+
+            base.SetBaseDimension(left, top, width, height, handle);
             
 			//Recalculate bounds
 			RecalculateBounds(false, false);
@@ -950,14 +963,26 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (DesignMode == aaDesignMode.Runtime)
             {
                 // The array has one slot per child element plus one for the container itself at
-                // index 0. Only index 0 is filled here, so the child slots are left at their
-                // default value. At design time the result is null.
+                // index 0; index i holds the status of child i-1. At design time the result is
+                // null.
                 int count = m_graphicElementList.Count + 1;
                 returnData = new aaErrorStatus[count];
 
                 // The symbol
                 returnData[0] = new aaErrorStatus(true);
                 GetStatus(ref returnData[0], false);
+
+                // Symbol physical children
+                for (int i = 1; i < count; i++)
+                {
+                    returnData[i] = new aaErrorStatus(true);
+                    aaGraphicElement element = (m_graphicElementList[i - 1]) as aaGraphicElement;
+                    if (element != null)
+                    {
+                        element.GetStatus(ref returnData[i], false);
+                        element = null;
+                    }
+                }
             }
             return returnData;
             #endregion

@@ -604,5 +604,21 @@ namespace Tests.GraphicLibrary
             Assert.Equal(3, aaGraphicContainer.BreakPath(path).Count);
             Assert.Equal(4, s.Count);
         }
+
+        [Fact]
+        public void ADisplaysBackgroundImageSetInCodeIsSavedWithIt()
+        {
+            var d = new aaDisplayGraphicContainer();
+            using (var bmp = new Bitmap(8, 8))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                    g.Clear(Color.Red);
+                d.Image = bmp;
+                var t = new aaDisplayGraphicContainer();
+                t.Load(d.Save());
+                Assert.NotNull(t.Image);
+                Assert.Equal(Color.Red.ToArgb(), ((Bitmap)t.Image).GetPixel(4, 4).ToArgb());
+            }
+        }
     }
 }
