@@ -1143,7 +1143,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             if(doc == null || node == null)
                 return;
 
-            // NoFill writes nothing to XML, so loading it back leaves the style Undefined.
+            // NoFill writes nothing to XML; loading a node with no fill element gives NoFill.
             switch(m_fillType)
             {
                 case aaFillType.Solid:
@@ -1190,7 +1190,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             XmlNode childNode = null;
 
-            // If no recognized child element is found, the style stays Undefined with no members.
+            // If no recognized child element is found, the style becomes NoFill with no members.
             DisposeFillStyles();
 
             // Checked in this precedence: the first matching child wins, and any later fill
@@ -1230,6 +1230,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_patternFill.Load(childNode, graphicVersion);
                 return;
             }
+
+            m_fillType = aaFillType.NoFill;
         }
 
         #endregion
