@@ -1354,16 +1354,16 @@ namespace ElleLix.Visualization.GraphicLibrary
                 float m_recMax = m_recBottom;
                 if (m_percentMinVertical > 0)
                 {
-                    // m_percentMinVertical is multiplied straight into the height here, as a
-                    // fraction. For example, 0.1 on a height of 102 moves recMin 10.2 units down
+                    // m_percentMinVertical is stored as 0-100 and scaled to a fraction of the
+                    // height. For example, 10 on a height of 102 moves recMin 10.2 units down
                     // from the top.
-                    m_recMin = m_recTop + (m_rect.Height * (float)m_percentMinVertical);
+                    m_recMin = m_recTop + (m_rect.Height * (float)m_percentMinVertical * 0.01f);
                 }
                 if (m_percentMaxVertical > 0)
                 {
                     // m_percentMaxVertical is taken off from the bottom the same way. For example,
-                    // 0.2 on a height of 102 lifts recMax 20.4 units above the bottom.
-                    m_recMax = m_recBottom - (m_rect.Height * (float)m_percentMaxVertical);
+                    // 20 on a height of 102 lifts recMax 20.4 units above the bottom.
+                    m_recMax = m_recBottom - (m_rect.Height * (float)m_percentMaxVertical * 0.01f);
                 }
 
                 // Finishing process
@@ -1513,11 +1513,11 @@ namespace ElleLix.Visualization.GraphicLibrary
                 float m_recMax = m_recRight;
                 if (m_percentMinHorizontal > 0)
                 {
-                    m_recMin = m_recLeft + (m_rect.Width * (float)m_percentMinHorizontal);
+                    m_recMin = m_recLeft + (m_rect.Width * (float)m_percentMinHorizontal * 0.01f);
                 }
                 if (m_percentMaxHorizontal > 0)
                 {
-                    m_recMax = m_recRight - (m_rect.Width * (float)m_percentMaxHorizontal);
+                    m_recMax = m_recRight - (m_rect.Width * (float)m_percentMaxHorizontal * 0.01f);
                 }
 
                 // Finishing process

@@ -620,5 +620,25 @@ namespace Tests.GraphicLibrary
                 Assert.Equal(Color.Red.ToArgb(), ((Bitmap)t.Image).GetPixel(4, 4).ToArgb());
             }
         }
+
+        [Fact]
+        public void AVerticalPercentMinOfTenKeepsTheFillInsideTheShape()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var rect = s.AddRectangle(0, 0, 100, 100);
+            rect.FillStyleData.FillBehavior = aaFillBehavior.Vertical;
+            rect.FillStyleData.VerticalPercentFill = 50;
+            rect.FillStyleData.VerticalPercentMin = 10;
+            Assert.True(rect.FillStyleData.HasPercentFill());
+            using (Region region = rect.FillStyleData.GetFillRegion())
+            using (var bmp = new Bitmap(1, 1))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                RectangleF bounds = region.GetBounds(g);
+                // 102 high once inflated: the lowest 10% (10.2) is always filled, half of the
+                // remaining 91.8 above it.
+                Assert.True(Math.Abs(bounds.Top - 44.9f) < 0.01f && Math.Abs(bounds.Bottom - 101f) < 0.01f, bounds.ToString());
+            }
+        }
     }
 }
