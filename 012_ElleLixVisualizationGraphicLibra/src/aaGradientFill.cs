@@ -1595,6 +1595,10 @@ namespace ElleLix.Visualization.GraphicLibrary
          n = node.SelectSingleNode(m_xmlElement_GradientVariant);
          if (n != null)
             GradientVariant = (aaGradientVariant)Enum.Parse(typeof(aaGradientVariant), n.InnerText, true);
+         // GradientVariant resets the peak to its default, so the stored peak is applied again.
+         n = node.SelectSingleNode(m_xmlNode_PeakPosition);
+         if (n != null)
+            PeakPosition = float.Parse(n.InnerText, System.Globalization.CultureInfo.InvariantCulture);
          x = 0; 
          y = 0;
          n = node.SelectSingleNode(m_xmlElement_FocusScale);

@@ -640,5 +640,32 @@ namespace Tests.GraphicLibrary
                 Assert.True(Math.Abs(bounds.Top - 44.9f) < 0.01f && Math.Abs(bounds.Bottom - 101f) < 0.01f, bounds.ToString());
             }
         }
+
+        [Fact]
+        public void AGradientsPeakSurvivesXmlWhateverTheCulture()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var fill = new aaGradientFill(Color.Red, Color.Blue, aaGradientType.Radial, aaGradientVariant.CenterToEdge);
+            fill.AddGradientStop(new aaGradientStop(new aaColor(Color.White), 1f));
+            fill.PeakPosition = 0.25f;
+            s.AddRectangle(0, 0, 40, 20).FillStyleData.FillStyle = new aaFillStyle(fill);
+            string file = TempFile(".xml");
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                s.ExportXML(file);
+                var t = new aaSymbolGraphicContainer();
+                t.ImportXML(file);
+                aaGradientFill back = t[0].FillStyleData.FillStyle.GradientFill;
+                Assert.Equal(0.25f, back.PeakPosition);
+                Assert.Equal(0.25f, back.GradientStops[1].Offset);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+                File.Delete(file);
+            }
+        }
     }
 }
