@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using ElleLix.Diagnostics;
@@ -246,9 +247,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                 XmlNode childNode = null;
 
                 childNode = doc.CreateElement(m_xmlElement_Offset);
-                // Formatted with the current culture. The load parses with float.Parse in the
-                // current culture, so a round trip assumes the same culture on both sides.
-                childNode.InnerText = m_offset.ToString();
+                // Formatted with the invariant culture so the text reads back the same under any
+                // culture.
+                childNode.InnerText = m_offset.ToString(CultureInfo.InvariantCulture);
                 gradientStopNode.AppendChild(childNode);
 
 
@@ -278,7 +279,15 @@ namespace ElleLix.Visualization.GraphicLibrary
             // A missing Offset element keeps the previous offset.
             if (childNode != null)
             {
-                m_offset = float.Parse(childNode.InnerText);
+                float offset;
+                if (float.TryParse(childNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out offset))
+                {
+                    m_offset = offset;
+                }
+                else
+                {
+                    m_offset = float.Parse(childNode.InnerText);
+                }
             }
 
             childNode = node.SelectSingleNode(m_xmlElement_Color);
