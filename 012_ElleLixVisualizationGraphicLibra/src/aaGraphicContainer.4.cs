@@ -46,7 +46,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                     throw new System.ArgumentException(m_GraphicElementCollectionCopyErrorMsg);
                 }
 
-                this.SuspendListChangeEvents();
+                if (DesignMode == aaDesignMode.Off)
+                    this.SuspendListChangeEvents();
 
                 aaGraphicElement[] graphicElementsInOrder = GetGraphicElementsInZOrder(graphicElementCollection);
 
@@ -605,6 +606,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                     //Move the primary element to the first
                     elementArray[0] = primaryElement;
+                    primaryElementIndex = 0;
                 }
                 else
                 {
@@ -751,6 +753,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                     //Move the primary element to the first
                     elementArray[0] = primaryElement;
+                    primaryElementIndex = 0;
                 }
                 else
                 {
@@ -1147,7 +1150,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
 
             // List change events are suspended only outside design mode, and are resumed under the
-            // same condition after the finally block.
+            // same condition in the finally block.
             if (this.DesignMode == aaDesignMode.Off)
             {
                 //Now ready to suspend list change events and wait until all the elements 
@@ -1397,7 +1400,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                                             // element's localizable elements by position, which
                                             // relies on GetElements returning the same order on
                                             // the copy and on the paste side.
-                                            localeManager.Add(localizableElements[i2], localizedElement, true);
+                                            if (localeManager != null)
+                                                localeManager.Add(localizableElements[i2], localizedElement, true);
                                             localizedElement = null;
                                         }
                                     }
@@ -1418,6 +1422,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                             }
                             else if (newElement != null)
                             {
+                                stream.Position = OuterObjectEndPos;
                                 newElement.Dispose();
                             }
                         }// For each graphic element in clipboard
@@ -1481,12 +1486,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                 {
                     rootSymbolContainer.GraphicLoadMode = aaGraphicLoadMode.Normal;
                 }
-            }
 
-            if (this.DesignMode == aaDesignMode.Off)
-            {
-                //Enable this containers suspended list change events.
-                this.ResumeListChangeEvents(true);
+                if (this.DesignMode == aaDesignMode.Off)
+                {
+                    //Enable this containers suspended list change events.
+                    this.ResumeListChangeEvents(true);
+                }
             }
 
             return (newElements);
