@@ -87,14 +87,14 @@ namespace ElleLix.Visualization.GraphicLibrary
 
 					// Collect our locales.
 					List<int> remoteLocales = new List<int>();
-					for (i = 0; i < localeManager.LocaleCount; i++)
+					for (i = 0; localeManager != null && i < localeManager.LocaleCount; i++)
 					{
 						remoteLocales.Add(localeManager.Locales[i]);
 					}
 
 					// Get the source language, try using the first locale specified
 					// as a very reasonable default.
-					int sourceLCID = localeManager.PrimaryLCID;
+					int sourceLCID = (localeManager != null) ? localeManager.PrimaryLCID : LocaleID;
 					// Every locale id in the header must be read, even though only the first is
 					// kept. The reader has to end up positioned at the animation count.
 					for (i = 0; i < numLocales; i++)
