@@ -452,12 +452,13 @@ namespace ElleLix.Visualization.GraphicLibrary {
             catch (System.Exception ex) {
                 string Msg = string.Format(GeneralSaveErrorMsg, ex.Message);
                 Logger.LogError(GetType().FullName + " (Display): " + Msg);
+                throw;
             }
             finally {
                 w = null;
             }
 
-            // IsModified is cleared even when a save error was only logged above.
+            // IsModified is cleared only when the container was saved without error.
             this.IsModified = false;
         }
 
@@ -537,8 +538,10 @@ namespace ElleLix.Visualization.GraphicLibrary {
                 string Msg = string.Format(GeneralLoadErrorMsg, ex.Message);
                 Logger.LogError(GetType().FullName + " " + Msg);
             }
-            if (DesignMode == aaDesignMode.Design) {
-                this.ResumeListChangeEvents(true);
+            finally {
+                if (DesignMode == aaDesignMode.Design) {
+                    this.ResumeListChangeEvents(true);
+                }
             }
             return false;
         }
@@ -723,6 +726,7 @@ namespace ElleLix.Visualization.GraphicLibrary {
                 } catch (System.Exception e) {
                     string msg = e.Message;
                     Logger.LogError(this.m_visualElementRefernece + " - Load failed when loading child element " + msg);
+                    r.BaseStream.Position = expectedEndPosition;
                     // The failed element is disposed and never added, and the loop carries on with
                     // the next record.
                     if (newElement != null) {
