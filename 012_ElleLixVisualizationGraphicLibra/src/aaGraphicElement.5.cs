@@ -159,9 +159,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                 invalidRect.Inflate(2, 2);
 			}
 
-			// This runs only when no cached shape border exists. On the cached path
-			// m_invalidateRect keeps the value set when the region was built.
-			if ((m_highlightBorder == null) && (bHaloFollowsShape || bShowHalo))
+			// This runs when a rectangle was computed above or no cached shape border exists. On the
+			// cached path m_invalidateRect keeps the value set when the region was built.
+			if ((invalidRect != RectangleF.Empty || m_highlightBorder == null) && (bHaloFollowsShape || bShowHalo))
 			{
 				m_invalidateRect = new aaRectangleStruct(invalidRect);            
 				// The extra 10 on every side gives the repaint margin that both halo styles and
@@ -578,9 +578,15 @@ namespace ElleLix.Visualization.GraphicLibrary
 		{
 			try
 			{
-				using (GraphicsPath widenedPath = GetWidenedPath(lineWeight, border))
+				GraphicsPath widenedPath = GetWidenedPath(lineWeight, border);
+				try
 				{
 					return new Region(widenedPath);
+				}
+				finally
+				{
+					if (widenedPath != null && widenedPath != m_transformedPath)
+						widenedPath.Dispose();
 				}
 			}
 			catch
