@@ -586,7 +586,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 							{
 								//The parent colors should override the element's fill line color.  If the line gradient is used, any
 								//of the parent property settings will invalidate the attribute naming 'LineGradient'.
-								if (m_useParentLineWeight && m_parentLineColor != null)
+								if (m_useParentLineColor && m_parentLineColor != null)
 								{
 									pen.Color = m_parentLineColor.Color;
 								}
