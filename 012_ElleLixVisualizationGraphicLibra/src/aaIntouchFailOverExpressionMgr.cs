@@ -107,9 +107,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                 newFailOverExpression.Dispose();
                 Logger.LogWarning("failed to compile failover expression: " + errorMessage);
             }
-            // Returns true even when compilation fails; the failure is only logged and the monitor
+            // Returns false when compilation fails; the failure is logged and the monitor
             // is left untracked.
-            return true;
+            return compileResult;
         }
 
 
