@@ -546,9 +546,9 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // The hash comes from object identity, so two styles that compare equal can still hash
-            // differently.
-            return base.GetHashCode();
+            // The hash comes from the line pattern and the weight, so two styles that compare
+            // equal always hash the same.
+            return (((int)m_linePattern) * 397) ^ m_weight;
         }
 
         /// <summary>
