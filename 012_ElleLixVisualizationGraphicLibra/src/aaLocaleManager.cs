@@ -345,10 +345,13 @@ namespace ElleLix.Visualization.GraphicLibrary
             Dictionary<int, aaLanguageItem> localeInfo = new Dictionary<int, aaLanguageItem>();
             if (m_configuredLocaleDict != null)
             {
-                localeInfo.Add(m_primaryLCID, m_configuredLocaleDict[m_primaryLCID]);
+                if (m_configuredLocaleDict.ContainsKey(m_primaryLCID))
+                {
+                    localeInfo.Add(m_primaryLCID, m_configuredLocaleDict[m_primaryLCID]);
+                }
                 foreach (int lcid in m_activeLCIDList)
                 {
-                    if (lcid != m_primaryLCID)
+                    if (lcid != m_primaryLCID && m_configuredLocaleDict.ContainsKey(lcid))
                     {
                         localeInfo.Add(lcid, m_configuredLocaleDict[lcid]);
                     }
@@ -363,8 +366,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             aaLanguageItem item;
             foreach (int lcid in m_activeLCIDList)
             {
-                item = m_configuredLocaleDict[lcid];
-                if (item != null && item.IsRemovable == false)
+                if (m_configuredLocaleDict != null && m_configuredLocaleDict.TryGetValue(lcid, out item) && item != null && item.IsRemovable == false)
                 {
                     localeInfo.Add(lcid, item);
                 }
@@ -499,28 +501,28 @@ namespace ElleLix.Visualization.GraphicLibrary
                 aaLocalizedElement localizedElement;
                 foreach (aaGraphicElement listElement in elementList)
                 {
-                    if (element.HasLocalizableText)
+                    if (listElement.HasLocalizableText)
                     {
-                        if (useNewElementID && element.m_duplicateIDFixup_NEW_ElementID > 0)
+                        if (useNewElementID && listElement.m_duplicateIDFixup_NEW_ElementID > 0)
                         {
-                            if (m_values.ContainsKey(element.m_duplicateIDFixup_NEW_ElementID))
+                            if (m_values.ContainsKey(listElement.m_duplicateIDFixup_NEW_ElementID))
                                 continue;
                         }
-                        else if (m_values.ContainsKey(element.ElementID))
+                        else if (m_values.ContainsKey(listElement.ElementID))
                         {
                             continue;
                         }
 
                         localizedElement = null;
-                        if (useNewElementID && element.m_duplicateIDFixup_NEW_ElementID > 0)
+                        if (useNewElementID && listElement.m_duplicateIDFixup_NEW_ElementID > 0)
                         {
-                            localizedElement = Create(element.m_duplicateIDFixup_NEW_ElementID);
+                            localizedElement = Create(listElement.m_duplicateIDFixup_NEW_ElementID);
                         }
                         else
                         {
-                            localizedElement = Create(element.ElementID);
+                            localizedElement = Create(listElement.ElementID);
                         }
-                        localizedElement.GraphicElement = element;
+                        localizedElement.GraphicElement = listElement;
 
                         if (retElement == null)
                         {
@@ -1803,8 +1805,11 @@ namespace ElleLix.Visualization.GraphicLibrary
                 {
                     // Reapply the primary locale substitutions first.
                     aaLocalizedElementLocale primaryLocale = localizedElement[m_primaryLCID];
-                    aaStringSubstitutionLocalizations primaryLocalizations = substitutedStrings[primaryLocale.LCID];
-                    this.ReapplyStringSubstitutions(primaryLocale, substitutedStrings[primaryLocale.LCID]);
+                    aaStringSubstitutionLocalizations primaryLocalizations;
+                    if (substitutedStrings.TryGetValue(m_primaryLCID, out primaryLocalizations))
+                    {
+                        this.ReapplyStringSubstitutions(primaryLocale, primaryLocalizations);
+                    }
 
                     foreach (KeyValuePair<int, aaStringSubstitutionLocalizations> item in substitutedStrings)
                     {

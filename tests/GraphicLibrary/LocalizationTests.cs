@@ -291,6 +291,26 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ATextInsideAnAddedGroupKeepsATranslationPerLanguage()
+        {
+            var s = new aaSymbolGraphicContainer();
+            aaLocaleManager locales = s.LocaleManager;
+            locales.PrimaryLCID = 1033;
+            locales.AddLocale(1033);
+            locales.CurrentLCID = 1033;
+            locales.AddLocale(1031);
+            var text = new aaText(0, 0, 80, 20);
+            s.AddGraphicElement(new aaGroup(new object[] { text }), false);
+            ((ITextElement)text).Text = "Start";
+            locales.SwitchLocales(1031, true);
+            ((ITextElement)text).Text = "Starten";
+            locales.SwitchLocales(1033, true);
+            Assert.Equal("Start", ((ITextElement)text).Text);
+            locales.SwitchLocales(1031, true);
+            Assert.Equal("Starten", ((ITextElement)text).Text);
+        }
+
+        [Fact]
         public void LanguageNamesAndIdsRoundTripAndAnUnknownIdFallsBackToTheCurrentCulture()
         {
             Assert.Equal("en-US", aaLocaleManager.GetShortLanguageNameFromID(1033));
