@@ -18,7 +18,12 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>
         /// Static text, the element's own: the same as Element.
         /// </summary>
-        Static = Element
+        Static = Element,
+
+        /// <summary>
+        /// Every translation, the element's and its animations'.
+        /// </summary>
+        All = Animation + 1
     }
 
     /// <summary>

@@ -678,8 +678,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 					ILocaleItemList localeItem = kvPair.Value as ILocaleItemList;
 					if(localeItem != null)
 					{
-						// The All value matches neither branch, so it removes nothing here.
-						if( (type == aaTranslationType.Static && localeItem.AnimationType == aaAnimationType.None) || 
+						// The All value matches every entry.
+						if( type == aaTranslationType.All ||
+							(type == aaTranslationType.Static && localeItem.AnimationType == aaAnimationType.None) || 
 							(type == aaTranslationType.Animation && localeItem.AnimationType != aaAnimationType.None) )
 						{
 							// Keys are collected first and removed after the loop, because
@@ -805,9 +806,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 						ILocaleItemList localeItem = kvPair.Value as ILocaleItemList;
 						if(localeItem != null)
 						{
-							// As in ClearTranslations, the All value selects nothing, so the
-							// result holds no entries.
-							if( (type == aaTranslationType.Static && localeItem.AnimationType == aaAnimationType.None) || 
+							// As in ClearTranslations, the All value selects every entry.
+							if( type == aaTranslationType.All ||
+								(type == aaTranslationType.Static && localeItem.AnimationType == aaAnimationType.None) || 
 								(type == aaTranslationType.Animation && localeItem.AnimationType != aaAnimationType.None) )
 							{
 								retVal.Add(kvPair.Key, kvPair.Value.Clone() as aaGenericBase);
@@ -1539,9 +1540,8 @@ namespace ElleLix.Visualization.GraphicLibrary
 										if(primarySingleValue != null)
 										{
 											singleValue.ElementID = primarySingleValue.ElementID;
-											// The identifier object is assigned by reference and
-											// then gets this locale's LCID. If the primary shares
-											// that same object, its LCID changes too.
+											// aaLocaleItemIdentifier is a struct, so this copies it;
+											// setting this locale's LCID below leaves the primary's alone.
 											singleValue.ItemIdentifier = primarySingleValue.ItemIdentifier;
 											singleValue.NewString = primarySingleValue.NewString;
 											singleValue.OldString = primarySingleValue.OldString;
@@ -1746,10 +1746,10 @@ namespace ElleLix.Visualization.GraphicLibrary
 						//move the new string into the new string.
 						aaStringSubstitutionSingleValue singleValue = kv.Value.Value as aaStringSubstitutionSingleValue;
 
-						// This assumes the primary has a string substitution entry for every key.
-						// A missing one throws, and nothing here catches it.
-						aaLocaleItemSingleValue<aaGenericBase> retVal = primaryStringSubLocalizations[kv.Key];
-						aaStringSubstitutionSingleValue primarySingleValue = retVal.Value as aaStringSubstitutionSingleValue;
+						// Without a primary locale there is no primary value; a missing entry or key
+						// in the primary is created empty by the indexers.
+						aaLocaleItemSingleValue<aaGenericBase> retVal = primaryStringSubLocalizations != null ? primaryStringSubLocalizations[kv.Key] : null;
+						aaStringSubstitutionSingleValue primarySingleValue = retVal != null ? retVal.Value as aaStringSubstitutionSingleValue : null;
 
 						//if the primary contains an empty string, that means that this item was edited and deleted
 						//at runtime. this condition checks to see if the primary needs to get filled in the special case
