@@ -1127,6 +1127,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             m_lastValueBottom = aaAnimation.MAX_INT;
             m_lastMoveUp = aaAnimation.MAX_INT;
             m_lastMoveDown = aaAnimation.MAX_INT;
+            this.m_allConstant = false;
 
             // The constant shortcut needs all four range expressions. If any of them is null, the
             // animation is treated as not constant.
