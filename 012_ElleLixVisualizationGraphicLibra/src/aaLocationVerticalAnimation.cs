@@ -132,8 +132,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             if (doc == null || nodeIn == null)
                 return;
 
-            // Only the localizable-properties format writes this animation; any other format
-            // leaves the node untouched.
+            // The localizable-properties format reuses an existing node of this name; any other
+            // format always adds a new node for this animation.
             if ((eFormat & aaXMLFormat.LocalizableProperties) != 0)
             {
                 XmlNode localizedNode = nodeIn;
@@ -147,6 +147,11 @@ namespace ElleLix.Visualization.GraphicLibrary
                     localizedNode = nodeIn.AppendChild(doc.CreateElement(NodeName));
 
                 base.Save(doc, localizedNode, eFormat);
+            }
+            else
+            {
+                XmlNode node = nodeIn.AppendChild(doc.CreateElement(NodeName));
+                base.Save(doc, node, eFormat);
             }
         }
 
