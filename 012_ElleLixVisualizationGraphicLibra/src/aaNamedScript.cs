@@ -1032,20 +1032,20 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return true;
             }
 
-            // On a sign change the accumulation restarts at the new value, and the old value's
-            // magnitude is tested. Example: deadband 5, previous 2, new -3 gives a difference of
-            // 2, so nothing fires and the accumulation becomes -3.
+            // On a sign change the accumulation restarts at the new value, and the full change
+            // between the old and new values is tested. Example: deadband 5, previous 2, new -2
+            // gives a difference of 4, so nothing fires and the accumulation becomes -2.
             if (value < 0 && m_CurrentDoubleValue > 0)
             {
                 // sign changed from positive to negative
                 m_CurrentDeadBandAccumulation = value;
-                difference = m_CurrentDoubleValue;
+                difference = m_CurrentDoubleValue - value;
             }
             else if (value > 0 && m_CurrentDoubleValue < 0)
             {
                 // sign changed from negative to positive
                 m_CurrentDeadBandAccumulation = value;
-                difference = -m_CurrentDoubleValue;
+                difference = value - m_CurrentDoubleValue;
             }
             else
             {

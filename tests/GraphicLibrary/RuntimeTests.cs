@@ -674,6 +674,25 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ADataChangeScriptRunsOnALargeChangeAcrossZero()
+        {
+            MxValueClass flow = new MxValueClass();
+            flow.PutFloat(2f);
+            m_runtime.SetAttribute("Flow1", flow, MxRuntimeStub.QualityGood);
+            var trigger = new aaExpression { ExpressionString = "Flow1" };
+            var script = new aaScript(aaScriptType.DataChange) { ScriptText = "Counter = Counter + 1;" };
+            m_display.NamedScripts = new System.Collections.SortedList { { "Flow", new aaNamedScript("Flow", trigger, script, 5) } };
+            Start();
+            Assert.Equal(1, m_runtime.GetAttribute("Counter").GetInteger());
+
+            flow = new MxValueClass();
+            flow.PutFloat(-100f);
+            m_runtime.SetAttribute("Flow1", flow, MxRuntimeStub.QualityGood);
+            Tick();
+            Assert.Equal(2, m_runtime.GetAttribute("Counter").GetInteger());
+        }
+
+        [Fact]
         public void AUserInputWritesTheEnteredValue_AndOnlyValuesOfItsTypeAndRange()
         {
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
