@@ -367,8 +367,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                         istruct.ObjectCallingList.Add(reference.ObjectCallingList[i]);
                     }
 
-                    // Entries in the clone are keyed by their stored ReferenceName.
-                    newlist.Add(istruct.ReferenceName, istruct);
+                    // Entries in the clone keep the same keys as in the original table.
+                    newlist.Add(myenum.Key, istruct);
                 }
             }
 
