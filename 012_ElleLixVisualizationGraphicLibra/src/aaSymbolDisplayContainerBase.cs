@@ -1161,10 +1161,9 @@ namespace ElleLix.Visualization.GraphicLibrary
                     }
                 }
 
-                // Passing OnHide only stops the timer if the current trigger script is an OnHide
-                // script. The active trigger is always the WhileShowing script, set in
-                // CheckAndStartWhileShowTimer.
-                StopWhileShowTimer(aaScriptType.OnHide);
+                // The active trigger is always the WhileShowing script, set in
+                // CheckAndStartWhileShowTimer, so that type is passed to stop the timer.
+                StopWhileShowTimer(aaScriptType.WhileShowing);
 
                 foreach (DictionaryEntry entry in m_scripttable)
                 {
