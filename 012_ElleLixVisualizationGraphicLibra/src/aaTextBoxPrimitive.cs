@@ -158,8 +158,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     {
                         // Any change of text refits the height to PreferredHeight.
                         Height = PreferredHeight;
-                        if (value != Text)
-                            m_textValueChanged = true;
+                        m_textValueChanged = true;
                     }
                 }
             }
