@@ -1321,13 +1321,13 @@ namespace ElleLix.Visualization.GraphicLibrary
                     }
 
                     // With auto-scale, comparison and undo use the font actually drawn (status or
-                    // scaled font) rather than m_font. Passing the same instance is disposed and
-                    // ignored.
+                    // scaled font) rather than m_font. An equal font is ignored: a copy is
+                    // disposed, the same instance is kept.
                     if (m_autoScale && oldScaledFont != null)
                     {
                         if (value == oldScaledFont)
                         {
-                            if (value != null)
+                            if (!ReferenceEquals(value, oldScaledFont))
                             {
                                 value.Dispose();
                                 value = null;
@@ -2093,14 +2093,13 @@ namespace ElleLix.Visualization.GraphicLibrary
         #region Save and Load Methods
         /// <summary>
         /// The field order here must match LoadLatestVersion exactly. The font block is written
-        /// only when m_useParentFont is false and a font exists. If m_useParentFont is false but
-        /// m_font is null, no font is written, yet the reader still expects one after the false
-        /// flag.
+        /// only when m_useParentFont is false and a font exists. If m_font is null, the flag is
+        /// written as true, so the reader does not expect a font after it.
         /// </summary>
         public void Save(BinaryWriter w)
         {
             m_textStyle.Save(w);
-            w.Write(m_useParentFont);
+            w.Write(m_useParentFont || m_font == null);
             if (!m_useParentFont && m_font != null)
             {
                 m_font.Save(w);

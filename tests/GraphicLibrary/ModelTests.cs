@@ -667,5 +667,35 @@ namespace Tests.GraphicLibrary
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void AnAutoScaledTextGivenTheFontItDrawsWithKeepsThatFont()
+        {
+            var s = new aaSymbolGraphicContainer();
+            var box = s.AddTextBox(10, 10, 100, 40);
+            box.Text = "Hi";
+            box.AutoScale = true;
+            box.TextStyleData.Font = box.TextStyleData.Font;
+            Assert.NotNull(s.Font.Font);
+        }
+
+        [Fact]
+        public void ATextStyleWithoutParentFontOrOwnFontReadsBackWhatItWrites()
+        {
+            var box = new aaTextBox(0, 0, 100, 20);
+            box.TextStyleData.UseParentFont = false;
+            box.TextStyleData.WordWrap = true;
+            using (var stream = new MemoryStream())
+            {
+                var writer = new BinaryWriter(stream);
+                box.TextStyleData.Save(writer);
+                writer.Flush();
+                stream.Position = 0;
+                var copy = new aaTextBox(0, 0, 100, 20);
+                copy.TextStyleData.Load(new BinaryReader(stream), aaGraphicVersion.LatestVersion);
+                Assert.Equal(stream.Length, stream.Position);
+                Assert.True(copy.TextStyleData.WordWrap);
+            }
+        }
     }
 }
