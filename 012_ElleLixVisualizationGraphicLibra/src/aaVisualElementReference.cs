@@ -160,9 +160,9 @@ namespace ElleLix.Visualization.GraphicLibrary
 					qualifier = split[0];
 				}
 
-				// The test is case-sensitive. Without a qualifier, "Me.Valve" is not lowercased
-				// and comes back unchanged.
-				if (refValue.StartsWith("me."))
+				// The test ignores case. Without a qualifier, "Me.Valve" is not lowercased,
+				// so the rest of the reference keeps its case.
+				if (refValue.StartsWith("me.", StringComparison.OrdinalIgnoreCase))
 				{
 					StringBuilder sb = new StringBuilder();
 					if (qualifier != string.Empty)
