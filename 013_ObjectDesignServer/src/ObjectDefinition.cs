@@ -1105,10 +1105,10 @@ namespace ObjectDesignServer
                 }
             }
             XmlNode ObjCatNode = m_ObjectDefinitionNode.SelectSingleNode("ObjectCategory");
-            // The category is derived only when the element is missing. When the element already
-            // exists, this local stays at the default value, and that default drives the
-            // host-feature switches below.
-            ECATEGORY ObjectCategory = default(ECATEGORY);
+            // The category is derived from the document type only when the element is missing.
+            // When the element already exists, its stored value drives the host-feature switches
+            // below.
+            ECATEGORY ObjectCategory = ObjCatNode == null ? default(ECATEGORY) : ObjectDesign.ObjectCategoryFromString(ObjCatNode.InnerText);
 
             if (ObjCatNode == null) {
                 switch (m_DocumentType) {

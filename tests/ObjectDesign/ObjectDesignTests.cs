@@ -67,6 +67,14 @@ namespace Tests.ObjectDesign
         }
 
         [Fact]
+        public void LoadGivesAStoredCategoryItsDefaultHostFeatures()
+        {
+            Load("<ObjectCategory>EXTENSION</ObjectCategory>");
+            Assert.Equal("E52452F8-0992-45C6-9EA8-137972946716", Text("//RequiredHostFeatures/HostFeature"));
+            Assert.Equal("CBA31358-CEE7-44FE-8EA9-B51E6D05A542", Text("//SupportedHostFeatures/HostFeature"));
+        }
+
+        [Fact]
         public void NameVendorAndVersionMakeTheBaseTemplateId()
         {
             var def = Load("");
