@@ -1102,10 +1102,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             catch (Exception e)
             {
-                // Save failures are logged and swallowed, so a caller cannot tell a partial write
+                // Save failures are logged and passed on, so a caller can tell a partial write
                 // from a complete one.
                 string errMsg = string.Format(GeneralSaveErrorMsg, e.Message);
                 ElleLix.Diagnostics.Logger.LogError(this.GetType().FullName  + " (Display): " + errMsg);
+                throw;
             }
             finally
             {

@@ -1476,10 +1476,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             catch (Exception ex)
             {
-                // A save failure is only logged. The stream may then hold a partly written
-                // container.
+                // A save failure is logged and passed on, as the stream may then hold a partly
+                // written container.
                 string saveError = string.Format(GeneralSaveErrorMsg, ex.Message);
                 Logger.LogError(this.GetType().FullName + " (Display): " + saveError);
+                throw;
             }
         }
         
