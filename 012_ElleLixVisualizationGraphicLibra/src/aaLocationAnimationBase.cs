@@ -188,7 +188,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return this.m_expression;
             }
             // The animation owns the assigned expression. The previous one is disposed here, so
-            // the caller must not keep using the old instance or assign the instance already held.
+            // the caller must not keep using the old instance; the instance already held is kept.
             set
             {
                 // Changing the configuration marks the owning container as modified when there is
@@ -197,7 +197,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 {
                     m_graphicElement.m_container.IsModified = true;
                 }
-                if (this.m_expression != null)
+                if (this.m_expression != null && !object.ReferenceEquals(this.m_expression, value))
                 {
                     this.m_expression.Dispose();
                 }

@@ -205,11 +205,10 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return m_expression;
             }
 
-            // The previous expression is disposed first, so assigning the instance already held
-            // would leave a disposed expression in place.
+            // The previous expression is disposed first; the instance already held is kept.
             set
             {
-                if (m_expression != null)
+                if (m_expression != null && !object.ReferenceEquals(m_expression, value))
                 {
                     m_expression.Dispose();
                 }

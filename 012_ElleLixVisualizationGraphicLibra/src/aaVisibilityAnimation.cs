@@ -90,10 +90,10 @@ namespace ElleLix.Visualization.GraphicLibrary
                         this.m_graphicElement.m_container.IsModified = true;
                     }
                 }
-                if (this.m_expression != null)
+                if (this.m_expression != null && !object.ReferenceEquals(this.m_expression, value))
                 {
-                    // The setter disposes the expression it replaces, so the caller must not hand
-                    // in the current expression again or keep using the old one.
+                    // The setter disposes the expression it replaces, so the caller must not keep
+                    // using the old one; the current expression handed in again is kept.
                     this.m_expression.Dispose();
                 }
                 this.m_expression = value;
