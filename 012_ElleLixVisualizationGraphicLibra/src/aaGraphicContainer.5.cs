@@ -60,8 +60,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 			if (DesignMode == aaDesignMode.EditMode)
 			{
 				// List-change events are held back while many elements are modified, and resumed
-				// once at the end. If an exception escapes the try block, the resume below is not
-				// reached.
+				// once at the end, in the finally block below.
 				this.SuspendListChangeEvents();
 			}
 
@@ -291,13 +290,13 @@ namespace ElleLix.Visualization.GraphicLibrary
 					binaryReader.Close();
 					binaryReader = null;
 				}
-			}
 
-			// This call is not needed in Run-Time mode.
-			if (DesignMode == aaDesignMode.EditMode)
-			{
-				// Turn back on ListChange events
-				this.ResumeListChangeEvents(true);
+				// This call is not needed in Run-Time mode.
+				if (DesignMode == aaDesignMode.EditMode)
+				{
+					// Turn back on ListChange events
+					this.ResumeListChangeEvents(true);
+				}
 			}
 
 			return pasteAnimationsResultStructArray;
