@@ -677,10 +677,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             else if (m_colorChangeType == aaColorChangeType.Analog)
             {
-                // Analog line data is read only when the base load left m_breakpointCount above
-                // zero. This must match Save, which writes the four counts even when they are
-                // zero.
-                if (m_breakpointCount > 0)
+                // Analog line data is always read, to match Save, which writes the four counts
+                // even when they are zero.
                 {
 
                     // Each array is read as an Int32 count followed by that many entries. The
