@@ -35,12 +35,18 @@ namespace ElleLix.QuickScript
     {
       Serialization.InProgress = true;
       MyStringWriter.Initialize(bw);
-      // Format version written first; the reading constructor reads it back into Version.
-      bw.Write(101);
-      RunStatements.Save(bw);
-      MyStringWriter.Uninitialize();
-      // The flag is cleared only on success; an exception while saving leaves InProgress set.
-      Serialization.InProgress = false;
+      try
+      {
+        // Format version written first; the reading constructor reads it back into Version.
+        bw.Write(101);
+        RunStatements.Save(bw);
+      }
+      finally
+      {
+        // The flag is cleared even when saving throws.
+        MyStringWriter.Uninitialize();
+        Serialization.InProgress = false;
+      }
     }
 
     public ClientScript(System.IO.BinaryReader br)
