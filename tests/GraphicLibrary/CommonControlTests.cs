@@ -15,7 +15,7 @@ namespace Tests.GraphicLibrary
 {
     /// <summary>
     /// Common controls in a running graphic, their animations, the show-symbol popup, tooltips
-    /// and the error display (issue 10), fed by the MX stand-in as in RuntimeTests.
+    /// and the error display, fed by the MX stand-in as in RuntimeTests.
     /// </summary>
     public class CommonControlTests : IDisposable
     {
@@ -92,7 +92,7 @@ namespace Tests.GraphicLibrary
             return (T)element.Animations[type];
         }
 
-        // Job 1: every control sits in the host window, keeps its settings through binary and XML
+        // Every control sits in the host window, keeps its settings through binary and XML
         // save and load, and reports a user's change.
         [Fact]
         public void EachControlSitsInTheHostKeepsItsSettingsAndReportsAUsersChange()
@@ -159,7 +159,7 @@ namespace Tests.GraphicLibrary
             return new aaControlBase[] { combo, edit, list, radio, picker };
         }
 
-        // Job 2: a list filled from its animation's static list shows the items, selects by the
+        // A list filled from its animation's static list shows the items, selects by the
         // reference's value and writes the user's choice back.
         [Fact]
         public void AListShowsItsStaticItemsSelectsByValueAndWritesTheChoiceBack()
@@ -180,7 +180,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal("c", Get("Mode"));
         }
 
-        // Job 2, rules of aaListAnimation's item methods.
+        // Rules of aaListAnimation's item methods.
         [Fact]
         public void ListItemsFollowTheDuplicateSortAndInsertRules()
         {
@@ -203,7 +203,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal(1, animation.AddItem("c"));
         }
 
-        // Job 2: a radio group filled from an array attribute of the MX stand-in (issue 15, item 5).
+        // A radio group filled from an array attribute of the MX stand-in.
         [Fact]
         public void ARadioGroupTakesItsItemsFromAnArrayReference()
         {
@@ -226,7 +226,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal("b", radio.Value);
         }
 
-        // Job 3: the picked time (and the calendar's picked day) is written to the reference.
+        // The picked time (and the calendar's picked day) is written to the reference.
         [Fact]
         public void ADateTimePickerAndACalendarWriteThePickedTime()
         {
@@ -245,7 +245,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal(new DateTime(2023, 7, 8), DateTime.Parse(Get("Day"), System.Globalization.CultureInfo.InvariantCulture).Date);
         }
 
-        // Job 3: fixed limits in the wrong order fail the compile with the min/max error.
+        // Fixed limits in the wrong order fail the compile with the min/max error.
         [Fact]
         public void AMinimumTimeAfterTheMaximumFailsTheCompile()
         {
@@ -258,7 +258,7 @@ namespace Tests.GraphicLibrary
             Assert.Contains(compiled.Errors.Cast<string>(), e => e.Contains(aaGraphicLibraryResource.GetString("DateTimeMinMax")));
         }
 
-        // Job 4: check box and edit box write their values back.
+        // Check box and edit box write their values back.
         [Fact]
         public void ACheckBoxAndAnEditBoxWriteTheirValuesBack()
         {
@@ -276,7 +276,7 @@ namespace Tests.GraphicLibrary
             Assert.Equal("new", Get("Memo"));
         }
 
-        // Job 5: a click opens the symbol in a popup at the place and size its settings give,
+        // A click opens the symbol in a popup at the place and size its settings give,
         // titled from the title expression; a hide-symbol click closes it again.
         [Fact]
         public void AShowSymbolAnimationOpensTheSymbolInAPopupAndClosesIt()
@@ -311,7 +311,7 @@ namespace Tests.GraphicLibrary
             Assert.True(popup.IsDisposed || !popup.Visible);
         }
 
-        // Issue 15, item 6: the place, size and stretch settings of a show-symbol animation
+        // The place, size and stretch settings of a show-symbol animation
         // come back from the XML form, as the viewer loads a graphic.
         [Fact]
         public void AShowSymbolAnimationKeepsItsPlaceAndSizeInXml()
@@ -336,7 +336,7 @@ namespace Tests.GraphicLibrary
                 new[] { settings.RelativeToX, settings.RelativeToY, settings.StartSizePercentage, settings.StartWidth, settings.StartHeight });
         }
 
-        // Issue 15, item 7: the popup paints the symbol on its background, as the main window
+        // The popup paints the symbol on its background, as the main window
         // paints its graphic, not black around and between the elements.
         [Fact]
         public void AShowSymbolPopupPaintsItsBackground()
@@ -358,7 +358,7 @@ namespace Tests.GraphicLibrary
             }
         }
 
-        // Job 6: moving the mouse over an element of the popup shows its tooltip, static or from
+        // Moving the mouse over an element of the popup shows its tooltip, static or from
         // a reference.
         [Fact]
         public void HoveringAnElementShowsItsTooltip()
@@ -400,7 +400,7 @@ namespace Tests.GraphicLibrary
             return Application.OpenForms.OfType<aaShowSymbolAnimationDialog>().Last();
         }
 
-        // Job 7: a graphic whose client control cannot be had shows the error box in its place.
+        // A graphic whose client control cannot be had shows the error box in its place.
         [Fact]
         public void AMissingClientControlShowsTheErrorBox()
         {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.GraphicLibrary
 {
-    /// <summary>Common controls in graphics (issue 10, job 1).</summary>
+    /// <summary>Common controls in graphics.</summary>
     public class ControlTests
     {
         [Fact]

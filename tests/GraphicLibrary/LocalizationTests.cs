@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.GraphicLibrary
 {
-    /// <summary>Language names and locale item addresses (issue 9).</summary>
+    /// <summary>Language names and locale item addresses.</summary>
     public class LocalizationTests
     {
         /// <summary>A symbol with one text, "Start" in English (primary) and "Starten" in German.</summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.GraphicLibrary
 {
-    /// <summary>Building, painting, saving and loading graphics through the containers (issue 6).</summary>
+    /// <summary>Building, painting, saving and loading graphics through the containers.</summary>
     public class ModelTests
     {
         static string TempFile(string ext)

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.GraphicLibrary
 {
     /// <summary>
-    /// A graphic at run time (issue 8): a runtime display fed by the MX stand-in through the
+    /// A graphic at run time: a runtime display fed by the MX stand-in through the
     /// subscription manager the host hands the library. ProcessData is called directly instead
     /// of waiting for its timer.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.GraphicLibrary
 {
-    /// <summary>Undo and redo through a design-mode container's undo manager (issue 7).</summary>
+    /// <summary>Undo and redo through a design-mode container's undo manager.</summary>
     public class UndoTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Viewer
 {
-    /// <summary>The start (issue 12): the viewer's entry point on its sample graphic.</summary>
+    /// <summary>The start: the viewer's entry point on its sample graphic.</summary>
     public class ViewerTests
     {
         [Fact]
