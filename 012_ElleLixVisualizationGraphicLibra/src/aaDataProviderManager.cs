@@ -337,7 +337,7 @@ namespace ElleLix.Visualization.GraphicLibrary
       s.OldString = OldString;
       s.ReferenceName = ReferenceName;
       s.type = type;
-      s.DatasourceType = DatasourceType; //WI 48465
+      s.DatasourceType = DatasourceType;
       s.dirty = dirty;
       // DO NOT CLONE THESE LISTS. Serialization and Deserialization is complicated enough as it is and these guys are full of 
       // controls that do not play nice with custom Clone functions. We need these to be new lists as all the controls are recreated anyway.

@@ -11,7 +11,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// In Tag Binding project, when changing the Galaxy name in Application Objects, the relative references in PopUp
         /// elements MUST also be updated, but the Graphic Editor don't do this.
         /// As an alternative, the Configuration App will be responsible for this.
-        /// OCP19409: #427312 Popup windows doesn't work if its graphic has Graph Tag Binding configured
+        /// Without it, popup windows don't work if their graphic has Graph Tag Binding configured.
         /// </summary>
 		// This list is the visual elemenet (VE) in this symbol container - this field has no effect on a
 		// non-symbol container like a screen (screens can't be templated by another screen).

@@ -75,7 +75,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
             foreach (aaGraphicElement graphicElement in m_graphicElementList)
             {
-                // #531445: GetElementByOldID() doesn't seem to be consulting the fixup table. This matters for DupID symbols.
+                // GetElementByOldID() doesn't seem to be consulting the fixup table. This matters for DupID symbols.
                 // Check to see if old id has been fixed up to new id.
                 if ( (graphicElement.ElementID == nID) || 
                     ( (graphicElement.m_duplicateIDFixup_OLD_ElementID > 0) && (graphicElement.m_duplicateIDFixup_OLD_ElementID == nID)))
@@ -1041,7 +1041,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 fileName = System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, fileName);
                 Assembly referencedAssembly = null;
                 
-                // Issue 0018836 : Load assembly without locking.
+                // Load assembly without locking.
             	using (FileStream fs = new FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, FileShare.Read))
                 {
                     if (fs.CanRead)

@@ -333,7 +333,6 @@ namespace ElleLix.Visualization.GraphicLibrary
                 LoadCommonProperties(r, graphicVersion);
                 LoadExtendedProperties(r, graphicVersion);
 
-                // DEFECT #4887 RendererOptimization.
                 if (m_container != null && m_container.DesignMode == aaDesignMode.Runtime && m_animations != null && m_animations.m_animations != null)
                 {
                     // The rendering optimization is only ever switched off here, never on. With
@@ -351,7 +350,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                             m_useRenderingOptimization = false;
                         }
 
-                        //FB-3180: Disable optimization in element blink animations are based on visibility
+                        //Disable optimization in element blink animations are based on visibility
                         //If we enable blink visibility and register element for offscreen buffer, the element item will not blink
                         //When blinking first graphic
                         if (m_animations.m_animations[0].Type == aaAnimationType.Blink)

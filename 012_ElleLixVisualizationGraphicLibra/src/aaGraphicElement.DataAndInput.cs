@@ -92,7 +92,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                // makes ResetDrawingTools rebuild them for the new state.
                ClearStatusBrushes();
 
-               //3578 - Surface Error and Status changes to the resize grid
+               //Surface Error and Status changes to the resize grid
                if ((this is aaEmbeddedContainerElement) &&
                   (errorState == aaErrorState.None))
                {
@@ -135,7 +135,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             ref Brush fillBrush, ref Brush textBrush, ref aaDrawOptions drawoptions)
       {
          aaGraphicContainer container = RootContainer;
-         //11795 : Bar element flickers and sometime not updated after upload
+         //Bar element flickers and sometime not updated after upload
          if (container == null || !aaGlobalGraphicData.QualityStatusInfo.QualityStatusEnabled)
          {
             // With no root container, or with quality status display turned off, the tools passed
@@ -655,7 +655,6 @@ namespace ElleLix.Visualization.GraphicLibrary
                boolValue = m_graphicAttributeManager.WriteData(p_dataSourceID, p_Value, ref p_quality, ge, callback, out writehandled);
             }
 
-            //20746
             if (!boolValue && !writehandled)
             {
                //last ditch effort - send to container level
@@ -1356,7 +1355,6 @@ namespace ElleLix.Visualization.GraphicLibrary
       /// </summary>
       public virtual void Invalidate()
       {
-         //fix for defect:CR000026554
          if(m_container == null || m_container.IsInvalidateSuspended)
          {
             return;

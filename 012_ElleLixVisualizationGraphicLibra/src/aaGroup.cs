@@ -2530,7 +2530,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     }
                 }
 
-                // Fix #71986. After conversion from symbol to group is complete, throw a dialog if there
+                // After conversion from symbol to group is complete, throw a dialog if there
                 // were any unresolved tags in the scripts or expressions.
                 //
                 if (( numSymErrors > 0 || numScriptErrors > 0))
@@ -2869,7 +2869,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
 
             //m_childBaseBounds isn't available until this point
-            //607 bug fix: InTouch 10.0 had race defects where symbol elements weren't being populated on host-load.
+            //InTouch 10.0 had race defects where symbol elements weren't being populated on host-load.
             if (HostingAssembly != aaHostingAssembly.InTouch)
             {
                 UpdateMyBounds();

@@ -326,12 +326,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                         // with the new id.
                         newLocale.Name = LCID.ToString();
                         newLocale.LCID = LCID;
-                        //batch fix 028345: ensure that the above call to the clone operator
+                        //ensure that the above call to the clone operator
                         //didn't mark the translations as needing translation - a newly added
                         //image doesn't need translation.
                         newLocale.InitializeRequiresTranslationState(true);
 
-                        //batch fix 024990: ensure that the above call to the clone operator
+                        //ensure that the above call to the clone operator
                         //didn't import the HoldsTranslation state - we need the user to manually
                         //set the state.
                         newLocale.InitializeHoldsTranslationState(true);
@@ -716,12 +716,12 @@ namespace ElleLix.Visualization.GraphicLibrary
 
                             newLocale.LCID = LCID;
 
-                            //batch fix 028345: ensure that the above call to the clone operator
+                            //ensure that the above call to the clone operator
                             //didn't mark the translations as needing translation - a newly added
                             //image doesn't need translation.
                             newLocale.InitializeRequiresTranslationState(true);
 
-                            //batch fix 024990: ensure that the above call to the clone operator
+                            //ensure that the above call to the clone operator
                             //didn't import the HoldsTranslation state - we need the user to manually
                             //set the state.
                             newLocale.InitializeHoldsTranslationState(true);

@@ -886,7 +886,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 			return retVal;
 		}		
 		/// <summary>
-		/// Only called internally from runtime to fix bug #51994.
+		/// Only called internally from runtime.
 		/// </summary>
 		/// <param name="incoming">The localized element's locale that should be merged.</param>
 		internal void MergeFontTranslations(aaLocalizedElementLocale incoming)
@@ -948,7 +948,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 			}
 		}
 		/// <summary>
-		/// Only called internally from runtime to fix bugs #52640, etc.
+		/// Only called internally from runtime.
 		/// </summary>
 		/// <param name="incoming">The localized element's locale that should be merged.</param>
 		/// <param name="key">The type that runtime need to merge the properties.</param>
@@ -1552,7 +1552,6 @@ namespace ElleLix.Visualization.GraphicLibrary
 								else if(this.GraphicElement != null)
 								{
 									//is the incoming thing nested, if yes then go search for the element directly
-									//this function fixes bug #48830
 									aaGraphicContainer container = this.GraphicElement.RootContainer;
 									// Element IDs are only remapped for graphic versions 121 to
 									// 127, and only when this element's owning container is the
@@ -1812,7 +1811,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 			}
 		}		
 		/// <summary>
-		/// Only called internally to export an element into a new format. This fixes bug #15565
+		/// Only called internally to export an element into a new format.
 		/// </summary>
 		/// <param name="writer">Xml Writer</param>
 		/// <param name="bDeltaStrings">Export delta strings, flag only used for ScriptHelper</param>

@@ -144,7 +144,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         #region Pubilc Properties and events
 
         /// <summary>
-        /// bug#320453
+        /// The graphics that strings are measured with.
         /// </summary>
         [Browsable(false)]
         public System.Drawing.Graphics MeasureStringGraphics
@@ -819,7 +819,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 foreach (aaGraphicAttribute attr in graphicAttributeMgr)
                 {
-                    // bug#237158 ignore empty value attributes for embedded symbols so we don't generate
+                    // ignore empty value attributes for embedded symbols so we don't generate
                     // an unnecessary error
                     if (ignoreEmptyValue && attr.Value.Length < 1)
                     {

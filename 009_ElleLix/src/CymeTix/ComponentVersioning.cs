@@ -3,8 +3,6 @@ using System;
 //
 // Sets up version numbering for current Component
 // 
-// 0013 - VBTFS 883 - [Deployment]Viz compon... - Code Change complete
-// 0002 - VBSFO 1569 - fixed incorrect usage of win8 memory mapped files
 //
 
 namespace CymeTix

@@ -23,7 +23,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
         /// OnDateValueChanged, with this element as sender.
         /// </summary>
         private EventHandler ca;
-        //fix for WI #157437, on ESC close drop down and skip object
+        //on ESC close drop down and skip object
         private bool bDropDownClosed = false; 
        
         /// <summary>
@@ -93,7 +93,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
                 datetimePickerControl.DropDown += theControl_DropDown;
                 datetimePickerControl.CloseUp += theControl_CloseUp;
                 datetimePickerControl.LostFocus += theControl_LostFocus;
-                //fix for wi #159448 ESC closes calendar drop down
+                //ESC closes calendar drop down
                 datetimePickerControl.GotFocus += theControl_GotFocus;
             }
             
@@ -119,7 +119,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
             bDropDownClosed = true; 
         }
 
-        //fix for WI #157437, on ESC close calendar drop down and skip object
+        //on ESC close calendar drop down and skip object
         void theControl_LostFocus(object sender, EventArgs e)
         {
             // When focus leaves while the calendar is open, a posted click on the arrow closes it.

@@ -472,7 +472,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 		/// <param name="e">event args</param>
 		private void OnKeyDown(object sender,KeyEventArgs e)
 		{
-			// bug 30383/30459/30472 if isinputkey returns ctrl+A, we should implment it here
+			// if isinputkey returns ctrl+A, we should implment it here
 			if (e.Control == true && e.KeyCode == Keys.A)
 			{
 				//select all
@@ -494,7 +494,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 		/// <returns>a bool value indicating key is claimed or not</returns>
 		public bool IsInputKey(Keys keydata, Keys modifiers)
 		{
-			// Bug29551,should let function key bubble up
+			// should let function key bubble up
 			if(keydata >= Keys.F1 && keydata <= Keys.F24)
 				return false;
 
@@ -529,7 +529,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 			// combination is refused.
 			if((modifiers & Keys.Control) == Keys.Control)
 			{
-				// Bug29551,leave some ctrl+x now to be processed by element				
+				// leave some ctrl+x now to be processed by element				
 				if(keydata == Keys.ControlKey ||
 					keydata == Keys.ShiftKey ||
 					keydata == Keys.C ||
@@ -545,7 +545,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 					return true;
 				}
 				
-				// Bug29551,should let ctrl modifier bubble up
+				// should let ctrl modifier bubble up
 				return false;
 			}			
 
@@ -555,7 +555,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 				// has a highlighted element, so that element receives them.
 				if (m_graphicElementState != aaGraphicElementState.Hover)
 				{
-					// Bug28368,comboboxs and listboxs inside editbox do not let user to use Enter key
+					// comboboxs and listboxs inside editbox do not let user to use Enter key
 					// so we need to remove return key in the last condition - OnlyhiglightedElements
 					// to grab non-hilighted elements
 					if (m_container.GetHilightedGraphicElement()!=null)

@@ -780,7 +780,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
 
 		#region IKeyFilter Members
 
-		//PR 344376 - Left/Right arrow keys cause runtime exception because scripts are being run when arrow keys are pressed.
+		//Left/Right arrow keys cause runtime exception because scripts are being run when arrow keys are pressed.
 		public bool IsInputKey(Keys keydata, Keys modifiers)
 		{
 			// If this is a function key, then we do not consume.
