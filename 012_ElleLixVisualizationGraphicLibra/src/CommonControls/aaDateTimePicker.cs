@@ -22,7 +22,7 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
         /// Handlers registered through the ValueChanged event. They are invoked only from
         /// OnDateValueChanged, with this element as sender.
         /// </summary>
-        private EventHandler ca;
+        private EventHandler m_valueChanged;
         //on ESC close drop down and skip object
         private bool bDropDownClosed = false; 
        
@@ -245,16 +245,16 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
         internal override event EventHandler ValueChanged
         {
             // Synchronized on an instance accessor locks this element, so concurrent add and
-            // remove on ca do not lose handlers.
+            // remove on m_valueChanged do not lose handlers.
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                ca += value;
+                m_valueChanged += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                ca -= value;
+                m_valueChanged -= value;
             }
         }
         #endregion
@@ -745,9 +745,9 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
         {
             // Listeners get this element as sender and EventArgs.Empty, not the WinForms control's
             // arguments.
-            if (ca != null)
+            if (m_valueChanged != null)
             {
-                this.ca(this, EventArgs.Empty);
+                this.m_valueChanged(this, EventArgs.Empty);
             }
 
             if (m_container != null)
