@@ -44,7 +44,7 @@ namespace ElleLix.Visualization.GraphicLibrary
             aaGenericType<T> typed = obj as aaGenericType<T>;
             if (typed == null && !(obj is T))
                 return 1;
-            object other = typed != null ? (object)typed.m_value : obj;
+            object other = typed != null ? typed.m_value : obj;
             if (m_value == null)
                 return other == null ? 0 : -1;
             IComparable comparable = m_value as IComparable;

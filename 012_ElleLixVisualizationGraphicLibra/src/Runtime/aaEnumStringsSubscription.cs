@@ -24,7 +24,7 @@ namespace ElleLix.Visualization.GraphicLibrary
         /// <summary>The strings, as an array value for the list's items.</summary>
         internal aaData EnumStringArray
         {
-            get { return new aaData((object)m_enumStrings); }
+            get { return new aaData(m_enumStrings); }
         }
 
         internal void Startup(aaGraphicContainer container, aaDataSubscriptionManager subscriptionManager)

@@ -833,7 +833,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         public IScriptable GetContextGraphic()
         {
-            return m_owningElement as IScriptable;
+            return m_owningElement;
         }
 
         /// <summary>Writes to data source <paramref name="index"/> through the owning element.</summary>

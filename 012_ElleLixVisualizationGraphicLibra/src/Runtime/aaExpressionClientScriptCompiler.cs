@@ -135,7 +135,7 @@ namespace ElleLix.Visualization.GraphicLibrary
 
         private aaScriptReferenceManager CreateReferenceManager(aaGraphicElement host, aaCompileContext context, IDictionary<string, Type> parameterTypes)
         {
-            return new aaScriptReferenceManager(host as IScriptable, context, parameterTypes, CompileIntouchExpression ? "intouch:" : null);
+            return new aaScriptReferenceManager(host, context, parameterTypes, CompileIntouchExpression ? "intouch:" : null);
         }
 
         /// <summary>Compiles an expression; null with the errors when it does not compile.</summary>
