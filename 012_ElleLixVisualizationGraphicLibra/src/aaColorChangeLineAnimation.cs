@@ -679,39 +679,36 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 // Analog line data is always read, to match Save, which writes the four counts
                 // even when they are zero.
+                // Each array is read as an Int32 count followed by that many entries. The
+                // order is patterns, pattern flags, weights, weight flags, matching Save. A
+                // count of 0 gives an empty array, and a negative count throws.
+                Int32 styleCount = 0;
+                styleCount = r.ReadInt32();
+                m_breakpointLinePatterns = new aaLinePattern[styleCount];
+                for (int i = 0; i < styleCount; i++)
                 {
+                    m_breakpointLinePatterns[i] = (aaLinePattern)r.ReadInt32();
+                }
 
-                    // Each array is read as an Int32 count followed by that many entries. The
-                    // order is patterns, pattern flags, weights, weight flags, matching Save. A
-                    // count of 0 gives an empty array, and a negative count throws.
-                    Int32 styleCount = 0;
-                    styleCount = r.ReadInt32();
-                    m_breakpointLinePatterns = new aaLinePattern[styleCount];
-                    for (int i = 0; i < styleCount; i++)
-                    {
-                        m_breakpointLinePatterns[i] = (aaLinePattern)r.ReadInt32();
-                    }
+                styleCount = r.ReadInt32();
+                m_breakpointLinePatternsUseDefault = new Boolean[styleCount];
+                for (int i = 0; i < styleCount; i++)
+                {
+                    m_breakpointLinePatternsUseDefault[i] = r.ReadBoolean();
+                }
 
-                    styleCount = r.ReadInt32();
-                    m_breakpointLinePatternsUseDefault = new Boolean[styleCount];
-                    for (int i = 0; i < styleCount; i++)
-                    {
-                        m_breakpointLinePatternsUseDefault[i] = r.ReadBoolean();
-                    }
+                styleCount = r.ReadInt32();
+                m_breakpointLineWeights = new int[styleCount];
+                for (int i = 0; i < styleCount; i++)
+                {
+                    m_breakpointLineWeights[i] = r.ReadInt32();
+                }
 
-                    styleCount = r.ReadInt32();
-                    m_breakpointLineWeights = new int[styleCount];
-                    for (int i = 0; i < styleCount; i++)
-                    {
-                        m_breakpointLineWeights[i] = r.ReadInt32();
-                    }
-
-                    styleCount = r.ReadInt32();
-                    m_breakpointLineWeightsUseDefault = new bool[styleCount];
-                    for (int i = 0; i < styleCount; i++)
-                    {
-                        m_breakpointLineWeightsUseDefault[i] = r.ReadBoolean();
-                    }
+                styleCount = r.ReadInt32();
+                m_breakpointLineWeightsUseDefault = new bool[styleCount];
+                for (int i = 0; i < styleCount; i++)
+                {
+                    m_breakpointLineWeightsUseDefault[i] = r.ReadBoolean();
                 }
             }
         }

@@ -429,37 +429,35 @@ internal class aaColorChangeTextAnimation: aaColorChangeAnimation
 		{
 			// The analog font block is always read, to match Save, which writes the counts even
 			// when they are zero.
+			int iCount = 0;
+			iCount = r.ReadInt32();
+			if (m_breakpointFonts != null)
 			{
-				int iCount = 0;
-				iCount = r.ReadInt32();
-				if (m_breakpointFonts != null)
+				int iMax = m_breakpointFonts.Length;
+				for (int ii = 0; ii < iMax; ii++)
 				{
-					int iMax = m_breakpointFonts.Length;
-					for (int ii = 0; ii < iMax; ii++)
+					if (m_breakpointFonts[ii] != null)
 					{
-						if (m_breakpointFonts[ii] != null)
-						{
-							m_breakpointFonts[ii].Dispose();
-							m_breakpointFonts[ii] = null;
-						}
+						m_breakpointFonts[ii].Dispose();
+						m_breakpointFonts[ii] = null;
 					}
-					m_breakpointFonts = null;
 				}
-				m_breakpointFonts = new aaFont[iCount];
-				for (int ii = 0; ii < iCount; ii++)
-				{							
-					m_breakpointFonts[ii] = new aaFont();
-					m_breakpointFonts[ii].Load( r, graphicVersion );
-				}
-				// The use-default array has its own count and is not checked against the font
-				// count. UpdateDefaultFonts skips the arrays when either length differs from
-				// m_breakpointCount.
-				iCount = r.ReadInt32();
-				m_breakpointFontsUseDefault = new bool[iCount];
-				for(int ii=0; ii<iCount; ii++)
-				{
-					m_breakpointFontsUseDefault[ii] = r.ReadBoolean();
-				}
+				m_breakpointFonts = null;
+			}
+			m_breakpointFonts = new aaFont[iCount];
+			for (int ii = 0; ii < iCount; ii++)
+			{							
+				m_breakpointFonts[ii] = new aaFont();
+				m_breakpointFonts[ii].Load( r, graphicVersion );
+			}
+			// The use-default array has its own count and is not checked against the font
+			// count. UpdateDefaultFonts skips the arrays when either length differs from
+			// m_breakpointCount.
+			iCount = r.ReadInt32();
+			m_breakpointFontsUseDefault = new bool[iCount];
+			for(int ii=0; ii<iCount; ii++)
+			{
+				m_breakpointFontsUseDefault[ii] = r.ReadBoolean();
 			}
 		}
 	}

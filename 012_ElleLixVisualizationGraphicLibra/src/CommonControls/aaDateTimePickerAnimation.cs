@@ -531,15 +531,13 @@ namespace ElleLix.Visualization.GraphicLibrary.CommonControls
                 toplevelNode = nodeIn.AppendChild(doc.CreateElement(NodeName));
             }
 
-            {
-                XmlElement node = doc.CreateElement(strMinTime);
-                node.InnerText = m_exprMinTime.ExpressionString;
-                toplevelNode.AppendChild(node);
+            XmlElement node = doc.CreateElement(strMinTime);
+            node.InnerText = m_exprMinTime.ExpressionString;
+            toplevelNode.AppendChild(node);
 
-                node = doc.CreateElement(strMaxTime);
-                node.InnerText = m_exprMaxTime.ExpressionString;
-                toplevelNode.AppendChild(node);
-            }
+            node = doc.CreateElement(strMaxTime);
+            node.InnerText = m_exprMaxTime.ExpressionString;
+            toplevelNode.AppendChild(node);
 
             // Call the save method of the base class
             base.Save(doc, toplevelNode, eFormat);
