@@ -551,16 +551,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_image = value;
                 if (m_updateImageStream)
                 {
-                    if (m_imageStream != null)
-                    {
-                        m_imageStream.Dispose();
-                        m_imageStream = null;
-                    }
-                    if (m_image != null)
-                    {
-                        m_imageStream = new MemoryStream();
-                        m_image.Save(m_imageStream, System.Drawing.Imaging.ImageFormat.Png);
-                    }
+                    aaImage.RenewImageStream(ref m_imageStream, m_image);
                 }
                 UpdateBackgroundSettings();
                 RefreshPropertyGrid();

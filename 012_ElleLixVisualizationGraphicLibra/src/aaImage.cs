@@ -499,16 +499,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 // this assignment.
                 if (this.m_updateImageStream)
                 {
-                    if (this.m_imageStream != null)
-                    {
-                        this.m_imageStream.Dispose();
-                        this.m_imageStream = null;
-                    }
-                    if (this.m_image != null)
-                    {
-                        this.m_imageStream = new MemoryStream();
-                        this.m_image.Save(this.m_imageStream, System.Drawing.Imaging.ImageFormat.Png);
-                    }
+                    RenewImageStream(ref this.m_imageStream, this.m_image);
                 }
 
                 UpdateNormalBoundPosition();
@@ -1343,6 +1334,24 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 this.m_imgAttributes.Dispose();
                 this.m_imgAttributes = null;
+            }
+        }
+
+        /// <summary>
+        /// Disposes the stream and replaces it with the image encoded as PNG, the stream that is
+        /// saved to binary and XML files, or with none when there is no image.
+        /// </summary>
+        internal static void RenewImageStream(ref System.IO.MemoryStream imageStream, System.Drawing.Image image)
+        {
+            if (imageStream != null)
+            {
+                imageStream.Dispose();
+                imageStream = null;
+            }
+            if (image != null)
+            {
+                imageStream = new MemoryStream();
+                image.Save(imageStream, System.Drawing.Imaging.ImageFormat.Png);
             }
         }
 
