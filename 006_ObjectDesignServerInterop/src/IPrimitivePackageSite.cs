@@ -88,10 +88,10 @@ namespace ObjectDesignServerInterop
         [MethodImpl(MethodImplOptions.InternalCall)]
         void DeleteDynamicAttributes([In] bool vbNoErrorChecking, [In] short primitiveId, [In] short sCount, [In] ref short pAttributeIdArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out] nint ppAttributeOperationResultArray);
         /// <summary>
-        /// The names are passed as a ref to the first of sCount contiguous BSTRs.
+        /// The names are passed as an array of sCount contiguous BSTRs.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        void DeleteDynamicAttributesByNames([In] bool vbNoErrorChecking, [In] short primitiveId, [In] short sCount, [In, MarshalAs(UnmanagedType.BStr)] ref string pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out] nint ppAttributeOperationResultArray);
+        void DeleteDynamicAttributesByNames([In] bool vbNoErrorChecking, [In] short primitiveId, [In] short sCount, [In, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.BStr, SizeParamIndex = 2)] string[] pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out] nint ppAttributeOperationResultArray);
         /// <summary>
         /// Errors come back in peResultCode and pbstrReason rather than only as an exception, so
         /// check both.

@@ -127,11 +127,11 @@ namespace ObjectDesignServerInterop
         void DeleteDynamicAttributes([In()] bool vbNoErrorChecking, [In()] short primitiveId, [In()] short sCount, [In()] ref short pAttributeIdArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out()] System.IntPtr ppAttributeOperationResultArray);
         
         /// <summary>
-        /// Names are passed as a run of sCount BSTRs starting at the referenced string, with
+        /// Names are passed as an array, a run of sCount BSTRs, with
         /// results returned as in AddDynamicAttributes.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        void DeleteDynamicAttributesByNames([In()] bool vbNoErrorChecking, [In()] short primitiveId, [In()] short sCount, [In()] [MarshalAs(UnmanagedType.BStr)] ref string pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out()] System.IntPtr ppAttributeOperationResultArray);
+        void DeleteDynamicAttributesByNames([In()] bool vbNoErrorChecking, [In()] short primitiveId, [In()] short sCount, [In()] [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.BStr, SizeParamIndex = 2)] string[] pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out()] System.IntPtr ppAttributeOperationResultArray);
         
         [MethodImpl(MethodImplOptions.InternalCall)]
         void RenameDynamicAttribute([In()] short primitiveId, [In()] [MarshalAs(UnmanagedType.BStr)] string bstrAttributeName, [In()] [MarshalAs(UnmanagedType.BStr)] string bstrAttributeNewName, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason);

@@ -120,11 +120,10 @@ namespace ObjectDesignServerInterop
         void DeleteDynamicAttributes([In()] bool vbNoErrorChecking, [In()] short primitiveId, [In()] short sCount, [In()] ref short pAttributeIdArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out()] System.IntPtr ppAttributeOperationResultArray);
         
         /// <summary>
-        /// Batch delete by name. The ref string marks the first of sCount BSTRs that must be laid
-        /// out contiguously.
+        /// Batch delete by name. The array goes as sCount BSTRs laid out contiguously.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        void DeleteDynamicAttributesByNames([In()] bool vbNoErrorChecking, [In()] short primitiveId, [In()] short sCount, [In()] [MarshalAs(UnmanagedType.BStr)] ref string pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out()] System.IntPtr ppAttributeOperationResultArray);
+        void DeleteDynamicAttributesByNames([In()] bool vbNoErrorChecking, [In()] short primitiveId, [In()] short sCount, [In()] [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.BStr, SizeParamIndex = 2)] string[] pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out()] System.IntPtr ppAttributeOperationResultArray);
         
         [MethodImpl(MethodImplOptions.InternalCall)]
         void RenameDynamicAttribute([In()] short primitiveId, [In()] [MarshalAs(UnmanagedType.BStr)] string bstrAttributeName, [In()] [MarshalAs(UnmanagedType.BStr)] string bstrAttributeNewName, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason);

@@ -204,16 +204,15 @@ namespace ObjectDesignServerInterop {
                     [System.Runtime.InteropServices.Out] System.IntPtr ppAttributeOperationResultArray);
         
         /// <summary>
-        /// Only the first name is marshaled as a BSTR through the ref. The remaining sCount minus
-        /// one names must follow it in memory the way the host expects, so this overload fits a
-        /// single name best.
+        /// The names are marshaled as an array of BSTRs, laid out one after another in memory the
+        /// way the host expects; sCount tells the host how many to read.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         void DeleteDynamicAttributesByNames(
                     bool vbNoErrorChecking, 
                     short primitiveId, 
                     short sCount, 
-                    [System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] ref string pbstrAttributeNameArray, 
+                    [System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPArray, ArraySubType = System.Runtime.InteropServices.UnmanagedType.BStr, SizeParamIndex = 2)] string[] pbstrAttributeNameArray, 
                     out eAttributeOperationResultCode peResultCode, 
                     [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] out string pbstrReason, 
                     out short psCount, 

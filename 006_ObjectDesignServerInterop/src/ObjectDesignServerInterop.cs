@@ -80,11 +80,10 @@ namespace ObjectDesignServerInterop
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         void DeleteDynamicAttributes([In] bool vbNoErrorChecking, [In] short primitiveId, [In] short sCount, [In] ref short pAttributeIdArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out] IntPtr ppAttributeOperationResultArray);
         /// <summary>
-        /// As with the id-based delete, sCount BSTR names are read starting at the referenced first
-        /// element.
+        /// sCount BSTR names are read from the array, one after another.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
-        void DeleteDynamicAttributesByNames([In] bool vbNoErrorChecking, [In] short primitiveId, [In] short sCount, [In, MarshalAs(UnmanagedType.BStr)] ref string pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out] IntPtr ppAttributeOperationResultArray);
+        void DeleteDynamicAttributesByNames([In] bool vbNoErrorChecking, [In] short primitiveId, [In] short sCount, [In, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.BStr, SizeParamIndex = 2)] string[] pbstrAttributeNameArray, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason, out short psCount, [Out] IntPtr ppAttributeOperationResultArray);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         void RenameDynamicAttribute([In] short primitiveId, [In, MarshalAs(UnmanagedType.BStr)] string bstrAttributeName, [In, MarshalAs(UnmanagedType.BStr)] string bstrAttributeNewName, out eAttributeOperationResultCode peResultCode, [MarshalAs(UnmanagedType.BStr)] out string pbstrReason);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
