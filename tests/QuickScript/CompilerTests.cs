@@ -143,5 +143,19 @@ namespace Tests.QuickScript
             stream.Position = 0;
             Assert.Equal(8.0, ExpressionLoader.Load(new System.IO.BinaryReader(stream)).Evaluate(host).Value);
         }
+
+        [Fact]
+        public void ALoadThatFailsLeavesTheNextLoadWhole()
+        {
+            var host = new Host();
+            host.Tags["A"] = new ValueAndQuality(2.5);
+            IList errors;
+            var stream = new System.IO.MemoryStream();
+            Host.Expression("A * 2 + Math.Max(1, 3)", host, out errors).Save(new System.IO.BinaryWriter(stream));
+            byte[] bytes = stream.ToArray();
+            // A truncated stream: the header and the first identifier only.
+            Assert.Throws<System.IO.EndOfStreamException>(() => ExpressionLoader.Load(new System.IO.BinaryReader(new System.IO.MemoryStream(bytes, 0, 8))));
+            Assert.Equal(8.0, ExpressionLoader.Load(new System.IO.BinaryReader(new System.IO.MemoryStream(bytes))).Evaluate(host).Value);
+        }
     }
 }

@@ -74,71 +74,75 @@ namespace ElleLix.Scripting
     public static IScriptExpression Load(BinaryReader br)
     {
         bool top = !QuickScript.Serialization.InProgress;
-        if (top)
+        try
         {
-            QuickScript.Serialization.InProgress = true;
-            // The header Int32 is consumed so the Id that follows is read at the right offset; its
-            // value is not otherwise used here.
-            int version = br.ReadInt32();
-            MyStringReader.Initialize(br);
+            if (top)
+            {
+                QuickScript.Serialization.InProgress = true;
+                // The header Int32 is consumed so the Id that follows is read at the right offset; its
+                // value is not otherwise used here.
+                int version = br.ReadInt32();
+                MyStringReader.Initialize(br);
+            }
+
+            Id id = (Id)br.ReadInt32();
+
+            IScriptExpression exp;
+            switch (id)
+            {
+            case Id.EvaluateScriptExchange: exp = new QuickScript.EvaluateScriptExchange(br); break;
+            case Id.EvaluateComplement: exp = new QuickScript.EvaluateComplement(br); break;
+            case Id.EvaluateNot: exp = new QuickScript.EvaluateNot(br); break;
+            case Id.EvaluateAddition: exp = new QuickScript.EvaluateAddition(br); break;
+            case Id.EvaluateSubtraction: exp = new QuickScript.EvaluateSubtraction(br); break;
+            case Id.EvaluateLessThan: exp = new QuickScript.EvaluateLessThan(br); break;
+            case Id.EvaluateGreaterThan: exp = new QuickScript.EvaluateGreaterThan(br); break;
+            case Id.EvaluateLessThanOrEqual: exp = new QuickScript.EvaluateLessThanOrEqual(br); break;
+            case Id.EvaluateGreaterThanOrEqual: exp = new QuickScript.EvaluateGreaterThanOrEqual(br); break;
+            case Id.EvaluateEqual: exp = new QuickScript.EvaluateEqual(br); break;
+            case Id.EvaluateNotEqual: exp = new QuickScript.EvaluateNotEqual(br); break;
+            case Id.EvaluateOr: exp = new QuickScript.EvaluateOr(br); break;
+            case Id.EvaluateAnd: exp = new QuickScript.EvaluateAnd(br); break;
+            case Id.EvaluateLogMessage: exp = new QuickScript.EvaluateLogMessage(br); break;
+            case Id.EvaluateFunction: exp = new QuickScript.EvaluateFunction(br); break;
+            case Id.EvaluateDelegate1: exp = new QuickScript.EvaluateDelegate1(br); break;
+            case Id.EvaluateDelegate2: exp = new QuickScript.EvaluateDelegate2(br); break;
+            case Id.EvaluateDelegate3: exp = new QuickScript.EvaluateDelegate3(br); break;
+            case Id.EvaluateDelegate4: exp = new QuickScript.EvaluateDelegate4(br); break;
+            case Id.EvaluateDelegate5: exp = new QuickScript.EvaluateDelegate5(br); break;
+            case Id.EvaluateParamsArray: exp = new QuickScript.EvaluateParamsArray(br); break;
+            case Id.EvaluateReference: exp = new QuickScript.EvaluateReference(br); break;
+            case Id.EvaluateReferenceParam: exp = new QuickScript.EvaluateReferenceParam(br); break;
+            case Id.EvaluateIndexedReference: exp = new QuickScript.EvaluateIndexedReference(br); break;
+            case Id.EvaluateHosted: exp = new QuickScript.EvaluateHosted(br); break;
+            case Id.EvaluateInner: exp = new QuickScript.EvaluateInner(br); break;
+            case Id.EvaluateParameter: exp = new QuickScript.EvaluateParameter(br); break;
+            case Id.EvaluateCustomProperty: exp = new QuickScript.EvaluateCustomProperty(br); break;
+            case Id.EvaluateEmbedded: exp = new QuickScript.EvaluateEmbedded(br); break;
+            case Id.EvaluateSimpleProperty: exp = new QuickScript.EvaluateSimpleProperty(br); break;
+            case Id.EvaluateNull: exp = new QuickScript.EvaluateNull(br); break;
+            case Id.EvaluateConstant: exp = new QuickScript.EvaluateConstant(br); break;
+            case Id.EvaluateVariable: exp = new QuickScript.EvaluateVariable(br); break;
+            case Id.EvaluateElement: exp = new QuickScript.EvaluateElement(br); break;
+            case Id.EvaluateField: exp = new QuickScript.EvaluateField(br); break;
+            case Id.EvaluateConstructor: exp = new QuickScript.EvaluateConstructor(br); break;
+            case Id.EvaluateQuality: exp = new QuickScript.EvaluateQuality(br); break;
+            case Id.EvaluateUsable: exp = new QuickScript.EvaluateUsable(br); break;
+            case Id.EvaluateOperator: exp = new QuickScript.EvaluateOperator(br); break;
+            default: exp = null; break;
+            }
+
+            return exp;
         }
-
-        Id id = (Id)br.ReadInt32();
-
-        IScriptExpression exp;
-        switch (id)
+        finally
         {
-        case Id.EvaluateScriptExchange: exp = new QuickScript.EvaluateScriptExchange(br); break;
-        case Id.EvaluateComplement: exp = new QuickScript.EvaluateComplement(br); break;
-        case Id.EvaluateNot: exp = new QuickScript.EvaluateNot(br); break;
-        case Id.EvaluateAddition: exp = new QuickScript.EvaluateAddition(br); break;
-        case Id.EvaluateSubtraction: exp = new QuickScript.EvaluateSubtraction(br); break;
-        case Id.EvaluateLessThan: exp = new QuickScript.EvaluateLessThan(br); break;
-        case Id.EvaluateGreaterThan: exp = new QuickScript.EvaluateGreaterThan(br); break;
-        case Id.EvaluateLessThanOrEqual: exp = new QuickScript.EvaluateLessThanOrEqual(br); break;
-        case Id.EvaluateGreaterThanOrEqual: exp = new QuickScript.EvaluateGreaterThanOrEqual(br); break;
-        case Id.EvaluateEqual: exp = new QuickScript.EvaluateEqual(br); break;
-        case Id.EvaluateNotEqual: exp = new QuickScript.EvaluateNotEqual(br); break;
-        case Id.EvaluateOr: exp = new QuickScript.EvaluateOr(br); break;
-        case Id.EvaluateAnd: exp = new QuickScript.EvaluateAnd(br); break;
-        case Id.EvaluateLogMessage: exp = new QuickScript.EvaluateLogMessage(br); break;
-        case Id.EvaluateFunction: exp = new QuickScript.EvaluateFunction(br); break;
-        case Id.EvaluateDelegate1: exp = new QuickScript.EvaluateDelegate1(br); break;
-        case Id.EvaluateDelegate2: exp = new QuickScript.EvaluateDelegate2(br); break;
-        case Id.EvaluateDelegate3: exp = new QuickScript.EvaluateDelegate3(br); break;
-        case Id.EvaluateDelegate4: exp = new QuickScript.EvaluateDelegate4(br); break;
-        case Id.EvaluateDelegate5: exp = new QuickScript.EvaluateDelegate5(br); break;
-        case Id.EvaluateParamsArray: exp = new QuickScript.EvaluateParamsArray(br); break;
-        case Id.EvaluateReference: exp = new QuickScript.EvaluateReference(br); break;
-        case Id.EvaluateReferenceParam: exp = new QuickScript.EvaluateReferenceParam(br); break;
-        case Id.EvaluateIndexedReference: exp = new QuickScript.EvaluateIndexedReference(br); break;
-        case Id.EvaluateHosted: exp = new QuickScript.EvaluateHosted(br); break;
-        case Id.EvaluateInner: exp = new QuickScript.EvaluateInner(br); break;
-        case Id.EvaluateParameter: exp = new QuickScript.EvaluateParameter(br); break;
-        case Id.EvaluateCustomProperty: exp = new QuickScript.EvaluateCustomProperty(br); break;
-        case Id.EvaluateEmbedded: exp = new QuickScript.EvaluateEmbedded(br); break;
-        case Id.EvaluateSimpleProperty: exp = new QuickScript.EvaluateSimpleProperty(br); break;
-        case Id.EvaluateNull: exp = new QuickScript.EvaluateNull(br); break;
-        case Id.EvaluateConstant: exp = new QuickScript.EvaluateConstant(br); break;
-        case Id.EvaluateVariable: exp = new QuickScript.EvaluateVariable(br); break;
-        case Id.EvaluateElement: exp = new QuickScript.EvaluateElement(br); break;
-        case Id.EvaluateField: exp = new QuickScript.EvaluateField(br); break;
-        case Id.EvaluateConstructor: exp = new QuickScript.EvaluateConstructor(br); break;
-        case Id.EvaluateQuality: exp = new QuickScript.EvaluateQuality(br); break;
-        case Id.EvaluateUsable: exp = new QuickScript.EvaluateUsable(br); break;
-        case Id.EvaluateOperator: exp = new QuickScript.EvaluateOperator(br); break;
-        default: exp = null; break;
+            // Shared state is torn down only by the call that set it up, also when the load throws.
+            if (top)
+            {
+                MyStringReader.Uninitialize();
+                QuickScript.Serialization.InProgress = false;
+            }
         }
-
-        // Shared state is torn down only by the call that set it up. An exception before this
-        // point leaves InProgress set.
-        if (top)
-        {
-            MyStringReader.Uninitialize();
-            QuickScript.Serialization.InProgress = false;
-        }
-
-        return exp;
     }
 
     /// <summary>
@@ -199,15 +203,20 @@ namespace ElleLix.Scripting
     {
         QuickScript.Serialization.InProgress = true;
 
-        MyStringReader.Initialize(br);
+        try
+        {
+            MyStringReader.Initialize(br);
 
-        IClientScript s = new QuickScript.ClientScript(br);
+            IClientScript s = new QuickScript.ClientScript(br);
 
-        MyStringReader.Uninitialize();
+            return s;
+        }
+        finally
+        {
+            MyStringReader.Uninitialize();
 
-        QuickScript.Serialization.InProgress = false;
-
-        return s;
+            QuickScript.Serialization.InProgress = false;
+        }
     }
   }
 }

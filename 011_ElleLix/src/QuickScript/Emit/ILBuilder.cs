@@ -24,6 +24,10 @@ namespace ElleLix.QuickScript.Emit
 		public readonly Variables Variables = new Variables();
 
 		private Stack LoopStack = new Stack();
+		// How many protected regions enclose the code being emitted, and the ret that a return
+		// inside them leaves to, placed after the outermost one.
+		private int TryDepth;
+		private Label? ReturnLabel;
 		public int LineNumber;
 		public bool DeclarationsAreFields;
 		public FieldInfo FieldScriptExchange;
@@ -54,7 +58,10 @@ namespace ElleLix.QuickScript.Emit
 			// The protected region has to open before any statement is emitted, or externals bound
 			// early in the block would not be covered by the finally.
 			if (external_names.Count > 0)
+			{
 				ILGenerator.BeginExceptionBlock();
+				TryDepth++;
+			}
 
 			foreach (Statement statement in statements)
 				Emit(statement);
@@ -65,7 +72,7 @@ namespace ElleLix.QuickScript.Emit
 				foreach (string external in external_names)
 					Emit(new Method(Unbind, new Variable(external, typeof(object))));
 
-				ILGenerator.EndExceptionBlock();
+				EndExceptionBlock();
 			}
 			
 			// Runs after the finally so that Unbind can still resolve the variable names.
@@ -116,7 +123,18 @@ namespace ElleLix.QuickScript.Emit
 					ILGenerator.Emit(OpCodes.Leave, (Label)LoopStack.Peek());
 			}
 			else if (statement is ElleLix.QuickScript.Digest.Return)
-				ILGenerator.Emit(OpCodes.Ret);
+			{
+				// A ret may not stand inside a protected region: there the return leaves to a ret
+				// after the outermost region, so that the finally blocks run on the way.
+				if (TryDepth > 0)
+				{
+					if (ReturnLabel == null)
+						ReturnLabel = CreateLabel();
+					ILGenerator.Emit(OpCodes.Leave, ReturnLabel.Value);
+				}
+				else
+					ILGenerator.Emit(OpCodes.Ret);
+			}
 			else if (statement is ExpressionStatement)
 			{
 				Expression expression = (statement as ExpressionStatement).Expression;
@@ -185,10 +203,11 @@ namespace ElleLix.QuickScript.Emit
 			{
 				TryFinally tryFinally= statement as TryFinally;
 				ILGenerator.BeginExceptionBlock();
+				TryDepth++;
 				Emit(tryFinally.TryStatements);
 				ILGenerator.BeginFinallyBlock();
 				Emit(tryFinally.FinallyStatements);
-				ILGenerator.EndExceptionBlock();
+				EndExceptionBlock();
 
 			}
 			else if (statement is Nop)
@@ -692,6 +711,24 @@ namespace ElleLix.QuickScript.Emit
 		void Jump(Label label)
 		{
 			ILGenerator.Emit(OpCodes.Br, label);
+		}
+
+		/// <summary>
+		/// Closes a protected region. After the outermost one, the ret that returns inside it left
+		/// to is placed, jumped over by the code that runs on.
+		/// </summary>
+		void EndExceptionBlock()
+		{
+			ILGenerator.EndExceptionBlock();
+			if (--TryDepth == 0 && ReturnLabel != null)
+			{
+				Label after = CreateLabel();
+				Jump(after);
+				MarkLabel(ReturnLabel.Value);
+				ILGenerator.Emit(OpCodes.Ret);
+				MarkLabel(after);
+				ReturnLabel = null;
+			}
 		}
 
 		void ShortJump(Label label)
