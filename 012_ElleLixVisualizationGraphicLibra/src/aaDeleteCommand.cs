@@ -168,7 +168,8 @@ namespace ElleLix.Visualization.GraphicLibrary
             {
                 foreach (aaGraphicElement element in m_graphicElementList)
                 {
-                    element.Dispose();
+                    if (element != null)
+                        element.Dispose();
                 }
                 m_graphicElementList.Clear();
                 m_graphicElementList = null;
@@ -205,13 +206,12 @@ namespace ElleLix.Visualization.GraphicLibrary
         // for Undo
         public override bool Do(aaUndoManager pUndoManager)
         {
-            // first restore undone elements...            
-            if (pUndoManager != null)
+            // first restore undone elements... The container map is null if the command was
+            // built with a null selection service or Do already ran: then there is nothing to restore.
+            if (pUndoManager != null && m_containerObjectList != null)
             {
                 // restore localized elements..
                 aaLocaleManager localeManager = null;
-                // Assumes the container map exists; it is null if the command was built with a
-                // null selection service or Do already ran.
                 System.Collections.IDictionaryEnumerator containerEnumerator = (System.Collections.IDictionaryEnumerator)m_containerObjectList.GetEnumerator();
                 while (containerEnumerator.MoveNext())
                 {

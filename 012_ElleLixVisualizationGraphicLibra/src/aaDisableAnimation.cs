@@ -281,10 +281,10 @@ namespace ElleLix.Visualization.GraphicLibrary
                 return;
             }
 
-            // Nothing is written unless the format asks for localizable properties. The expression
-            // text is written only when non-localizable properties are also requested, while
-            // EnableState is written whenever localizable properties are.
-            if ((eFormat & aaXMLFormat.LocalizableProperties) != 0)
+            // Nothing is written unless the format asks for localizable or non-localizable
+            // properties. The expression text is written when non-localizable properties are
+            // requested, and EnableState when localizable properties are.
+            if ((eFormat & (aaXMLFormat.LocalizableProperties | aaXMLFormat.NonLocalizable)) != 0)
             {
                 // A new child element is created unless the caller already passed the Disable
                 // node, so saving into an existing node does not nest a second one.
@@ -301,9 +301,12 @@ namespace ElleLix.Visualization.GraphicLibrary
                     elem.InnerText = m_expression.ExpressionString;
                     node.AppendChild(elem);     
                 }
-                System.Xml.XmlAttribute enableAttribute = doc.CreateAttribute(m_xmlAttribute_EnableState);
-                enableAttribute.Value = this.m_enabledState.ToString();
-                node.Attributes.SetNamedItem(enableAttribute); 
+                if ((eFormat & aaXMLFormat.LocalizableProperties) != 0)
+                {
+                    System.Xml.XmlAttribute enableAttribute = doc.CreateAttribute(m_xmlAttribute_EnableState);
+                    enableAttribute.Value = this.m_enabledState.ToString();
+                    node.Attributes.SetNamedItem(enableAttribute); 
+                }
             }
         }
 

@@ -1074,7 +1074,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 // Binary layout after the base block is fixed: width, height, locked, image flag,
                 // image data, fill style, image style byte, alignment byte, refresh rate, source
                 // path. Every LoadXxx method must read fields back in exactly this order.
-                w.Write(m_image != null);  // the existence of the image is flagged by this boolean
+                w.Write(m_imageStream != null);  // the existence of the image data is flagged by this boolean
 
                 // The image data is written from m_imageStream, not from m_image, so an image
                 // assigned without a stream must still leave a matching stream for the saved data

@@ -423,12 +423,11 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
             set
             {
-                // Null is ignored. A new manager disposes the one currently resolved, even when it
-                // belongs to an ancestor, but is stored only when this element is a container; for
-                // plain elements the old manager is disposed and nothing replaces it.
+                // Null is ignored. A container disposes its own manager and stores the new one; a
+                // manager resolved from an ancestor is left alone, and a plain element holds none.
                 if (value != null)
                 {
-                    aaLocaleManager myLocaleManager = LocaleManager;
+                    aaLocaleManager myLocaleManager = this is aaGraphicContainer ? ((aaGraphicContainer)this).m_localeManager : null;
                     if (value != myLocaleManager)
                     {
                         if (myLocaleManager != null)
@@ -1256,8 +1255,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                     m_container.OnGraphicElementPropertyValueChanged(this, aaPropertyName.GraphicAttributeValues, value, m_graphicAttributeManager);
                 }
                 // Old attributes are unregistered and the manager is disposed before the new one
-                // is stored; assigning the same instance would dispose the manager being set.
-                if (m_graphicAttributeManager != null)
+                // is stored; the same instance assigned again is kept.
+                if (m_graphicAttributeManager != null && m_graphicAttributeManager != value)
                 {
                     m_graphicAttributeManager.UnregisterGraphicAttributes(this);
                     m_graphicAttributeManager.Dispose();

@@ -1096,7 +1096,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                     bool isDraw = true;
 
                     // at runtime, skip the image when the fill is blinking or only the unfilled area is being drawn
-                    if (this.m_container.DesignMode == aaDesignMode.Runtime && !this.m_imageOnly)
+                    if (this.m_container != null && this.m_container.DesignMode == aaDesignMode.Runtime && !this.m_imageOnly)
                     {
                         if ((this.m_fillStyleData != null && this.m_fillStyleData.FillWithBlink) || ((drawoptions & aaDrawOptions.DrawingUnfilledArea) != 0 || (drawoptions & aaDrawOptions.BlinkFill) != 0))
                         {

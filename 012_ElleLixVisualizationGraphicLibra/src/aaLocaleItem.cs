@@ -229,8 +229,7 @@ namespace ElleLix.Visualization.GraphicLibrary
                 m_value.Parent = this;
             }
             m_primaryHoldsTranslation = r.ReadBoolean();
-            // Save always writes false in this slot, so RequiresTranslation is false after any
-            // save and load.
+            // Save writes RequiresTranslation in this slot; older files hold false in it.
             m_requiresTranslation = r.ReadBoolean();
         }
 
@@ -247,8 +246,9 @@ namespace ElleLix.Visualization.GraphicLibrary
             }
 
             w.Write(m_primaryHoldsTranslation);
-            // This slot is read back by Load into m_requiresTranslation.
-            w.Write(false); // Was m_requiresPostTranslationTransform;
+            // This slot, once m_requiresPostTranslationTransform, is read back by Load into
+            // m_requiresTranslation.
+            w.Write(m_requiresTranslation);
         }
 
 

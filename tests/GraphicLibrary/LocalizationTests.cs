@@ -311,6 +311,29 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ALocaleManagerGivenToAnElementLeavesItsContainersManagerWhole()
+        {
+            var s = new aaSymbolGraphicContainer();
+            s.LocaleManager.AddLocale(1033);
+            s.AddRectangle(0, 0, 10, 10).LocaleManager = new aaLocaleManager(s);
+            Assert.Equal(new[] { 1033 }, s.LocaleManager.Locales.ToArray());
+        }
+
+        [Fact]
+        public void AnItemsRequiresTranslationFlagSurvivesSaveAndLoad()
+        {
+            var item = new aaLocaleItemSingleValue<aaGenericBase>();
+            item.RequiresTranslation = true;
+            var stream = new MemoryStream();
+            item.Save(new BinaryWriter(stream));
+            stream.Position = 0;
+            var loaded = new aaLocaleItemSingleValue<aaGenericBase>();
+            loaded.RequiresTranslation = false;
+            loaded.Load(new BinaryReader(stream), aaGraphicVersion.LatestVersion);
+            Assert.True(loaded.RequiresTranslation);
+        }
+
+        [Fact]
         public void LanguageNamesAndIdsRoundTripAndAnUnknownIdFallsBackToTheCurrentCulture()
         {
             Assert.Equal("en-US", aaLocaleManager.GetShortLanguageNameFromID(1033));

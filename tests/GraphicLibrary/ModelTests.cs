@@ -512,6 +512,31 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void AnImageOutsideAnyContainerPaints()
+        {
+            using (var red = new Bitmap(8, 8))
+            using (var bmp = new Bitmap(20, 20))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                using (var rg = Graphics.FromImage(red))
+                    rg.Clear(Color.Red);
+                g.Clear(Color.Magenta);
+                new aaImage(0, 0, 8, 8, red).Draw(g);
+                Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(4, 4).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void ACustomPropertyManagerSetAgainKeepsItsProperties()
+        {
+            var s = new aaSymbolGraphicContainer();
+            aaRectangle r = s.AddRectangle(0, 0, 10, 10);
+            r.GraphicAttributeMgr.Add("Speed", ElleLix.Visualization.GraphicLibraryPublic.aaDataType.Integer, "5");
+            r.GraphicAttributeMgr = r.GraphicAttributeMgr;
+            Assert.NotNull(r.GraphicAttributeMgr.Get("Speed"));
+        }
+
+        [Fact]
         public void EditingOperationsMoveOrderAndCopyTheSelection()
         {
             var s = new aaSymbolGraphicContainer();

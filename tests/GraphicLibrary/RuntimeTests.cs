@@ -232,6 +232,20 @@ namespace Tests.GraphicLibrary
         }
 
         [Fact]
+        public void ADisablesExpressionIsSavedInTheNonLocalizableXml()
+        {
+            aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);
+            var disable = (aaDisableAnimation)rectangle.Animations.Add(aaAnimationType.Disable);
+            disable.Expression.ExpressionString = "Tank1.Level > 50";
+            var doc = new System.Xml.XmlDocument();
+            System.Xml.XmlNode node = doc.AppendChild(doc.CreateElement("Animations"));
+            disable.Save(doc, node, aaXMLFormat.NonLocalizable);
+            var copy = (aaDisableAnimation)new aaAnimationList(rectangle).CreateAnimation(aaAnimationType.Disable, false);
+            copy.Load(node.FirstChild, aaGraphicVersion.LatestVersion);
+            Assert.Equal("Tank1.Level > 50", copy.Expression.ExpressionString);
+        }
+
+        [Fact]
         public void EveryAnimationReadsBackWhatItWrites()
         {
             aaRectangle rectangle = m_display.AddRectangle(10, 10, 100, 50);

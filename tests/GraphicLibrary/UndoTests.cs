@@ -55,6 +55,19 @@ namespace Tests.GraphicLibrary
             Assert.True(s.UndoManager.CanRedo);
         }
 
+        [Fact]
+        public void ADeleteWithoutASelectionUndoesToNothing_AndOneHoldingANullDisposes()
+        {
+            var s = new aaSymbolGraphicContainer();
+            s.AddRectangle(0, 0, 5, 5);
+            s.UndoManager.Add(new aaDeleteCommand((ISelectionService)null, "Delete"));
+            Assert.True(s.UndoManager.Undo());
+            Assert.Equal(1, s.Count);
+
+            aaGraphicElement kept = s[0];
+            new aaDeleteCommand(new List<aaGraphicElement> { null, kept }, null, "Delete").Dispose();
+        }
+
         /// <summary>The editor's selection, which grouping commands update.</summary>
         private class Selection : ISelectionService
         {
