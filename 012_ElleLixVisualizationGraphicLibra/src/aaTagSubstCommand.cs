@@ -110,8 +110,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                                 }
                             }
                             
-                            // Swapping the strings back turns this struct into the opposite step,
-                            // so redo maps the new name back to the old one.
+                            // This copy still holds the strings as the list had them; swapped, it is
+                            // the opposite step, which the reverse command applies.
                             string temp = refstruct.NewString;
                             refstruct.NewString = refstruct.OldString;
                             refstruct.OldString = temp;
@@ -289,8 +289,8 @@ namespace ElleLix.Visualization.GraphicLibrary
                     while (structenumerator.MoveNext())
                     {
                         aaReferenceStruct refStruct = (aaReferenceStruct)structenumerator.Value;
-                        // This swap is the one undone again in Do, so a struct ends Do with its
-                        // strings swapped back the other way.
+                        // aaReferenceStruct is a value type: this swaps and stages a copy, and
+                        // the list keeps its entry as it was.
                         string temp = refStruct.NewString;
                         refStruct.NewString = refStruct.OldString;
                         refStruct.OldString = temp;
